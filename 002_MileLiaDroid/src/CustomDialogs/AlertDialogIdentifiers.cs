@@ -1,0 +1,61 @@
+namespace MileLia.Droid.CustomDialogs
+{
+    /// <summary>
+    /// Tags which dialog a listener callback came from, so one handler can serve many dialogs.
+    /// </summary>
+    public enum AlertDialogIdentifiers
+    {
+        EXPORT_SUCCESS,
+        RESTORE_FILE,
+        RESTORE_SUCCESS,
+        BACKUP_SUCCESS,
+        PASS_CODE,
+        BACKUP_IN_PROGRESS,
+        RESTORE_IN_PROGRESS,
+        LANGUAGE_SELECTED,
+        USERMODE_SELECTED,
+        TORQUE_UNITS_SELECTED,
+        STRATEGY_SELECTED,
+        VALIDATE_TOOL_CONFIG,
+        SAVE_CONFIG_IN_PROGRESS,
+        SAVE_CONFIG_SUCCESS,
+        LOAD_CONFIG_SUCCESS,
+        SAVE_TOOL_LOGS_IN_PROGRESS,
+        SAVE_TOOL_LOGS_SUCCESS,
+        RESTORE_FAIL,
+        ETSMODE_SELECT,
+        DOWNLOAD_KEYBOARD,
+        RESET_TOOL,
+        CONFIGURATION_MODE_SELECTED,
+        RFCHANNEL_SELECTED,
+        TRANSMITPOWER_SELECTED,
+        WARNING_MESSAGE,
+        TOOL_DISCONNECTED,
+        UPLOADHEXFILE,
+        DISPLAYUPDATED,
+        MCEUPDATED,
+        CLOSE_ACTIVITY,
+        STEPSNOTCONFIGUREDDIALOG,
+        DELETEALLSTEPS,
+        SOCKETSELECTION_SELECTED,
+        AUDIBLEALERT_SELECTED,
+        AUTOJUMPTOCONFIG_SELECTED,
+        RESETCONFIG_SELECTED,
+        JOINTTYPE_SELECTED,
+        ACTIVECONFIGURATIONDIALOG,
+        BACK_BUTTON_PRESSED,
+        STEPS_DATA,
+        DIRECTION_SELECTED,
+        BACKPRESSED,
+        RESET_TR,
+        RESET_ASC,
+        EXITAPP,
+        SET_MEASURED_READING,
+        SEND,
+        TEMP_FILE,
+        BOOTLOADER_FILE,
+        VIRTUALMODE,
+        INVALIDPASSCODE_TR
+    }
+   
+}
