@@ -1,6 +1,6 @@
 namespace MileLia.Model
 {
-    using MileLia.BusinessLogic.CommandParser;
+    using static MileLia.BusinessLogic.CommandParser;
     /// <summary>
     /// A single tool command or response: command id, target tool, page and raw payload bytes.
     /// </summary>

@@ -1,5 +1,5 @@
 using Plugin.Connectivity;
-using MileLia.BusinessLogic.Constants;
+using static MileLia.BusinessLogic.Constants;
 using MileLia.Model;
 using System;
 using System.Net.NetworkInformation;
