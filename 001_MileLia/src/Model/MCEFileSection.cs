@@ -26,6 +26,7 @@ namespace MileLia.Model
         public MCEFileSection()
         {
             Init();
+            RelocationEntries = new System.Collections.Generic.List<byte[]>();
         }
 
         /// <summary>
