@@ -41,12 +41,14 @@ namespace MileLia.Services
 
         /// <summary>
         /// Only the production help-desk and firmware bases are used by the methods; the test bases
-        /// are kept alongside them but never read here.
+        /// are kept alongside them but never read here. MILELIA_CLOUD_URL (e.g. http://127.0.0.1:5080/),
+        /// when set, replaces the help-desk and help-centre hosts.
         /// </summary>
-        string baseURLprod = "https://helpdesk.example/";
+        static string Cloud(string host) => Environment.GetEnvironmentVariable("MILELIA_CLOUD_URL") is string { Length: > 0 } url ? url.TrimEnd('/') + (host.EndsWith("/") ? "/" : "") : host;
+        string baseURLprod = Cloud("https://helpdesk.example/");
         string baseUrltemp = "https://helpdesk-test.example/";
         string basefirmwareUrltemp = "https://toolhelp-test.example/";
-        string basefirmwareUrl = "https://toolhelp.example/";
+        string basefirmwareUrl = Cloud("https://toolhelp.example/");
 
 
         /// <summary>
@@ -101,7 +103,7 @@ namespace MileLia.Services
         /// </summary>
         public async Task<RootObjectDynamicErrorCode> getnextDynamicerrorcodes(string url, string username, string pwd)
         {
-            string nexturl = "https://helpdesk.example" + url;
+            string nexturl = Cloud("https://helpdesk.example") + url;
             return await httpServices.GetnextErrorcodes(nexturl,username,pwd);
         }
 
