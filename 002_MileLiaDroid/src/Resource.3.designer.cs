@@ -54,6 +54,86 @@ namespace MileLia.Droid {
 		}
 		
 		public class Layout {
+			public const int activity_placeholder = 2130903262;
+			public const int nav_header = 2130903263;
+			public const int AlertDialog = 2130903184;
+			public const int AlertMceTwoButtons = 2130903185;
+			public const int AlertMeasuredPopUp = 2130903186;
+			public const int AlertRadioGroup = 2130903187;
+			public const int AlertRadioGroupAndTextView = 2130903188;
+			public const int Connected_tool_card = 2130903189;
+			public const int ETSMode = 2130903190;
+			public const int ErrorCodeListItem = 2130903191;
+			public const int ErrorCodesDescActivity = 2130903192;
+			public const int FileSystemView = 2130903193;
+			public const int FirmwareDisplayActivity = 2130903194;
+			public const int FirmwareDownloadLayout = 2130903195;
+			public const int FragmentToolSettingsView = 2130903196;
+			public const int FragmentToolSetup = 2130903197;
+			public const int HomeToolSettingsFragmentLayout = 2130903198;
+			public const int InputPinDialog = 2130903199;
+			public const int LayToolSettingGroup = 2130903200;
+			public const int LayTorqueAngleAssemblyTask = 2130903201;
+			public const int ListAuditLogAdapter = 2130903202;
+			public const int ListErrorCodesAdapter = 2130903203;
+			public const int LoadOfflineConfigView = 2130903204;
+			public const int ModifySteps = 2130903205;
+			public const int MoreConfigurationsFragment = 2130903206;
+			public const int My_tools_screen = 2130903207;
+			public const int RowMoreConfigs = 2130903208;
+			public const int SaveToolLogsLayout = 2130903209;
+			public const int SignIn_OptionsLayout = 2130903210;
+			public const int SignUpLayout = 2130903211;
+			public const int Site_Org_Layout = 2130903212;
+			public const int ToolLogsFragment = 2130903213;
+			public const int UserToolRow = 2130903214;
+			public const int VirtualModeCommonSettingsScreen = 2130903215;
+			public const int VirtualModeFragment = 2130903216;
+			public const int account_profile = 2130903217;
+			public const int activity_EoR = 2130903218;
+			public const int activity_backup = 2130903219;
+			public const int activity_display_firmware = 2130903220;
+			public const int activity_generalsettings = 2130903221;
+			public const int activity_main = 2130903222;
+			public const int activity_model_numbers = 2130903223;
+			public const int activity_progress_bar = 2130903224;
+			public const int activity_restore = 2130903225;
+			public const int activity_save_config = 2130903226;
+			public const int activity_virtual_mode_sharedconfig = 2130903227;
+			public const int activity_virtualmode_edit_tool_setting = 2130903228;
+			public const int calibrationNonOnlineItem = 2130903229;
+			public const int custom_keyboard_edittext = 2130903230;
+			public const int firmware_download = 2130903231;
+			public const int firmware_management_layout = 2130903232;
+			public const int fragment_CloudMCE = 2130903233;
+			public const int fragment_appabout_layout = 2130903234;
+			public const int fragment_auditlogs_layout = 2130903235;
+			public const int fragment_firmware_display_download = 2130903236;
+			public const int fragment_firmwaremcelist = 2130903237;
+			public const int fragment_tool_diagnostics = 2130903238;
+			public const int layout_calibration_manual = 2130903239;
+			public const int layout_edit_config_parameters = 2130903240;
+			public const int layout_loadconfiguration = 2130903241;
+			public const int licenseactivity = 2130903242;
+			public const int listview_modelnumber = 2130903243;
+			public const int listview_offline_config_item = 2130903244;
+			public const int login = 2130903245;
+			public const int mce_update_layout = 2130903246;
+			public const int measuredCalibrationfragment_layout = 2130903247;
+			public const int modify_step_list_item = 2130903248;
+			public const int modifystepsconfigitem = 2130903249;
+			public const int modifystepslayout = 2130903250;
+			public const int passwordSetupLayout = 2130903251;
+			public const int reconfigure_header = 2130903252;
+			public const int save_configuration = 2130903253;
+			public const int set_virtual_mode_confiuration = 2130903254;
+			public const int spelling = 2130903255;
+			public const int tool_info = 2130903256;
+			public const int tools_settings_layout = 2130903257;
+			public const int toolusage = 2130903258;
+			public const int user_info = 2130903259;
+			public const int virtual_ets_mode_activty = 2130903260;
+			public const int window_resettool_successful = 2130903261;
 			
 			// aapt resource value: 0x7f030000
 			public const int abc_action_bar_title_item = 2130903040;
@@ -496,6 +576,16 @@ namespace MileLia.Droid {
 		}
 		
 		public class Menu {
+			public const int ToolLogsMenu = 2131623943;
+			public const int home_drawer = 2131623944;
+			public const int home_screen_mytools = 2131623945;
+			public const int home_top_menu = 2131623946;
+			public const int menu_hometoolsettings = 2131623947;
+			public const int menu_main_hamburger = 2131623948;
+			public const int options_virtual_modules_steps = 2131623949;
+			public const int statistics_menu = 2131623950;
+			public const int toolsettings = 2131623951;
+			public const int virtual_mode_menu = 2131623952;
 			
 			// aapt resource value: 0x7f0e0000
 			public const int menu_auditlogs = 2131623936;

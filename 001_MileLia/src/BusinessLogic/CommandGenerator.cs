@@ -1,4 +1,5 @@
 using System;
+using MileLia.Model;
 using MileLia.Utilities;
 
 namespace MileLia.BusinessLogic
@@ -105,6 +106,36 @@ namespace MileLia.BusinessLogic
 
 			return commandArr;
 
+		}
+
+		/// <summary>
+		/// Build the command that starts MCE flashing mode before the MCE image pages are written:
+		/// the MCE software update command (op 0x8A, value 0).
+		/// </summary>
+		public static byte[] MCEModeWrite(byte[] ToolId)
+		{
+			return ExecuteMCESoftwareUpdate(ToolId);
+		}
+
+		/// <summary>
+		/// Build the command that closes the MCE image after its last page: op 0x8A with value 1,
+		/// the value a commit sends (as in CommitWirelessParams).
+		/// </summary>
+		public static byte[] MCEFirmwareCompleteSet(byte[] ToolId)
+		{
+			byte[] commandArr = ExecuteMCESoftwareUpdate(ToolId);
+			commandArr[6] = 0x01;
+			commandArr[8] = Util.CalculateChecksum8(new byte[] { commandArr[6], commandArr[7], commandArr[5] });
+			return commandArr;
+		}
+
+		/// <summary>
+		/// Build the command that makes the tool jump to its boot loader once the MCE image is
+		/// complete: the boot loader software update command (op 0x25, value 0).
+		/// </summary>
+		public static byte[] BootLoader(byte[] ToolId)
+		{
+			return ExecuteBootLoaderSoftwareUpdate(ToolId);
 		}
 
 		/// <summary>
@@ -255,6 +286,35 @@ namespace MileLia.BusinessLogic
 			commandArr[71] = Util.CalculateChecksum8 (cksumArr);
 
 			return commandArr;
+		}
+
+		/// <summary>
+		/// Wraps a page payload in a Command for a sender that frames it with SetPack(ToolId,
+		/// PageNumber, Payload) once PageNumber is set. command is the request type (0x86 page
+		/// write); the Command carries its reply type, request &amp; 0x7F (0x86 gives SET_PAGE).
+		/// </summary>
+		public static Command SetPack(byte[] ToolId, uint command, byte[] Payload)
+		{
+			Command cmd = CommandParser.GenerateCommand((byte)(command & 0x7F));
+			cmd.ToolId = ToolId;
+			cmd.Payload = Payload;
+			return cmd;
+		}
+
+		/// <summary>
+		/// Build a 64-byte step page: step id at 0, number of steps at 2, strategy at 3 (0 torque,
+		/// 1 angle), target float at 15 and the lower limit as a 32-bit value at 31 (the angle low
+		/// limit field). Every other byte is 0.
+		/// </summary>
+		public static byte[] WriteConfigPayload(byte Step, byte NumberOfSteps, byte Strategy, float Target, uint LowerLimit)
+		{
+			byte[] payload = new byte[64];
+			payload[0] = Step;
+			payload[2] = NumberOfSteps;
+			payload[3] = Strategy;
+			System.Array.Copy(BitConverter.GetBytes(Target), 0, payload, 15, 4);
+			System.Array.Copy(BitConverter.GetBytes(LowerLimit), 0, payload, 31, 4);
+			return payload;
 		}
 
 		/// <summary>

@@ -34,7 +34,11 @@ namespace MileLia.BusinessLogic
             /// <summary>
             /// To notify the completion of the firmware update process
             /// </summary>
-            EOR
+            EOR,
+            /// <summary>
+            /// A page the tool sends unasked; no reply type is parsed into it
+            /// </summary>
+            BroadCast
         };
 
         public static bool isdatasenttotool = true;

@@ -29,6 +29,11 @@ namespace MileLia.BusinessLogic
 
         public static int SHIFT_DOWN_SPEED = 0;
 
+        /// <summary>
+        /// Shift-down speed of a new step, in percent of its free speed (passed to GetPercentVal).
+        /// </summary>
+        public static int STEP_SHIFTDOWN_SPEED = 20;
+
         public static int TORQUE_STEP_ACCELERATION = 90;
         
         public static float ANGLE_STEP_TARGET_ANGLE = 1;

@@ -41,5 +41,14 @@ namespace MileLia.Model
 			get;
 			set;
 		}
+
+		/// <summary>
+		/// Milliseconds the sender waits before writing this command.
+		/// </summary>
+		public int CommunicationDelay
+		{
+			get;
+			set;
+		}
 	}
 }

@@ -105,5 +105,12 @@ namespace MileLia.Model
         public int ShiftDownSpeedInRPM { get; set; }
         public int FreeSpeedInRPM { get; set; }
         public int Acceleration { get; set; }
+        /// <summary>
+        /// Alert bits as in ConfigurationDataUpdate.AudibleAlert: 16 gang complete, 4 failed cycle.
+        /// </summary>
+        public int AudibleAlert { get; set; }
+        public UInt32 LowerLimit { get; set; }
+        public int Trigger { get; set; }
+        public int TriggerMode { get; set; }
     }
 }

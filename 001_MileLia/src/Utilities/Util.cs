@@ -7,7 +7,7 @@ namespace MileLia.Utilities
     /// <summary>
     /// QX Programmer utility tools.
     /// </summary>
-    public class Util
+    public static class Util
     {
         public enum TorqueUnits
         {
@@ -30,7 +30,16 @@ namespace MileLia.Utilities
             Angle
         }
 
-        public static int ConvertBytesToInt(byte[] page)
+        /// <summary>
+        /// Tightening mode byte of a cycle log (byte 55). 0 is the mode whose target is a torque
+        /// (CurrentTighteningMode shows it as Torque), so its target is converted like the limits.
+        /// </summary>
+        public enum Tightening_Mode
+        {
+            TimeMode
+        }
+
+        public static int ConvertBytesToInt(this byte[] page)
         {
             // Reads only the first two bytes, in the machine's byte order, as a signed 16-bit
             // value. 0xFFFF gives -1, not 65535.
@@ -138,6 +147,55 @@ namespace MileLia.Utilities
         }
 
         /// <summary>
+        /// Checksum of an MCE image as MCEFileDownload.GetImageChecksum computes it: the sum of the
+        /// big-endian 16-bit words, wrapping mod 65536. Example: 12 34 00 01 gives 0x1235.
+        /// </summary>
+        public static int CalculateChecksum(byte[] bytes)
+        {
+            ushort result = 0;
+            for (int i = 0; i + 1 < bytes.Length; i += 2)
+            {
+                result += (ushort)(bytes[i] << 8 | bytes[i + 1]);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Copies length bytes from offset; the range must lie inside source.
+        /// </summary>
+        public static byte[] SliceMyByteArray(byte[] source, int offset, int length)
+        {
+            byte[] slice = new byte[length];
+            Array.Copy(source, offset, slice, 0, length);
+            return slice;
+        }
+
+        /// <summary>
+        /// Splits data into rows of size bytes; the last row is shorter when size does not divide
+        /// the length.
+        /// </summary>
+        public static byte[][] BytesToByteArray(byte[] data, int size)
+        {
+            return data.Chunk(size).ToArray();
+        }
+
+        /// <summary>
+        /// Encodes an MCE image page for the tool: each 16-bit word goes back to the byte order of
+        /// the .out file, low byte first (MCEFileDownload swapped it to high byte first for its
+        /// checksum). Example: 12 34 becomes 34 12.
+        /// </summary>
+        public static byte[] ConvertToEncodedData(byte[] page)
+        {
+            byte[] encoded = new byte[page.Length];
+            for (int i = 0; i + 1 < page.Length; i += 2)
+            {
+                encoded[i] = page[i + 1];
+                encoded[i + 1] = page[i];
+            }
+            return encoded;
+        }
+
+        /// <summary>
         /// Converts bytes to hex string.
         /// </summary>
         /// <param name="bytes"></param>
@@ -157,7 +215,7 @@ namespace MileLia.Utilities
         /// </summary>
         /// <returns></returns>
         /// <param name="hex"></param>
-        public static byte[] StringToByteArray(string hex)
+        public static byte[] StringToByteArray(this string hex)
         {
             // Takes every second index. An odd-length string throws in Substring on the last pair.
             return Enumerable.Range(0, hex.Length)
@@ -182,7 +240,7 @@ namespace MileLia.Utilities
         /// </summary>
         /// <param name="bytes"></param>
         /// <returns></returns>
-        public static float ByteArrayToFloat(byte[] bytes)
+        public static float ByteArrayToFloat(this byte[] bytes)
         {
             // On big-endian machines the bytes are reversed, so the input is always treated as
             // little-endian.
@@ -328,7 +386,7 @@ namespace MileLia.Utilities
             return ActualSpeed;
         }
 
-        public static float GetPercentVal(float value, float percent)
+        public static float GetPercentVal(this float value, float percent)
         {
             return value * percent / 100;
         }
@@ -456,6 +514,24 @@ namespace MileLia.Utilities
         public static float UpdateTorqueParams(float CurrentTorque, TorqueUnits CurrentDispUnit, TorqueUnits TargetDispUnit)
         {
             return ConvertTorque(ConvertTorqueToNm(CurrentTorque, CurrentDispUnit), TargetDispUnit);
+        }
+
+        /// <summary>
+        /// Converts a torque in Nm to the display unit code (TorqueUnits numbering), rounded to 3
+        /// decimals.
+        /// </summary>
+        public static float ConvertNm_To_DisplayUnit(float torqueValInNm, int displayUnit)
+        {
+            return (float)Math.Round(ConvertTorque(torqueValInNm, (TorqueUnits)displayUnit), 3);
+        }
+
+        /// <summary>
+        /// Converts a torque in the display unit code (TorqueUnits numbering) to Nm, rounded to 3
+        /// decimals.
+        /// </summary>
+        public static float ConvertDisplayUnit_To_Nm(float torqueVal, int displayUnit)
+        {
+            return (float)ConvertTorqueToNm(torqueVal, (TorqueUnits)displayUnit);
         }
 
         public static TighteningModes TighteningMode(string UserSelectedStrategy)

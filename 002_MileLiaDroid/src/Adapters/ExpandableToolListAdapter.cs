@@ -175,9 +175,9 @@ namespace MileLia.Droid.Adapters
                 // its text. For example, a threshold of 10 lbs converted to the current unit is
                 // rounded to 2 places and followed by that label.
                 holder.TxtTargetTorqueValUnit.Text = _homeToolSettingsFragment.GetCurrentTorqueUnit();
-                float thresholdval = Util.UpdateTorqueParams(_listDataChild[groupPosition].Threshold, TorqueUnits.lbs, updatedTorqueUnit);
+                float thresholdval = Util.UpdateTorqueParams(_listDataChild[groupPosition].Threshold, TorqueUnits.Inlbs, updatedTorqueUnit);
                 holder.TxtTorqueThresholdVal.Text = Math.Round((thresholdval), 2) + " " + holder.TxtTargetTorqueValUnit.Text;
-                float shiftDownPointVal = Util.UpdateTorqueParams(_listDataChild[groupPosition].ShiftdownPoint, TorqueUnits.lbs, updatedTorqueUnit);
+                float shiftDownPointVal = Util.UpdateTorqueParams(_listDataChild[groupPosition].ShiftdownPoint, TorqueUnits.Inlbs, updatedTorqueUnit);
                 holder.TxtShiftDownPointVal.Text = Math.Round((shiftDownPointVal), 2) + " " + holder.TxtTargetTorqueValUnit.Text;
                 // Strategy 1 is the angle strategy. The target shows in degrees and the unit label
                 // is hidden. The torque-limit text fields show angle limits here, and the
@@ -188,9 +188,9 @@ namespace MileLia.Droid.Adapters
                     UpdateAngleAssemblyValues();
                     holder.TxtTorqueLowLimitSelected.Text = _listDataChild[groupPosition].AngleLowLimit + degStr;
                     holder.TxtTorqueHighLimitSelected.Text = _listDataChild[groupPosition].Angle_High_Limit + degStr;
-                    float highLimitval = Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_High_Limit, TorqueUnits.lbs, updatedTorqueUnit);
+                    float highLimitval = Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_High_Limit, TorqueUnits.Inlbs, updatedTorqueUnit);
                     holder.TxtAngleHighLimitSelected.Text = Math.Round((highLimitval), 2) + " " + holder.TxtTargetTorqueValUnit.Text;
-                    float lowLimitval = Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_Low_Limit, TorqueUnits.lbs, updatedTorqueUnit);
+                    float lowLimitval = Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_Low_Limit, TorqueUnits.Inlbs, updatedTorqueUnit);
                     holder.TxtAngleLowLimitSelected.Text = Math.Round((lowLimitval), 2) + " " + holder.TxtTargetTorqueValUnit.Text;
                   
                     // The angle target is not converted, because only torque values are stored in
@@ -200,7 +200,7 @@ namespace MileLia.Droid.Adapters
                 }
                 else
                 {
-                    float conversionVal = Util.UpdateTorqueParams(_listDataChild[groupPosition].Target, TorqueUnits.lbs, updatedTorqueUnit);
+                    float conversionVal = Util.UpdateTorqueParams(_listDataChild[groupPosition].Target, TorqueUnits.Inlbs, updatedTorqueUnit);
                     var convertFloattoInt = Math.Round(conversionVal, 2);
                     // This rounds twice to 2 places, which gives the same result as rounding once.
                     // For example, 12.3456 becomes 12.35.
@@ -208,9 +208,9 @@ namespace MileLia.Droid.Adapters
                     UpdateTorqueAssemblyValues();
                     holder.TxtAngleHighLimitSelected.Text = _listDataChild[groupPosition].Angle_High_Limit + degStr;
                     holder.TxtAngleLowLimitSelected.Text = _listDataChild[groupPosition].AngleLowLimit + degStr;
-                    float lowlimit = Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_Low_Limit, TorqueUnits.lbs, updatedTorqueUnit);
+                    float lowlimit = Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_Low_Limit, TorqueUnits.Inlbs, updatedTorqueUnit);
                     holder.TxtTorqueLowLimitSelected.Text =  Math.Round((lowlimit), 2) + " " + holder.TxtTargetTorqueValUnit.Text;
-                    float highlimit = Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_High_Limit, TorqueUnits.lbs, updatedTorqueUnit);
+                    float highlimit = Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_High_Limit, TorqueUnits.Inlbs, updatedTorqueUnit);
                     holder.TxtTorqueHighLimitSelected.Text = Math.Round((highlimit), 2) + " " + holder.TxtTargetTorqueValUnit.Text;
                     holder.TxtTargetTorqueValUnit.Visibility = ViewStates.Visible;
                 }

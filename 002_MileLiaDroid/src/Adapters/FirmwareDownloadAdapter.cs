@@ -10,8 +10,7 @@ using Android.Widget;
 
 using MileLia.Droid.Utilities;
 using MileLia.Model;
-using MileLia.Model.ToolConfigurationModel;
-using MileLia.Model.ToolsDashboard;
+using static MileLia.Model.ToolsDashboard;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -75,12 +75,12 @@ namespace MileLia.Droid.Adapters
             // never stays on screen.
             holder.TargetStrategy.Text = (position + 1).ToString() + ". " + Util.CurrentToolStrategy(customConfigurationData[position].Strategy);
             string selectedUnit = Utility.GetSelectedTorqueUnits();
-            // Strategy 0 is a torque target. It is stored in CN and shown in the torque unit the
+            // Strategy 0 is a torque target. It is stored in Nm and shown in the torque unit the
             // user picked; other strategies show the target in degrees.
             if (customConfigurationData[position].Strategy == 0)
             {
                 Util.TorqueUnits toolDispUnit = Util.TorqueDispUnits(selectedUnit);
-                holder.TargetValue.Text = Util.UpdateTorqueParams(customConfigurationData[position].Target, Util.TorqueUnits.CN,
+                holder.TargetValue.Text = Util.UpdateTorqueParams(customConfigurationData[position].Target, Util.TorqueUnits.Nm,
                                           toolDispUnit).ToString();
 
             }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
-using MileLia.Model.ToolsDashboard;
+using static MileLia.Model.ToolsDashboard;
 using MileLia.Droid.ViewController.Fragments;
 using Android.Content;
 using Android.Util;

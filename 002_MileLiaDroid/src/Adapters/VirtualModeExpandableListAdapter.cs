@@ -185,9 +185,9 @@ namespace MileLia.Droid.Adapters
 				holder.TxtTorqueHighLimitSelected.Text = (_listDataChild[groupPosition].Angle_High_Limit) + cAngle;
 
 				holder.TxtAngleHighLimitSelected.Text = Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_High_Limit,
-								 Util.TorqueUnits.NewtonMeter, pickDispUnits) + " " + holder.TxtTargetTorqueValUnit.Text;
+								 Util.TorqueUnits.Nm, pickDispUnits) + " " + holder.TxtTargetTorqueValUnit.Text;
 				holder.TxtAngleLowLimitSelected.Text = (Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_Low_Limit,
-							Util.TorqueUnits.NewtonMeter, pickDispUnits)) + " " + holder.TxtTargetTorqueValUnit.Text;
+							Util.TorqueUnits.Nm, pickDispUnits)) + " " + holder.TxtTargetTorqueValUnit.Text;
 
 
 				holder.TxtTargetTorqueVal.Text = (_listDataChild[groupPosition].Target) + cAngle;
@@ -198,14 +198,14 @@ namespace MileLia.Droid.Adapters
 				// here. For example, a stored 10 would show about 7.38 when foot-pounds are
 				// selected.
 				holder.TxtTargetTorqueVal.Text = Util.UpdateTorqueParams(_listDataChild[groupPosition].Target,
-								 Util.TorqueUnits.NewtonMeter, pickDispUnits).ToString();
+								 Util.TorqueUnits.Nm, pickDispUnits).ToString();
 				UpdateTorqueAssemblyValues();
 				holder.TxtAngleHighLimitSelected.Text = (_listDataChild[groupPosition].Angle_High_Limit) + cAngle;
 				holder.TxtAngleLowLimitSelected.Text = (_listDataChild[groupPosition].AngleLowLimit) + cAngle;
 				holder.TxtTorqueLowLimitSelected.Text = (Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_Low_Limit,
-							Util.TorqueUnits.NewtonMeter, pickDispUnits)) + " " + holder.TxtTargetTorqueValUnit.Text;
+							Util.TorqueUnits.Nm, pickDispUnits)) + " " + holder.TxtTargetTorqueValUnit.Text;
 				holder.TxtTorqueHighLimitSelected.Text = (Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_High_Limit,
-								 Util.TorqueUnits.NewtonMeter, pickDispUnits)) + " " + holder.TxtTargetTorqueValUnit.Text;
+								 Util.TorqueUnits.Nm, pickDispUnits)) + " " + holder.TxtTargetTorqueValUnit.Text;
 				holder.TxtTargetTorqueValUnit.Visibility = ViewStates.Visible;
 			}
 

@@ -102,13 +102,13 @@ namespace MileLia.Droid.Adapters
             // Step numbers shown to the user are 1-based, so position 0 is shown as "1.".
             holder.TargetStrategy.Text = (position+1).ToString()+". "+Util.CurrentToolStrategy(customConfigurationData[position].Strategy);
             string TorqueUnits = Utility.GetSelectedTorqueUnits();
-            // Strategy 0 targets are stored in NWM and converted to the user's chosen torque units
+            // Strategy 0 targets are stored in Nm and converted to the user's chosen torque units
             // for display. Other strategies show the stored target with a degree sign.
             if (customConfigurationData[position].Strategy == 0)
             {
                 Util.TorqueUnits TorqueDispUnits =  Util.TorqueDispUnits(TorqueUnits);
           
-                holder.TargetValue.Text = Util.UpdateTorqueParams(customConfigurationData[position].Target, Util.TorqueUnits.NWM, TorqueDispUnits).ToString();
+                holder.TargetValue.Text = Util.UpdateTorqueParams(customConfigurationData[position].Target, Util.TorqueUnits.Nm, TorqueDispUnits).ToString();
                
             }
             else

@@ -6,11 +6,7 @@ using Android.Runtime;
 using IntelHexFormatReader.Model;
 
 using Java.Nio;
-using MileLia.Droid.IntermediateLayer.QXToolCommProtocolInterpreter.Events;
-using MileLia.Droid.IntermediateLayer.QXToolCommProtocolInterpreter.Messages;
-using MileLia.Droid.IntermediateLayer.QXToolCommProtocolInterpreter;
 using MileLia.Droid.Utilities;
-using MileLia.Droid.ViewController.Activities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,11 +18,6 @@ using Java.IO;
 using Environment = Android.OS.Environment;
 using MileLia.Droid.ViewController.Fragments;
 using static Android.Media.Session.MediaSession;
-using MileLia.Droid.Models;
-using Firebase.Database.Util;
-using MileLia.Droid.MicrochipBootloader;
-using ITEnums = IntelHexFormatReader.Model.Enums;
-using DevExpress.Utils;
 namespace MileLia.Droid.Communication
 {
 	public partial class CommunicationManager : Service, ICommunicator
@@ -358,6 +349,7 @@ namespace MileLia.Droid.Communication
 		}
 
 
+#if false // duplicate of SetToolConfiguration(Dictionary, string, List<CustomConfigurationData>) in CommunicationManager.9.cs, which is built
 		/// <summary>
 		/// Set tool settings of the selected configuration on the QDT tool
 		/// </summary>
@@ -470,6 +462,7 @@ namespace MileLia.Droid.Communication
 				SaveToFile(LogStr);
 			}
 		}
+#endif
 
 
 	}

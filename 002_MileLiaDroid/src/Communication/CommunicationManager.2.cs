@@ -8,6 +8,7 @@ using MileLia.BusinessLogic;
 using MileLia.Droid.Controller;
 using MileLia.Droid.CustomDialogs;
 using MileLia.Droid.Utilities;
+using Constants = MileLia.Droid.Utilities.Constants;
 using MileLia.Model;
 using MileLia.Utilities;
 using static MileLia.Droid.Utilities.Constants;
@@ -704,7 +705,7 @@ namespace MileLia.Droid.Communication
                 opeState = OperationProgress.RESTORE;
                 // This starts as a rejection, so empty model numbers on either side block the
                 // restore.
-                MileLia.BusinessLogic.CloningManager.RestoreValidations ModelNumberValidations = MileLia.BusinessLogic.CloningManager.RestoreValidations.REJECT_TOOL_MODEL_NUMBER_MIXED;
+                MileLia.BusinessLogic.CloningManager.RestoreValidations ModelNumberValidations = MileLia.BusinessLogic.CloningManager.RestoreValidations.FAIL;
 
                 LogStr = LogStr + "==============RESTORE===============\n";
 
@@ -737,7 +738,7 @@ namespace MileLia.Droid.Communication
                 // when any MAC field is empty, the field keeps whatever value it already held.
                 if (IsUserAllowed)
                 {
-                    MacAddressValidations = MileLia.BusinessLogic.CloningManager.RestoreValidations.ACCEPT;
+                    MacAddressValidations = MileLia.BusinessLogic.CloningManager.RestoreValidations.WRITE_ALL;
                 }
                 else
                 {
@@ -749,11 +750,11 @@ namespace MileLia.Droid.Communication
 
                     switch (MacAddressValidations)
                     {
-                        case MileLia.BusinessLogic.CloningManager.RestoreValidations.ACCEPT:
+                        case MileLia.BusinessLogic.CloningManager.RestoreValidations.WRITE_ALL:
                             break;
-                        case MileLia.BusinessLogic.CloningManager.RestoreValidations.ACCEPT_IGNORE_ACCEPT_MACID:
+                        case MileLia.BusinessLogic.CloningManager.RestoreValidations.NONE:
                             break;
-                        case MileLia.BusinessLogic.CloningManager.RestoreValidations.REJECT_TOOL_MODEL_NUMBER_MIXED:
+                        case MileLia.BusinessLogic.CloningManager.RestoreValidations.FAIL:
                             _listener.RestoreValidationListenerHandler(Constants.KEY_NOTIFY_RESTORE_SAME_TOOL, false);
                             return;
                     }
@@ -784,9 +785,9 @@ namespace MileLia.Droid.Communication
 
                 switch (MaxTorqueValidations)
                 {
-                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.ACCEPT:
+                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.WRITE_ALL:
                         break;
-                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.REJECT_TOOL_MODEL_NUMBER_MIXED:
+                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.FAIL:
                         _listener.RestoreValidationListenerHandler(Constants.KEY_UNABLE_TO_RESTORE_MAX_TORQUE_HIGHER, false);
                         return;
                 }
@@ -803,16 +804,16 @@ namespace MileLia.Droid.Communication
                 // restore. The step is applied to byte 11 of the wireless page later.
                 switch (RfswValidations)
                 {
-                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.INCREASE_RADIO:
+                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.TX_POWER_INCREMNT:
                         _listener.RestoreValidationListenerHandler(Constants.KEY_COPY_RADIO_CEL, false);
                         break;
-                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.DECREASE_RADIO:
+                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.TX_POWER_DECREMNT:
                         _listener.RestoreValidationListenerHandler(Constants.KEY_COPY_CEL_TO_RADIO, false);
                         break;
-                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.ACCEPT:
-                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.REJECT_WIFI_SETTINGS:
-                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.REJECT_TOOL_MODEL_NUMBER_MIXED:
-                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.ACCEPT_IGNORE_ACCEPT_MACID:
+                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.WRITE_ALL:
+                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.SKIP_WIFI_PAGE:
+                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.FAIL:
+                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.NONE:
                         break;
                 }
                 #endregion
@@ -827,9 +828,9 @@ namespace MileLia.Droid.Communication
 
                 switch (ETSQxfeaturesValidation)
                 {
-                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.ACCEPT:
+                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.WRITE_ALL:
                         break;
-                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.REJECT_TOOL_MODEL_NUMBER_MIXED:
+                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.FAIL:
                         _listener.RestoreValidationListenerHandler(Constants.KEY_UNABLE_TO_RESTORE, false);
                         return;
                 }
@@ -844,9 +845,9 @@ namespace MileLia.Droid.Communication
 
                 switch (DisplayFeatureValidation)
                 {
-                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.ACCEPT:
+                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.WRITE_ALL:
                         break;
-                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.REJECT_TOOL_MODEL_NUMBER_MIXED:
+                    case MileLia.BusinessLogic.CloningManager.RestoreValidations.FAIL:
                         _listener.RestoreValidationListenerHandler(Constants.KEY_UNABLE_TO_RESTORE, false);
                         return;
                 }
@@ -862,26 +863,26 @@ namespace MileLia.Droid.Communication
                 LogStr = LogStr + "ETSQXFeatures: " + ETSQxfeaturesValidation.ToString() + "\n";
 
 
-                // Writing starts only when every listed check is exactly ACCEPT. Any other
+                // Writing starts only when every listed check is exactly WRITE_ALL. Any other
                 // combination only logs.
-                if ((ModelNumberValidations == MileLia.BusinessLogic.CloningManager.RestoreValidations.ACCEPT) &&
-                    (MacAddressValidations == MileLia.BusinessLogic.CloningManager.RestoreValidations.ACCEPT) &&
-                    (MaxTorqueValidations == MileLia.BusinessLogic.CloningManager.RestoreValidations.ACCEPT) &&
-                    (ETSQxfeaturesValidation == MileLia.BusinessLogic.CloningManager.RestoreValidations.ACCEPT) &&
-                    (DisplayFeatureValidation == MileLia.BusinessLogic.CloningManager.RestoreValidations.ACCEPT))
+                if ((ModelNumberValidations == MileLia.BusinessLogic.CloningManager.RestoreValidations.WRITE_ALL) &&
+                    (MacAddressValidations == MileLia.BusinessLogic.CloningManager.RestoreValidations.WRITE_ALL) &&
+                    (MaxTorqueValidations == MileLia.BusinessLogic.CloningManager.RestoreValidations.WRITE_ALL) &&
+                    (ETSQxfeaturesValidation == MileLia.BusinessLogic.CloningManager.RestoreValidations.WRITE_ALL) &&
+                    (DisplayFeatureValidation == MileLia.BusinessLogic.CloningManager.RestoreValidations.WRITE_ALL))
                 {
                     int pagenumber = TOOL_WIRELESS_PAGE;
 
                     // A rejected wifi check skips the wireless page and starts from general
                     // settings, so the connected tool keeps its own wireless settings.
-                    if (WifiSettingValidations == MileLia.BusinessLogic.CloningManager.RestoreValidations.REJECT_WIFI_SETTINGS)
+                    if (WifiSettingValidations == MileLia.BusinessLogic.CloningManager.RestoreValidations.SKIP_WIFI_PAGE)
                     {
                         pagenumber = TOOL_GENERAL_SETTINGS_PAGE;
                         restoreDictionary = new();
                         restoreDictionary = restoreDataDictionary;
                         RestoreToQxTool(pagenumber);
                     }
-                    else if (WifiSettingValidations == MileLia.BusinessLogic.CloningManager.RestoreValidations.ACCEPT)
+                    else if (WifiSettingValidations == MileLia.BusinessLogic.CloningManager.RestoreValidations.WRITE_ALL)
                     {
                         restoreDictionary = new();
                         restoreDictionary = restoreDataDictionary;
@@ -913,7 +914,7 @@ namespace MileLia.Droid.Communication
         {
             switch (ToolModelNumberValidations)
             {
-                case MileLia.BusinessLogic.CloningManager.RestoreValidations.REJECT_TOOL_MODEL_NUMBER_MIXED:
+                case MileLia.BusinessLogic.CloningManager.RestoreValidations.FAIL:
                     _listener.RestoreValidationListenerHandler(Constants.KEY_UNABLE_TO_RESTORE, false);
                     return true;
             }
@@ -951,8 +952,8 @@ namespace MileLia.Droid.Communication
                         // backup's MAC is never written to another tool.
                         Array.Copy(Util.StringToByteArray(page3.ToolLocalMacAddress), 0, read_data, 0, macID.Length);
 
-                        if (RfswValidations == MileLia.BusinessLogic.CloningManager.RestoreValidations.DECREASE_RADIO ||
-                            RfswValidations == MileLia.BusinessLogic.CloningManager.RestoreValidations.INCREASE_RADIO)
+                        if (RfswValidations == MileLia.BusinessLogic.CloningManager.RestoreValidations.TX_POWER_DECREMNT ||
+                            RfswValidations == MileLia.BusinessLogic.CloningManager.RestoreValidations.TX_POWER_INCREMNT)
                         {
 
                             // Byte 11 is stepped by one and clamped to the range -1 to 4. For
@@ -960,7 +961,7 @@ namespace MileLia.Droid.Communication
                             // is stored as 0xFF by the byte cast.
                             int rfValue = Convert.ToInt16(read_data[11]);
 
-                            if (RfswValidations == MileLia.BusinessLogic.CloningManager.RestoreValidations.INCREASE_RADIO)
+                            if (RfswValidations == MileLia.BusinessLogic.CloningManager.RestoreValidations.TX_POWER_INCREMNT)
                             {
                                 rfValue++;
 
@@ -969,7 +970,7 @@ namespace MileLia.Droid.Communication
                                     rfValue = 4;
                                 }
                             }
-                            else if (RfswValidations == MileLia.BusinessLogic.CloningManager.RestoreValidations.DECREASE_RADIO)
+                            else if (RfswValidations == MileLia.BusinessLogic.CloningManager.RestoreValidations.TX_POWER_DECREMNT)
                             {
                                 rfValue--;
 

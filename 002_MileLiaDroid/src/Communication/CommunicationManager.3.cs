@@ -8,16 +8,13 @@ using Hoho.Android.UsbSerial.Driver;
 using Hoho.Android.UsbSerial.Extensions;
 using Newtonsoft.Json;
 using MileLia.BusinessLogic;
-using MileLia.Droid.Application.Mapping;
 using MileLia.Droid.Controller;
 using MileLia.Droid.Interface;
 using MileLia.Droid.Utilities;
+using Constants = MileLia.Droid.Utilities.Constants;
 using MileLia.Droid.ViewController.Fragments;
-using MileLia.Droid.ViewController.Receiver;
-using MileLia.Droid.ViewController.Search;
 using MileLia.Model;
 using MileLia.Utilities;
-using Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -221,7 +218,7 @@ namespace MileLia.Droid.Communication
                 }
                 #endregion
                 #region //EOR Data
-                else if (command != null && command.CommandId == CommandParser.Commands.EOR_DATA)
+                else if (command != null && command.CommandId == CommandParser.Commands.EOR)
                 {
                     NumberOfTrails = 0;
                     if (command.Payload != null)
@@ -283,7 +280,7 @@ namespace MileLia.Droid.Communication
                 #region //Tool Configuration Update Steps
                 else if (command != null && opeState == OperationProgress.STEPS_UPDATE)
                 {
-                    if (command.CommandId == CommandParser.Commands.READ_PAGE)
+                    if (command.CommandId == CommandParser.Commands.GET_PAGES)
                     {
                         NumberOfTrails = 0;
 
@@ -306,7 +303,7 @@ namespace MileLia.Droid.Communication
                 #region //All Configurations
                 else if (command != null && opeState == OperationProgress.ALL_CONFIGURATIONS)
                 {
-                    if (command.CommandId == CommandParser.Commands.READ_PAGE)
+                    if (command.CommandId == CommandParser.Commands.GET_PAGES)
                     {
                         NumberOfTrails = 0;
                         await Task.Delay(TOOL_CONFIGURATION_ONE_GENERAL_SETTINGS);
@@ -317,7 +314,7 @@ namespace MileLia.Droid.Communication
                 #region //Common Settings Data
                 else if (command != null && opeState == OperationProgress.GET_COMMON_SETTINGSDATA)
                 {
-                    if (command.CommandId == CommandParser.Commands.READ_PAGE)
+                    if (command.CommandId == CommandParser.Commands.GET_PAGES)
                     {
                         NumberOfTrails = 0;
                         await Task.Delay(TOOL_CONFIGURATION_ONE_GENERAL_SETTINGS);
@@ -328,7 +325,7 @@ namespace MileLia.Droid.Communication
                 #region //Latest Configuration Data
                 else if (command != null && opeState == OperationProgress.LATEST_CONFIG_DATA)
                 {
-                    if (command.CommandId == CommandParser.Commands.READ_PAGE)
+                    if (command.CommandId == CommandParser.Commands.GET_PAGES)
                     {
                         NumberOfTrails = 0;
                         GetRequestedConfigData(command);
@@ -338,7 +335,7 @@ namespace MileLia.Droid.Communication
                 #region //Last Page Config Settings
                 else if (command != null && opeState == OperationProgress.LASTPAGE_CONFIG_DATA)
                 {
-                    if (command.CommandId == CommandParser.Commands.READ_PAGE)
+                    if (command.CommandId == CommandParser.Commands.GET_PAGES)
                     {
                         NumberOfTrails = 0;
                         GetPage9(command);
@@ -348,7 +345,7 @@ namespace MileLia.Droid.Communication
                 #region //Edit Configuration
                 else if (command != null && opeState == OperationProgress.EDIT_CONFIGURATION)
                 {
-                    if (command.CommandId == CommandParser.Commands.READ_PAGE)
+                    if (command.CommandId == CommandParser.Commands.GET_PAGES)
                     {
                         NumberOfTrails = 0;
                         ToolConfigResponseAfterUpdate(command);
@@ -359,7 +356,7 @@ namespace MileLia.Droid.Communication
                 else if (command != null && opeState == OperationProgress.TOOL_CONFIGURATION)
                 {
                     LogStr += "Start" + command.CommandId.ToString() + "\n";
-                    if (command.CommandId == CommandParser.Commands.READ_PAGE)
+                    if (command.CommandId == CommandParser.Commands.GET_PAGES)
                     {
                         NumberOfTrails = 0;
                         // This is a fixed 800 ms pause between configuration page reads, not
@@ -379,7 +376,7 @@ namespace MileLia.Droid.Communication
                 #region //Save Configuration
                 else if (command != null && opeState == OperationProgress.SAVE_CONFIGURATION)
                 {
-                    if (command.CommandId == CommandParser.Commands.READ_PAGE)
+                    if (command.CommandId == CommandParser.Commands.GET_PAGES)
                     {
                         NumberOfTrails = 0;
                         await Task.Delay(TOOL_COMMUNICATION_DELAY);
@@ -397,7 +394,7 @@ namespace MileLia.Droid.Communication
                 #region //Save Tool Logs
                 else if (command != null && opeState == OperationProgress.SAVE_TOOL_LOGS)
                 {
-                    if (command.CommandId == CommandParser.Commands.READ_PAGE)
+                    if (command.CommandId == CommandParser.Commands.GET_PAGES)
                     {
                         NumberOfTrails = 0;
                         SaveToolLogsResponse(command);
@@ -408,10 +405,10 @@ namespace MileLia.Droid.Communication
                 else if (command != null && opeState == OperationProgress.SYNC_DATE_TIME)
                 {
                     // The state is cleared before the command id is checked. A reply other than
-                    // GET_TIME therefore ends the sync without a success notice or a configuration
+                    // DATE_TIME_SYNC therefore ends the sync without a success notice or a configuration
                     // read.
                     opeState = OperationProgress.NONE;
-                    if (command.CommandId == CommandParser.Commands.GET_TIME)
+                    if (command.CommandId == CommandParser.Commands.DATE_TIME_SYNC)
                     {
                         NumberOfTrails = 0;
                         LogStr += "Current Tool Time: " + Util.ByteArrayToDateTime(command.Payload).ToString() + "\n";
@@ -440,9 +437,9 @@ namespace MileLia.Droid.Communication
                     // This outer test is always true here, because PageNumber already equals
                     // TOOL_WIRELESS_PAGE. The inner tests are what decide between backup and
                     // restore.
-                    if ((command != null && (command.PageNumber != 0)) || (command != null && (command.PageNumber == -1) && (command.CommandId == CommandParser.Commands.EXECUTE)))
+                    if ((command != null && (command.PageNumber != 0)) || (command != null && (command.PageNumber == -1) && (command.CommandId == CommandParser.Commands.WIRELESS_PAGE)))
                     {
-                        if ((opeState == OperationProgress.BACKUP && (command.CommandId == CommandParser.Commands.READ_PAGE)) ||
+                        if ((opeState == OperationProgress.BACKUP && (command.CommandId == CommandParser.Commands.GET_PAGES)) ||
                             ((command.PageNumber == TOOL_WIRELESS_PAGE) && command.CommandId == CommandParser.Commands.SET_PAGE && WirelessEnabledFlag))
                         {
                             NumberOfTrails = 0;
@@ -452,7 +449,7 @@ namespace MileLia.Droid.Communication
                                 BackupSinglePageResponse(command);
                             }
                         }
-                        else if (command.CommandId == CommandParser.Commands.READ_PAGE || command.CommandId == CommandParser.Commands.SET_PAGE || command.CommandId == CommandParser.Commands.EXECUTE)
+                        else if (command.CommandId == CommandParser.Commands.GET_PAGES || command.CommandId == CommandParser.Commands.SET_PAGE || command.CommandId == CommandParser.Commands.WIRELESS_PAGE)
                         {
                             NumberOfTrails = 0;
                             if (opeState == OperationProgress.RESTORE)
@@ -667,14 +664,14 @@ namespace MileLia.Droid.Communication
                     }
                     #endregion
                     #region //Transient Settings
-                    else if (command != null && command.CommandId == CommandParser.Commands.READ_PAGE && opeState == OperationProgress.TRANSIENT_PAGE && command.PageNumber == 3)
+                    else if (command != null && command.CommandId == CommandParser.Commands.GET_PAGES && opeState == OperationProgress.TRANSIENT_PAGE && command.PageNumber == 3)
                     {
                         SetWirelessModeUI(command.Payload);
                     }
 
                     #endregion
                     #region //General settings
-                    else if (command != null && command.PageNumber == TOOL_GENERAL_SETTINGS_PAGE && command.CommandId == CommandParser.Commands.READ_PAGE && opeState == OperationProgress.GENERAL_SETTINGS)
+                    else if (command != null && command.PageNumber == TOOL_GENERAL_SETTINGS_PAGE && command.CommandId == CommandParser.Commands.GET_PAGES && opeState == OperationProgress.GENERAL_SETTINGS)
                     {
                         SetETSModeUI(command.Payload);
                         SetHeadLightUI(command.Payload);
@@ -691,9 +688,9 @@ namespace MileLia.Droid.Communication
                     }
                     #endregion
                     #region //Backup
-                    else if ((command != null && (command.PageNumber != 0)) || (command != null && (command.PageNumber == -1) && (command.CommandId == CommandParser.Commands.EXECUTE)))
+                    else if ((command != null && (command.PageNumber != 0)) || (command != null && (command.PageNumber == -1) && (command.CommandId == CommandParser.Commands.WIRELESS_PAGE)))
                     {
-                        if (command.CommandId == CommandParser.Commands.READ_PAGE || ((command.PageNumber == TOOL_WIRELESS_PAGE) && command.CommandId == CommandParser.Commands.SET_PAGE && WirelessEnabledFlag))
+                        if (command.CommandId == CommandParser.Commands.GET_PAGES || ((command.PageNumber == TOOL_WIRELESS_PAGE) && command.CommandId == CommandParser.Commands.SET_PAGE && WirelessEnabledFlag))
                         {
                             NumberOfTrails = 0;
                             if (opeState == OperationProgress.BACKUP)
@@ -702,7 +699,7 @@ namespace MileLia.Droid.Communication
                             }
                         }
 
-                        else if (command.CommandId == CommandParser.Commands.SET_PAGE || command.CommandId == CommandParser.Commands.EXECUTE)
+                        else if (command.CommandId == CommandParser.Commands.SET_PAGE || command.CommandId == CommandParser.Commands.WIRELESS_PAGE)
                         {
                             NumberOfTrails = 0;
                             if (opeState == OperationProgress.RESTORE)

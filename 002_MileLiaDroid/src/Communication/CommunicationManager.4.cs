@@ -7,10 +7,9 @@ using MileLia.BusinessLogic;
 using MileLia.Droid.Controller;
 using MileLia.Droid.Interface;
 using MileLia.Droid.Utilities;
+using Constants = MileLia.Droid.Utilities.Constants;
 using MileLia.Droid.ViewController.Fragments;
 using MileLia.Model;
-using MileLia.Model.Enums;
-using MileLia.PersistentStorage.Models;
 using MileLia.Utilities;
 using SQLitePCL;
 using System;
@@ -417,6 +416,7 @@ namespace MileLia.Droid.Communication
 
         #region Send
 
+#if false // duplicate of SetToolConfiguration(Dictionary, string, ConfigurationDataUpdate) in CommunicationManager.8.cs, which is built
         /// <summary>
         /// Writes a default single-step configuration. The general fields are copied from the
         /// pending configuration, the step fields are set to defaults, then the current page and
@@ -592,6 +592,7 @@ namespace MileLia.Droid.Communication
                 SaveToFile(LogStr);
             }
         }
+#endif
 
         /// <summary>
         /// Writes edited prevailing-torque steps one page write per list entry. Only parameter 1
@@ -672,7 +673,7 @@ namespace MileLia.Droid.Communication
                             /* Round off to 3 decimals */
                             Util.ConvertNm_To_DisplayUnit(modifiedData[i].Target, TargetDisplayUnit);
 
-                            parameterVal = Utility.GetSelectedStrategy();
+                            parameterVal = Utility.GetSelectedStrategyPostion();
                             modifiedData[i].Strategy = parameterVal;
                         }
                         else
@@ -1041,7 +1042,7 @@ namespace MileLia.Droid.Communication
                             /* Round off to 3 decimals */
                             Util.ConvertNm_To_DisplayUnit(modifiedData[i].Target, TargetDisplayUnit);
 
-                            parameterVal = Utility.GetSelectedStrategy();
+                            parameterVal = Utility.GetSelectedStrategyPostion();
                             modifiedData[i].Strategy = parameterVal;
                         }
                         else
@@ -1104,7 +1105,7 @@ namespace MileLia.Droid.Communication
                         /* Round off to 3 decimals */
                         Util.ConvertNm_To_DisplayUnit(modifiedData.Target, TargetDisplayUnit);
 
-                        parameterVal = Utility.GetSelectedStrategy();
+                        parameterVal = Utility.GetSelectedStrategyPostion();
                         modifiedData.Strategy = parameterVal;
                     }
                     else
@@ -1145,6 +1146,33 @@ namespace MileLia.Droid.Communication
                 System.DateTime.Now, string.IsNullOrEmpty(ex.StackTrace) ? ex.ToString() : ex.StackTrace);
                 SaveToFile(LogStr);
             }
+        }
+
+        /// <summary>
+        /// The step, trigger and direction SetLastPage loads before packing.
+        /// </summary>
+        ToolHelper toolHelper = new ToolHelper();
+
+        /// <summary>
+        /// Packs the step held by helper as step 1 of a step page, with its direction in bit 0 of
+        /// byte 1. The configuration id and trigger have no place on a step page.
+        /// </summary>
+        byte[] ToolConfigurationPayload_SetTool(ToolHelper helper)
+        {
+            byte[] payload = CommandGenerator.WriteConfigPayload((byte)Constants.CONFIGURATION_TIGHTENING_STEP_1, (byte)helper.ProgrammedSteps,
+                (byte)helper.Strategy, helper.Target, helper.LowerLimit);
+            payload[1] = (byte)(helper.Direction & Constants.MASK_SET_BIT_0);
+            return payload;
+        }
+
+        /// <summary>
+        /// Sends a Command built by CommandGenerator.SetPack(toolId, command, payload) as a page
+        /// write through ProcessMessage, after its CommunicationDelay.
+        /// </summary>
+        void WriteDataToTool(Command cmd)
+        {
+            System.Threading.Thread.Sleep(cmd.CommunicationDelay);
+            ProcessMessage(CommandGenerator.SetPack(cmd.ToolId, cmd.PageNumber, cmd.Payload));
         }
 
         /// <summary>

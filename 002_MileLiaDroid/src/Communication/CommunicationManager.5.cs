@@ -2,13 +2,13 @@ using System;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using MileLia.Droid.Utilities;
+using Constants = MileLia.Droid.Utilities.Constants;
 using MileLia.Droid.Interface;
 using MileLia.Droid.BusinessLogic;
 using MileLia.BusinessLogic;
 using Android.Hardware.Usb;
 using MileLia.Utilities;
 using MileLia.Droid.ViewController.Fragments;
-using MileLia.Droid.ViewController.Dialogs;
 using System.Timers;
 using MileLia.Model;
 using Android.App;
@@ -407,22 +407,22 @@ namespace MileLia.Droid.Communication
                     // including letter case.
                     case "Nm":
                         {
-                            QxToolManager.GetInstance().UpdateConfig.DisplayUnit = (int)Util.TorqueUnits.NM;
+                            QxToolManager.GetInstance().UpdateConfig.DisplayUnit = (int)Util.TorqueUnits.Nm;
                         }
                         break;
                     case "In-lbs":
                         {
-                            QxToolManager.GetInstance().UpdateConfig.DisplayUnit = (int)Util.TorqueUnits.INLBF;
+                            QxToolManager.GetInstance().UpdateConfig.DisplayUnit = (int)Util.TorqueUnits.Inlbs;
                         }
                         break;
                     case "Ft-lbs":
                         {
-                            QxToolManager.GetInstance().UpdateConfig.DisplayUnit = (int)Util.TorqueUnits.FTLBF;
+                            QxToolManager.GetInstance().UpdateConfig.DisplayUnit = (int)Util.TorqueUnits.Ftlbs;
                         }
                         break;
                     case "d-Nm":
                         {
-                            QxToolManager.GetInstance().UpdateConfig.DisplayUnit = (int)Util.TorqueUnits.DNM;
+                            QxToolManager.GetInstance().UpdateConfig.DisplayUnit = (int)Util.TorqueUnits.dNm;
                         }
                         break;
                 }

@@ -8,6 +8,7 @@ using Hoho.Android.UsbSerial.Util;
 using MileLia.BusinessLogic;
 using MileLia.Droid.Interface;
 using MileLia.Droid.Utilities;
+using Constants = MileLia.Droid.Utilities.Constants;
 using MileLia.Interface;
 using MileLia.Model;
 using System.Collections.Generic;
@@ -240,7 +241,7 @@ namespace MileLia.Droid.Communication
                 // committed first.
                 if (pagenumber == configSteps)
                 {
-                    if (WifiSettingValidations == RestoreValidations.WirelessModuleStatus)
+                    if (WifiSettingValidations == RestoreValidations.WRITE_ALL)
                     {
                         CommandGenerator.CommitWirelessParams(toolId);
                         _listener.OnRestore(Constants.KEY_SUCCESS_RESTORE);
@@ -255,7 +256,7 @@ namespace MileLia.Droid.Communication
                         SaveToFile(LogStr);
                     }
                 }
-                else if (pagenumber == -1 && cmd.CommandId == CommandParser.Commands.ReadData) //RESTORED WITH CORRECT DATA
+                else if (pagenumber == -1 && cmd.CommandId == CommandParser.Commands.GET_PAGES) //RESTORED WITH CORRECT DATA
                 {
                     _listener.OnRestore(Constants.KEY_SUCCESS_RESTORE);
                     opeState = OperationProgress.NONE;

@@ -6,12 +6,9 @@ using Android.Content;
 using Android.OS;
 using Java.IO;
 using MileLia.Droid.Controller;
-using MileLia.Droid.Data;
 using MileLia.Droid.Utilities;
-using MileLia.Droid.ViewController.Activity;
 using MileLia.Droid.Interface;
 using MileLia.Model;
-using static MileLia.Droid.ViewController.Dialog.SaveToToolDialog;
 using System.Collections.Generic;
 using static MileLia.Droid.ViewController.Fragments.AppSettingsFragment;
 using static MileLia.Droid.ViewController.Fragments.HomeToolSettingsFragment;
@@ -251,7 +248,7 @@ namespace MileLia.Droid.Communication
         }
 
         /// <summary>
-        /// This overload takes the parameter as a string and passes it to
+        /// This overload takes the parameter as a string and passes it, as an int, to
         /// UpdateActiveConfigurationPage. It follows the same order as the integer overload:
         /// header, then last page, then one page per step, then the closing call.
         /// </summary>
@@ -322,7 +319,7 @@ namespace MileLia.Droid.Communication
                     int pageToRequest = 0;
                     // The header page is computed and assigned to RequestedPageNumber before the
                     // send. Every step page is set the same way, just before its own send.
-                    pageToRequest = QxToolManager.GetInstance().UpdateActiveConfigurationPage(parameter);
+                    pageToRequest = QxToolManager.GetInstance().UpdateActiveConfigurationPage(Convert.ToInt32(parameter));
                     RequestedPageNumber = pageToRequest;
                     // This wait comes before the first page write, and a matching wait comes
                     // before the closing call after the loop.
@@ -379,7 +376,7 @@ namespace MileLia.Droid.Communication
                         // Step pages follow the active configuration page. For example, if
                         // UpdateActiveConfigurationPage returns 10, three steps go to pages 11, 12
                         // and 13, and the header stays on page 10.
-                        pageToRequest = stepIndex + QxToolManager.GetInstance().UpdateActiveConfigurationPage(parameter);
+                        pageToRequest = stepIndex + QxToolManager.GetInstance().UpdateActiveConfigurationPage(Convert.ToInt32(parameter));
                         // There is a fixed 200 ms gap between consecutive step pages. The step
                         // sends themselves are not awaited, so only this delay spaces them.
                         await Task.Delay(200);
@@ -393,7 +390,7 @@ namespace MileLia.Droid.Communication
                     await Task.Delay(TOOL_COMMUNICATION_DELAY);
                     // The closing call takes the base configuration page, not the last step page,
                     // and runs only after every step has been sent.
-                    ToolConfigurationforMoreSteps(QxToolManager.GetInstance().UpdateActiveConfigurationPage(parameter));
+                    ToolConfigurationforMoreSteps(QxToolManager.GetInstance().UpdateActiveConfigurationPage(Convert.ToInt32(parameter)));
                 }
                 else
                     LogStr += "Else SetToolConfiguration\n";

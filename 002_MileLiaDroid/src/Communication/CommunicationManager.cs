@@ -11,7 +11,6 @@ using Java.Util.Concurrent;
 using Newtonsoft.Json;
 using MileLia.BusinessLogic;
 using MileLia.Droid.Controller;
-using MileLia.Droid.Database;
 using MileLia.Droid.Interface;
 using MileLia.Droid.Utilities;
 using MileLia.Interface;
@@ -27,7 +26,7 @@ using System.Threading.Tasks;
 using static MileLia.BusinessLogic.CloningManager;
 using String = System.String;
 using Thread = System.Threading.Thread;
-using Channel = MileLia.Model.Channel;
+using Constants = MileLia.Droid.Utilities.Constants;
 
 namespace MileLia.Droid.Communication
 {
@@ -619,10 +618,11 @@ namespace MileLia.Droid.Communication
             Task.Run(async () =>
             {
                 int totalLength = 0;
+                MCEFirmwareCheckSum = checkSum;
                 //TO INDICATE USER THAT MCE FLASHING STARTED
                 _listener.OnResponse(Constants.WAIT_DONT_DISCONNECT_TOOL);
-                //AUTO JUMP TO MCE
-                byte[] data = CommandGenerator.SetPack(toolId, 3062, new byte[] { 0x01 });
+                //AUTO JUMP TO MCE (flag 0x01 in a 64-byte page)
+                byte[] data = CommandGenerator.SetPack(toolId, 3062, new byte[] { 0x01 }.Concat(new byte[63]).ToArray());
                 ProcessMessage(data);
                 //MAKE A DELAY, TOOL IS BUSY FLASHING THE PREVIOUS DATA "1"
                 await Task.Delay(Constants.ONE_SECOND);
@@ -647,7 +647,7 @@ namespace MileLia.Droid.Communication
                 //CALCULATE THE CHECKSUM OF THE FIRMWARE FILE
                 int firmcheck = Util.CalculateChecksum(firmwarebytes);
 
-                if (firmcheck.ToString() == checkSum.ToString())
+                if (firmcheck == Util.CombineConvertBytesToInt(checkSum[0], checkSum[1]))
                 {
                     Log.Debug("rcv", "data[0]" + firmcheck);
                     try

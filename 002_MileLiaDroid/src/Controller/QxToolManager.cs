@@ -494,13 +494,13 @@ namespace MileLia.Droid.Controller
                         // Stored torques are in lb·ft and are converted to each entry's own
                         // display unit.
                         float FinalTorque = Util.UpdateTorqueParams(
-                                                i.FinalTorque, Util.TorqueUnits.LbFt, (Util.TorqueUnits)i.TorqueDisplayUnit);
+                                                i.FinalTorque, Util.TorqueUnits.Ftlbs, (Util.TorqueUnits)i.TorqueDisplayUnit);
                         float TorqueHigh = Util.UpdateTorqueParams(
-                                              i.TorqueHighLimit, Util.TorqueUnits.LbFt, (Util.TorqueUnits)i.TorqueDisplayUnit);
+                                              i.TorqueHighLimit, Util.TorqueUnits.Ftlbs, (Util.TorqueUnits)i.TorqueDisplayUnit);
                         float TorqueLow = Util.UpdateTorqueParams(
-                                              i.TorqueLowLimit, Util.TorqueUnits.LbFt, (Util.TorqueUnits)i.TorqueDisplayUnit);
+                                              i.TorqueLowLimit, Util.TorqueUnits.Ftlbs, (Util.TorqueUnits)i.TorqueDisplayUnit);
                         float TorqueTarget = Util.UpdateTorqueParams(
-                                                i.Target, Util.TorqueUnits.LbFt, (Util.TorqueUnits)i.TorqueDisplayUnit);
+                                                i.Target, Util.TorqueUnits.Ftlbs, (Util.TorqueUnits)i.TorqueDisplayUnit);
 
                         CsvRow row = new CsvRow();
                         row.Add(i.LocationID.ToString());

@@ -1,5 +1,4 @@
 using MileLia.Droid.ViewController.Fragments;
-using MileLia.Droid.ViewController.HomeScreen;
 using System;
 using System.Collections.Generic;
 using Android.App;

@@ -1,7 +1,7 @@
 using Android.Runtime;
 using Android.Util;
 using Java.Lang;
-using Java.Lang.Thread;
+using IUncaughtExceptionHandler = Java.Lang.Thread.IUncaughtExceptionHandler;
 using System;
 
 namespace MileLia.Droid.Utilities

@@ -246,6 +246,64 @@ namespace MileLia.Droid.Utilities
 		public static readonly String KEY_ANY = "Any";
 		public static readonly String KEY_INTERNAl = "Internal";
 		public static readonly String KEY_EXTERNAL = "External";
+		/// <summary>
+		/// Small numbers used as array sizes, offsets, counts and decimal places.
+		/// </summary>
+		public const int ZERO = 0, ONE = 1, TWO = 2, FOUR = 4, FIVE = 5, NINE = 9, FIFTEEN = 15, TWENTY = 20;
+		public const int TWO_DECIMAL_PLACES = 2;
+		/// <summary>
+		/// Placeholder for a step detail the caller leaves unset.
+		/// </summary>
+		public const int X = 0;
+		/// <summary>
+		/// Bit values and masks of the page bytes: bit 0 (direction, flags), bit 2 (simplified
+		/// display, failed-cycle alert), bit 4 (gang-complete alert).
+		/// </summary>
+		public const int SET_BIT_0 = 0x01, SET_BIT_2 = 0x04, SET_BIT_4 = 0x10, MASK_SET_BIT_0 = 0x01;
+		public const int AUDIBLE_ALERT_CYCLE_END_MASK = 0x10, AUDIBLE_ALERT_RATTLER_MASK = 0x04;
+		public const int MASK_BEEP_ON_TIGHTENING_CYCLE_END = 16, MASK_BEEP_WHEN_OPERATING_TOOL = 4;
+		/// <summary>
+		/// Page-write request type (MileLia.BusinessLogic.Constants.MSGTYPE_REQUEST_SET_PAGE).
+		/// </summary>
+		public const int WRITE_BULK = 0x86;
+		public const int CONFIGURATION_TIGHTENING_STEP_1 = 1, CONFIGURATION_TIGHTENING_STEP_2 = 2, CONFIGURATION_TIGHTENING_STEP_3 = 3;
+		/// <summary>
+		/// Parameter names of ModifyToolConfiguration (as MileLia.BusinessLogic.Constants.PARAM_*).
+		/// </summary>
+		public const string AUDIBLE_ALERT = "Audible Alert", DIRECTION = "Direction";
+		public enum ConfigParam { PREVAILINGTORQUE }
+		public const int TWO_HUNDRED = 200;
+		public const float MIN_TARGET = 1f;
+		/// <summary>
+		/// Step direction: 1 tightens (clockwise).
+		/// </summary>
+		public const int DirectionCW = 1;
+		/// <summary>
+		/// Display unit codes, numbered as Util.TorqueUnits, and the names Util.TorqueDispUnits takes.
+		/// </summary>
+		public const int Nm = 0, Inlb = 1, Ftlb = 2, dNm = 3;
+		public static readonly String KEY_POUND_INCH = "In-lbs";
+		public static readonly String KEY_POUND_FEET = "Ft-lbs";
+		public static readonly String KEY_DECI_NMETER = "d-Nm";
+		/// <summary>
+		/// Percentages passed to Util.GetPercentVal.
+		/// </summary>
+		public const float TIGHTENINGSPEED_20_PERCENT = 20f, TIGHTENINGSPEED_50_PERCENT = 50f, TIGHTENINGSPEED_80_PERCENT = 80f,
+			TIGHTENINGSPEED_100_PERCENT = 100f, TIGHTENINGSPEED_120_PERCENT = 120f;
+		/// <summary>
+		/// configsData key (first page) of configuration 1.
+		/// </summary>
+		public const int KEY_ConfigIndex1 = 100;
+		/// <summary>
+		/// MCE flashing: delays in milliseconds and messages to the listener.
+		/// </summary>
+		public const int ONE_SECOND = 1000, FIVE_SECOND = 5000, FIVESECOND = 5000;
+		public static readonly String WAIT_DONT_DISCONNECT_TOOL = "Please wait, do not disconnect the tool";
+		public static readonly String WAIT_FIRMWAREFILE_SECTION = "Writing firmware file, checksum: ";
+		public static readonly String FIRMWARE_CHECK = "Firmware checksum: ";
+		public static readonly String SUCCESS_MESSAGE = "SUCCESS";
+		public static readonly String FAILED_MESSAGE = "FAILED";
+		public static readonly String FIRMWARE_MISMATCH = "FIRMWARE_MISMATCH";
 
 	}
 }

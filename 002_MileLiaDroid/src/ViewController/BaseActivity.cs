@@ -16,6 +16,7 @@ using Hoho.Android.UsbSerial.Util;
 using MileLia.Droid.Controller;
 using MileLia.Droid.CustomDialogs;
 using MileLia.Droid.Interface;
+using MileLia.Droid.Receivers;
 using MileLia.Droid.Utilities;
 using MileLia.Droid.ViewController.Fragments;
 using Exception = System.Exception;

@@ -9,7 +9,6 @@ using Android.Text.Method;
 using Android.Views;
 using Android.Widget;
 using Newtonsoft.Json.Linq;
-using MileLia.Droid.Model;
 
 namespace MileLia.Droid.ViewController
 {

@@ -8,7 +8,6 @@ using Android.Text;
 using Android.Text.Method;
 using Android.Views;
 using Android.Widget;
-using MileLia.Droid.Model;
 
 namespace MileLia.Droid.ViewController
 {

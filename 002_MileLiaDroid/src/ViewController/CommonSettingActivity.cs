@@ -25,13 +25,9 @@ using static Android.App.ActionBar;
 using static MileLia.Droid.Controller.QxController;
 using Android.Support.V4.View;
 using Android.Graphics;
-using Com.Cheesebaron.Slidinguppanel.Library;
 using MileLia.Droid.ViewController.Fragments;
 using Newtonsoft.Json;
 using Android.Support.V7.Widget;
-using MileLia.Model.FirmwareModels;
-using MileLia.Interfaces;
-using MileLia.Droid.Ansys;
 
 namespace MileLia.Droid.ViewController
 {
@@ -1152,7 +1148,7 @@ namespace MileLia.Droid.ViewController
             TxtEORAngleLimit.Text = eorData.EOR_Peak_Angle.ToString();
 
             Util.TorqueUnits torqueUnits = Util.TorqueDispUnits(Utility.GetSelectedTorqueUnits());
-            var torque = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.In_Lb, torqueUnits);
+            var torque = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Inlbs, torqueUnits);
             TxtEORTorqueLimit.Text = Math.Round(torque, 2).ToString() + " " + Util.UpdateUnit(torqueUnits.ToString());
 
             // Cases where both values are out of limits are handled first. Otherwise angle and

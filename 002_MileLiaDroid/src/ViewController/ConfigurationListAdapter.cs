@@ -98,8 +98,8 @@ namespace MileLia.Droid.ViewController
             return position;
         }
         /// <summary>
-        /// Maps the tool's stored display-unit index to a torque unit: 0 is NM, 1 is INLB, 2 is
-        /// FTLB and 3 is FTIN. Any other value falls back to NM.
+        /// Maps the tool's stored display-unit index to a torque unit: 0 is Nm, 1 is Inlbs, 2 is
+        /// Ftlbs and 3 is dNm. Any other value falls back to Nm.
         /// </summary>
         public static TorqueUnits TorqueDispUnits(int userSelectedTorqueUnit)
         {
@@ -107,15 +107,15 @@ namespace MileLia.Droid.ViewController
             {
 
                 case 0:
-                    return TorqueUnits.NM;
+                    return TorqueUnits.Nm;
                 case 1:
-                    return TorqueUnits.INLB;
+                    return TorqueUnits.Inlbs;
                 case 2:
-                    return TorqueUnits.FTLB;
+                    return TorqueUnits.Ftlbs;
                 case 3:
-                    return TorqueUnits.FTIN;
+                    return TorqueUnits.dNm;
                 default:
-                    return TorqueUnits.NM;
+                    return TorqueUnits.Nm;
 
             }
         }
@@ -177,7 +177,7 @@ namespace MileLia.Droid.ViewController
                         // Target torque is stored in NM and converted to the display unit. It is
                         // rounded to two decimals before display. Angle targets are shown as
                         // stored, without conversion or rounding.
-                        float Target = Util.UpdateTorqueParams(configurationList[Constants.KEY_ConfigIndex1].Target, TorqueUnits.NM, CurrentUnit);
+                        float Target = Util.UpdateTorqueParams(configurationList[Constants.KEY_ConfigIndex1].Target, TorqueUnits.Nm, CurrentUnit);
 						viewHolder.TitleText.Text = (1).ToString() + " . " + (targetStrategy + MathF.Round(Target, 2) + degreesymbol);
                     }
                     else
@@ -268,7 +268,7 @@ namespace MileLia.Droid.ViewController
                     viewHolder.StepCountText.Text = (configurationList[(position * 10 + Constants.KEY_ConfigIndex1+2000)].Cur_Num_Steps) + " Steps";
                     if (configurationList[(position * 10 + Constants.KEY_ConfigIndex1+ 2000)].Strategy == 0)
                     {
-                        float Target = Util.UpdateTorqueParams(configurationList[(position * 10 + Constants.KEY_ConfigIndex1+ 2000)].Target, TorqueUnits.NM, CurrentUnit);
+                        float Target = Util.UpdateTorqueParams(configurationList[(position * 10 + Constants.KEY_ConfigIndex1+ 2000)].Target, TorqueUnits.Nm, CurrentUnit);
                         viewHolder.TitleText.Text = (position + 1).ToString() + " . " + (targetStrategy + MathF.Round(Target, 2) + degreesymbol);
                     }
                     else
@@ -338,7 +338,7 @@ namespace MileLia.Droid.ViewController
 
                     if (configurationList[(position * 10 + Constants.KEY_ConfigIndex1)].Strategy == 0)
                     {
-                        float Target = Util.UpdateTorqueParams(configurationList[(position * 10 + Constants.KEY_ConfigIndex1)].Target, TorqueUnits.NM, CurrentUnit);
+                        float Target = Util.UpdateTorqueParams(configurationList[(position * 10 + Constants.KEY_ConfigIndex1)].Target, TorqueUnits.Nm, CurrentUnit);
                         viewHolder.TitleText.Text = (position + 1).ToString() + " . " + (targetStrategy + MathF.Round(Target, 2) + degreesymbol);
                     }
                     else

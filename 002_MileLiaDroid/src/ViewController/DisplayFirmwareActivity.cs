@@ -18,6 +18,7 @@ using System.Text;
 using System.Threading.Tasks;
 using static MileLia.Droid.CustomDialogs.CustomAlertDialog;
 using static MileLia.Droid.Utilities.Constants;
+using Constants = MileLia.Droid.Utilities.Constants;
 
 namespace MileLia.Droid.ViewController
 {
@@ -775,7 +776,7 @@ namespace MileLia.Droid.ViewController
 
             // Peak torque arrives in inch-pounds and is converted to the unit the user selected
             // before it is rounded to two decimals.
-            float torqueDisplayValue = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.InchPound, toolTorqueUnits);
+            float torqueDisplayValue = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Inlbs, toolTorqueUnits);
 
             TxtEORTorqueLimit.Text = MathF.Round(torqueDisplayValue, 2) + " " + Util.UpdateUnit(toolTorqueUnits.ToString());
 

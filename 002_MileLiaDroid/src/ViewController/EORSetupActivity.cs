@@ -721,7 +721,7 @@ namespace MileLia.Droid.ViewController
             var selectedType = TorqueDispUnits(Utility.GetSelectedTorqueUnits());
             // Peak torque arrives in N·m and is converted to the user's chosen unit, then shown to
             // 2 decimals.
-            float torqueInSelectedUnit = UpdateTorqueParams((float)eorData.EOR_Peak_Torque, TorqueUnits.N_M, selectedType);
+            float torqueInSelectedUnit = UpdateTorqueParams((float)eorData.EOR_Peak_Torque, TorqueUnits.Nm, selectedType);
             TxtEORTorqueLimit.Text = MathF.Round(torqueInSelectedUnit, 2) + " " + UpdateUnit(selectedType.ToString());
 
             // Both out-of-range cases are handled here as pairs. Angle counts as high at >= its

@@ -17,13 +17,13 @@ namespace MileLia.Droid.ViewController
     using Android.Graphics.Pdf;
     using Android.Graphics;
     using Newtonsoft.Json;
-    using MileLia.Droid.Adapter;
     using Android.Support.V4.Content;
     using Android.Support.V4.App;
     using Android.Content;
     using Android.Support.V7.Widget;
     using MileLia.BusinessLogic;
-    using MileLia.BusinessLogic.Constants;
+    using static MileLia.BusinessLogic.Constants;
+    using Constants = MileLia.Droid.Utilities.Constants;
 
     [Activity(Label = "ETSModeActivity", Theme = "@style/AppTheme", ScreenOrientation = ScreenOrientation.Portrait, ConfigurationChanges = ConfigChanges.ScreenSize)]
     public class ETSModeActivity : BaseActivity, View.IOnClickListener, CustomDialogs.IPasscodeAlertDialogListener,
@@ -321,7 +321,7 @@ namespace MileLia.Droid.ViewController
                     ImgRadioPerformance.SetImageResource(Resource.Mipmap.unchecked_radio_button);
                     ImgRadioProductivity.SetImageResource(Resource.Mipmap.unchecked_radio_button);
                     curr_rattler_audit = Resources.GetString(Resource.String.activity_rattler_mode_screen_rattler_mode_ergonomic);
-                    SetETSModeonTool(ETSModeTypes.Ergo);
+                    SetETSModeonTool(ETSModeTypes.Ergonomics);
                 
                     break;
 
@@ -595,7 +595,7 @@ namespace MileLia.Droid.ViewController
             // The peak torque arrives in lbin and is converted to the units the user picked before
             // it is shown. The result is rounded to two decimals, so for example 12.3456 is shown
             // as "12.35" followed by the unit label.
-            float torque = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, (int)Util.TorqueUnits.lbin, selectedTorqueUnits);
+            float torque = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Inlbs, selectedTorqueUnits);
             TxtEORTorqueLimit.Text = System.MathF.Round(torque,2).ToString() + " " + Util.UpdateUnit(selectedTorqueUnits.ToString());
             // Only the four pairings where both angle and torque are out of range are checked
             // here. If just one of the two is out, control falls to the else branch, and each

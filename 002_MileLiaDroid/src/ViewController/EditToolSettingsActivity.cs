@@ -1083,7 +1083,7 @@ namespace MileLia.Droid.ViewController
             {
                 if (Config != null && Config.ConfigsArray != null && Config.Cur_Step > 1)
                 {
-                    float value = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.TORQUE_NEWTONMETER);
+                    float value = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm);
                     // Shift-down point rules depend on the strategy and, for prevailing torque, on
                     // the group selected in HomeToolSettingsFragment. Group 2 uses the torque
                     // rules. Groups 0 and 1 use the angle rules, which are bounded by the tool
@@ -1214,7 +1214,7 @@ namespace MileLia.Droid.ViewController
                 }
                 else
                 {
-                    float value = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.TORQUE_NEWTONMETER);
+                    float value = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm);
                     if (Utility.GetSelectedStrategy().Equals(Constants.KEY_TORQUE, StringComparison.OrdinalIgnoreCase) || (Utility.GetSelectedStrategy().Equals(Constants.KEY_PREVAILINGTORQUE, StringComparison.OrdinalIgnoreCase) && HomeToolSettingsFragment.groupPosition == 2))
                     {
                         if (QxToolManager.GetInstance().ToolInfo.ETSQXFeatures == 1 && QxToolManager.GetInstance().ToolInfo.ETSQXEnabled && QxToolManager.GetInstance().GenralConfigData.Cur_RattlerMode != 0)
@@ -1348,7 +1348,7 @@ namespace MileLia.Droid.ViewController
                     float finalTorquevalue = QxToolManager.GetInstance().ToolInfo.ToolMaxTorque;
                     float torqueThresHoldLimit = Config.ConfigsArray[Config.Cur_Step - 2].Torque_High_Limit;
                     float target = Config.ConfigsArray[Config.Cur_Step - 2].Target;
-                    float value = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.TORQUE_NEWTONMETER);
+                    float value = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm);
                     // For multi-step configs only the angle strategy gets the bounded check. For
                     // step 1, prevailing torque gets it too.
                     if (Utility.GetSelectedStrategy().Equals(Constants.KEY_ANGLE, StringComparison.OrdinalIgnoreCase))
@@ -1392,7 +1392,7 @@ namespace MileLia.Droid.ViewController
                     float finalTorquevalue = QxToolManager.GetInstance().ToolInfo.ToolMaxTorque;
                     float torqueThresHoldLimit = Config.Torque_High_Limit;
                     float target = Config.Target;
-                    float value = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.TORQUE_NEWTONMETER);
+                    float value = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm);
                     if (Utility.GetSelectedStrategy().Equals(Constants.KEY_ANGLE, StringComparison.OrdinalIgnoreCase) || Utility.GetSelectedStrategy().Equals(Constants.KEY_PREVAILINGTORQUE, StringComparison.OrdinalIgnoreCase))
                     {
                         if (value >= 0 && value <= torqueThresHoldLimit && value <= finalTorquevalue)
@@ -1445,7 +1445,7 @@ namespace MileLia.Droid.ViewController
                     // Input is converted from the display unit to newton-metres and rounded to 3
                     // decimals before the range check. Stored torques are therefore always in Nm,
                     // while DisplayUnit records the unit the user typed in.
-                    float finalTorquevalue = (float)Math.Round(Util.UpdateTorqueParams(value, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.TORQUE_NEWTONMETER), 3);
+                    float finalTorquevalue = (float)Math.Round(Util.UpdateTorqueParams(value, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm), 3);
                     float torqueLowLimit = Config.ConfigsArray[Config.Cur_Step - 2].Torque_Low_Limit;
                     float torqueHighLimit = Config.ConfigsArray[Config.Cur_Step - 2].Torque_High_Limit;
                     // The target must be strictly above 0 and no more than the tool's maximum
@@ -1487,7 +1487,7 @@ namespace MileLia.Droid.ViewController
                 else
                 {
                     float targetMaxLimit = QxToolManager.GetInstance().ToolInfo.ToolMaxTorque;
-                    float finalTorquevalue = (float)Math.Round(Util.UpdateTorqueParams(value, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.TORQUE_NEWTONMETER), 3);
+                    float finalTorquevalue = (float)Math.Round(Util.UpdateTorqueParams(value, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm), 3);
                     float torqueLowLimit = Config.Torque_Low_Limit;
                     float torqueHighLimit = Config.Torque_High_Limit;
                     if (finalTorquevalue > 0 && finalTorquevalue <= targetMaxLimit)
@@ -1536,7 +1536,7 @@ namespace MileLia.Droid.ViewController
                 {
                     float finalTorquevalue = QxToolManager.GetInstance().ToolInfo.ToolMaxTorque;
                     float torqueHighLimit = Config.ConfigsArray[Config.Cur_Step - 2].Torque_High_Limit;
-                    float value = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.TORQUE_NEWTONMETER);
+                    float value = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm);
                     float target = Config.ConfigsArray[Config.Cur_Step - 2].Target;
                     if (Utility.GetSelectedStrategy().Equals(Constants.KEY_TORQUE, StringComparison.OrdinalIgnoreCase) || (Utility.GetSelectedUserMode().Equals(Constants.KEY_INDUSTRIAL, StringComparison.OrdinalIgnoreCase) && Utility.GetSelectedStrategy().Equals(Constants.KEY_TORQUEANGLE, StringComparison.OrdinalIgnoreCase)))
                     {
@@ -1579,7 +1579,7 @@ namespace MileLia.Droid.ViewController
                 {
                     float finalTorquevalue = QxToolManager.GetInstance().ToolInfo.ToolMaxTorque;
                     float torqueHighLimit = Config.Torque_High_Limit;
-                    float value = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.TORQUE_NEWTONMETER);
+                    float value = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm);
                     float target = Config.Target;
                     if (Utility.GetSelectedStrategy().Equals(Constants.KEY_TORQUE, StringComparison.OrdinalIgnoreCase) || (Utility.GetSelectedUserMode().Equals(Constants.KEY_INDUSTRIAL, StringComparison.OrdinalIgnoreCase) && Utility.GetSelectedStrategy().Equals(Constants.KEY_TORQUEANGLE, StringComparison.OrdinalIgnoreCase)))
                     {
@@ -2766,7 +2766,7 @@ namespace MileLia.Droid.ViewController
                 if (Config != null && Config.ConfigsArray != null && Config.Cur_Step > 1)
                 {
                     float targetTorque = Config.ConfigsArray[Config.Cur_Step - 2].Target;
-                    float value = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.TORQUE_NEWTONMETER);
+                    float value = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm);
                     float shiftDownPointValue = Config.ConfigsArray[Config.Cur_Step - 2].ShiftdownPoint;
                     float threshold = Config.ConfigsArray[Config.Cur_Step - 2].Threshold;
                     float maxTorqueValue = QxToolManager.GetInstance().ToolInfo.ToolMaxTorque;
@@ -2817,7 +2817,7 @@ namespace MileLia.Droid.ViewController
                 else
                 {
                     float targetTorque = Config.Target;
-                    float value = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.TORQUE_NEWTONMETER);
+                    float value = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm);
                     float shiftDownPointValue = Config.ShiftdownPoint;
                     float threshold = Config.Threshold;
                     float maxTorqueValue = QxToolManager.GetInstance().ToolInfo.ToolMaxTorque;

@@ -27,7 +27,7 @@ using System.IO;
 using MileLia.Droid.CustomDialogs;
 using MileLia.Droid.Utilities;
 using Android.Text.Method;
-using MileLia.Model.ArticleModel;
+using static MileLia.Model.ArticleModel;
 using Java.IO;
 using System.Collections.Concurrent;
 

@@ -13,8 +13,6 @@ using Android.Annotation;
 using Android.Text;
 using Android.Text.Method;
 using MileLia.Model;
-using MileLia.Droid.Helpers;
-using MileLia.Droid.ViewController.Dialog_Fragment;
 using MileLia.Droid.Controller;
 using MileLia.Droid.Interface;
 using Android.Hardware.Usb;
@@ -398,7 +396,7 @@ namespace MileLia.Droid.ViewController
             // Peak torque arrives in lb-in and is converted to the user's selected display unit.
             Util.TorqueUnits selectedDispUnits = Util.TorqueDispUnits(Utility.GetSelectedTorqueUnits());
             // Base torque units - LBIN
-            float torquetextValue = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.LB_IN, selectedDispUnits);
+            float torquetextValue = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Inlbs, selectedDispUnits);
 
             // Rounded to 2 decimals before the unit label is added, for example 12.3456 becomes
             // "12.35" plus the unit.

@@ -68,7 +68,7 @@ namespace MileLia.Droid.ViewController
             SetToolbar();
             SetToolbarTitle(Resources.GetString(Resource.String.uiGeneralSettings));
             ShowBackButton();
-            var customGestureDetector = new Interface.SwipeGestureListener(this, this);
+            var customGestureDetector = new SwipeGestureListener(this, this);
             _detector = new Android.Views.GestureDetector(this, customGestureDetector);
             // The serial port is kept in shared constants by whichever screen opened it. A null
             // port means no tool is attached, and the controller is not created.
@@ -736,7 +736,7 @@ namespace MileLia.Droid.ViewController
             // the app and rounded to two decimals. For example, a converted 12.3456 is shown as
             // "12.35" followed by the unit label.
             TorqueUnits torqueUnits = TorqueDispUnits(Droid.Utilities.Utility.GetSelectedTorqueUnits());
-            float convertTorqueVal = UpdateTorqueParams(eorData.EOR_Peak_Torque, TorqueUnits.INCH_LB, torqueUnits);
+            float convertTorqueVal = UpdateTorqueParams(eorData.EOR_Peak_Torque, TorqueUnits.Inlbs, torqueUnits);
             TxtEORTorqueLimit.Text = MathF.Round(convertTorqueVal, 2) + " " + UpdateUnit(torqueUnits.ToString());
 
             // The four combined cases cover a cycle where both angle and torque are outside their

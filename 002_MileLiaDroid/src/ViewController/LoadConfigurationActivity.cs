@@ -606,7 +606,7 @@ namespace MileLia.Droid.ViewController
             var EORDispUnits = Util.TorqueDispUnits(GetSelectedTorqueUnits());
             // Peak torque arrives in NM and is converted to the user's selected unit, then rounded
             // to 2 decimals. For example, 12.3456 shows as "12.35" followed by the unit.
-            float torqueValue = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.NM, EORDispUnits);
+            float torqueValue = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Nm, EORDispUnits);
             TxtEORTorqueLimit.Text = MathF.Round(torqueValue, 2) + " " + Util.UpdateUnit(EORDispUnits.ToString());
             // These four branches cover only cases where both angle and torque are out of range.
             // Everything else goes to the separate checks in the final else. Angle counts as high

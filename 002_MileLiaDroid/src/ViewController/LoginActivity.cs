@@ -19,7 +19,7 @@ using MileLia.Droid.CustomDialogs;
 using MileLia.Droid.Utilities;
 using MileLia.Droid.ViewController.Fragments;
 using MileLia.Model;
-using MileLia.Model.ResponseModel;
+using static MileLia.Model.ResponseModel;
 using MileLia.Services;
 
 namespace MileLia.Droid.ViewController

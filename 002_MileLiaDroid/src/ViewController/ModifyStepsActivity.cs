@@ -12,7 +12,6 @@ using Android.Views;
 using MileLia.Droid.Controller;
 using MileLia.Droid.Utilities;
 using MileLia.Model;
-using MileLia.Droid.Notify;
 using MileLia.Droid.Interface;
 using MileLia.Droid.ViewController.Fragments;
 using MileLia.Droid.Adapters;
@@ -22,6 +21,7 @@ using System.Linq;
 using static SQLite.SQLite3;
 using MileLia.Utilities;
 using MileLia.BusinessLogic;
+using Constants = MileLia.Droid.Utilities.Constants;
 
 namespace MileLia.Droid.ViewController
 {

@@ -10,9 +10,6 @@ using Android.Widget;
 using Hoho.Android.UsbSerial.Driver;
 using MileLia.Droid.Controller;
 using MileLia.Droid.CustomDialogs;
-using MileLia.Droid.Db;
-using MileLia.Droid.Fragments;
-using MileLia.Droid.Helper;
 using MileLia.Droid.Interface;
 using MileLia.Droid.Utilities;
 using MileLia.Model;
@@ -326,7 +323,7 @@ namespace MileLia.Droid.ViewController
             var dispUnits = Util.TorqueDispUnits(MileLia.Droid.Utilities.Utility.GetSelectedTorqueUnits());
             // Peak torque arrives in Nm and is converted to the unit picked in settings. It is
             // then shown to two decimals, e.g. 12.3456 becomes "12.35" plus the unit label.
-            var torqueVal = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.nm, dispUnits);
+            var torqueVal = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Nm, dispUnits);
             TxtEORTorqueLimit.Text = MathF.Round(torqueVal, 2).ToString() + " " + Util.UpdateUnit(dispUnits.ToString());
             // When both values are out of range, both limit markers are set here. Otherwise each
             // value is checked on its own in the else branch.

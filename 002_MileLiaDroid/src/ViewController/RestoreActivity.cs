@@ -15,7 +15,6 @@ using Hoho.Android.UsbSerial.Driver;
 using MileLia.Droid.Adapters;
 using MileLia.Droid.Controller;
 using MileLia.Droid.CustomDialogs;
-using MileLia.Droid.Extensions;
 using MileLia.Droid.Interface;
 using MileLia.Droid.Utilities;
 using MileLia.Model;

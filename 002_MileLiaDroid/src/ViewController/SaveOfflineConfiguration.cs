@@ -11,16 +11,15 @@ using Newtonsoft.Json;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
-using Cheesebaron.SlidingUpPanelLayoutLib;
 using MileLia.BusinessLogic;
 using MileLia.Droid.Controller;
 using MileLia.Droid.CustomDialogs;
 using MileLia.Droid.Interface;
-using MileLia.Droid.Model;
 using MileLia.Droid.Utilities;
 using MileLia.Droid.ViewController.Fragments;
 using MileLia.Model;
 using MileLia.Utilities;
+using Constants = MileLia.Droid.Utilities.Constants;
 
 namespace MileLia.Droid.ViewController
 {

@@ -7,7 +7,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using MileLia.Droid.CustomDialogs;
-using MileLia.Droid.UsbFactory;
 using Hoho.Android.UsbSerial.Driver;
 using MileLia.Droid.Controller;
 using MileLia.Droid.Utilities;

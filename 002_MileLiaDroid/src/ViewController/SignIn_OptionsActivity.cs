@@ -4,6 +4,7 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
+using Android.Graphics;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;

@@ -12,19 +12,17 @@ using Android.Text;
 using Android.Text.Method;
 using Android.Text.Style;
 using Android.Graphics;
-using MileLia.Model.CreateOrganization;
-using MileLia.Droid.CustomClass;
+using static MileLia.Model.CreateOrganization;
 using MileLia.Droid.CustomDialogs;
-using MileLia.Model.OrgMembershipinput;
-using MileLia.Model.OrgMembership;
-using MileLia.Model.SiteInput;
-using MileLia.Model.RelationshipResponseModel;
-using MileLia.Model.RelationshipModel;
-using MileLia.Model.AddSiteModel;
+using static MileLia.Model.OrgMembershipinput;
+using static MileLia.Model.OrgMembership;
+using static MileLia.Model.SiteInput;
+using static MileLia.Model.RelationshipResponseModel;
+using static MileLia.Model.RelationshipModel;
+using static MileLia.Model.AddSiteModel;
 using MileLia.Services;
-using MileLia.Model.OrganisationModel;
-using MileLia.Model.OrganisationInput;
-using MileLia.Model.SiteModel;
+using static MileLia.Model.OrganisationModel;
+using static MileLia.Model.SiteModel;
 
 namespace MileLia.Droid.ViewController
 {

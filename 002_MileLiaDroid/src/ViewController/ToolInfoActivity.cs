@@ -364,11 +364,11 @@ namespace MileLia.Droid.ViewController
             EORGangCountProgressbarImage.Visibility = ViewStates.Gone;
             TxtEORAngleLimit.Text = eorData.EOR_Peak_Angle.ToString();
             //Passing Torque Units as NewtonMeter by default since the UI is developed in NewtonMeter Torque Unit
-            Util.TorqueUnits fromTorqueUnits = Util.TorqueUnits.NewtonMeter;
+            Util.TorqueUnits fromTorqueUnits = Util.TorqueUnits.Nm;
             var dispunits = MileLia.Utilities.Util.TorqueDispUnits(Utility.GetSelectedTorqueUnits());
 
             float torque = MileLia.Utilities.Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, fromTorqueUnits, dispunits);
-            TxtEORTorqueLimit.Text = MathF.Round(torque, MileLia.Utilities.Constants.TWO_DECIMAL_PLACES).ToString() + " " + MileLia.Utilities.Util.UpdateUnit(dispunits.ToString()).ToString();
+            TxtEORTorqueLimit.Text = MathF.Round(torque, Constants.TWO_DECIMAL_PLACES).ToString() + " " + MileLia.Utilities.Util.UpdateUnit(dispunits.ToString()).ToString();
 
             // Combined cases come first so both limit indicators are set together; only when
             // neither pair matches do the per-axis validators run. Angle fails high at or above

@@ -420,7 +420,7 @@ namespace MileLia.Droid.ViewController
             // It is then rounded to two decimals, so 12.346 shows as 12.35 followed by the unit
             // label.
             Util.TorqueUnits currentTorqueUnit = Util.TorqueDispUnits(Utility.GetSelectedTorqueUnits());
-            float eor_torque = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.NM, currentTorqueUnit);
+            float eor_torque = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Nm, currentTorqueUnit);
             TxtEORTorqueLimit.Text = (MathF.Round(eor_torque, 2).ToString() + " " + Util.UpdateUnit(currentTorqueUnit.ToString()));
 
             // The first four branches cover cases where angle and torque are both out of range,

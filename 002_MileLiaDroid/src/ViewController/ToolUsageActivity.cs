@@ -21,7 +21,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using static Android.Renderscripts.ScriptGroup;
-using static MileLia.Droid.ViewController.Fragments.PulseTestFragment;
 
 namespace MileLia.Droid.ViewController
 {
@@ -581,7 +580,7 @@ namespace MileLia.Droid.ViewController
 
             // Peak torque arrives in lbf·in and is converted to the user's chosen units before
             // display.
-            float peakTorque = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.UNITS_LBFIN, torqueUnits);
+            float peakTorque = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Inlbs, torqueUnits);
 
             TxtEORTorqueLimit.Text = MathF.Round(peakTorque, 2) + " " + Util.UpdateUnit(torqueUnits.ToString());
 

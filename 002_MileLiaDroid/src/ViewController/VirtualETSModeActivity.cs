@@ -5,7 +5,7 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using MileLia.BusinessLogic;
-using MileLia.BusinessLogic.Constants;
+using static MileLia.BusinessLogic.Constants;
 using MileLia.Droid.CustomDialogs;
 using MileLia.Droid.Interface;
 using MileLia.Droid.ViewController.Fragments;
@@ -140,7 +140,7 @@ namespace MileLia.Droid.ViewController
                     ImgRadioPerformance.SetImageResource(Resource.Drawable.select_circle_blank);
                     ImgRadioProductivity.SetImageResource(Resource.Drawable.select_circle_blank);
                     curr_rattler_audit = Resources.GetString(Resource.String.rattler_audit_direct);
-                    SetETSModeonTool(ETSModeTypes.direct);
+                    SetETSModeonTool(ETSModeTypes.Direct);
                     break;
                 case Resource.Id.FrameErgonomics:
                     ImgRadioErgonomics.SetImageResource(Resource.Drawable.select_circle);
@@ -148,7 +148,7 @@ namespace MileLia.Droid.ViewController
                     ImgRadioPerformance.SetImageResource(Resource.Drawable.select_circle_blank);
                     ImgRadioProductivity.SetImageResource(Resource.Drawable.select_circle_blank);
                     curr_rattler_audit = Resources.GetString(Resource.String.rattler_audit_ergonomic);
-                    SetETSModeonTool(ETSModeTypes.ergonomic);
+                    SetETSModeonTool(ETSModeTypes.Ergonomics);
                     break;
                 case Resource.Id.FramePerformance:
                     ImgRadioPerformance.SetImageResource(Resource.Drawable.select_circle);
@@ -156,7 +156,7 @@ namespace MileLia.Droid.ViewController
                     ImgRadioErgonomics.SetImageResource(Resource.Drawable.select_circle_blank);
                     ImgRadioProductivity.SetImageResource(Resource.Drawable.select_circle_blank);
                     curr_rattler_audit = Resources.GetString(Resource.String.rattler_audit_performance);
-                    SetETSModeonTool(ETSModeTypes.performance);
+                    SetETSModeonTool(ETSModeTypes.Performance);
                     break;
                 case Resource.Id.FrameProductivity:
                     ImgRadioProductivity.SetImageResource(Resource.Drawable.select_circle);
@@ -164,7 +164,7 @@ namespace MileLia.Droid.ViewController
                     ImgRadioErgonomics.SetImageResource(Resource.Drawable.select_circle_blank);
                     ImgRadioPerformance.SetImageResource(Resource.Drawable.select_circle_blank);
                     curr_rattler_audit = Resources.GetString(Resource.String.rattler_audit_productivity);
-                    SetETSModeonTool(ETSModeTypes.productivity);
+                    SetETSModeonTool(ETSModeTypes.Productivity);
                     break;
             }
         }

@@ -4,6 +4,7 @@ using Android.Content.PM;
 using Android.InputMethodServices;
 using Android.Media;
 using Android.OS;
+using Android.Runtime;
 using Android.Text;
 using Android.Text.Method;
 using Android.Views;
@@ -1588,7 +1589,7 @@ namespace MileLia.Droid.ViewController
                 if (Config != null && Config.ConfigsArray != null && Config.Cur_Step > 1)
                 {
                     float toolMaxTorque = ModelNumberActivity.ToolMaxTorque;
-                    var roundedValue = (float)Math.Round(Util.UpdateTorqueParams(value, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.UnitNM), 3);
+                    var roundedValue = (float)Math.Round(Util.UpdateTorqueParams(value, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm), 3);
                     // These current limits are read before the checks but are not used in them, so
                     // an existing low or high limit never blocks a new target.
                     var Torque_Low_Limit = Config.ConfigsArray[Config.Cur_Step - 2].Torque_Low_Limit;
@@ -1625,7 +1626,7 @@ namespace MileLia.Droid.ViewController
                 else
                 {
                     float toolMaxTorque = ModelNumberActivity.ToolMaxTorque;
-                    var roundedValue = (float)Math.Round(Util.UpdateTorqueParams(value, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.UnitNM), 3);
+                    var roundedValue = (float)Math.Round(Util.UpdateTorqueParams(value, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm), 3);
                     var Torque_Low_Limit = Config.Torque_Low_Limit;
                     var Torque_High_Limit = Config.Torque_High_Limit;
 
@@ -1771,7 +1772,7 @@ namespace MileLia.Droid.ViewController
             {
                 if (Config != null && Config.ConfigsArray != null && Config.Cur_Step > 1)
                 {
-                    var roundedValue = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.UnitNM);
+                    var roundedValue = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm);
                     if (Utility.GetSelectedStrategy().Equals(Utilities.Constants.KEY_TORQUE, StringComparison.OrdinalIgnoreCase))
                     {
 #pragma warning disable CS0252
@@ -1887,7 +1888,7 @@ namespace MileLia.Droid.ViewController
                 }
                 else
                 {
-                    var roundedValue = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.UnitNM);
+                    var roundedValue = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm);
                     if (Utility.GetSelectedStrategy().Equals(Utilities.Constants.KEY_TORQUE, StringComparison.OrdinalIgnoreCase))
                     {
 #pragma warning disable CS0252
@@ -2098,7 +2099,7 @@ namespace MileLia.Droid.ViewController
                     float toolMaxTorque = ModelNumberActivity.ToolMaxTorque;
                     var Torque_High_Limit = Config.ConfigsArray[Config.Cur_Step - 2].Torque_High_Limit;
                     var Target = Config.ConfigsArray[Config.Cur_Step - 2].Target;
-                    var roundedValue = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.UnitNM);
+                    var roundedValue = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm);
                     if (Utility.GetSelectedStrategy().Equals(Utilities.Constants.KEY_ANGLE, StringComparison.OrdinalIgnoreCase))
                     {
                         if (roundedValue >= 0 && roundedValue <= Torque_High_Limit && roundedValue <= toolMaxTorque)
@@ -2135,7 +2136,7 @@ namespace MileLia.Droid.ViewController
                     float toolMaxTorque = ModelNumberActivity.ToolMaxTorque;
                     var Torque_High_Limit = Config.Torque_High_Limit;
                     var Target = Config.Target;
-                    var roundedValue = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.UnitNM);
+                    var roundedValue = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm);
                     if (Utility.GetSelectedStrategy().Equals(Utilities.Constants.KEY_ANGLE, StringComparison.OrdinalIgnoreCase))
                     {
                         if (roundedValue >= 0 && roundedValue <= Torque_High_Limit && roundedValue <= toolMaxTorque)
@@ -2392,7 +2393,7 @@ namespace MileLia.Droid.ViewController
                 {
                     float toolMaxTorque = ModelNumberActivity.ToolMaxTorque;
                     var high_Limit = (float)Config.ConfigsArray[Config.Cur_Step - 2].Torque_High_Limit;
-                    var roundedValue = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.UnitNM);
+                    var roundedValue = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm);
                     var target = Config.ConfigsArray[Config.Cur_Step - 2].Target;
                     if (Utility.GetSelectedStrategy().Equals(Utilities.Constants.KEY_TORQUE, StringComparison.OrdinalIgnoreCase))
                     {
@@ -2429,7 +2430,7 @@ namespace MileLia.Droid.ViewController
                 {
                     float toolMaxTorque = ModelNumberActivity.ToolMaxTorque;
                     var high_Limit = Config.Torque_High_Limit;
-                    var roundedValue = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.UnitNM);
+                    var roundedValue = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm);
                     var target = Config.Target;
                     if (Utility.GetSelectedStrategy().Equals(Utilities.Constants.KEY_TORQUE, StringComparison.OrdinalIgnoreCase))
                     {
@@ -2483,7 +2484,7 @@ namespace MileLia.Droid.ViewController
                 if (Config != null && Config.ConfigsArray != null && Config.Cur_Step > 1)
                 {
                     var target = Config.ConfigsArray[Config.Cur_Step - 2].Target;
-                    var roundedValue = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.UnitNM);
+                    var roundedValue = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm);
                     var ShiftDownPoint = Config.ConfigsArray[Config.Cur_Step - 2].ShiftdownPoint;
                     var Threshold = Config.ConfigsArray[Config.Cur_Step - 2].Threshold;
                     var _toolMaxTorque = ModelNumberActivity.ToolMaxTorque;
@@ -2524,7 +2525,7 @@ namespace MileLia.Droid.ViewController
                 else
                 {
                     var target = Config.Target;
-                    var roundedValue = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.UnitNM);
+                    var roundedValue = Util.UpdateTorqueParams(finalValue, Util.TorqueDispUnits(TorqueUnit), Util.TorqueUnits.Nm);
                     var ShiftDownPoint = Config.ShiftdownPoint;
                     var Threshold = Config.Threshold;
                     var _toolMaxTorque = ModelNumberActivity.ToolMaxTorque;

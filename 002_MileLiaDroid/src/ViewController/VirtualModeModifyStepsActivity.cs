@@ -15,6 +15,7 @@ using MileLia.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Constants = MileLia.Droid.Utilities.Constants;
 
 
 namespace MileLia.Droid.ViewController

@@ -16,17 +16,13 @@ using Java.IO;
 using MileLia.Droid.Adapters;
 using MileLia.Droid.Controller;
 using MileLia.Droid.CustomDialogs;
-using MileLia.Droid.Exceptions;
 using MileLia.Droid.Interface;
 using MileLia.Droid.Utilities;
 using MileLia.Model;
-using ExpandableLayoutListView.Model;
 using IntelHexFormatReader;
 using System.IO;
 using Android.Net;
 using Android.Runtime;
-using MileLia.Droid.Services;
-using MileLia.Droid.CustomSnakbar;
 
 namespace MileLia.Droid.ViewController
 {
@@ -248,7 +244,7 @@ namespace MileLia.Droid.ViewController
                 // adapter only when something was found, so an empty folder leaves the previous
                 // adapter in the view.
                 visibleThings = new List<FileSystemInfo>();
-                offlineConfigSharingAdapter = new OfflineConfigSharingAdapter(this, this, visibleThings);
+                offlineConfigSharingAdapter = new OfflineConfigSharingAdapter(this, this, visibleThings, visibleThings);
                 DirectoryInfo dirInfo = new DirectoryInfo(directory.Path);
 
 

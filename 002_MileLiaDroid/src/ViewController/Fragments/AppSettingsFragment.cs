@@ -12,7 +12,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Hoho.Android.UsbSerial.Driver;
-using MileLia.Core.Utilities;
 using MileLia.Droid.Controller;
 using MileLia.Droid.CustomDialogs;
 using MileLia.Droid.Interface;
@@ -20,7 +19,7 @@ using MileLia.Droid.Utilities;
 using MileLia.Model;
 using MileLia.Utilities;
 using static Android.Support.V4.Widget.DrawerLayout;
-using static MainActivity;
+using static MileLia.Droid.ViewController.MainActivity;
 
 namespace MileLia.Droid.ViewController.Fragments
 {
@@ -1172,7 +1171,7 @@ namespace MileLia.Droid.ViewController.Fragments
             Util.TorqueUnits Units = Util.TorqueDispUnits(Utility.GetSelectedTorqueUnits());
             // Peak torque arrives in newton-metres and is shown in the saved unit, rounded to two
             // decimals. For example, 12.3456 is shown as 12.35.
-            float torque = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.QX_UNITS_N_M, Units);
+            float torque = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Nm, Units);
             TxtEORTorqueLimit.Text = System.MathF.Round(torque, 2)+ " "  + Util.UpdateUnit(Units.ToString());
             //angle
             if ((eorData.EOR_Peak_Angle < eorData.EOR_Angle_Low_Lim) && (eorData.EOR_Peak_Torque < eorData.EOR_Torque_Low_Lim))

@@ -14,7 +14,6 @@ using Java.Lang;
 using Android.Media;
 using MileLia.Droid.Utilities;
 using MileLia.Model;
-using MileLia.Datalogger;
 using Android.Text.Style;
 using static Android.Widget.AdapterView;
 using Plugin.FilePicker.Abstractions;
@@ -374,7 +373,7 @@ namespace MileLia.Droid.ViewController.Fragments
             EORGangCountProgressbarImage.Visibility = ViewStates.Gone;
             TxtEORAngleLimit.Text = eorData.EOR_Peak_Angle.ToString();
             MileLia.Utilities.Util.TorqueUnits torqueUnit = MileLia.Utilities.Util.TorqueDispUnits(Utility.GetSelectedTorqueUnits());
-            float TORQUE = MileLia.Utilities.Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, MileLia.Utilities.Util.TorqueUnits.InchPounds, torqueUnit);
+            float TORQUE = MileLia.Utilities.Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, MileLia.Utilities.Util.TorqueUnits.Inlbs, torqueUnit);
             TxtEORTorqueLimit.Text = MathF.Round(TORQUE, 2).ToString() + " " + MileLia.Utilities.Util.UpdateUnit(torqueUnit.ToString());
 
 

@@ -23,13 +23,12 @@ using MileLia.Droid.Controller;
 using MileLia.Droid.CustomDialogs;
 using MileLia.Droid.Interface;
 using MileLia.Droid.Utilities;
-using MileLia.Droid.Utilities.Constants;
+using static MileLia.Droid.Utilities.Constants;
 using MileLia.Model;
-using MileLia.Model.ArticleModel;
-using MileLia.Model.FirmwareModel;
+using static MileLia.Model.ArticleModel;
 using MileLia.Services;
-using Xamarin.Droid.Hex.Exceptions;
 using static Android.Support.V7.Widget.RecyclerView;
+using Constants = MileLia.Droid.Utilities.Constants;
 
 namespace MileLia.Droid.ViewController.Fragments
 {

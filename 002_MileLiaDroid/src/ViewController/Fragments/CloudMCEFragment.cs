@@ -21,6 +21,7 @@ namespace MileLia.Droid.ViewController.Fragments
     using System.Threading.Tasks;
     using static MileLia.Droid.Utilities.Constants;
     using Path = System.IO.Path;
+    using Constants = MileLia.Droid.Utilities.Constants;
 
     public class CloudMCEFragment : Android.Support.V4.App.Fragment, View.IOnClickListener, INotifyFragmentChangeListner, MainActivity.IFragmentCommunicator, IPasscodeAlertDialogListener, IAlertDialogListener, IProgressDismissBarStatus
     {

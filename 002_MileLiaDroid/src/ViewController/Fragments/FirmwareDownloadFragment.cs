@@ -12,11 +12,11 @@ using MileLia.Droid.Adapters;
 using MileLia.Droid.Controller;
 using MileLia.Droid.CustomDialogs;
 using MileLia.Droid.Interface;
-using MileLia.Droid.Model;
 using MileLia.Droid.Utilities;
 using MileLia.Model;
 using static MileLia.Droid.Utilities.Constants;
 using File = Java.IO.File;
+using Constants = MileLia.Droid.Utilities.Constants;
 
 namespace MileLia.Droid.ViewController.Fragments
 {

@@ -17,10 +17,10 @@ using MileLia.Droid.Interface;
 using MileLia.Droid.Utilities;
 using MileLia.Model;
 using MileLia.Utilities;
-using MileLia.ViewController.Fragments;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Constants = MileLia.Droid.Utilities.Constants;
 
 namespace MileLia.Droid.ViewController.Fragments
 {
@@ -107,6 +107,7 @@ namespace MileLia.Droid.ViewController.Fragments
         /// </summary>
         public static string PreviousStrategy;
         public static bool IsPrevailingStrategy;
+        public static bool IsStepToolConfiguration { get; set; }
         public int StepId;
         public static bool IsActiveConfig;
 

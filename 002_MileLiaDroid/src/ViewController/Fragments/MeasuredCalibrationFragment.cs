@@ -13,7 +13,6 @@ using MileLia.Droid.Controller;
 using MileLia.Droid.CustomDialogs;
 using MileLia.Droid.Interface;
 using MileLia.Droid.Utilities;
-using MileLia.Droid.ViewController.Activities;
 using MileLia.Model;
 using Constants = MileLia.Droid.Utilities.Constants;
 

@@ -11,14 +11,12 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 using MileLia.BusinessLogic;
-using MileLia.Controller;
 using MileLia.Droid.Controller;
 using MileLia.Droid.CustomDialogs;
 using MileLia.Droid.Interface;
 using MileLia.Droid.Utilities;
 using MileLia.Model;
 using MileLia.Utilities;
-using MileLia.Droid.ViewController.Activities;
 using Android.Graphics;
 using Java.Lang;
 using Object = Java.Lang.Object;
@@ -27,8 +25,8 @@ using Math = System.Math;
 using Task = System.Threading.Tasks.Task;
 using Android.Support.V4.App;
 using Android.Views.Animations;
-using MileLia.Droid.ViewController.Adapter;
 using AndroidHUD;
+using Constants = MileLia.Droid.Utilities.Constants;
 
 namespace MileLia.Droid.ViewController.Fragments
 {
@@ -38,7 +36,7 @@ namespace MileLia.Droid.ViewController.Fragments
 	/// run. Much of its state is static, so it outlives this instance and is shared with the tool
 	/// settings screens.
 	/// </summary>
-	public class MoreConfigurationsFragment : Android.Support.V4.App.Fragment, IPasscodeAlertDialogListener, IRadioGroupAlertDialogListener, IResponseListener, INotifyListener, MainActivity.IFragmentCommunicator, INotifyFragmentChangeListner, ISwipeGestureListener, View.IOnTouchListener
+	public class MoreConfigurationsFragment : Android.Support.V4.App.Fragment, IAlertDialogListener, IPasscodeAlertDialogListener, IRadioGroupAlertDialogListener, IResponseListener, INotifyListener, MainActivity.IFragmentCommunicator, INotifyFragmentChangeListner, ISwipeGestureListener, View.IOnTouchListener
 
     {
 

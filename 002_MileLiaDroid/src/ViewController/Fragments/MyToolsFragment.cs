@@ -13,9 +13,9 @@ using MileLia.Droid.CustomDialogs;
 using MileLia.Droid.Interface;
 using MileLia.Droid.Utilities;
 using MileLia.Model;
-using MileLia.Model.AddToolModel;
-using MileLia.Model.AddUserToolModel;
-using MileLia.Model.ToolsDashboard;
+using static MileLia.Model.AddToolModel;
+using static MileLia.Model.AddUserToolModel;
+using static MileLia.Model.ToolsDashboard;
 using MileLia.Services;
 
 namespace MileLia.Droid.ViewController.Fragments

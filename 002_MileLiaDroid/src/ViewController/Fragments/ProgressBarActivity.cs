@@ -13,10 +13,8 @@ using System.Collections.Generic;
 using MileLia.Droid.Controller;
 using Hoho.Android.UsbSerial.Util;
 using MileLia.Droid.Utilities;
-using MileLia.Util;
 using Hoho.Android.UsbSerial.Driver;
 using Android.Graphics;
-using MileLia.Common.Constants;
 using MileLia.Model;
 using MileLia.Droid.Communication;
 

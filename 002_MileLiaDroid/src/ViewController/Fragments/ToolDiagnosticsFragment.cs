@@ -12,11 +12,9 @@ using Hoho.Android.UsbSerial.Driver;
 using Newtonsoft.Json;
 using MileLia.Droid.Controller;
 using MileLia.Droid.CustomDialogs;
-using MileLia.Droid.CustomViews;
 using MileLia.Droid.Utilities;
 using MileLia.Model;
 using MileLia.Utilities;
-using static MileLia.Droid.CustomViews.ToolSettingsDisplay;
 using static MileLia.Utilities.Util;
 
 namespace MileLia.Droid.ViewController.Fragments
@@ -293,7 +291,7 @@ namespace MileLia.Droid.ViewController.Fragments
             // The tool reports peak torque in LB_INCH. It is converted to the user's selected
             // display unit before rounding to two decimals, so 12.3456 shows as "12.35" followed
             // by the unit label.
-            float torqueValueConv2Disp = UpdateTorqueParams(eorData.EOR_Peak_Torque, TorqueUnits.LB_INCH, torqueDispUnits);
+            float torqueValueConv2Disp = UpdateTorqueParams(eorData.EOR_Peak_Torque, TorqueUnits.Inlbs, torqueDispUnits);
 
             TxtEORTorqueLimit.Text = System.MathF.Round(torqueValueConv2Disp, 2).ToString() + " " + UpdateUnit(torqueDispUnits.ToString());
 

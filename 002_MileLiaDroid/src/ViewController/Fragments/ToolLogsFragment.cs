@@ -17,7 +17,6 @@ using Android.Widget;
 using MileLia.Droid.Adapters;
 using MileLia.Droid.Controller;
 using MileLia.Droid.Interface;
-using MileLia.Droid.ViewController.Overlays;
 using MileLia.Droid.Utilities;
 using MileLia.Model;
 using MileLia.Utilities;
@@ -468,7 +467,7 @@ namespace MileLia.Droid.ViewController.Fragments
             Util.TorqueUnits selectedUnits = Util.TorqueDispUnits(Utility.GetSelectedTorqueUnits());
             // The peak torque is stored in lb·in and is converted to the user's selected unit for
             // display only. The limit comparisons below use the raw lb·in values.
-            float torqueValue = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.LBIN, selectedUnits);
+            float torqueValue = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Inlbs, selectedUnits);
             // Rounded to 2 decimals, so for example 12.3456 displays as "12.35" followed by the
             // unit label.
             TxtEORTorqueLimit.Text = MathF.Round(torqueValue, 2) + " " + Util.UpdateUnit(selectedUnits.ToString());

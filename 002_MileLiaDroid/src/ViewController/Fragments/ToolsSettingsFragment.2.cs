@@ -13,17 +13,13 @@ using Android.Widget;
 using Plugin.FilePicker;
 using Plugin.FilePicker.Abstractions;
 using MileLia.BusinessLogic;
-using MileLia.Droid.BroadcastReceiver;
 using MileLia.Droid.CustomDialogs;
 using MileLia.Droid.Utilities;
 using MileLia.Model;
 using MileLia.Services;
 using MileLia.Utilities;
-using StepMode = MileLia.Utilities.Qx.CustomConfigEnums.StepMode;
 
 using MileLia.Droid.Controller;
-using MileLia.Droid.Xml;
-using MileLia.Droid.ViewController.FragmentActivities;
 using IntelHexFormatReader;
 using IntelHexFormatReader.Model;
 using MileLia.Droid.Interface;
@@ -65,9 +61,9 @@ namespace MileLia.Droid.ViewController.Fragments
                     var toDisplayunit = Util.TorqueDispUnits(torqueunit);
                     // Stored torques are in newton-metres and are converted only for display, so
                     // the config keeps NM whatever unit the user picked.
-                    target = Util.UpdateTorqueParams(QxToolManager.GetInstance().UpdateConfig.Target, Util.TorqueUnits.NM,
+                    target = Util.UpdateTorqueParams(QxToolManager.GetInstance().UpdateConfig.Target, Util.TorqueUnits.Nm,
                         toDisplayunit);
-                    torque_high_limit = Util.UpdateTorqueParams(QxToolManager.GetInstance().UpdateConfig.Torque_High_Limit, Util.TorqueUnits.NM,
+                    torque_high_limit = Util.UpdateTorqueParams(QxToolManager.GetInstance().UpdateConfig.Torque_High_Limit, Util.TorqueUnits.Nm,
                         toDisplayunit);
 
                     // Rounded to two decimals for display only; the underlying config value keeps
@@ -115,7 +111,7 @@ namespace MileLia.Droid.ViewController.Fragments
                         // This is 100% of max torque converted to the display unit. It is used for
                         // the label and is also stored as Torque_High_Limit in TempUpdateConfig,
                         // so that field holds a display-unit value, unlike Target.
-                        torqueStepHighLimit = Util.UpdateTorqueParams(Util.GetPercentVal(torqueStepTargetTorque, 100f), Util.TorqueUnits.NM,
+                        torqueStepHighLimit = Util.UpdateTorqueParams(Util.GetPercentVal(torqueStepTargetTorque, 100f), Util.TorqueUnits.Nm,
                             toDisplayunit);
 
                         // Output speed is derived from motor speed, the angle scale constant
@@ -146,9 +142,9 @@ namespace MileLia.Droid.ViewController.Fragments
                             QxToolManager.GetInstance().UpdateConfig.Strategy == (int)MileLia.Utilities.Qx.CustomConfigEnums.ToolSettingsStrategy.AngleTorque)
                         {
 
-                            float target = Util.UpdateTorqueParams(QxToolManager.GetInstance().UpdateConfig.Target, Util.TorqueUnits.NM,
+                            float target = Util.UpdateTorqueParams(QxToolManager.GetInstance().UpdateConfig.Target, Util.TorqueUnits.Nm,
                                 toDisplayunit);
-                            float torque_high_limit = Util.UpdateTorqueParams(QxToolManager.GetInstance().UpdateConfig.Torque_High_Limit, Util.TorqueUnits.NM,
+                            float torque_high_limit = Util.UpdateTorqueParams(QxToolManager.GetInstance().UpdateConfig.Torque_High_Limit, Util.TorqueUnits.Nm,
                                 toDisplayunit);
                             TxtTaTargetTorqueVal.Text = Math.Round(target, 2) + "";
                             TxtTaTargetTorqueValUnit.Text = Utility.UpdateSelectedTorqueUnitResourceString(mActivity, torqueunit);

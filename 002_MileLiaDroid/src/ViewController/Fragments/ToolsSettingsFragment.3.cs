@@ -5,25 +5,20 @@ using MileLia.Droid.ViewController.Fragments;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using MileLia.Droid.ViewController.ApplicationSettings;
 using MileLia.Droid.CustomDialogs;
 using MileLia.Droid.Controller;
 using MileLia.Model;
-using MonitoringSystem.UsbSerialForAndroid;
 using MileLia.Droid.ViewController;
-using MileLia.Model.Tightening;
-using MileLia.Utilities.Tightening;
 using Hoho.Android.UsbSerial.Driver;
 using Hoho.Android.UsbSerial.Extensions;
 using MileLia.Droid.Utilities;
 using Android.Support.V4.App;
 using MileLia.Droid.Interface;
-using static MainActivity;
+using static MileLia.Droid.ViewController.MainActivity;
 using MileLia.Utilities;
 using static MileLia.Droid.ViewController.Fragments.ToolSetupFragment;
 using MileLia.BusinessLogic;
-using MileLia.Droid.Custom;
-using MileLia.IndexViewModel;
+using Constants = MileLia.Droid.Utilities.Constants;
 
 namespace MileLia.Droid.ViewController.Fragments
 {

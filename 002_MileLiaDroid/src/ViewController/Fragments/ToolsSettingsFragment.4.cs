@@ -13,11 +13,9 @@ using Android.Widget;
 using Java.Util;
 using MileLia.Droid.Controller;
 using MileLia.Droid.CustomDialogs;
-using MileLia.Droid.CustomDialogs.Fragments;
 using MileLia.Droid.Interface;
 using MileLia.Droid.Utilities;
 using MileLia.Model;
-using MileLia.Model.SqliteModel;
 using MileLia.Utilities;
 using Debug = System.Diagnostics.Debug;
 using Exception = System.Exception;
@@ -50,7 +48,7 @@ namespace MileLia.Droid.ViewController.Fragments
             // All three conditions must hold: a config, the angle strategy and at least one step.
             // A torque config, or a config with zero steps, falls through to the defaults branch,
             // and that branch overwrites TempUpdateConfig.
-            if (QxToolManager.GetInstance().UpdateConfig != null && QxToolManager.GetInstance().UpdateConfig.Strategy == (int)Util.TighteningStrategies.Angle &&
+            if (QxToolManager.GetInstance().UpdateConfig != null && QxToolManager.GetInstance().UpdateConfig.Strategy == (int)Util.ConfigPageStrategy.Angle &&
                 QxToolManager.GetInstance().UpdateConfig.Cur_Num_Steps > 0)
             {
                 float targetTorqueVal = 0, angleHighTorqueVal = 0, angleLowTorqueVal = 0, shiftDownTorqueVal = 0;
@@ -203,7 +201,7 @@ namespace MileLia.Droid.ViewController.Fragments
             TxtTargetTorqueValUnit.Visibility = ViewStates.Visible;
             TxtTargetTorqueVal.Gravity = GravityFlags.Right;
             TxtShiftDownSpeed.Text = Resources.GetString(Resource.String.static_home_shiftdown_speed_label);
-            if (QxToolManager.GetInstance().UpdateConfig != null && QxToolManager.GetInstance().UpdateConfig.Strategy == (int)Util.TighteningStrategies.Torque &&
+            if (QxToolManager.GetInstance().UpdateConfig != null && QxToolManager.GetInstance().UpdateConfig.Strategy == (int)Util.ConfigPageStrategy.Torque &&
                 QxToolManager.GetInstance().UpdateConfig.Cur_Num_Steps > 0)
             {
                 float targetVal = 0, highTorqueVal = 0, lowTorqueVal = 0, shiftDownPointer = 0;

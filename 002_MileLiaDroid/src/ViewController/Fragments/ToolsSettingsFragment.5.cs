@@ -5,22 +5,15 @@ using Android.Views;
 using Android.Widget;
 using Android.Content;
 using Android.Runtime;
-using MainActivity = MileLia.Droid.ViewController.Activities.MainActivity;
 using static Android.Support.V7.Widget.RecyclerView;
 using Android.Support.V4.App;
 using MileLia.Droid.CustomDialogs;
-using MileLia.Droid.ViewController.Activities;
 using MileLia.Droid.Controller;
 using MileLia.Droid.Utilities;
 using MileLia.Utilities;
 using static MileLia.Model.ToolInformation;
-using MileLia.Droid.Protocols;
 using MileLia.Model;
-using static MileLia.Droid.ViewController.Activities.MainActivity;
-using MileLia.Droid.ViewController.Activities.WorkFlow;
 using MileLia.Droid.Interface;
-using MileLia.Droid.Class;
-using MileLia.Droid.Enum;
 
 namespace MileLia.Droid.ViewController.Fragments
 {

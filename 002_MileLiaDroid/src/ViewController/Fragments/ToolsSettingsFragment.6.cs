@@ -17,7 +17,6 @@ using Newtonsoft.Json;
 using MileLia.Droid.Controller;
 using MileLia.Droid.CustomDialogs;
 using MileLia.Droid.Interface;
-using MileLia.Droid.Receivers;
 using MileLia.Droid.Utilities;
 using MileLia.Model;
 using static Android.Views.View;

@@ -11,8 +11,8 @@ using MileLia.Droid.Controller;
 using MileLia.Droid.CustomDialogs;
 using MileLia.Droid.Utilities;
 using MileLia.Model;
-using MileLia.Model.CreateOrganization;
-using MileLia.Model.SiteModel;
+using static MileLia.Model.CreateOrganization;
+using static MileLia.Model.SiteModel;
 using MileLia.Services;
 
 

@@ -16,7 +16,7 @@ using MileLia.Droid.Utilities;
 using MileLia.BusinessLogic;
 using MileLia.Model;
 using MileLia.Utilities;
-using MainActivity = MileLia.Droid.ViewController.Activity.MainActivity;
+using Constants = MileLia.Droid.Utilities.Constants;
 
 namespace MileLia.Droid.ViewController.Fragments
 {

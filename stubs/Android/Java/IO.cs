@@ -1,0 +1,26 @@
+// Stand-in for Java.IO (java.io.File over the .NET file system, IOException).
+using System.IO;
+using System.Linq;
+
+namespace Java.IO
+{
+    public class IOException : Java.Lang.Exception { public IOException() { } public IOException(string m) : base(m) { } }
+    public class FileNotFoundException : IOException { public FileNotFoundException(string m) : base(m) { } }
+
+    public class File : Java.Lang.Object
+    {
+        public static string Separator => "/";
+        public File(string path) { Path = path; }
+        public File(string parent, string child) { Path = parent == null ? child : parent.TrimEnd('/') + "/" + child; }
+        public File(File parent, string child) : this(parent?.Path, child) { }
+        public string Path { get; }
+        public string AbsolutePath => System.IO.Path.GetFullPath(Path);
+        public string Name => System.IO.Path.GetFileName(Path.TrimEnd('/'));
+        public bool Exists() => System.IO.File.Exists(Path) || Directory.Exists(Path);
+        public bool CanRead() => Exists();
+        public bool SetReadable(bool readable, bool ownerOnly) => Exists();
+        public long Length() => System.IO.File.Exists(Path) ? new FileInfo(Path).Length : 0;
+        public File[] ListFiles() => Directory.Exists(Path) ? Directory.GetFileSystemEntries(Path).OrderBy(p => p).Select(p => new File(p)).ToArray() : null;
+        public override string ToString() => Path;
+    }
+}

@@ -1,0 +1,112 @@
+// Stand-in for Java.Lang (Mono.Android binding of java.lang): only what the app calls.
+using System;
+using System.Globalization;
+using Android.Runtime;
+
+namespace Java.Lang
+{
+    public class Object : IJavaObject, IDisposable
+    {
+        public Object() { }
+        public Object(IntPtr handle, JniHandleOwnership transfer) { }
+        public IntPtr Handle => IntPtr.Zero;
+        public void Dispose() { Dispose(true); }
+        protected virtual void Dispose(bool disposing) { }
+        // Xamarin's conversions between .NET values and Java objects.
+        public static implicit operator Object(string value) => value == null ? null : new String(value);
+        public static implicit operator Object(int value) => new Boxed(value);
+        public static implicit operator Object(long value) => new Boxed(value);
+        public static implicit operator Object(bool value) => new Boxed(value);
+        public static implicit operator Object(double value) => new Boxed(value);
+        public static implicit operator Object(float value) => new Boxed(value);
+        public static explicit operator string(Object value) => value?.ToString();
+    }
+
+    // A boxed Java number or boolean (java.lang.Integer, Long, Boolean, Double, Float).
+    sealed class Boxed : Object
+    {
+        internal readonly object Value;
+        public Boxed(object value) { Value = value; }
+        public override string ToString() => Value is bool b ? (b ? "true" : "false") : System.Convert.ToString(Value, CultureInfo.InvariantCulture);
+        public override bool Equals(object o) => o is Boxed b && Equals(b.Value, Value);
+        public override int GetHashCode() => Value.GetHashCode();
+    }
+
+    public interface ICharSequence
+    {
+        char CharAt(int index);
+        int Length();
+        string ToString();
+    }
+
+    public sealed class String : Object, ICharSequence
+    {
+        readonly string s;
+        public String(string s) { this.s = s ?? ""; }
+        public char CharAt(int index) => s[index];
+        public int Length() => s.Length;
+        public override string ToString() => s;
+        public override bool Equals(object o) => o is ICharSequence c && c.ToString() == s;
+        public override int GetHashCode() => s.GetHashCode();
+        public static string ValueOf(object o) => o is IFormattable f ? f.ToString(null, CultureInfo.InvariantCulture) : o?.ToString() ?? "null";
+    }
+
+    public sealed class StringBuilder : Object
+    {
+        readonly System.Text.StringBuilder sb = new System.Text.StringBuilder();
+        public StringBuilder Append(string s) { sb.Append(s); return this; }
+        public override string ToString() => sb.ToString();
+    }
+
+    public interface IRunnable { void Run(); }
+
+    public class Runnable : Object, IRunnable
+    {
+        readonly Action action;
+        public Runnable(Action action) { this.action = action; }
+        public void Run() => action?.Invoke();
+    }
+
+    public class Throwable : System.Exception
+    {
+        public Throwable() { }
+        public Throwable(string message, System.Exception inner = null) : base(message, inner) { }
+        public static Throwable FromException(System.Exception e) => e as Throwable ?? new Throwable(e.Message, e);
+    }
+    public class Exception : Throwable { public Exception() { } public Exception(string m) : base(m) { } }
+    public class RuntimeException : Exception { public RuntimeException() { } public RuntimeException(string m) : base(m) { } }
+    public class IllegalArgumentException : RuntimeException { public IllegalArgumentException() { } public IllegalArgumentException(string m) : base(m) { } }
+    public class IllegalStateException : RuntimeException { public IllegalStateException(string m) : base(m) { } }
+    public class NumberFormatException : IllegalArgumentException { public NumberFormatException(string m) : base(m) { } }
+
+    public sealed class Float : Object
+    {
+        public static float ParseFloat(string s)
+        {
+            if (s != null && float.TryParse(s.Trim().TrimEnd('f', 'F', 'd', 'D'), NumberStyles.Float, CultureInfo.InvariantCulture, out var v)) return v;
+            throw new NumberFormatException(s == null ? "null" : "For input string: \"" + s + "\"");
+        }
+    }
+
+    public sealed class Math : Object
+    {
+        public static float Abs(float a) => System.Math.Abs(a);
+        public static int Abs(int a) => System.Math.Abs(a);
+        public static double Abs(double a) => System.Math.Abs(a);
+        public static long Abs(long a) => System.Math.Abs(a);
+    }
+
+    public sealed class JavaSystem : Object
+    {
+        public static long CurrentTimeMillis() => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+    }
+
+    public class Thread : Object
+    {
+        public interface IUncaughtExceptionHandler { void UncaughtException(Thread t, Throwable e); }
+        public static IUncaughtExceptionHandler DefaultUncaughtExceptionHandler { get; set; }
+        internal readonly System.Threading.Thread Native;
+        internal Thread(System.Threading.Thread native) { Native = native; }
+        public void Interrupt() => Native?.Interrupt();
+    }
+}

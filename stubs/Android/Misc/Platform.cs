@@ -1,0 +1,81 @@
+// Stand-in for small Android namespaces: Android.Net.Uri, Android.Media, Android.Animation, Android.Manifest, Android.Resource, and the namespaces/classes that `using` lines name.
+using System;
+using Android.Content;
+using Android.OS;
+
+namespace Android.Net
+{
+    public abstract class Uri : Java.Lang.Object, IParcelable
+    {
+        public static Uri Parse(string uriString) => new StringUri(uriString);
+        public static Uri FromFile(Java.IO.File file) => new StringUri(new System.Uri(file.AbsolutePath).AbsoluteUri);
+        sealed class StringUri : Uri { readonly string s; public StringUri(string s) { this.s = s ?? ""; } public override string ToString() => s; }
+    }
+}
+
+namespace Android.Media
+{
+    public class MediaScannerConnection : Java.Lang.Object
+    {
+        public interface IOnScanCompletedListener { void OnScanCompleted(string path, Android.Net.Uri uri); }
+        // Nothing to index on the stand-in.
+        public static void ScanFile(Context context, string[] paths, string[] mimeTypes, IOnScanCompletedListener callback) { }
+    }
+}
+
+namespace Android.Media.Session { public sealed class MediaSession : Java.Lang.Object { } }
+namespace Android.Hardware.Display { public sealed class DisplayManager : Java.Lang.Object { } }
+namespace Android.Provider { public sealed class Contacts : Java.Lang.Object { } }
+namespace Android.Renderscripts { public sealed class ScriptGroup : Java.Lang.Object { } }
+
+namespace Android.Animation
+{
+    public abstract class Animator : Java.Lang.Object
+    {
+        public interface IAnimatorListener
+        {
+            void OnAnimationCancel(Animator animation);
+            void OnAnimationEnd(Animator animation);
+            void OnAnimationRepeat(Animator animation);
+            void OnAnimationStart(Animator animation);
+        }
+    }
+    public class ValueAnimator : Animator
+    {
+        public interface IAnimatorUpdateListener { void OnAnimationUpdate(ValueAnimator animation); }
+    }
+}
+
+namespace Android
+{
+    public static class Manifest
+    {
+        public static class Permission
+        {
+            public const string ReadExternalStorage = "android.permission.READ_EXTERNAL_STORAGE";
+            public const string WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE";
+        }
+    }
+
+    // The framework's own resource ids (android.R).
+    public static class Resource
+    {
+        public static class Id
+        {
+            public const int Text1 = 16908308;
+            public const int Home = 16908332;
+        }
+        public static class Layout
+        {
+            public const int SimpleDropDownItem1Line = 17367050;
+        }
+    }
+}
+
+namespace Android.Bluetooth { public static class StandInNamespace { } }
+namespace Android.Preferences { public static class StandInNamespace { } }
+namespace Android.Locations { public static class StandInNamespace { } }
+namespace Android.Annotation { public static class StandInNamespace { } }
+namespace Android.Database.Sqlite { public static class StandInNamespace { } }
+namespace Android.Icu.Text { public static class StandInNamespace { } }
+namespace Android.Webkit { public static class StandInNamespace { } }

@@ -1,0 +1,139 @@
+// Stand-in for Android.OS Looper/Handler/Message: a real message loop per thread (the UI thread has the main looper).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+
+namespace Android.OS
+{
+    public sealed class Looper : Java.Lang.Object
+    {
+        [ThreadStatic] static Looper current;
+        sealed class Entry { public long When, Seq; public Handler Target; public object Token; public Action Run; }
+        readonly List<Entry> queue = new List<Entry>();
+        long seq;
+        bool quit;
+        internal readonly System.Threading.Thread NativeThread;
+
+        Looper() { NativeThread = System.Threading.Thread.CurrentThread; Thread = new Java.Lang.Thread(NativeThread); }
+
+        public Java.Lang.Thread Thread { get; }
+        public static Looper MainLooper { get; private set; }
+        public static Looper MyLooper() => current;
+        public static void Prepare()
+        {
+            if (current != null) throw new Java.Lang.RuntimeException("Only one Looper may be created per thread");
+            current = new Looper();
+        }
+        internal static void PrepareMainLooper() { Prepare(); MainLooper = current; }
+        public static void Loop()
+        {
+            var me = current ?? throw new Java.Lang.RuntimeException("No Looper; Looper.prepare() wasn't called on this thread.");
+            me.Run();
+        }
+        public void Quit() { lock (queue) { quit = true; Monitor.PulseAll(queue); } }
+
+        internal static long Now => System.Environment.TickCount64;
+        internal bool IsCurrent => System.Threading.Thread.CurrentThread == NativeThread;
+
+        internal bool Enqueue(Handler target, object token, Action run, long delayMillis)
+        {
+            lock (queue)
+            {
+                if (quit) return false;
+                var e = new Entry { When = Now + Math.Max(0, delayMillis), Seq = seq++, Target = target, Token = token, Run = run };
+                int i = queue.Count;
+                while (i > 0 && queue[i - 1].When > e.When) i--;
+                queue.Insert(i, e);
+                Monitor.PulseAll(queue);
+                return true;
+            }
+        }
+
+        internal int DueCount() { lock (queue) { long now = Now; return queue.Count(e => e.When <= now); } }
+
+        internal void Remove(Handler target, object token)
+        {
+            lock (queue) queue.RemoveAll(e => e.Target == target && (token == null || ReferenceEquals(e.Token, token)));
+        }
+
+        void Run()
+        {
+            SynchronizationContext.SetSynchronizationContext(new LooperSynchronizationContext(this));
+            try
+            {
+                while (true)
+                {
+                    Entry next;
+                    lock (queue)
+                    {
+                        while (true)
+                        {
+                            if (quit) return;
+                            if (queue.Count > 0)
+                            {
+                                long wait = queue[0].When - Now;
+                                if (wait <= 0) { next = queue[0]; queue.RemoveAt(0); break; }
+                                Monitor.Wait(queue, (int)Math.Min(wait, int.MaxValue));
+                            }
+                            else Monitor.Wait(queue);
+                        }
+                    }
+                    try { next.Run(); }
+                    catch (ThreadInterruptedException) { throw; }
+                    catch (Exception ex) { StandIn.Device.ReportUncaught(ex); }
+                }
+            }
+            catch (ThreadInterruptedException) { }
+            finally { lock (queue) { quit = true; queue.Clear(); } }
+        }
+    }
+
+    sealed class LooperSynchronizationContext : SynchronizationContext
+    {
+        readonly Looper looper;
+        public LooperSynchronizationContext(Looper looper) { this.looper = looper; }
+        public override void Post(SendOrPostCallback d, object state) => looper.Enqueue(null, null, () => d(state), 0);
+        public override void Send(SendOrPostCallback d, object state)
+        {
+            if (looper.IsCurrent) { d(state); return; }
+            using var done = new ManualResetEventSlim();
+            Exception error = null;
+            looper.Enqueue(null, null, () => { try { d(state); } catch (Exception e) { error = e; } finally { done.Set(); } }, 0);
+            done.Wait();
+            if (error != null) throw error;
+        }
+        public override SynchronizationContext CreateCopy() => this;
+    }
+
+    public class Handler : Java.Lang.Object
+    {
+        public Handler() : this(Looper.MyLooper() ?? Looper.MainLooper) { }
+        public Handler(Looper looper) { Looper = looper ?? throw new Java.Lang.RuntimeException("Can't create handler inside thread that has not called Looper.prepare()"); }
+        public Looper Looper { get; }
+
+        public bool Post(Action action) => Looper.Enqueue(this, action, action, 0);
+        public bool Post(Java.Lang.IRunnable r) => Looper.Enqueue(this, r, r.Run, 0);
+        public bool PostDelayed(Action action, long delayMillis) => Looper.Enqueue(this, action, action, delayMillis);
+        public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis) => Looper.Enqueue(this, r, r.Run, delayMillis);
+        public bool SendMessage(Message msg) => SendMessageDelayed(msg, 0);
+        public bool SendMessageDelayed(Message msg, long delayMillis) { msg.Target = this; return Looper.Enqueue(this, msg, () => DispatchMessage(msg), delayMillis); }
+        public bool SendEmptyMessage(int what) => SendMessage(new Message { What = what });
+        public void RemoveCallbacksAndMessages(Java.Lang.Object token) => Looper.Remove(this, token);
+        public void RemoveCallbacks(Java.Lang.IRunnable r) => Looper.Remove(this, r);
+        public virtual void DispatchMessage(Message msg) => HandleMessage(msg);
+        public virtual void HandleMessage(Message msg) { }
+    }
+
+    public sealed class Message : Java.Lang.Object
+    {
+        public int What { get; set; }
+        public int Arg1 { get; set; }
+        public int Arg2 { get; set; }
+        public Java.Lang.Object Obj { get; set; }
+        public Bundle Data { get => data ??= new Bundle(); set => data = value; }
+        Bundle data;
+        public Handler Target { get; set; }
+        public static Message Obtain() => new Message();
+    }
+}

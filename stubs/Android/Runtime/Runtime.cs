@@ -1,0 +1,34 @@
+// Stand-in for Android.Runtime (Mono.Android's binding support types).
+using System;
+using System.Collections.Generic;
+
+namespace Android.Runtime
+{
+    public interface IJavaObject : IDisposable { IntPtr Handle { get; } }
+
+    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+
+    [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
+    public sealed class GeneratedEnumAttribute : Attribute { }
+
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class RegisterAttribute : Attribute
+    {
+        public RegisterAttribute(string name) { Name = name; }
+        public string Name { get; }
+    }
+
+    public class JavaList<T> : List<T> { }
+
+    public static class ResourceIdManager
+    {
+        static bool done;
+        // Runs the app's generated Resource.UpdateIdValues once (it copies the app's ids into the libraries' Resource classes).
+        public static void UpdateIdValues()
+        {
+            if (done || StandIn.Res.ResourceType == null) return;
+            done = true;
+            StandIn.Res.ResourceType.GetMethod("UpdateIdValues")?.Invoke(null, null);
+        }
+    }
+}
