@@ -31,7 +31,7 @@ using IntelHexFormatReader;
 
 namespace MileLia.Droid.ViewController
 {
-    [Activity(Label = "@string/app_name", Theme = "@style/AppTheme", ScreenOrientation = ScreenOrientation.Portrait,
+    [Activity(Label = "@string/app_name", MainLauncher = true, Theme = "@style/AppTheme", ScreenOrientation = ScreenOrientation.Portrait,
         ConfigurationChanges = ConfigChanges.KeyboardHidden, LaunchMode = LaunchMode.SingleTop)]
     [IntentFilter(new[] { "android.hardware.usb.action.USB_DEVICE_ATTACHED" })]
     [MetaData("android.hardware.usb.action.USB_DEVICE_ATTACHED", Resource = "@xml/device_filter")]
