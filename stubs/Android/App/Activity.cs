@@ -21,7 +21,7 @@ namespace Android.App
 
         public Intent Intent { get; set; }
         public Window Window { get; }
-        public bool IsFinishing { get; internal set; }
+        internal bool IsFinishing;
         public View CurrentFocus => Window.Focused;
         public LayoutInflater LayoutInflater => LayoutInflater.From(this);
         public MenuInflater MenuInflater => new MenuInflater(this);

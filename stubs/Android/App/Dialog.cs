@@ -10,7 +10,6 @@ namespace Android.App
         public Context Context { get; }
         public Window Window { get; }
         internal bool Cancelable = true, CanceledOnTouchOutside = true;
-        public bool IsShowing => StandIn.Device.IsShowing(this);
 
         public void SetContentView(int layoutResID) { Window.Decor.RemoveAllViews(); LayoutInflater.From(Context).Inflate(layoutResID, Window.Decor, true); }
         public void SetContentView(View view) => Window.SetContent(view);
@@ -20,6 +19,6 @@ namespace Android.App
         public void SetCanceledOnTouchOutside(bool cancel) => CanceledOnTouchOutside = cancel;
         public void Show() => StandIn.Device.ShowDialog(this);
         public void Dismiss() => StandIn.Device.DismissDialog(this);
-        public void Cancel() => Dismiss();
+        internal void Cancel() => Dismiss();
     }
 }

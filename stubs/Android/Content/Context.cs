@@ -61,9 +61,8 @@ namespace Android.Content
 
     public sealed class ComponentName : Java.Lang.Object
     {
-        public ComponentName(string pkg, string cls) { PackageName = pkg; ClassName = cls; }
-        public string PackageName { get; }
-        public string ClassName { get; }
+        public ComponentName(string pkg, string cls) { Name = pkg + "/" + cls; }
+        internal readonly string Name;
     }
 
     public interface IServiceConnection

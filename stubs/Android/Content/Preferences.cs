@@ -13,7 +13,6 @@ namespace Android.Content
         long GetLong(string key, long defValue);
         string GetString(string key, string defValue);
         bool GetBoolean(string key, bool defValue);
-        float GetFloat(string key, float defValue);
         ISharedPreferencesEditor Edit();
     }
 
@@ -23,11 +22,8 @@ namespace Android.Content
         ISharedPreferencesEditor PutLong(string key, long value);
         ISharedPreferencesEditor PutString(string key, string value);
         ISharedPreferencesEditor PutBoolean(string key, bool value);
-        ISharedPreferencesEditor PutFloat(string key, float value);
         ISharedPreferencesEditor Remove(string key);
-        ISharedPreferencesEditor Clear();
         bool Commit();
-        void Apply();
     }
 
     sealed class SharedPreferences : Java.Lang.Object, ISharedPreferences
@@ -53,8 +49,7 @@ namespace Android.Content
             foreach (var kv in JsonSerializer.Deserialize<Dictionary<string, string[]>>(File.ReadAllText(file)))
                 map[kv.Key] = kv.Value[0] switch
                 {
-                    "int" => int.Parse(kv.Value[1]), "long" => long.Parse(kv.Value[1]), "bool" => bool.Parse(kv.Value[1]),
-                    "float" => float.Parse(kv.Value[1], System.Globalization.CultureInfo.InvariantCulture), _ => (object)kv.Value[1],
+                    "int" => int.Parse(kv.Value[1]), "long" => long.Parse(kv.Value[1]), "bool" => bool.Parse(kv.Value[1]), _ => (object)kv.Value[1],
                 };
         }
 
@@ -64,7 +59,6 @@ namespace Android.Content
         public long GetLong(string key, long defValue) { lock (map) return map.TryGetValue(key, out var v) ? (long)v : defValue; }
         public string GetString(string key, string defValue) { lock (map) return map.TryGetValue(key, out var v) ? (string)v : defValue; }
         public bool GetBoolean(string key, bool defValue) { lock (map) return map.TryGetValue(key, out var v) ? (bool)v : defValue; }
-        public float GetFloat(string key, float defValue) { lock (map) return map.TryGetValue(key, out var v) ? (float)v : defValue; }
         public ISharedPreferencesEditor Edit() => new Editor(this);
 
         sealed class Editor : Java.Lang.Object, ISharedPreferencesEditor
@@ -72,29 +66,24 @@ namespace Android.Content
             readonly SharedPreferences prefs;
             readonly Dictionary<string, object> puts = new Dictionary<string, object>();
             readonly HashSet<string> removes = new HashSet<string>();
-            bool clear;
             public Editor(SharedPreferences prefs) { this.prefs = prefs; }
             ISharedPreferencesEditor Put(string key, object value) { puts[key] = value; return this; }
             public ISharedPreferencesEditor PutInt(string key, int value) => Put(key, value);
             public ISharedPreferencesEditor PutLong(string key, long value) => Put(key, value);
             public ISharedPreferencesEditor PutString(string key, string value) => Put(key, value);
             public ISharedPreferencesEditor PutBoolean(string key, bool value) => Put(key, value);
-            public ISharedPreferencesEditor PutFloat(string key, float value) => Put(key, value);
             public ISharedPreferencesEditor Remove(string key) { removes.Add(key); return this; }
-            public ISharedPreferencesEditor Clear() { clear = true; return this; }
-            public void Apply() => Commit();
             public bool Commit()
             {
                 lock (prefs.map)
                 {
-                    if (clear) prefs.map.Clear();
                     foreach (var k in removes) prefs.map.Remove(k);
                     foreach (var kv in puts) if (kv.Value == null) prefs.map.Remove(kv.Key); else prefs.map[kv.Key] = kv.Value;
                     Directory.CreateDirectory(Path.GetDirectoryName(prefs.file));
                     var data = prefs.map.ToDictionary(kv => kv.Key, kv => kv.Value switch
                     {
                         int i => new[] { "int", i.ToString() }, long l => new[] { "long", l.ToString() }, bool b => new[] { "bool", b.ToString() },
-                        float f => new[] { "float", f.ToString(System.Globalization.CultureInfo.InvariantCulture) }, _ => new[] { "string", (string)kv.Value },
+                        _ => new[] { "string", (string)kv.Value },
                     });
                     File.WriteAllText(prefs.file, JsonSerializer.Serialize(data, new JsonSerializerOptions { WriteIndented = true }));
                 }

@@ -116,24 +116,15 @@ namespace Android.OS
         public bool Post(Java.Lang.IRunnable r) => Looper.Enqueue(this, r, r.Run, 0);
         public bool PostDelayed(Action action, long delayMillis) => Looper.Enqueue(this, action, action, delayMillis);
         public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis) => Looper.Enqueue(this, r, r.Run, delayMillis);
-        public bool SendMessage(Message msg) => SendMessageDelayed(msg, 0);
-        public bool SendMessageDelayed(Message msg, long delayMillis) { msg.Target = this; return Looper.Enqueue(this, msg, () => DispatchMessage(msg), delayMillis); }
-        public bool SendEmptyMessage(int what) => SendMessage(new Message { What = what });
+        public bool SendMessage(Message msg) => Looper.Enqueue(this, msg, () => HandleMessage(msg), 0);
         public void RemoveCallbacksAndMessages(Java.Lang.Object token) => Looper.Remove(this, token);
-        public void RemoveCallbacks(Java.Lang.IRunnable r) => Looper.Remove(this, r);
-        public virtual void DispatchMessage(Message msg) => HandleMessage(msg);
         public virtual void HandleMessage(Message msg) { }
     }
 
     public sealed class Message : Java.Lang.Object
     {
-        public int What { get; set; }
-        public int Arg1 { get; set; }
-        public int Arg2 { get; set; }
-        public Java.Lang.Object Obj { get; set; }
         public Bundle Data { get => data ??= new Bundle(); set => data = value; }
         Bundle data;
-        public Handler Target { get; set; }
         public static Message Obtain() => new Message();
     }
 }

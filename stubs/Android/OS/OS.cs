@@ -12,24 +12,14 @@ namespace Android.OS
     public class BaseBundle : Java.Lang.Object
     {
         internal readonly Dictionary<string, object> Map = new Dictionary<string, object>();
-        public bool ContainsKey(string key) => Map.ContainsKey(key);
-        public ICollection<string> KeySet() => Map.Keys;
         internal T Get<T>(string key, T def) => Map.TryGetValue(key, out var v) && v is T t ? t : def;
     }
 
     public sealed class Bundle : BaseBundle, IParcelable
     {
-        public Bundle() { }
-        public Bundle(Bundle b) { if (b != null) foreach (var kv in b.Map) Map[kv.Key] = kv.Value; }
         public void PutByteArray(string key, byte[] value) => Map[key] = value;
         public byte[] GetByteArray(string key) => Get<byte[]>(key, null);
-        public void PutInt(string key, int value) => Map[key] = value;
         public int GetInt(string key) => Get(key, 0);
-        public int GetInt(string key, int def) => Get(key, def);
-        public void PutString(string key, string value) => Map[key] = value;
-        public string GetString(string key) => Get<string>(key, null);
-        public void PutBoolean(string key, bool value) => Map[key] = value;
-        public bool GetBoolean(string key) => Get(key, false);
     }
 
     public enum BuildVersionCodes { JellyBean = 16, JellyBeanMr1 = 17, M = 23, N = 24, O = 26, P = 28 }
@@ -39,10 +29,7 @@ namespace Android.OS
         public static class VERSION
         {
             public static BuildVersionCodes SdkInt => BuildVersionCodes.P;
-            public static string Release => "9";
         }
-        public static string Manufacturer => "StandIn";
-        public static string Model => "StandIn";
     }
 
     public class Environment : Java.Lang.Object
@@ -59,13 +46,11 @@ namespace Android.OS
         public StatFs(string path) { drive = new DriveInfo(Path.GetPathRoot(Path.GetFullPath(path))); }
         public long BlockSizeLong => 4096;
         public long BlockCountLong => drive.TotalSize / 4096;
-        public long AvailableBlocksLong => drive.AvailableFreeSpace / 4096;
     }
 
     public static class SystemClock
     {
         public static long ElapsedRealtime() => System.Environment.TickCount64;
-        public static long UptimeMillis() => System.Environment.TickCount64;
     }
 
     public sealed class StrictMode : Java.Lang.Object

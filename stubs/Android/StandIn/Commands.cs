@@ -50,7 +50,7 @@ namespace StandIn
         internal static void TapView(View v)
         {
             if (!v.IsShown) throw new DeviceException("view " + Describe(v) + " is not shown");
-            long t = Android.OS.SystemClock.UptimeMillis();
+            long t = Android.OS.SystemClock.ElapsedRealtime();
             var down = new MotionEvent(MotionEventActions.Down, 0, 0, t);
             View taker = null;
             for (var x = v; x != null && taker == null; x = x.ParentGroup) if (x.DispatchTouch(down)) taker = x;

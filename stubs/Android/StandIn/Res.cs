@@ -172,8 +172,6 @@ namespace StandIn
 
         public static int GetColor(int id) => ParseColor(Resolve(ValueById("Color", id).Value, "Color"));
         public static float GetDimension(int id) => ParseDimension(Resolve(ValueById("Dimension", id).Value, "Dimension"));
-        public static bool GetBoolean(int id) => bool.Parse(Resolve(ValueById("Boolean", id).Value, "Boolean"));
-        public static int GetInteger(int id) => int.Parse(Resolve(ValueById("Integer", id).Value, "Integer"), CultureInfo.InvariantCulture);
 
         public static int ParseColor(string s)
         {

@@ -59,8 +59,8 @@ namespace Android.Support.V4.App
 
         public FragmentActivity Activity { get; internal set; }
         public Context Context => Activity;
-        public View View { get; internal set; }
-        public bool IsAdded => Manager != null && Activity != null;
+        internal View View;
+        internal bool IsAdded => Manager != null && Activity != null;
         public bool RetainInstance { get; set; }
         public bool HasOptionsMenu
         {
@@ -215,7 +215,6 @@ namespace Android.Support.V4.App
         }
         public FragmentTransaction Remove(Fragment fragment) { ops.Add(() => fm.Remove(fragment)); return this; }
         public FragmentTransaction Show(Fragment fragment) { ops.Add(() => fm.SetHidden(fragment, false)); return this; }
-        public FragmentTransaction Hide(Fragment fragment) { ops.Add(() => fm.SetHidden(fragment, true)); return this; }
         public int Commit()
         {
             if (committed) throw new Java.Lang.IllegalStateException("commit already called");

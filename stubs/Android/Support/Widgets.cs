@@ -86,11 +86,9 @@ namespace Android.Support.V4.Widget
             void OnDrawerStateChanged(int newState);
         }
         public class DrawerOpenedEventArgs : EventArgs { public DrawerOpenedEventArgs(View drawerView) { DrawerView = drawerView; } public View DrawerView { get; } }
-        public class DrawerClosedEventArgs : EventArgs { public DrawerClosedEventArgs(View drawerView) { DrawerView = drawerView; } public View DrawerView { get; } }
 
         readonly List<IDrawerListener> listeners = new List<IDrawerListener>();
         public event EventHandler<DrawerOpenedEventArgs> DrawerOpened;
-        public event EventHandler<DrawerClosedEventArgs> DrawerClosed;
         internal int LockMode;
         internal bool IsOpen;
         View Drawer => ChildList.Skip(1).FirstOrDefault();
@@ -107,7 +105,6 @@ namespace Android.Support.V4.Widget
             if (!IsOpen) return;
             IsOpen = false;
             foreach (var l in listeners.ToList()) l.OnDrawerClosed(Drawer);
-            DrawerClosed?.Invoke(this, new DrawerClosedEventArgs(Drawer));
         }
         // The user swipes the drawer open (or taps the toggle).
         internal bool Open()
@@ -196,9 +193,7 @@ namespace Android.Support.V7.Widget
             protected ViewHolder(View itemView) { ItemView = itemView ?? throw new Java.Lang.IllegalArgumentException("itemView may not be null"); }
             public View ItemView { get; }
             public bool IsRecyclable { get; set; } = true;
-            internal int Position = -1, ViewType;
-            public int AdapterPosition => Position;
-            public int LayoutPosition => Position;
+            internal int ViewType;
         }
 
         public abstract class Adapter : Java.Lang.Object
@@ -224,7 +219,6 @@ namespace Android.Support.V7.Widget
             if (adapter != null) adapter.Changed += Request;
             Request();
         }
-        public Adapter GetAdapter() => adapter;
         public void SetLayoutManager(LayoutManager layout) { }
         public void ScrollToPosition(int position) { }
 
@@ -247,7 +241,6 @@ namespace Android.Support.V7.Widget
                     h.ViewType = type;
                     if (i < holders.Count) holders[i] = h; else holders.Add(h);
                 }
-                h.Position = i;
                 adapter.OnBindViewHolder(h, i);
                 if (h.ItemView.ParentGroup != null) h.ItemView.ParentGroup.RemoveView(h.ItemView);
                 AddView(h.ItemView);
@@ -294,7 +287,7 @@ namespace Android.Support.Design.Widget
         public IMenu Menu { get; }
         public void InflateMenu(int resId) => new MenuInflater(Context).Inflate(resId, Menu);
         public View GetHeaderView(int index) => index >= 0 && index < Headers.Count ? Headers[index] : null;
-        public View InflateHeaderView(int res) { var v = LayoutInflater.From(Context).Inflate(res, this, false); Headers.Add(v); AddView(v, Headers.Count - 1); return v; }
+        internal View InflateHeaderView(int res) { var v = LayoutInflater.From(Context).Inflate(res, this, false); Headers.Add(v); AddView(v, Headers.Count - 1); return v; }
         public void SetCheckedItem(int id) { foreach (var i in ((StandIn.Menu)Menu).All) if (i.Checkable || i.ItemId == id) i.SetChecked(i.ItemId == id); }
         internal bool Select(IMenuItem item)
         {

@@ -14,8 +14,6 @@ namespace Android.Util
         static int Write(string level, string tag, string msg) { if (on) Console.Error.WriteLine(level + "/" + tag + ": " + msg); return 0; }
         public static int Error(string tag, string msg) => Write("E", tag, msg);
         public static int Debug(string tag, string msg) => Write("D", tag, msg);
-        public static int Info(string tag, string msg) => Write("I", tag, msg);
-        public static int Warn(string tag, string msg) => Write("W", tag, msg);
     }
 
     public interface IAttributeSet
@@ -45,7 +43,5 @@ namespace Android.Util
     public class DisplayMetrics : Java.Lang.Object
     {
         public float Density => 1f;
-        public int WidthPixels => 1080;
-        public int HeightPixels => 1920;
     }
 }

@@ -70,7 +70,7 @@ namespace Android.Views
         }
         public void SetOnClickListener(IOnClickListener l) { if (l != null) Clickable = true; clickListener = l; }
         public bool HasOnClickListeners => clickListener != null;
-        public virtual bool PerformClick()
+        internal virtual bool PerformClick()
         {
             if (clickListener == null) return false;
             clickListener.OnClick(this);
@@ -199,14 +199,14 @@ namespace Android.Views
             child.ParentGroup = this;
             if (index < 0 || index > ChildList.Count) ChildList.Add(child); else ChildList.Insert(index, child);
         }
-        public void RemoveView(View child)
+        internal void RemoveView(View child)
         {
             if (!ChildList.Remove(child)) return;
             var w = Window;
             if (w != null && w.Focused != null && (w.Focused == child || IsAncestor(child, w.Focused))) w.SetFocus(null);
             child.ParentGroup = null;
         }
-        public void RemoveAllViews() { foreach (var c in ChildList.ToList()) RemoveView(c); }
+        internal void RemoveAllViews() { foreach (var c in ChildList.ToList()) RemoveView(c); }
         static bool IsAncestor(View a, View v) { for (var p = v.ParentGroup; p != null; p = p.ParentGroup) if (p == a) return true; return false; }
 
         internal virtual bool IsChildShown(View child) => true;

@@ -35,7 +35,6 @@ namespace Android.Views
         public bool RequestFeature(WindowFeatures featureId) => true;
         public void SetBackgroundDrawable(Drawable drawable) { }
         public void AddFlags(WindowManagerFlags flags) { }
-        public void SetSoftInputMode(SoftInput mode) { }
         internal void SetContent(View v) { Decor.RemoveAllViews(); Decor.AddView(v); }
         internal void SetFocus(View v)
         {
@@ -96,10 +95,9 @@ namespace Android.Views
         readonly float x, y;
         internal MotionEvent(MotionEventActions action, float x, float y, long time) { Action = action; this.x = x; this.y = y; EventTime = time; }
         public MotionEventActions Action { get; }
-        public long EventTime { get; }
+        internal readonly long EventTime;
         public float GetX() => x;
         public float GetY() => y;
-        public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState) => new MotionEvent(action, x, y, eventTime);
     }
 
     public enum KeyEventActions { Down = 0, Up = 1 }
@@ -116,7 +114,7 @@ namespace Android.Views
     {
         public KeyEvent(long downTime, long eventTime, KeyEventActions action, Keycode code, int repeat, MetaKeyStates metaState, int deviceId, int scancode, KeyEventFlags flags)
         { Action = action; KeyCode = code; }
-        public KeyEvent(KeyEventActions action, Keycode code) { Action = action; KeyCode = code; }
+        internal KeyEvent(KeyEventActions action, Keycode code) { Action = action; KeyCode = code; }
         public KeyEventActions Action { get; }
         public Keycode KeyCode { get; }
         // The character a key types (digits, letters, '.', ',', '-', ' '), or '\0'.

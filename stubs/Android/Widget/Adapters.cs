@@ -201,21 +201,10 @@ namespace Android.Widget
             public int ChildPosition { get; }
             public long Id { get; }
         }
-        public class GroupClickEventArgs : EventArgs
-        {
-            public GroupClickEventArgs(bool handled, ExpandableListView parent, View clickedView, int groupPosition, long id)
-            { Handled = handled; Parent = parent; ClickedView = clickedView; GroupPosition = groupPosition; Id = id; }
-            public bool Handled { get; set; }
-            public ExpandableListView Parent { get; }
-            public View ClickedView { get; }
-            public int GroupPosition { get; }
-            public long Id { get; }
-        }
         public class GroupExpandEventArgs : EventArgs { public GroupExpandEventArgs(int groupPosition) { GroupPosition = groupPosition; } public int GroupPosition { get; } }
         public class GroupCollapseEventArgs : EventArgs { public GroupCollapseEventArgs(int groupPosition) { GroupPosition = groupPosition; } public int GroupPosition { get; } }
 
         public event EventHandler<ChildClickEventArgs> ChildClick;
-        public event EventHandler<GroupClickEventArgs> GroupClick;
         public event EventHandler<GroupExpandEventArgs> GroupExpand;
         public event EventHandler<GroupCollapseEventArgs> GroupCollapse;
 
@@ -248,7 +237,6 @@ namespace Android.Widget
             RequestRows();
             return true;
         }
-        public bool IsGroupExpanded(int groupPosition) => expanded.Contains(groupPosition);
 
         // Packed position of flat row n: group in bits 32-62, child in bits 0-31, top bit set for a child.
         public long GetExpandableListPosition(int flatListPosition)
@@ -288,12 +276,6 @@ namespace Android.Widget
             {
                 if (ChildClick != null && exAdapter.IsChildSelectable(g, c)) ChildClick(this, new ChildClickEventArgs(true, this, v, g, c, exAdapter.GetChildId(g, c)));
                 return;
-            }
-            if (GroupClick != null)
-            {
-                var a = new GroupClickEventArgs(true, this, v, g, exAdapter.GetGroupId(g));
-                GroupClick(this, a);
-                if (a.Handled) return;
             }
             if (expanded.Contains(g)) CollapseGroup(g); else ExpandGroup(g);
         }

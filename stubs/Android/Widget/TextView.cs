@@ -220,7 +220,7 @@ namespace Android.Widget
         }
         public void SetButtonDrawable(int resid) => ButtonDrawable = resid;
         public virtual void Toggle() => Checked = !Checked;
-        public override bool PerformClick() { Toggle(); return base.PerformClick(); }
+        internal override bool PerformClick() { Toggle(); return base.PerformClick(); }
     }
 
     public class CheckBox : CompoundButton
