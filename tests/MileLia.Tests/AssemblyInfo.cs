@@ -1,2 +1,4 @@
+global using Xunit;
+
 // The app keeps its state in statics, so tests run one at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]

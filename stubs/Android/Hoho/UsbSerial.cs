@@ -88,6 +88,10 @@ namespace Hoho.Android.UsbSerial.Extensions
     // Frames from the device are handed to DataReceived one at a time, in order, on the manager's own read thread.
     public class SerialInputOutputManager : Java.Lang.Object
     {
+        static readonly List<SerialInputOutputManager> open = new List<SerialInputOutputManager>();
+        // The process ends: every read thread stops.
+        internal static void CloseAll() { SerialInputOutputManager[] all; lock (open) all = open.ToArray(); foreach (var m in all) try { m.Close(); } catch (InvalidOperationException) { } }
+
         readonly UsbSerialPort port;
         BlockingCollection<byte[]> frames;
         Thread reader;
@@ -110,6 +114,7 @@ namespace Hoho.Android.UsbSerial.Extensions
             endpoint = device.Endpoint;
             endpoint.Send += OnSend;
             IsOpen = true;
+            lock (open) open.Add(this);
             var queue = frames;
             reader = new Thread(() => Run(queue)) { IsBackground = true, Name = "SerialInputOutputManager" };
             reader.Start();
@@ -123,13 +128,20 @@ namespace Hoho.Android.UsbSerial.Extensions
             {
                 foreach (var f in queue.GetConsumingEnumerable()) DataReceived?.Invoke(this, new SerialDataReceivedArgs(f));
             }
-            catch (Exception e) { IsOpen = false; ErrorReceived?.Invoke(this, new UnhandledExceptionEventArgs(e, false)); }
+            catch (Exception e)
+            {
+                IsOpen = false;
+                endpoint.Send -= OnSend;
+                lock (open) open.Remove(this);
+                ErrorReceived?.Invoke(this, new UnhandledExceptionEventArgs(e, false));
+            }
         }
 
         public void Close()
         {
             if (!IsOpen) throw new InvalidOperationException("Not open");
             IsOpen = false;
+            lock (open) open.Remove(this);
             endpoint.Send -= OnSend;
             frames.CompleteAdding();
             frames = null;

@@ -20,9 +20,11 @@ namespace Java.Lang
         public static implicit operator Object(double value) => new Boxed(value);
         public static implicit operator Object(float value) => new Boxed(value);
         public static explicit operator string(Object value) => value?.ToString();
+        // A .NET value as the Java object Xamarin would hand over.
+        internal static Object Wrap(object o) => o == null ? null : o as Object ?? (o is string s ? new String(s) : new Boxed(o));
     }
 
-    // A boxed Java number or boolean (java.lang.Integer, Long, Boolean, Double, Float).
+    // A .NET value boxed as a Java object (java.lang.Integer, Boolean, Double, ... or a wrapped .NET object).
     sealed class Boxed : Object
     {
         internal readonly object Value;

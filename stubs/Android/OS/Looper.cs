@@ -15,7 +15,10 @@ namespace Android.OS
         bool quit;
         internal readonly System.Threading.Thread NativeThread;
 
-        Looper() { NativeThread = System.Threading.Thread.CurrentThread; Thread = new Java.Lang.Thread(NativeThread); }
+        static readonly List<Looper> all = new List<Looper>();
+        Looper() { NativeThread = System.Threading.Thread.CurrentThread; Thread = new Java.Lang.Thread(NativeThread); lock (all) all.Add(this); }
+        // The process ends: every looper stops.
+        internal static void QuitAll() { Looper[] ls; lock (all) { ls = all.ToArray(); all.Clear(); } foreach (var l in ls) l.Quit(); }
 
         public Java.Lang.Thread Thread { get; }
         public static Looper MainLooper { get; private set; }
@@ -59,7 +62,8 @@ namespace Android.OS
 
         void Run()
         {
-            SynchronizationContext.SetSynchronizationContext(new LooperSynchronizationContext(this));
+            // As in Xamarin.Android, only the main (UI) thread gets a synchronization context.
+            if (this == MainLooper) SynchronizationContext.SetSynchronizationContext(new LooperSynchronizationContext(this));
             try
             {
                 while (true)

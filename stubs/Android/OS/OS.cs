@@ -30,6 +30,7 @@ namespace Android.OS
         {
             public static BuildVersionCodes SdkInt => BuildVersionCodes.P;
         }
+        public static string Model => "Android stand-in";
     }
 
     public class Environment : Java.Lang.Object

@@ -26,26 +26,28 @@ namespace StandIn
 
         static IEnumerable<View> Walk(View v) { yield return v; foreach (var c in v.Children.ToList()) foreach (var x in Walk(c)) yield return x; }
 
-        // The view whose Resource.Id name is `idName`: in the top dialog first, else the top activity's window; a shown one first.
-        public static View Find(string idName) => RunOnUi(() =>
+        // The view whose Resource.Id name is `idName`: in the top dialog first, else the top activity's window; a shown one
+        // first. `index` picks among the shown views with that id (e.g. the same id in list rows), in screen order.
+        public static View Find(string idName, int index = 0) => RunOnUi(() =>
         {
             FlushLayouts();
             int id = idName.StartsWith("android:") ? Res.ParseId("@android:id/" + idName.Substring(8)) : Res.Id("Id", idName);
             foreach (var root in Roots())
             {
                 var all = Walk(root).Where(v => v.Id == id).ToList();
-                var hit = all.FirstOrDefault(v => v.IsShown) ?? all.FirstOrDefault();
-                if (hit != null) return hit;
+                var shown = all.Where(v => v.IsShown).ToList();
+                if (index < shown.Count) return shown[index];
+                if (index == 0 && all.Count > 0) return all[0];
             }
             return null;
         });
 
-        static View Need(string idName) => Find(idName) ?? throw new DeviceException("no view '" + idName + "' on the screen");
+        static View Need(string idName, int index = 0) => Find(idName, index) ?? throw new DeviceException("no view '" + idName + "'" + (index > 0 ? " #" + index : "") + " on the screen");
 
         internal static View FirstClickable(View v) => Walk(v).Skip(1).FirstOrDefault(x => x.HasOnClickListeners && x.IsShown);
 
         // A finger tap: down and up go to the innermost view that takes the touch, as Android dispatches them.
-        public static void Tap(string idName) { var v = Need(idName); RunOnUi(() => TapView(v)); Idle(); }
+        public static void Tap(string idName, int index = 0) { var v = Need(idName, index); RunOnUi(() => TapView(v)); Idle(); }
 
         internal static void TapView(View v)
         {
@@ -60,9 +62,11 @@ namespace StandIn
         }
 
         // The user taps the field and types `text` (replacing what it holds): on the app's own KeyboardView when one is
-        // shown in the window, else on the soft keyboard into the focused field. A trailing "\n" presses Enter.
+        // shown in the window, else on the soft keyboard into the focused field. "\n" (a newline, or backslash-n as typed
+        // on the console) presses Enter.
         public static void Type(string idName, string text)
         {
+            text = text.Replace("\\n", "\n");
             var v = Need(idName);
             RunOnUi(() =>
             {

@@ -49,6 +49,13 @@ namespace StandIn
         public static void Start(string appDir, string dataDir, Type resourceType, Type applicationType)
         {
             if (started) throw new InvalidOperationException("already started");
+            Res.Reset();
+            lock (toasts) toasts.Clear();
+            lock (huds) huds.Clear();
+            lock (externals) { externals.Clear(); externalsReported = 0; }
+            lock (errors) { errors.Clear(); errorsReported = 0; }
+            lock (picks) picks.Clear();
+            Fragments.Clear();
             Res.AppDir = appDir ?? AppContext.BaseDirectory;
             if (dataDir != null) DataDir = Path.GetFullPath(dataDir);
             Directory.CreateDirectory(DataDir);
@@ -79,12 +86,14 @@ namespace StandIn
             RunOnUi(() =>
             {
                 foreach (var a in Enumerable.Reverse(Stack).ToList()) Teardown(a);
-                Stack.Clear(); dialogs.Clear();
+                Stack.Clear(); lock (dialogs) dialogs.Clear();
                 foreach (var b in bindings.ToList()) { bindings.Remove(b.Key); }
                 foreach (var s in services.Values.ToList()) Safe(s.svc.OnDestroy);
                 services.Clear(); receivers.Clear();
             });
-            main.Quit();
+            Looper.QuitAll();
+            Hoho.Android.UsbSerial.Extensions.SerialInputOutputManager.CloseAll();
+            lock (attached) attached.Clear();
             uiThread.Join(5000);
             started = false;
             Android.Content.SharedPreferences.ForgetAll();
@@ -173,8 +182,8 @@ namespace StandIn
 
         // ---- activities ----
 
-        public static IReadOnlyList<Activity> Activities => Stack.ToList();
-        public static Activity TopActivity => Stack.LastOrDefault();
+        public static IReadOnlyList<Activity> Activities => main == null || OnUiThread ? Stack.ToList() : RunOnUi(() => Stack.ToList());
+        public static Activity TopActivity => main == null || OnUiThread ? Stack.LastOrDefault() : RunOnUi(() => Stack.LastOrDefault());
 
         static readonly List<Intent> pendingLaunch = new List<Intent>();
         static readonly List<Activity> pendingFinish = new List<Activity>();
@@ -228,7 +237,7 @@ namespace StandIn
             foreach (var f in finishes) Stack.Remove(f);
             var newTop = Stack.LastOrDefault();
             foreach (var a in created.Where(a => a != newTop)) { Safe(a.PerformStart); Safe(a.PerformStop); }
-            if (newTop != null && newTop.LifeState != Activity.State.Resumed)
+            if (newTop != null && !newTop.IsFinishing && newTop.LifeState != Activity.State.Resumed)
             {
                 if (newTop.LifeState is Activity.State.Created or Activity.State.Stopped) Safe(newTop.PerformStart);
                 Safe(newTop.PerformResume);
@@ -247,8 +256,8 @@ namespace StandIn
             if (a.LifeState == Activity.State.Resumed) Safe(a.PerformPause);
             if (a.LifeState is Activity.State.Started or Activity.State.Paused) Safe(a.PerformStop);
             if (a.LifeState != Activity.State.Destroyed) Safe(a.PerformDestroy);
-            dialogs.RemoveAll(d => d.Context == a);
-            foreach (var r in receivers.Where(r => r.ctx == a).ToList()) receivers.Remove(r);
+            lock (dialogs) dialogs.RemoveAll(d => d.Context == a);
+            lock (receivers) receivers.RemoveAll(r => r.ctx == a);
         }
 
         // ---- dialogs, toasts, HUD, outside intents, file picker ----
@@ -257,16 +266,14 @@ namespace StandIn
         {
             if (d.Context is Activity a && (a.LifeState == Activity.State.Destroyed || !Stack.Contains(a)))
                 throw new WindowManagerBadTokenException("Unable to add window -- token android.os.BinderProxy is not valid; is your activity running?");
-            if (dialogs.Contains(d)) return;
-            dialogs.Add(d);
+            lock (dialogs) { if (dialogs.Contains(d)) return; dialogs.Add(d); }
             MeasureWindow(d.Window);
         }
-        internal static void DismissDialog(Dialog d) => dialogs.Remove(d);
-        internal static bool IsShowing(Dialog d) => dialogs.Contains(d);
+        internal static void DismissDialog(Dialog d) { lock (dialogs) dialogs.Remove(d); }
 
         // Open dialogs, top first.
-        public static IReadOnlyList<Dialog> Dialogs => Enumerable.Reverse(dialogs).ToList();
-        static IEnumerable<Dialog> VisibleDialogs => Enumerable.Reverse(dialogs).Where(d => !(d.Context is Activity a) || a == TopActivity);
+        public static IReadOnlyList<Dialog> Dialogs { get { lock (dialogs) return Enumerable.Reverse(dialogs).ToList(); } }
+        static IEnumerable<Dialog> VisibleDialogs => Dialogs.Where(d => !(d.Context is Activity a) || a == TopActivity);
 
         internal static void ShowToast(Android.Widget.Toast t)
         {

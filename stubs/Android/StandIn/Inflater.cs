@@ -21,7 +21,7 @@ namespace StandIn
             var name = Res.Name("Layout", resource);
             var file = name == null ? null : Res.File("layout", name, ".xml");
             if (file == null) throw new Android.Views.InflateException("Layout resource " + (name ?? "#0x" + resource.ToString("x")) + " not found in Resources/layout");
-            var top = XDocument.Load(file).Root;
+            var top = Res.Xml(file);
             if (top.Name.LocalName == "merge")
             {
                 if (root == null || !attachToRoot) throw new Android.Views.InflateException("<merge /> can be used only with a valid ViewGroup root and attachToRoot=true");
@@ -44,7 +44,7 @@ namespace StandIn
                 var name = Res.Name("Layout", res);
                 var file = name == null ? null : Res.File("layout", name, ".xml");
                 if (file == null) throw new Android.Views.InflateException("Layout resource " + (name ?? "#" + res) + " not found in Resources/layout");
-                var top = XDocument.Load(file).Root;
+                var top = Res.Xml(file);
                 if (top.Name.LocalName == "merge") { Children(top, into); continue; }
                 var inc = Create(top);
                 if ((string)e.Attribute(Res.AndroidNs + "id") is string id) inc.Id = Res.ParseId(id);

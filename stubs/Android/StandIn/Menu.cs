@@ -45,7 +45,7 @@ namespace StandIn
             var name = Res.Name("Menu", menuRes);
             var file = name == null ? null : Res.File("menu", name, ".xml");
             if (file == null) throw new Android.Content.Res.Resources.NotFoundException("Menu resource " + (name ?? "#" + menuRes) + " not found in Resources/menu");
-            Add(XDocument.Load(file).Root, menu, true, true);
+            Add(Res.Xml(file), menu, true, true);
         }
 
         static void Add(XElement parent, Menu menu, bool groupVisible, bool groupEnabled)

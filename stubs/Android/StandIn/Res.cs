@@ -22,6 +22,15 @@ namespace StandIn
         static readonly Dictionary<string, Dictionary<string, int>> ids = new Dictionary<string, Dictionary<string, int>>();
         static int nextSynthetic = 0x7e000000;
 
+        internal static void Reset()
+        {
+            lock (names) { names.Clear(); ids.Clear(); }
+            lock (values) values.Clear();
+            lock (xml) xml.Clear();
+            Java.Util.Locale.Default = null;
+            Android.Content.Res.Resources.Shared.Configuration.Locale = Java.Util.Locale.Default;
+        }
+
         static void Load(string kind)
         {
             if (names.ContainsKey(kind)) return;
@@ -86,13 +95,18 @@ namespace StandIn
 
         public static string File(string folder, string name, params string[] exts)
         {
+            var dir = Path.Combine(AppDir, "Resources", folder);
             foreach (var ext in exts)
             {
-                var p = Path.Combine(AppDir, "Resources", folder, name + ext);
+                var p = Path.Combine(dir, name + ext);
                 if (System.IO.File.Exists(p)) return p;
             }
-            return null;
+            return Directory.Exists(dir) ? Directory.GetFiles(dir).FirstOrDefault(f => exts.Any(e => string.Equals(Path.GetFileName(f), name + e, StringComparison.OrdinalIgnoreCase))) : null;
         }
+
+        static readonly Dictionary<string, XElement> xml = new Dictionary<string, XElement>();
+        // A resource XML file, parsed once.
+        public static XElement Xml(string path) { lock (xml) return xml.TryGetValue(path, out var e) ? e : xml[path] = XDocument.Load(path).Root; }
 
         // ---- values/*.xml, with values-<lang> and values-<lang>-r<COUNTRY> taking precedence ----
         static readonly Dictionary<string, Dictionary<string, XElement>> values = new Dictionary<string, Dictionary<string, XElement>>();
@@ -143,19 +157,20 @@ namespace StandIn
             return Value(kind, name) ?? throw new Android.Content.Res.Resources.NotFoundException(kind + " resource '" + name + "' not found in Resources/values");
         }
 
-        static string Resolve(string raw, string kind, int depth = 0)
+        // A value that refers to another ("@color/x", "@string/y") is followed.
+        static string Resolve(string raw, int depth = 0)
         {
-            raw = raw.Trim();
-            if (raw.StartsWith("@") && raw.Contains('/') && depth < 8)
+            var t = raw.Trim();
+            if (t.StartsWith("@") && t.Contains('/') && depth < 8)
             {
-                var slash = raw.IndexOf('/');
-                var e = Value(Kind(raw.Substring(1, slash - 1)), raw.Substring(slash + 1));
-                if (e != null) return Resolve(e.Value, kind, depth + 1);
+                var slash = t.IndexOf('/');
+                var e = Value(Kind(t.Substring(1, slash - 1)), t.Substring(slash + 1));
+                if (e != null) return Resolve(e.Value, depth + 1);
             }
             return raw;
         }
 
-        public static string GetString(int id) => Unescape(ValueById("String", id).Value);
+        public static string GetString(int id) => Unescape(Resolve(ValueById("String", id).Value));
         public static string[] GetStringArray(int id) => ValueById("Array", id).Elements("item").Select(i => Unescape(ResolveText(i.Value))).ToArray();
 
         // A layout/menu attribute value: "@string/x" or a literal.
@@ -170,8 +185,8 @@ namespace StandIn
             return value.StartsWith("\\@") ? value.Substring(1) : Unescape(value);
         }
 
-        public static int GetColor(int id) => ParseColor(Resolve(ValueById("Color", id).Value, "Color"));
-        public static float GetDimension(int id) => ParseDimension(Resolve(ValueById("Dimension", id).Value, "Dimension"));
+        public static int GetColor(int id) => ParseColor(Resolve(ValueById("Color", id).Value).Trim());
+        public static float GetDimension(int id) => ParseDimension(Resolve(ValueById("Dimension", id).Value));
 
         public static int ParseColor(string s)
         {
@@ -190,15 +205,17 @@ namespace StandIn
             return m.Groups[2].Value switch { "pt" => v * 160f / 72f, "in" => v * 160f, "mm" => v * 160f / 25.4f, _ => v };
         }
 
-        // Android string escapes: \' \" \n \t \\ \uXXXX, unescaped surrounding quotes.
+        // Android string processing: whitespace runs collapse to one space outside "quotes", escapes \' \" \n \t \\ \uXXXX.
         public static string Unescape(string s)
         {
-            if (s == null || (s.IndexOf('\\') < 0 && s.IndexOf('"') < 0)) return s;
+            if (s == null) return null;
             var sb = new StringBuilder();
+            bool quoted = false;
             for (int i = 0; i < s.Length; i++)
             {
                 char c = s[i];
-                if (c == '"') continue;
+                if (c == '"') { quoted = !quoted; continue; }
+                if (!quoted && char.IsWhiteSpace(c)) { if (sb.Length == 0 || sb[sb.Length - 1] != ' ') sb.Append(' '); continue; }
                 if (c != '\\' || i + 1 >= s.Length) { sb.Append(c); continue; }
                 char n = s[++i];
                 switch (n)
@@ -209,7 +226,7 @@ namespace StandIn
                     default: sb.Append(n); break;
                 }
             }
-            return sb.ToString();
+            return sb.ToString().Trim(' ');
         }
 
         // java.util.Formatter subset: %s %d %f %x %c %b %% %n, argument index (%1$s), flags, width, precision.

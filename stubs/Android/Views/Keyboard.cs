@@ -19,7 +19,7 @@ namespace Android.InputMethodServices
             var name = StandIn.Res.Name("Xml", xmlLayoutResId);
             var file = name == null ? null : StandIn.Res.File("xml", name, ".xml");
             if (file == null) throw new Android.Content.Res.Resources.NotFoundException("Keyboard resource " + (name ?? "#" + xmlLayoutResId) + " not found in Resources/xml");
-            foreach (var k in XDocument.Load(file).Descendants().Where(e => e.Name.LocalName == "Key"))
+            foreach (var k in StandIn.Res.Xml(file).Descendants().Where(e => e.Name.LocalName == "Key"))
             {
                 var codes = ((string)k.Attribute(StandIn.Res.AndroidNs + "codes") ?? "")
                     .Split(',', StringSplitOptions.RemoveEmptyEntries)
@@ -56,7 +56,7 @@ namespace Android.InputMethodServices
             var code = KeyEvent.CodeFor(c);
             var keys = Keyboard?.Keys ?? new List<(Keycode[] codes, string label)>();
             int i = keys.FindIndex(k => k.codes.Length > 0 && (k.label == c.ToString() || k.codes[0] == code));
-            if (i < 0) throw new ArgumentException("the keyboard has no key for '" + (c == '\n' ? "Enter" : c.ToString()) + "'");
+            if (i < 0) throw new StandIn.DeviceException("the keyboard has no key for '" + (c == '\n' ? "Enter" : c.ToString()) + "'");
             var codes = keys[i].codes;
             OnKeyboardActionListener?.OnPress(codes[0]);
             OnKeyboardActionListener?.OnKey(codes[0], codes);

@@ -32,7 +32,7 @@ namespace Android.Widget
     public abstract class BaseAdapter<T> : BaseAdapter
     {
         public abstract T this[int position] { get; }
-        public override Java.Lang.Object GetItem(int position) => this[position] as Java.Lang.Object;
+        public override Java.Lang.Object GetItem(int position) => Java.Lang.Object.Wrap(this[position]);
     }
 
     public class ArrayAdapter : BaseAdapter
@@ -43,7 +43,7 @@ namespace Android.Widget
         public ArrayAdapter(Context context, int resource) : this(context, resource, 0) { }
         public ArrayAdapter(Context context, int resource, int textViewResourceId) { Ctx = context; Resource = resource; TextViewId = textViewResourceId; }
         public override int Count => Items.Count;
-        public override Java.Lang.Object GetItem(int position) => Items[position] as Java.Lang.Object;
+        public override Java.Lang.Object GetItem(int position) => Java.Lang.Object.Wrap(Items[position]);
         public override long GetItemId(int position) => position;
         public void Clear() { Items.Clear(); NotifyDataSetChanged(); }
         public void AddAll(ICollection collection) { Items.AddRange(collection.Cast<object>()); NotifyDataSetChanged(); }
