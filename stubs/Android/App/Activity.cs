@@ -136,8 +136,6 @@ namespace Android.App
         public ScreenOrientation ScreenOrientation { get; set; }
         public Android.Views.SoftInput WindowSoftInputMode { get; set; }
         public LaunchMode LaunchMode { get; set; }
-        public string Name { get; set; }
-        public string Icon { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
@@ -145,8 +143,6 @@ namespace Android.App
     {
         public string Label { get; set; }
         public bool Debuggable { get; set; }
-        public string Icon { get; set; }
-        public string Theme { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
@@ -154,7 +150,6 @@ namespace Android.App
     {
         public string Name { get; set; }
         public bool Enabled { get; set; }
-        public bool Exported { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
@@ -162,7 +157,6 @@ namespace Android.App
     {
         public IntentFilterAttribute(string[] actions) { Actions = actions; }
         public string[] Actions { get; }
-        public string[] Categories { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
@@ -171,17 +165,5 @@ namespace Android.App
         public MetaDataAttribute(string name) { Name = name; }
         public string Name { get; }
         public string Resource { get; set; }
-        public string Value { get; set; }
-    }
-}
-
-namespace Android.Content
-{
-    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
-    public sealed class BroadcastReceiverAttribute : Attribute
-    {
-        public bool Enabled { get; set; }
-        public bool Exported { get; set; }
-        public string Name { get; set; }
     }
 }

@@ -11,13 +11,6 @@ namespace Android.Runtime
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
     public sealed class GeneratedEnumAttribute : Attribute { }
 
-    [AttributeUsage(AttributeTargets.All)]
-    public sealed class RegisterAttribute : Attribute
-    {
-        public RegisterAttribute(string name) { Name = name; }
-        public string Name { get; }
-    }
-
     public class JavaList<T> : List<T> { }
 
     public static class ResourceIdManager

@@ -36,7 +36,7 @@ namespace Android.Widget
         public IMovementMethod MovementMethod { get; set; }
         public bool ShowSoftInputOnFocus { get; set; } = true;
         public float TextSize { get; set; } = 14;
-        public Typeface Typeface { get; private set; }
+        internal Typeface Typeface;
         internal Color? TextColor;
         public int Length() => text.Length;
 
