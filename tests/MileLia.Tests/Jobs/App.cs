@@ -60,6 +60,18 @@ namespace MileLia.Tests.Jobs
         public void Pick(string path) => host.Pick(path);
         public void Wait(int ms) => host.Wait(ms);
 
+        /// <summary>A type of the running app's code (its own load context).</summary>
+        public Type AppType(string name) => process.Assemblies.Select(a => a.GetType(name)).First(t => t != null);
+
+        /// <summary>Calls a static method of the running app's code on its UI thread, as the app calls it.</summary>
+        public object Call(string type, string method, params object[] args)
+        {
+            object result = null;
+            Action call = () => result = AppType(type).GetMethod(method, args.Select(a => a.GetType()).ToArray()).Invoke(null, args);
+            AppType("StandIn.Device").GetMethod("RunOnUi", new[] { typeof(Action) }).Invoke(null, new object[] { call });
+            return result;
+        }
+
         /// <summary>The file under the data folder's sdcard, as the app names it (e.g. "MileLia/Backup").</summary>
         public string Sdcard(string path) => Path.Combine(Data, "sdcard", path);
 
