@@ -90,7 +90,7 @@ namespace MileLia.Droid.Adapters
             try
             {
                 // The torque unit is read again on every bind, so a unit change shows up the next
-                // time a row is drawn. Stored torque values are in lbs and get converted from that
+                // time a row is drawn. Stored torque values are in Nm and get converted from that
                 // unit to this one below.
                 var updatedTorqueUnit = Util.TorqueDispUnits(Utility.GetSelectedTorqueUnits());
                 // A fresh inflate builds its holder through Init, which also stores it in the
@@ -172,12 +172,12 @@ namespace MileLia.Droid.Adapters
 
                 holder.TxtThreshold.Text = _homeToolSettingsFragment.Resources.GetString(Resource.String.lbl_threshold);
                 // The unit label has to be set before the conversions below, because they append
-                // its text. For example, a threshold of 10 lbs converted to the current unit is
+                // its text. For example, a threshold of 10 Nm converted to the current unit is
                 // rounded to 2 places and followed by that label.
                 holder.TxtTargetTorqueValUnit.Text = _homeToolSettingsFragment.GetCurrentTorqueUnit();
-                float thresholdval = Util.UpdateTorqueParams(_listDataChild[groupPosition].Threshold, TorqueUnits.Inlbs, updatedTorqueUnit);
+                float thresholdval = Util.UpdateTorqueParams(_listDataChild[groupPosition].Threshold, TorqueUnits.Nm, updatedTorqueUnit);
                 holder.TxtTorqueThresholdVal.Text = Math.Round((thresholdval), 2) + " " + holder.TxtTargetTorqueValUnit.Text;
-                float shiftDownPointVal = Util.UpdateTorqueParams(_listDataChild[groupPosition].ShiftdownPoint, TorqueUnits.Inlbs, updatedTorqueUnit);
+                float shiftDownPointVal = Util.UpdateTorqueParams(_listDataChild[groupPosition].ShiftdownPoint, TorqueUnits.Nm, updatedTorqueUnit);
                 holder.TxtShiftDownPointVal.Text = Math.Round((shiftDownPointVal), 2) + " " + holder.TxtTargetTorqueValUnit.Text;
                 // Strategy 1 is the angle strategy. The target shows in degrees and the unit label
                 // is hidden. The torque-limit text fields show angle limits here, and the
@@ -188,19 +188,19 @@ namespace MileLia.Droid.Adapters
                     UpdateAngleAssemblyValues();
                     holder.TxtTorqueLowLimitSelected.Text = _listDataChild[groupPosition].AngleLowLimit + degStr;
                     holder.TxtTorqueHighLimitSelected.Text = _listDataChild[groupPosition].Angle_High_Limit + degStr;
-                    float highLimitval = Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_High_Limit, TorqueUnits.Inlbs, updatedTorqueUnit);
+                    float highLimitval = Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_High_Limit, TorqueUnits.Nm, updatedTorqueUnit);
                     holder.TxtAngleHighLimitSelected.Text = Math.Round((highLimitval), 2) + " " + holder.TxtTargetTorqueValUnit.Text;
-                    float lowLimitval = Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_Low_Limit, TorqueUnits.Inlbs, updatedTorqueUnit);
+                    float lowLimitval = Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_Low_Limit, TorqueUnits.Nm, updatedTorqueUnit);
                     holder.TxtAngleLowLimitSelected.Text = Math.Round((lowLimitval), 2) + " " + holder.TxtTargetTorqueValUnit.Text;
                   
                     // The angle target is not converted, because only torque values are stored in
-                    // lbs.
+                    // Nm.
                     holder.TxtTargetTorqueVal.Text = _listDataChild[groupPosition].Target + degStr;
                    
                 }
                 else
                 {
-                    float conversionVal = Util.UpdateTorqueParams(_listDataChild[groupPosition].Target, TorqueUnits.Inlbs, updatedTorqueUnit);
+                    float conversionVal = Util.UpdateTorqueParams(_listDataChild[groupPosition].Target, TorqueUnits.Nm, updatedTorqueUnit);
                     var convertFloattoInt = Math.Round(conversionVal, 2);
                     // This rounds twice to 2 places, which gives the same result as rounding once.
                     // For example, 12.3456 becomes 12.35.
@@ -208,9 +208,9 @@ namespace MileLia.Droid.Adapters
                     UpdateTorqueAssemblyValues();
                     holder.TxtAngleHighLimitSelected.Text = _listDataChild[groupPosition].Angle_High_Limit + degStr;
                     holder.TxtAngleLowLimitSelected.Text = _listDataChild[groupPosition].AngleLowLimit + degStr;
-                    float lowlimit = Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_Low_Limit, TorqueUnits.Inlbs, updatedTorqueUnit);
+                    float lowlimit = Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_Low_Limit, TorqueUnits.Nm, updatedTorqueUnit);
                     holder.TxtTorqueLowLimitSelected.Text =  Math.Round((lowlimit), 2) + " " + holder.TxtTargetTorqueValUnit.Text;
-                    float highlimit = Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_High_Limit, TorqueUnits.Inlbs, updatedTorqueUnit);
+                    float highlimit = Util.UpdateTorqueParams(_listDataChild[groupPosition].Torque_High_Limit, TorqueUnits.Nm, updatedTorqueUnit);
                     holder.TxtTorqueHighLimitSelected.Text = Math.Round((highlimit), 2) + " " + holder.TxtTargetTorqueValUnit.Text;
                     holder.TxtTargetTorqueValUnit.Visibility = ViewStates.Visible;
                 }

@@ -81,7 +81,7 @@ namespace MileLia.Droid.Adapters
 
                 if (checkStoragePlace == 1)
                 {
-                    string path = System.IO.Path.Combine(Constants.DisplayFirmwareCloudPath, Filenames[position].Filename);
+                    string path = System.IO.Path.Combine(new Java.IO.File(Constants.DisplayFirmwareCloudPath).AbsolutePath, Filenames[position].Filename);
                     // A cloud image counts as present when the model says so or when any known hex
                     // file is in its folder under DisplayFirmwareCloudPath.
                     if (Filenames[position].isDownloaded || (System.IO.File.Exists(System.IO.Path.Combine(path, "qx_irdisplay.hex"))) ||

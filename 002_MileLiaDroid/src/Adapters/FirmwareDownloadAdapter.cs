@@ -70,7 +70,7 @@ namespace MileLia.Droid.Adapters
 
                 if (checkStoragePlace == 1)
                 {
-                    string path = System.IO.Path.Combine(Constants.MCEFirmwareCloudPath, Filenames[position].Filename);
+                    string path = System.IO.Path.Combine(new Java.IO.File(Constants.MCEFirmwareCloudPath).AbsolutePath, Filenames[position].Filename);
                     // A cloud image is taken as present when the model says so or when qx_mce.out
                     // exists in its folder under MCEFirmwareCloudPath.
                     if (Filenames[position].isDownloaded || File.Exists(System.IO.Path.Combine(path, "qx_mce.out")))

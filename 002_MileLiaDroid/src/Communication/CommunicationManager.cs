@@ -261,11 +261,11 @@ namespace MileLia.Droid.Communication
         {
             // NONE keeps the page-0 reply from being treated as part of any larger operation.
             opeState = OperationProgress.NONE;
-            GetAllPages(TOOL_CURRENTSTATUS_PAGE);
-            // ToolInfo and ConnectedToolMetaData are recreated here, so data from a previously
-            // connected tool is dropped. The response parsing fills them in.
+            // ToolInfo and ConnectedToolMetaData are recreated before the request goes out, so
+            // data from a previously connected tool is dropped and the reply fills the new ones.
             ToolInfo = new ToolInformation();
             ConnectedToolMetaData = new ToolMetaData();
+            GetAllPages(TOOL_CURRENTSTATUS_PAGE);
         }
 
  
@@ -634,7 +634,7 @@ namespace MileLia.Droid.Communication
                 _listener.OnResponse(Constants.WAIT_FIRMWAREFILE_SECTION + checkSum + " Pages :" + NoOfPages);
 
                 //MAKE A BYTES FROM THE FIRMWAREIMAGEDATA
-                byte[] firmwarebytes = new byte[firmwareImageData.Length * firmwareImageData.Rank];
+                byte[] firmwarebytes = new byte[firmwareImageData.Length];
                 int firmcount = 0;
                 for (int i = 0; i < firmwareImageData.GetLength(0); i++)
                 {
@@ -679,7 +679,7 @@ namespace MileLia.Droid.Communication
                             totalLength += 0x40;
                             // Progress percentage; for i = 50 of 200 pages this is 25.0.
                             float PrePercentCal = (float)i * (float)((100.0) / NoOfPages);
-                            MathF.Round(PrePercentCal,2);
+                            _progressListener.UpdateProgress(MathF.Round(PrePercentCal,2));
                         }
                         //count zero
                         int last = 0;
@@ -748,6 +748,7 @@ namespace MileLia.Droid.Communication
 
                         await userValidation;
                         _listener.OnResponse("WAITING_FOR_USER_VALIDATION");
+                        _progressListener.UpdateUserMsg("Please pull the trigger to wake up the tool and press Ok.");
                     }
                     catch (System.Exception)
                     {

@@ -734,7 +734,8 @@ namespace MileLia.Droid.Controller
         {
             try
             {
-                await serviceConnection.Binder.GetService().ModifyToolConfiguration(ToolConfiguration, parameter, data);
+                // The steps are written as the active configuration's step pages (header, steps, read-back).
+                await serviceConnection.Binder.GetService().SetToolConfiguration(ToolConfiguration, data, QxToolManager.GetInstance().UpdateConfig.Config_ID - 1);
             }
             catch (Exception ex)
             {

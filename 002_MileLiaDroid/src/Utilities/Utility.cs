@@ -30,9 +30,13 @@ namespace MileLia.Droid.Utilities
 		// selection; the stored value is the index into them.
 		static readonly string[] TorqueUnitKeys = { Constants.KEY_TORQUE_UNIT_NM, Constants.KEY_TORQUE_UNIT_IN_LBS, Constants.KEY_TORQUE_UNIT_FT_LBS, Constants.KEY_TORQUE_UNIT_DNM };
 		static readonly string[] UserModeKeys = { Constants.KEY_ASSEMBLY, Constants.KEY_INDUSTRIAL };
-		// AppSettingsFragment: browser default, English, Chinese, French, German, Italian, Spanish.
-		// "" keeps the system locale; ChangeLanguage has no Italian locale, so Italian keeps it too.
-		static readonly string[] LanguageKeys = { "", Constants.KEY_ENGLISH_US, Constants.KEY_CHINESE_SIMPLIFIED, Constants.KEY_FRENCH, Constants.KEY_GERMAN, "", Constants.KEY_SPANISH };
+		// AppSettingsFragment: browser default, English, Chinese, French, German, Italian, Spanish; then
+		// Portuguese and Russian, which only LegalScreenActivity lists. "" keeps the system locale;
+		// ChangeLanguage has no Italian, Portuguese or Russian locale, so those keep it too.
+		static readonly string[] LanguageKeys = { "", Constants.KEY_ENGLISH_US, Constants.KEY_CHINESE_SIMPLIFIED, Constants.KEY_FRENCH, Constants.KEY_GERMAN, "", Constants.KEY_SPANISH, "", "" };
+		// LegalScreenActivity lists English, Spanish, Italian, French, Portuguese, German, Russian:
+		// the stored (LanguageKeys) position of each.
+		static readonly int[] LicenceLanguagePositions = { 1, 6, 5, 3, 7, 4, 8 };
 		static readonly string[] ConfigurationModeKeys = { "Clutch", "Programmer2", "Programmer5" };
 		static readonly string[] SizeSuffixes = { "bytes", "KB", "MB", "GB", "TB" };
 
@@ -94,11 +98,17 @@ namespace MileLia.Droid.Utilities
 
 		public static void UpdateSelectedUserMode(int mode) => PutInt(Constants.PREFERENCEKEY_USERMODE, mode);
 
-		public static int GetSelectedLanguagePostion() => GetInt(Constants.PREFERENCEKEY_LANGUAGE, 0);
+		/// <summary>
+		/// The position in AppSettingsFragment's list, or with licenceList in LegalScreenActivity's
+		/// (-1 when that list lacks the stored language).
+		/// </summary>
+		public static int GetSelectedLanguagePostion(bool licenceList = false) => licenceList
+			? Array.IndexOf(LicenceLanguagePositions, GetInt(Constants.PREFERENCEKEY_LANGUAGE, 0)) : GetInt(Constants.PREFERENCEKEY_LANGUAGE, 0);
 
 		public static string GetSelectedLanguage() => Pick(LanguageKeys, GetSelectedLanguagePostion());
 
-		public static void UpdateSelectedLanguage(int index) => PutInt(Constants.PREFERENCEKEY_LANGUAGE, index);
+		public static void UpdateSelectedLanguage(int index, bool licenceList = false) =>
+			PutInt(Constants.PREFERENCEKEY_LANGUAGE, licenceList ? LicenceLanguagePositions[index] : index);
 
 		/// <summary>
 		/// Radio index: 0 clockwise (stored in a step as Direction 1), 1 counter-clockwise.

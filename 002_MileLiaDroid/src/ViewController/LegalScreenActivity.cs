@@ -59,7 +59,7 @@ namespace MileLia.Droid.ViewController
 
             CustomAlertDialogWithRadioGroup.ShowDialog(this,
                 Resources.GetString(Resource.String.app_settings),
-                Utility.GetSelectedLanguagePostion(),
+                Utility.GetSelectedLanguagePostion(true),
                 languageList,
                 true, 
                 true,
@@ -80,12 +80,12 @@ namespace MileLia.Droid.ViewController
             {
                 // Choosing the language that is already selected does nothing, which avoids a
                 // pointless restart.
-                if(SelectedIndex == Utility.GetSelectedLanguagePostion())
+                if(SelectedIndex == Utility.GetSelectedLanguagePostion(true))
                 {
                     return;
                 }
 
-                Utility.UpdateSelectedLanguage(SelectedIndex);
+                Utility.UpdateSelectedLanguage(SelectedIndex, true);
                 // Re-reads the stored language after saving it, so the app applies what was
                 // actually persisted.
                 UpdateSelectedLanguage(Utility.GetSelectedLanguage());

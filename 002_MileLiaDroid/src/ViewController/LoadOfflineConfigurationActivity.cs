@@ -241,6 +241,7 @@ namespace MileLia.Droid.ViewController
                             }
                             else
                             {
+                                CustomAlertDialog.DismissDialog();
                                 SetBottomBarNotifications(Resources.GetString(Resource.String.Alert_Str43));
                                 return;
                             }
@@ -279,11 +280,13 @@ namespace MileLia.Droid.ViewController
                         }
                         else
                         {
+                            CustomAlertDialog.DismissDialog();
                             SetBottomBarNotifications(Resources.GetString(Resource.String.Alert_Str43));
                         }
                     }
                     else
                     {
+                        CustomAlertDialog.DismissDialog();
                         SetBottomBarNotifications(Resources.GetString(Resource.String.Alert_Str44));
                     }
                 }

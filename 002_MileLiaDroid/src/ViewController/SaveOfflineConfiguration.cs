@@ -325,7 +325,7 @@ namespace MileLia.Droid.ViewController
                 else if (pagenumber == 101 || pagenumber == 102 || pagenumber == 103 || pagenumber == 104 || pagenumber == 105 || pagenumber == 106 || pagenumber == 107 || pagenumber == 108)
                 {
                     payload = PackToolConfigurationStepOne(payload, Utility.GetSelectedUserMode(), Utility.GetSelectedStrategy(),
-                                                                     "", StepsProgrammedInConfig1, configData, ModelNumberActivity.NumberOfPoles, ModelNumberActivity.ASC, ModelNumberActivity.MotorSpeed, QxToolManager.GetInstance().ToolInfo.ToolMaxTorque);
+                                                                     "", StepsProgrammedInConfig1, configData, ModelNumberActivity.NumberOfPoles, ModelNumberActivity.ASC, ModelNumberActivity.MotorSpeed, ModelNumberActivity.ToolMaxTorque);
                     string parsepayload = (Util.ByteArrayToHexString(payload));
 
                     AppSettingsFragment.TempToolConfigOfflineDictionary.Add(Constants.KEY_PAGE + pagenumber, parsepayload);
@@ -333,7 +333,7 @@ namespace MileLia.Droid.ViewController
                 else if (pagenumber == 109)
                 {
                     payload = ToolConfigurationManager.PackToolConfigurationReverseStep(payload, Utility.GetSelectedStrategy(), "", StepsProgrammedInConfig1,
-                                                                                        ModelNumberActivity.MotorSpeed, configData, ModelNumberActivity.NumberOfPoles, ModelNumberActivity.ASC, QxToolManager.GetInstance().ToolInfo.ToolMaxTorque);
+                                                                                        ModelNumberActivity.MotorSpeed, configData, ModelNumberActivity.NumberOfPoles, ModelNumberActivity.ASC, ModelNumberActivity.ToolMaxTorque);
 
                     string parsepayload = (Util.ByteArrayToHexString(payload));
                     AppSettingsFragment.TempToolConfigOfflineDictionary.Add(Constants.KEY_PAGE + pagenumber, parsepayload);

@@ -10,8 +10,10 @@ namespace Java.IO
     public class File : Java.Lang.Object
     {
         public static string Separator => "/";
-        public File(string path) { Path = path; }
-        public File(string parent, string child) { Path = parent == null ? child : parent.TrimEnd('/') + "/" + child; }
+        public File(string path) { Path = Storage(path); }
+        public File(string parent, string child) { Path = Storage(parent == null ? child : parent.TrimEnd('/') + "/" + child); }
+        // On Android /sdcard is a link to the primary external storage (here <data>/sdcard).
+        static string Storage(string p) => p != null && (p == "/sdcard" || p.StartsWith("/sdcard/")) ? Android.OS.Environment.ExternalStorageDirectory.Path + p.Substring(7) : p;
         public File(File parent, string child) : this(parent?.Path, child) { }
         public string Path { get; }
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);

@@ -120,6 +120,7 @@ namespace StandIn
             {
                 if (A("inputType") is string it) t.InputType = InputType(it);
                 if (A("text") is string text) t.Text = Res.ResolveText(text);
+                if (Res.ResolveLinks(A("text")) is Android.Text.SpannableString links) t.SetText(links, TextView.BufferType.Spannable);
                 if (A("hint") is string hint) t.Hint = Res.ResolveText(hint);
             }
             if (v is CompoundButton cb && bool.TryParse(A("checked"), out var ch)) cb.Checked = ch;

@@ -185,6 +185,24 @@ namespace StandIn
             return value.StartsWith("\\@") ? value.Substring(1) : Unescape(value);
         }
 
+        // "@string/x" holding <a href="..."> links: its text with a URLSpan over each link, as the layout's text on
+        // Android; null for other values.
+        public static Android.Text.SpannableString ResolveLinks(string value)
+        {
+            var e = value != null && value.StartsWith("@string/") ? Value("String", value.Substring(8)) : null;
+            if (e == null || !e.Elements("a").Any()) return null;
+            var text = Unescape(e.Value);
+            var s = new Android.Text.SpannableString(text);
+            int at = 0;
+            foreach (var a in e.Elements("a"))
+            {
+                var link = Unescape(a.Value);
+                at = text.IndexOf(link, at);
+                s.SetSpan(new Android.Text.Style.URLSpan((string)a.Attribute("href")), at, at += link.Length, Android.Text.SpanTypes.ExclusiveExclusive);
+            }
+            return s;
+        }
+
         public static int GetColor(int id) => ParseColor(Resolve(ValueById("Color", id).Value).Trim());
         public static float GetDimension(int id) => ParseDimension(Resolve(ValueById("Dimension", id).Value));
 
@@ -210,12 +228,13 @@ namespace StandIn
         {
             if (s == null) return null;
             var sb = new StringBuilder();
-            bool quoted = false;
+            bool quoted = false, collapsed = false; // unquoted whitespace at either end is dropped, quoted kept
             for (int i = 0; i < s.Length; i++)
             {
                 char c = s[i];
                 if (c == '"') { quoted = !quoted; continue; }
-                if (!quoted && char.IsWhiteSpace(c)) { if (sb.Length == 0 || sb[sb.Length - 1] != ' ') sb.Append(' '); continue; }
+                if (!quoted && char.IsWhiteSpace(c)) { if (sb.Length > 0 && !collapsed) { sb.Append(' '); collapsed = true; } continue; }
+                collapsed = false;
                 if (c != '\\' || i + 1 >= s.Length) { sb.Append(c); continue; }
                 char n = s[++i];
                 switch (n)
@@ -226,7 +245,7 @@ namespace StandIn
                     default: sb.Append(n); break;
                 }
             }
-            return sb.ToString().Trim(' ');
+            return collapsed ? sb.ToString(0, sb.Length - 1) : sb.ToString();
         }
 
         // java.util.Formatter subset: %s %d %f %x %c %b %% %n, argument index (%1$s), flags, width, precision.

@@ -59,7 +59,7 @@ namespace Android.Support.V4.App
 
         public FragmentActivity Activity { get; internal set; }
         public Context Context => Activity;
-        internal View View;
+        public View View { get; internal set; }
         internal bool IsAdded => Manager != null && Activity != null;
         public bool RetainInstance { get; set; }
         public bool HasOptionsMenu

@@ -93,6 +93,13 @@ namespace Android.Text.Style
     public class AbsoluteSizeSpan : MetricAffectingSpan { public AbsoluteSizeSpan(int size, bool dip = false) { Size = size; } public int Size { get; } }
     public class StyleSpan : MetricAffectingSpan { public StyleSpan(TypefaceStyle style) { Style = style; } public TypefaceStyle Style { get; } }
     public abstract class ClickableSpan : CharacterStyle { public abstract void OnClick(View widget); }
+    // A link of a resource string: a click views its URL in another app.
+    internal sealed class URLSpan : ClickableSpan
+    {
+        readonly string url;
+        public URLSpan(string url) { this.url = url; }
+        public override void OnClick(View widget) => widget.Context.StartActivity(new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse(url)));
+    }
 }
 
 namespace Android.Text.Method

@@ -158,6 +158,7 @@ namespace Android.Widget
                 if (adapter is BaseAdapter old) old.Changed -= RequestRows;
                 adapter = value;
                 if (adapter is BaseAdapter b) b.Changed += RequestRows;
+                RemoveAllViews(); // a new adapter gets no rows of the old one to recycle, as on Android
                 RequestRows();
             }
         }

@@ -33,7 +33,9 @@ namespace Android.Widget
         public string Text { get => text; set => SetText(value, BufferType.Normal); }
         public string Hint { get; set; }
         public GravityFlags Gravity { get; set; }
-        public IMovementMethod MovementMethod { get; set; }
+        IMovementMethod movementMethod;
+        // As on Android, a movement method makes the text view focusable and clickable, so it takes the touch.
+        public IMovementMethod MovementMethod { get => movementMethod; set { movementMethod = value; if (value != null) Focusable = Clickable = true; } }
         public bool ShowSoftInputOnFocus { get; set; } = true;
         public float TextSize { get; set; } = 14;
         internal Typeface Typeface;

@@ -33,7 +33,7 @@ namespace MileLia.Host.Tool
         readonly BlockingCollection<(long Due, byte[] Frame)> outbox = new BlockingCollection<(long, byte[])>();
         byte[] toolId = { 0x78, 0x56, 0x34, 0x12 };
         TimeSpan clockOffset;
-        bool imageStarted, mceJump, eorAcknowledged;
+        bool imageStarted, mceJump, mceMode, mceComplete, eorAcknowledged;
         int mcePages;
         uint lastEorLifetime;
 
@@ -165,8 +165,8 @@ namespace MileLia.Host.Tool
             else if (page == 60) toolId = data.Skip(15).Take(4).ToArray();
             else if (page == ImagePage && data.All(b => b == 0xFF)) { imageStarted = true; rows.Clear(); }
             else if (page >= FirstRow && page <= LastRow && imageStarted) rows.Add(page);
-            if (page == MceJumpPage && !imageStarted && data[0] == 1) { mceJump = true; mcePages = 0; }
-            else if (page == McePage && mceJump) mcePages++;
+            if (page == MceJumpPage && !imageStarted && data[0] == 1) { mceJump = true; mceMode = mceComplete = false; mcePages = 0; }
+            else if (page == McePage && mceMode && !mceComplete) mcePages++;
         }
 
         bool LargeMap => DisplayVersion.Contains("100.") || DisplayVersion.StartsWith("12");
@@ -185,8 +185,14 @@ namespace MileLia.Host.Tool
                     Put(P(0), 29, 0u); Put(P(0), 47, 0u); Put16(P(0), 55, 0);
                     return 0;
                 case 0x8B: return Install("Display", DisplayImageId) ? (byte)0 : (byte)1;
-                case 0x25: return Install("Bootloader", BootloaderImageId) ? (byte)0 : (byte)1;
-                case 0x8A: return InstallMce() ? (byte)0 : (byte)1;
+                // The app's MCE sequence: page 3062 [0]=1 (jump), 87 8A 0 (MCE mode), the image pages
+                // written as page 1, 87 8A 1 (image complete), 87 25 (to the boot loader), then the
+                // 87 8A 0 the user confirms installs it.
+                case 0x25: return mceComplete ? (byte)0 : Install("Bootloader", BootloaderImageId) ? (byte)0 : (byte)1;
+                case 0x8A:
+                    if (value == 1) return (mceComplete = mceMode && mcePages > 0) ? (byte)0 : (byte)1;
+                    if (mceJump && !mceMode) { mceMode = true; return 0; }
+                    return InstallMce() ? (byte)0 : (byte)1;
                 default: return 0; // wireless setup/commit, reverse, and the rest: acknowledged
             }
         }
@@ -213,13 +219,14 @@ namespace MileLia.Host.Tool
             if (imageStarted && Read(ImagePage).Take(4).SequenceEqual(MceImageId)) refused = CheckImage(MceImageId, true);
             else if (!mceJump) refused = "no MCE image received (no page-3062 jump, no MCE image-check packet)";
             else if (mcePages == 0) refused = "no MCE page written after the page-3062 jump";
+            else if (!mceComplete) refused = "MCE image not closed (no 87 8A 01 after its pages)";
             else
             {
                 refused = null;
                 accepted = mcePages + " MCE pages received; no frame carries the MCE checksum to the tool";
             }
             verdicts.Add(new FirmwareVerdict("MCE", refused == null, refused ?? accepted ?? "image check packet matches the received rows"));
-            imageStarted = mceJump = false;
+            imageStarted = mceJump = mceMode = mceComplete = false;
             if (refused != null) return false;
             Version v = GetVersion(P(0), 13);
             PutVersion(P(0), 13, new Version(v.Major, v.Minor, v.Build, v.Revision + 1));

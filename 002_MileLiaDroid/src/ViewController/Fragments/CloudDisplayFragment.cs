@@ -118,7 +118,7 @@ namespace MileLia.Droid.ViewController.Fragments
                             FirmwareUpdateModel firmwareUpdateModel = new FirmwareUpdateModel();
                             // The local folder uses the lowercased name. A folder is created only
                             // when it resolves inside the cloud folder.
-                            var path = System.IO.Path.Combine(Constants.DisplayFirmwareCloudPath, a.name.ToLower());
+                            var path = System.IO.Path.Combine(new Java.IO.File(Constants.DisplayFirmwareCloudPath).AbsolutePath, a.name.ToLower());
                             // Entries whose name contains "100." are neither listed nor given a
                             // folder.
                             if (a.name.Contains("100.") != true)
@@ -131,7 +131,7 @@ namespace MileLia.Droid.ViewController.Fragments
                                 {
                                     Displayfilenames.Add(firmwareUpdateModel);
                                 }
-                                if (Directory.Exists(path) != true && IsWithinFolder(Constants.DisplayFirmwareCloudPath, path))
+                                if (Directory.Exists(path) != true && IsWithinFolder(new Java.IO.File(Constants.DisplayFirmwareCloudPath).AbsolutePath, path))
                                 {
                                     Directory.CreateDirectory(path);
                                 }
@@ -203,13 +203,13 @@ namespace MileLia.Droid.ViewController.Fragments
                     foreach (var Aticle in article)
                     {
                         String url = article.FirstOrDefault().content_url;
-                        var path = System.IO.Path.Combine(Constants.DisplayFirmwareCloudPath, DisplayList[position].name);
+                        var path = System.IO.Path.Combine(new Java.IO.File(Constants.DisplayFirmwareCloudPath).AbsolutePath, DisplayList[position].name);
                         path = System.IO.Path.Combine(path + "/", Aticle.display_file_name);
                         // This check runs after the attachment name is joined to the path. A name
                         // that climbs out of the cloud folder throws here, before anything is
                         // downloaded or written, and the catch below then marks the entry as not
                         // downloaded.
-                        if (!IsWithinFolder(Constants.DisplayFirmwareCloudPath, path))
+                        if (!IsWithinFolder(new Java.IO.File(Constants.DisplayFirmwareCloudPath).AbsolutePath, path))
                         {
                             throw new System.IO.IOException("Invalid firmware file location.");
                         }

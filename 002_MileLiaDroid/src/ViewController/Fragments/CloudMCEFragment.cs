@@ -79,7 +79,7 @@ namespace MileLia.Droid.ViewController.Fragments
                         foreach (var item in MCEList)
                         {
                             FirmwareUpdateModel fw = new FirmwareUpdateModel();
-                            string newPath = CombineWithinFolder(Constants.MCEFirmwareCloudPath, item.name);
+                            string newPath = CombineWithinFolder(new Java.IO.File(Constants.MCEFirmwareCloudPath).AbsolutePath, item.name);
                             fw.Filename = item.name;
                             if (!filenames.Any(s => s.Filename.Equals(fw.Filename)))
                             {
@@ -123,7 +123,7 @@ namespace MileLia.Droid.ViewController.Fragments
                     article = await _serviceHelper.ArticleData(MCEList[position].id);
                     FirmwareUpdateModel fw = new FirmwareUpdateModel();
                     string url = article.FirstOrDefault().content_url;
-                    string path = CombineWithinFolder(Constants.MCEFirmwareCloudPath, MCEList[position].name, article.FirstOrDefault().display_file_name);
+                    string path = CombineWithinFolder(new Java.IO.File(Constants.MCEFirmwareCloudPath).AbsolutePath, MCEList[position].name, article.FirstOrDefault().display_file_name);
                     if (path == null)
                     {
                         throw new UnauthorizedAccessException();

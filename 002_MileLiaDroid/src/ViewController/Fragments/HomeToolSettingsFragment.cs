@@ -1819,7 +1819,7 @@ namespace MileLia.Droid.ViewController.Fragments
                     {
                         if (QxToolManager.GetInstance().ToolConfiguration != null)
                         {
-                            controller.ToolConfigurationPage_PrevailingTorque(QxToolManager.GetInstance().ToolConfiguration, " ", PrevailingStepsData);
+                            controller.SetToolConfigurationForModifySteps(QxToolManager.GetInstance().ToolConfiguration, " ", PrevailingStepsData);
                             stepsData = PrevailingStepsData;
                         }
                     }), 4000);
@@ -1829,7 +1829,7 @@ namespace MileLia.Droid.ViewController.Fragments
                     CustomAlertDialog.DismissDialog();
                     CustomAlertDialog.ShowDialog(mActivity, GetString(Resource.String.StepConfiguration), GetString(Resource.String.WriteConfig),
                        false, false, false, this, AlertDialogIdentifiers.ACTIVECONFIGURATIONDIALOG);
-                    controller.ToolConfigurationPage_PrevailingTorque(QxToolManager.GetInstance().ToolConfiguration, " ", PrevailingStepsData);
+                    controller.SetToolConfigurationForModifySteps(QxToolManager.GetInstance().ToolConfiguration, " ", PrevailingStepsData);
                     stepsData = PrevailingStepsData;
                 }
             }
@@ -2196,6 +2196,8 @@ namespace MileLia.Droid.ViewController.Fragments
                                 Utility.UpdateSelectedStrategy(2);
                                 listDataHeader.Add(GetString(Resource.String.MoreStepsEmptyText) + Convert.ToString(steps + 1));
                                 listDataChild.Add(steps, stepsData[steps]);
+                                customAdapter = new ExpandableToolListAdapter(mActivity, this, listDataHeader, listDataChild,
+                                    QxToolManager.GetInstance().configsData, expListView);
 
                                 continue;
                             }
