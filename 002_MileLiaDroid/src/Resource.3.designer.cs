@@ -54,7 +54,6 @@ namespace MileLia.Droid {
 		}
 		
 		public class Layout {
-			public const int activity_placeholder = 2130903262;
 			public const int nav_header = 2130903263;
 			public const int AlertDialog = 2130903184;
 			public const int AlertMceTwoButtons = 2130903185;

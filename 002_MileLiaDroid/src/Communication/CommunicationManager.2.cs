@@ -375,15 +375,18 @@ namespace MileLia.Droid.Communication
         private async void LoadConfigToQxTool(int pagenumber)
         {
             byte[] emptyByteArray = new byte[80];
-            // The page must be present in the temporary dictionary, or a KeyNotFoundException is
-            // thrown.
+            // The file's pages are written to the slot's pages from pagenumber on, each at its
+            // offset from the file's lowest page (the file's header becomes this slot's header).
+            int firstFilePage = int.MaxValue;
+            foreach (var key in LoadConfigurationDictionary.Keys) firstFilePage = Math.Min(firstFilePage, int.Parse(key.Substring(KEY_PAGE.Length)));
+            foreach (var page in LoadConfigurationDictionary) TempLoadConfigurationDictionary[KEY_PAGE + (pagenumber + int.Parse(page.Key.Substring(KEY_PAGE.Length)) - firstFilePage)] = page.Value;
             byte[] data = Util.StringToByteArray(TempLoadConfigurationDictionary[KEY_PAGE + pagenumber.ToString()]);
 
 
             byte[] pack = CommandGenerator.SetPack(toolId, pagenumber, data);
-            // On pages that are multiples of 40, byte 2 of the payload holds the number of
+            // On a configuration's header page, byte 2 of the payload holds the number of
             // programmed steps. It sets how many further step pages the response handler writes.
-            if (pagenumber % 40 == 0)
+            if (pagenumber % TOOL_MEMORYMAP_PAGE == 0)
             {
                 StepsProgrammedInLoadConfig = Convert.ToUInt16(data[2]);
                 Constants.StepsProgrammedInConfig1 = StepsProgrammedInLoadConfig;
@@ -662,7 +665,7 @@ namespace MileLia.Droid.Communication
                 byte[] pack;
 
                 // For log reads the pack carries the total page count. A count of zero shows a
-                // toast and sends nothing, and the operation state is left unchanged.
+                // toast, sends nothing and ends the operation.
                 if (opeState == OperationProgress.SAVE_TOOL_LOGS)
                 {
                     int NumberOfPages = (int)(((page0.CycleLogRollOver & 1) == 1) ? 1200 : page0.CycleLogRef);
@@ -671,6 +674,7 @@ namespace MileLia.Droid.Communication
                     {
                         CustomAlertDialog.DismissDialog();
                         Toast.MakeText(this, "No Tool Logs Found", ToastLength.Long).Show();
+                        opeState = OperationProgress.NONE;
                     }
                     else
                     {

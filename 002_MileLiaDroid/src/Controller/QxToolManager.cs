@@ -491,16 +491,16 @@ namespace MileLia.Droid.Controller
                         CycleLogResult CycleReslut = new CycleLogResult();
                         CycleReslut = QxUtility.GetCycleLogResults((int)i.RawMotorStatus);
 
-                        // Stored torques are in lb·ft and are converted to each entry's own
-                        // display unit.
+                        // Stored torques are in Nm (as in the EOR record and the configuration
+                        // pages) and are converted to each entry's own display unit.
                         float FinalTorque = Util.UpdateTorqueParams(
-                                                i.FinalTorque, Util.TorqueUnits.Ftlbs, (Util.TorqueUnits)i.TorqueDisplayUnit);
+                                                i.FinalTorque, Util.TorqueUnits.Nm, (Util.TorqueUnits)i.TorqueDisplayUnit);
                         float TorqueHigh = Util.UpdateTorqueParams(
-                                              i.TorqueHighLimit, Util.TorqueUnits.Ftlbs, (Util.TorqueUnits)i.TorqueDisplayUnit);
+                                              i.TorqueHighLimit, Util.TorqueUnits.Nm, (Util.TorqueUnits)i.TorqueDisplayUnit);
                         float TorqueLow = Util.UpdateTorqueParams(
-                                              i.TorqueLowLimit, Util.TorqueUnits.Ftlbs, (Util.TorqueUnits)i.TorqueDisplayUnit);
+                                              i.TorqueLowLimit, Util.TorqueUnits.Nm, (Util.TorqueUnits)i.TorqueDisplayUnit);
                         float TorqueTarget = Util.UpdateTorqueParams(
-                                                i.Target, Util.TorqueUnits.Ftlbs, (Util.TorqueUnits)i.TorqueDisplayUnit);
+                                                i.Target, Util.TorqueUnits.Nm, (Util.TorqueUnits)i.TorqueDisplayUnit);
 
                         CsvRow row = new CsvRow();
                         row.Add(i.LocationID.ToString());

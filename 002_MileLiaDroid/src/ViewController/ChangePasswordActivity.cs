@@ -70,6 +70,7 @@ namespace MileLia.Droid.ViewController
             try
             {
                 var serviceRequest = new ServiceRequest();
+                CustomAlertDialog.DismissDialog();
                 // As in sign-up, the mismatch is reported before the network is checked.
                 if (edtPassword.Text != edtConfirmPassword.Text)
                 {

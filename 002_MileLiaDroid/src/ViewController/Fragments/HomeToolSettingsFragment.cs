@@ -238,6 +238,7 @@ namespace MileLia.Droid.ViewController.Fragments
             }
             catch (Exception e)
             {
+                Console.Error.WriteLine("J9DEBUG " + e);
             }
         }
 

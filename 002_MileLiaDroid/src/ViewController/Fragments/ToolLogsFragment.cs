@@ -247,7 +247,8 @@ namespace MileLia.Droid.ViewController.Fragments
             try
             {
                 // The selection array can contain keys whose value is false, for items that were
-                // deselected. Only entries with a true value are shared.
+                // deselected. Only entries with a true value are shared; with none ticked,
+                // SendToMail shows the nothing-selected notice.
                 SparseBooleanArray arr = CycleLogsListAdapter.GetSelectedIds();
                 if (arr.Size() > 0)
                 {
@@ -272,6 +273,8 @@ namespace MileLia.Droid.ViewController.Fragments
                     // and SendToMail then shows the nothing-selected notice.
                     SendToMail(fileNameList);
                 }
+                else
+                    SendToMail(null);
             }
             catch (Java.Lang.IllegalArgumentException e)
             {
