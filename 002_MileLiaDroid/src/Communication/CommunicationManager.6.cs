@@ -433,6 +433,12 @@ namespace MileLia.Droid.Communication
                         string value1 = Util.ByteArrayToHexString(cmd.Payload);
                         LogStr = LogStr + "Page Number: " + cmd.PageNumber + "\n";
                         LogStr = LogStr + "Page Payload: " + Util.ByteArrayToHexString(cmd.Payload) + "\n";
+                        // The replies to the two reads sent back to back (the next step and offset
+                        // 9) each come here after their own 800 ms pause and can overlap, so each
+                        // page is added and the count checked under a lock.
+                        bool complete;
+                        lock (ToolConfigDictionary)
+                        {
                         if (ToolConfigDictionary.ContainsKey(key1))
                         {
                             ToolConfigDictionary[key1] = value1;
@@ -453,12 +459,14 @@ namespace MileLia.Droid.Communication
                             Curr_Step = generalConfigData.Cur_Num_Steps;
                         }
 
-                        if (ToolConfigDictionary.Keys.Count == Curr_Step + 2)
+                        complete = ToolConfigDictionary.Keys.Count == Curr_Step + 2;
+                        if (complete)
                         {
                             _listener.ToolConfiguration(ToolConfigDictionary);
                             opeState = OperationProgress.NONE;
                         }
-                        else
+                        }
+                        if (!complete)
                         {
                             await Task.Delay(TOOL_COMMUNICATION_DELAY);
                             page++;

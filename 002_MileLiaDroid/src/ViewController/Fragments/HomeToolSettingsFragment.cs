@@ -238,7 +238,6 @@ namespace MileLia.Droid.ViewController.Fragments
             }
             catch (Exception e)
             {
-                Console.Error.WriteLine("J9DEBUG " + e);
             }
         }
 

@@ -229,8 +229,8 @@ namespace MileLia.Droid.ViewController.Fragments
                 // Acknowledging the user message goes on to run the MCE firmware through the
                 // shared controller.
                 case AlertDialogIdentifiers.MCEUPDATED:
-                    controller.ExcuteMCEFirmware();
                     CustomAlertDialog.DismissDialog();
+                    controller.ExcuteMCEFirmware();
                     break;
 
                 case AlertDialogIdentifiers.CLOSE_ACTIVITY:
