@@ -35,6 +35,8 @@ namespace MileLia.Tests.Jobs
 
         void Start()
         {
+            // A new process starts with the machine's culture; the app sets the default one when it applies a language.
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = null;
             process = new Process();
             var type = process.LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, "MileLia.Host.dll")).GetType("MileLia.Host.AppHost");
             host = type.GetMethod("Start").Invoke(null, new object[] { Data });
