@@ -49,6 +49,8 @@ namespace StandIn
         public static void Start(string appDir, string dataDir, Type resourceType, Type applicationType)
         {
             if (started) throw new InvalidOperationException("already started");
+            // A new process starts in the system's locale, whatever a previous run chose.
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = null;
             Res.Reset();
             lock (toasts) toasts.Clear();
             lock (huds) huds.Clear();
