@@ -1,0 +1,453 @@
+using System.Reflection;
+using System.Runtime.Loader;
+using System.Text.RegularExpressions;
+
+namespace MileLia.Tests.Jobs
+{
+    /// <summary>
+    /// Issue 9: the tightening configurations on the tool, from the program's start with the
+    /// simulated tool attached and the passcode "1234" given when the app asks. Each job asserts
+    /// what the tool holds (its pages, protocol.md §5.1) and what the screen shows.
+    /// </summary>
+    public class ConfigurationTests
+    {
+        static App Connected(bool assembly = false, Action<MileLia.Host.Tool.SimulatedTool> prepare = null)
+        {
+            var app = new App();
+            app.WaitFor("LegalScreenActivity");
+            app.Tap("btn_license_continue");
+            if (assembly) Choose(app, "RlUserMode", 0);
+            app.Tap("BtnNext");
+            prepare?.Invoke(app.Tool);
+            app.Attach();
+            app.WaitFor("toolbar_title TextView \"Active configuration 1\"", 15000);
+            Quiet(app);
+            return app;
+        }
+
+        static void Choose(App app, string row, int n)
+        {
+            app.Tap(row);
+            app.Item("alertMceTextViewBase_radioGroup", n);
+            app.Tap("btnYes");
+        }
+
+        /// <summary>Types the tool passcode when the app asks for it.</summary>
+        static void Passcode(App app)
+        {
+            if (!app.Screen().Contains("pin_hidden_edittext")) return;
+            app.Type("pin_hidden_edittext", "1234");
+            app.Tap("dialog_blue_btn_ok");
+        }
+
+        /// <summary>Waits until the tool has had no request for a while (the app's writes and read-back are over).</summary>
+        static void Quiet(App app, int ms = 500)
+        {
+            for (int n = -1, waited = 0; waited < 20000; waited += 100)
+            {
+                int now = app.Tool.Requests.Count;
+                if (now == n && waited >= ms) return;
+                if (now != n) { n = now; waited = 0; }
+                app.Wait(100);
+            }
+        }
+
+        static string WaitGone(App app, string text, int ms = 15000)
+        {
+            string screen = app.Screen();
+            for (int waited = 0; screen.Contains(text) && waited < ms; waited += 100) { app.Wait(100); screen = app.Screen(); }
+            Assert.DoesNotContain(text, screen);
+            return screen;
+        }
+
+        /// <summary>Types a value on an edit screen opened from `row`, gives the passcode if asked and waits for `back`.</summary>
+        static string Edit(App app, string row, string value, string back = "MainActivity")
+        {
+            app.Tap(row);
+            app.Type("EdtValue", value + "\n");
+            Passcode(app);
+            app.WaitFor("Activity: " + back + " ", 15000);
+            Quiet(app);
+            return app.Screen();
+        }
+
+        /// <summary>Taps the `index`-th shown view with that id (e.g. a button in list row `index`).</summary>
+        static void TapAt(App app, string id, int index)
+        {
+            object host = typeof(App).GetField("host", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app);
+            var device = AssemblyLoadContext.GetLoadContext(host.GetType().Assembly).Assemblies.Select(a => a.GetType("StandIn.Device")).First(t => t != null);
+            device.GetMethod("Tap").Invoke(null, new object[] { id, index });
+        }
+
+        /// <summary>Waits until the tool holds what `holds` checks (the app writes after its own delays).</summary>
+        static void WaitTool(App app, Func<MileLia.Host.Tool.SimulatedTool, bool> holds, int ms = 15000)
+        {
+            for (int waited = 0; !holds(app.Tool) && waited < ms; waited += 100) app.Wait(100);
+            Quiet(app);
+        }
+
+        static string WaitMatch(App app, string pattern, int ms = 10000)
+        {
+            string screen = app.Screen();
+            for (int waited = 0; !Regex.IsMatch(screen, pattern) && waited < ms; waited += 100) { app.Wait(100); screen = app.Screen(); }
+            Assert.Matches(pattern, screen);
+            return screen;
+        }
+
+        static float F(byte[] p, int o) => BitConverter.ToSingle(p, o);
+        static int U16(byte[] p, int o) => p[o] | p[o + 1] << 8;
+        static int Writes(App app) => app.Tool.Requests.Count(r => r.Command == 0x86);
+
+        [Fact]
+        public void EditingAStepWritesEachValueToTheToolAndShowsItAfterTheReadBack()
+        {
+            using var app = Connected(assembly: true);
+            // A new target resets the limits (+-20 %), the shift-down point (25 %) and the threshold (50 %).
+            var screen = Edit(app, "RlTargetValue", "12");
+            var step = app.Tool.Page(101);
+            Assert.Equal(new[] { 12f, 14.4f, 9.6f, 3f, 6f }, new[] { F(step, 15), F(step, 19), F(step, 23), F(step, 10), F(step, 6) });
+            Assert.Contains("txTargetTorqueVal TextView \"12\"", screen);
+            Assert.Contains("txTaTorqueHighLimitSelected TextView \"14.4 Nm\"", screen);
+
+            Edit(app, "RlTorqueHighLimit", "14");
+            Edit(app, "RlTorqueLowLimit", "10");
+            Edit(app, "RlTaShiftDownPoint", "4");
+            Edit(app, "RlTaTorqueThreshold", "5");
+            Edit(app, "RlTaFreeSpeed", "60");
+            Edit(app, "RlTaShiftDownSpeed", "30");
+            Edit(app, "RlTaAcceleration", "50");
+            screen = Edit(app, "RlStepTimeOutVal", "20");
+            step = app.Tool.Page(101);
+            Assert.Equal(new[] { 12f, 14f, 10f, 4f, 5f, 0.5f }, new[] { F(step, 15), F(step, 19), F(step, 23), F(step, 10), F(step, 6), F(step, 41) });
+            // Speeds are stored as motor speed (400 per output RPM on this tool); the timeout in ms.
+            Assert.Equal(new[] { 24000, 12000, 20000 }, new[] { U16(step, 39), U16(step, 37), U16(step, 4) });
+            foreach (var shown in new[] { "txTaTorqueHighLimitSelected TextView \"14 Nm\"", "txTaTorqueLowLimitSelected TextView \"10 Nm\"",
+                "txTaShiftDownPointVal TextView \"4 Nm\"", "txTaTorqueThreholdVal TextView \"5 Nm\"", "txTaFreeSpeedVal TextView \"60 RPM\"",
+                "txTaShiftDownSpeedVal TextView \"30 RPM\"", "txTaAcclerationVal TextView \"50\"", "txStepTimeOutVal TextView \"20 sec\"" })
+                Assert.Contains(shown, screen);
+
+            Choose(app, "RlTaDirection", 0);
+            Quiet(app, 1000);
+            Assert.Equal(1, app.Tool.Page(101)[1] & 1);
+            app.WaitFor("txTaDirection TextView \"Reverse\"");
+        }
+            [Fact]
+        public void ChangingTheStrategyWritesTheStepsOfAngleAndPrevailingTorqueAndTorqueAngle()
+        {
+            using var app = Connected(assembly: true);
+            Choose(app, "RlStrategy", 1);
+            Passcode(app);
+            var screen = Edit(app, "RlTargetValue", "90");
+            var step = app.Tool.Page(101);
+            Assert.Equal(1, step[3]);
+            Assert.Equal(90f, F(step, 15));
+            Assert.Equal(new[] { 99, 81 }, new[] { BitConverter.ToInt32(step, 27), BitConverter.ToInt32(step, 31) });
+            Assert.Contains("txTargetTorqueVal TextView \"90°\"", screen);
+
+            // Prevailing torque (assembly mode): final torque and idle are angle steps, doubled down a torque step.
+            Choose(app, "RlStrategy", 2);
+            Quiet(app, 1000);
+            Assert.Equal(3, app.Tool.Page(100)[2]);
+            Assert.Equal(new byte[] { 1, 1, 0 }, new[] { app.Tool.Page(101)[3], app.Tool.Page(102)[3], app.Tool.Page(103)[3] });
+            screen = app.WaitFor("txtListHeader1 TextView \"Doubled down\"");
+            Assert.Contains("txtListHeader1 TextView \"Idle\"", screen);
+
+            // Torque + angle (industrial mode): a torque step, then an angle step.
+            app.Menu("teldarel_qx_settings");
+            Choose(app, "RlUserMode", 1);
+            app.Menu("tool_settings");
+            app.WaitFor("toolbar_title TextView \"Active configuration 1\"");
+            Quiet(app);
+            Choose(app, "RlStrategy", 2);
+            Quiet(app, 1000);
+            Assert.Equal(2, app.Tool.Page(100)[2]);
+            Assert.Equal(new byte[] { 0, 1 }, new[] { app.Tool.Page(101)[3], app.Tool.Page(102)[3] });
+            screen = app.WaitFor("txtListHeader1 TextView \"Step2\"");
+            Assert.Contains("txStrategySelected TextView \"Step torque + Step angle\"", screen);
+        }
+            /// <summary>Types `value` on the edit screen opened from `row`; the app refuses it with `message` and writes nothing.</summary>
+        static void Refused(App app, string row, string value, string message)
+        {
+            if (row != null) app.Tap(row);
+            app.Type("EdtValue", value + "\n");
+            app.WaitFor("dialog_dark_text_message TextView \"" + message + "\"");
+            app.Tap("dialog_blue_btn_ok");
+        }
+
+        [Fact]
+        public void OutOfRangeAndEmptyValuesAreRefusedWithTheirMessagesAndNothingIsWritten()
+        {
+            using var app = Connected(assembly: true);
+            Refused(app, "RlTargetValue", "25", "Target torque is not in the range of the tool");
+            Refused(app, null, "0", "Target torque is not in the range of the tool");
+            Refused(app, null, "\b\b\b", "Please enter a value");
+            app.Back();
+            Refused(app, "RlTaAcceleration", "4", "Acceleration must be between 5 and 100 %");
+            app.Back();
+            Refused(app, "RlStepTimeOutVal", "66", "Step timeout must be between 1 and 65");
+            app.Back();
+            Refused(app, "RlTaFreeSpeed", "90", "Free speed is too high");
+            app.Back();
+            app.Tap("list_item_commomSettings");
+            app.Tap("RlGangParameters");
+            Refused(app, "RlGangCount", "100", "Gang count must be between 0 and 99");
+            app.Back();
+            Refused(app, "RlCycleDelay", "11", "Cycle delay must be between 0 and 10");
+            app.Back();
+            app.Back();
+            app.Menu("ets_setup");
+            app.Tap("RlEORSetup");
+            Refused(app, "RLEORBufferCount", "1201", "EOR buffer count must be between 1 and 1200");
+            Refused(app, null, "0", "EOR buffer count must be between 1 and 1200");
+            Assert.Equal(0, Writes(app));
+        }
+            [Fact]
+        public void CommonSettingsAreWrittenToTheConfigurationHeaderAndShownAgainWhenReadBack()
+        {
+            using var app = Connected();
+            app.Tap("list_item_commomSettings");
+            app.WaitFor("Activity: CommonSettingActivity ");
+            app.Tap("RlAutoJumpToConfig");
+            Passcode(app);
+            Quiet(app);
+            Assert.Equal(1, app.Tool.Page(100)[6]);
+            Choose(app, "RlConfig", 3);
+            Quiet(app);
+            app.Tap("RlGangParameters");
+            Edit(app, "RlGangCount", "5", "CommonSettingActivity");
+            app.Tap("RlGangDecrement");
+            Quiet(app);
+            app.Tap("RlReverseParameters");
+            app.Tap("RlReverse");
+            Quiet(app);
+            app.Tap("RlControllerParameters");
+            app.Tap("RlAssemblyComplete");
+            Quiet(app);
+            Choose(app, "RlResetConfigTo", 2);
+            Quiet(app);
+            Choose(app, "RlSocketSelection", 3);
+            Quiet(app);
+            Choose(app, "RlAudibleAert", 2);
+            Quiet(app);
+            Edit(app, "RlCycleDelay", "2.5", "CommonSettingActivity");
+
+            var header = app.Tool.Page(100);
+            // [6] auto-jump target, [4] gang count, [8] bit 6 reverse disabled, [21] assembly complete, [22] reset-to, [23] socket, [17..20] cycle delay ms
+            Assert.Equal(new[] { 4, 5, 0x40, 1, 3, 3, 2500 }, new[] { header[6], header[4], header[8] & 0x40, header[21], header[22], header[23], BitConverter.ToInt32(header, 17) });
+            // Step 1 byte 1: bit 5 gang decrement, bit 2 the completion beep.
+            Assert.Equal(0x24, app.Tool.Page(101)[1] & 0x34);
+
+            app.Back();
+            Quiet(app);
+            app.Tap("list_item_commomSettings");
+            var screen = app.WaitFor("Activity: CommonSettingActivity ");
+            foreach (var shown in new[] { "TxtJumpToConfig TextView \"4\"", "TxtGangCountCommonSettings TextView \"5\"", "ImgGangDecrementToggle ImageView img=switchon",
+                "ImgReverseToggle ImageView img=switchoff", "ImgAssemblyCompleteToggle ImageView img=switchon", "TxtResetConfig TextView \"3\"",
+                "TxtSocketSelection TextView \"3\"", "TxtAudibleAlert TextView \"Completion\"", "TxtCycleDelay TextView \"2.5 sec\"" })
+                Assert.Contains(shown, screen);
+        }
+            [Fact]
+        public void EtsModeIsWrittenAndTheAppOffersToEnableEtsWhenItIsOff()
+        {
+            using var app = Connected(prepare: tool => { var p60 = tool.Page(60); p60[28] &= 0xF7; tool.SetPage(60, p60); });
+            app.Tap("list_item_commomSettings");
+            app.Tap("RlETSMode");
+            app.WaitFor("dialog_dark_text_message TextView \"ETS is disabled. Do you want to enable it?\"");
+            app.Tap("dialog_blue_btn_ok");
+            Passcode(app);
+            Quiet(app);
+            Assert.Equal(0x08, app.Tool.Page(60)[28] & 0x08);
+
+            // Direct (0) is shown as "Disabled" on the common settings screen.
+            string[] modes = { "direct", "ergonomics", "performance", "productivity" }, shown = { "Disabled", "2. Ergonomics", "3. Performance", "4. Productivity" };
+            foreach (int m in new[] { 2, 1, 3, 0 })
+            {
+                app.Tap("RlETSMode");
+                app.WaitFor("Activity: ETSModeActivity ");
+                app.Tap("frame_ets_" + modes[m]);
+                Passcode(app);
+                app.WaitFor("Activity: CommonSettingActivity ");
+                Quiet(app);
+                Assert.Equal(m, app.Tool.Page(100)[32]);
+                Assert.Contains("TxtETSModeSelectedTA TextView \"" + shown[m] + "\"", app.Screen());
+            }
+        }
+            [Fact]
+        public void ModifyStepsAddsCopiesDeletesAndSavesTheStepsButKeepsOneAndAtMostEight()
+        {
+            using var app = Connected();
+            app.Menu("action_reset");
+            app.WaitFor("Activity: ModifyStepsActivity ");
+            app.Tap("imageViewDeleteStepConfig");
+            app.WaitFor("dialog_dark_text_message TextView \"At least one step is required.\"");
+            app.Tap("dialog_gray_btn_cancel");
+            app.Tap("buttonAddStepConfig");
+            TapAt(app, "imageViewCopyStepConfig", 1);
+            for (int row = 2; row <= 6; row++) TapAt(app, "buttonAddStepConfig", row);
+            Assert.Contains("textViewTarget TextView \"8.Torque\"", app.Screen());
+            TapAt(app, "buttonAddStepConfig", 7);
+            app.WaitFor("dialog_dark_text_message TextView \"The maximum number of steps is reached.\"");
+            app.Tap("dialog_gray_btn_cancel");
+            TapAt(app, "imageViewDeleteStepConfig", 7);
+            Assert.DoesNotContain("8.Torque", app.Screen());
+            app.Menu("menuSave");
+            app.Tap("dialog_blue_btn_ok");
+            Passcode(app);
+            var screen = app.WaitFor("Activity: MainActivity ", 15000);
+            Quiet(app);
+            Assert.Equal(7, app.Tool.Page(100)[2]);
+            // An added step: torque strategy, target 1 Nm, limits +-20 %.
+            var added = app.Tool.Page(102);
+            Assert.Equal(0, added[3]);
+            Assert.Equal(new[] { 1f, 1.2f, 0.8f }, new[] { F(added, 15), F(added, 19), F(added, 23) });
+            Assert.Equal(10f, F(app.Tool.Page(101), 15));
+            Assert.Equal(1f, F(app.Tool.Page(107), 15));
+            Assert.Contains("txtListHeader1 TextView \"Step7\"", app.WaitFor("txtListHeader1 TextView \"Step7\""));
+
+            app.Menu("action_reset");
+            app.Menu("deleteAllSteps");
+            app.Tap("dialog_blue_btn_ok");
+            app.WaitFor("Activity: MainActivity ", 15000);
+            Quiet(app, 1000);
+            Assert.Equal(1, app.Tool.Page(100)[2]);
+            screen = app.Screen();
+            Assert.DoesNotContain("Step2", screen);
+        }
+            static void EmptySlot(MileLia.Host.Tool.SimulatedTool tool, int k)
+        {
+            var header = new byte[64];
+            header[0] = (byte)(k + 1);
+            tool.SetPage(100 + 10 * k, header);
+            for (int n = 1; n <= 9; n++) tool.SetPage(100 + 10 * k + n, new byte[64]);
+        }
+
+        [Fact]
+        public void ConfigurationSlotsAreListedSetActiveOpenedAndAnEmptyOneIsProgrammedWithDefaults()
+        {
+            using var app = Connected(prepare: tool => EmptySlot(tool, 5));
+            app.Menu("more_configurations");
+            var screen = app.WaitFor("textViewTitle TextView \"8 . Target - 10 Nm\"");
+            Assert.Contains("textViewTitle TextView \"6 . Target - 0 Nm\"", screen);
+            Assert.Contains("textViewStepCount TextView \"0 Steps\"", screen);
+
+            app.Item("customListView", 2);
+            Passcode(app);
+            app.WaitFor("Do you want to make configuration 3 active?");
+            app.Tap("dialog_blue_btn_ok");
+            Quiet(app, 1000);
+            Assert.Equal(2, app.Tool.ActiveConfiguration);
+            Assert.Contains(app.Tool.Requests, r => r.Command == 0x87 && r.Op == 0x9A && r.Value == 3);
+            WaitMatch(app, "\"3 . Target - 10 Nm\"\\n.*\\n.*img=radio_button_selected");
+
+            TapAt(app, "imgEditConfig", 1);
+            app.WaitFor("toolbar_title TextView \"Config 2\"");
+            Quiet(app);
+            Assert.Contains("txTargetTorqueVal TextView \"10\"", app.Screen());
+
+            app.Menu("more_configurations");
+            app.WaitFor("textViewTitle TextView \"8 . Target - 10 Nm\"");
+            TapAt(app, "imgEditConfig", 5);
+            Choose(app, "alertMceTextViewBase_radioGroup", 0);
+            WaitTool(app, tool => tool.Page(150)[2] == 1);
+            var header = app.Tool.Page(150);
+            var step = app.Tool.Page(151);
+            Assert.Equal(1, header[2]);
+            Assert.Equal(0, step[3]);
+            Assert.Equal(new[] { 1f, 1.2f, 0.8f }, new[] { F(step, 15), F(step, 19), F(step, 23) });
+            app.WaitFor("textViewTitle TextView \"6 . Target - 1 Nm\"");
+        }
+            [Fact]
+        public void TheTorqueUnitChosenInAppSettingsIsWrittenToTheConfigurationAndValuesAreShownConverted()
+        {
+            using var app = Connected();
+            app.Menu("teldarel_qx_settings");
+            WaitGone(app, "Backup in progress");
+            Quiet(app); // the screen reads the common settings of every configuration first
+            Choose(app, "RlTorqueUnits", 1);
+            Passcode(app);
+            WaitTool(app, tool => tool.Page(100)[1] == 1);
+            Assert.Equal(1, app.Tool.Page(100)[1]);
+            Assert.Equal(10f, F(app.Tool.Page(101), 15));
+            Assert.Contains("txtTorqueUnitsSelected TextView \"In-lbs\"", app.Screen());
+
+            app.Menu("tool_settings");
+            var screen = app.WaitFor("txTargetTorqueVal TextView \"88.5\"");
+            Assert.Contains("txTargetTorqueValUnit TextView \"In-lbs\"", screen);
+            Assert.Contains("txTaTorqueHighLimitSelected TextView \"106.19 In-lbs\"", screen);
+        }
+            [Fact]
+        public void ToolSetupAndEorSetupAreWrittenToTheGeneralSettingsPage()
+        {
+            using var app = Connected();
+            app.Menu("ets_setup");
+            app.WaitFor("txtETSToggle TextView \"On\"");
+            app.Tap("RlETSToggle");
+            Passcode(app);
+            Quiet(app);
+            app.Tap("RlInterlock");
+            Quiet(app);
+            app.Tap("RlSmartSocket");
+            Quiet(app);
+            Choose(app, "RlConfigurationMode", 2);
+            Quiet(app);
+            var p60 = app.Tool.Page(60);
+            // [28] bit 3 ETS, [2] bit 0 interlock, [23] smart socket, [3] configuration mode
+            Assert.Equal(new[] { 0, 1, 1, 2 }, new[] { p60[28] & 0x08, p60[2] & 1, p60[23], p60[3] });
+            var screen = app.WaitFor("txtConfigValue TextView \"Programmer 5\"");
+            foreach (var shown in new[] { "txtETSToggle TextView \"Off\"", "TxtInterlock TextView \"Interlock on\"", "TxtSmartSocket TextView \"Smart socket on\"" })
+                Assert.Contains(shown, screen);
+
+            app.Tap("RlEORSetup");
+            app.WaitFor("TxtEORBuffering TextView \"EOR buffering on\"");
+            app.Tap("RLEORBuffering");
+            Quiet(app);
+            app.Tap("RLEORRetry");
+            Quiet(app);
+            Edit(app, "RLEORBufferCount", "250", "EORSetupActivity");
+            p60 = app.Tool.Page(60);
+            // [14] bit 0 EOR, [22] bit 0 retry, [20..21] buffer count
+            Assert.Equal(new[] { 0, 1, 250 }, new[] { p60[14] & 1, p60[22] & 1, U16(p60, 20) });
+            screen = app.WaitFor("TxtEORBufferCount TextView \"250\"");
+            Assert.Contains("TxtEORBuffering TextView \"EOR buffering off\"", screen);
+            Assert.Contains("TxtEORRetry TextView \"EOR retry on\"", screen);
+        }
+            [Fact]
+        public void TheActiveConfigurationIsSavedToACfgFileAndLoadedBackOntoTheTool()
+        {
+            using var app = Connected();
+            var saved = new[] { 100, 101, 109 }.Select(n => app.Tool.Page(n)).ToArray();
+            app.Menu("action_Save");
+            app.Type("editFileName", "");
+            app.Tap("btnSaveConfig");
+            app.WaitFor("toolbar_message TextView \"Please enter a configuration name\"");
+            app.Type("editFileName", "line4");
+            app.Tap("btnSaveConfig");
+            app.WaitFor("Configuration saved to sdcard>MileLia>Configuration>line4.cfg");
+            Assert.True(File.Exists(app.Sdcard("MileLia/Configurations/line4.cfg")));
+            app.Tap("dialog_blue_btn_ok");
+            app.Type("editFileName", "line4");
+            app.Tap("btnSaveConfig");
+            app.WaitFor("toolbar_message TextView \"A file with this name already exists\"");
+            app.Back();
+            Quiet(app);
+
+            // Meanwhile the configuration on the tool is changed (target 5 Nm, no reverse step).
+            var step = app.Tool.Page(101);
+            BitConverter.GetBytes(5f).CopyTo(step, 15);
+            app.Tool.SetPage(101, step);
+            app.Tool.SetPage(109, new byte[64]);
+
+            app.Menu("action_load");
+            app.Item("listResult", 0);
+            app.Tap("btnRestore");
+            Passcode(app);
+            app.WaitFor("dialog_dark_text_message TextView \"Configuration loaded successfully\"");
+            Assert.Equal(saved, new[] { 100, 101, 109 }.Select(n => app.Tool.Page(n)).ToArray());
+            app.Tap("dialog_blue_btn_ok");
+            app.Menu("home");
+            app.WaitFor("Activity: MainActivity ");
+            Quiet(app);
+            Assert.Contains("txTargetTorqueVal TextView \"10\"", app.Screen());
+        }
+    }
+}
