@@ -31,7 +31,7 @@ namespace MileLia.Host
         }
 
         public string Screen() => Device.Screen();
-        public void Tap(string id) => Device.Tap(id);
+        public void Tap(string id, int index = 0) => Device.Tap(id, index);
         public void Type(string id, string text) => Device.Type(id, text);
         public void Item(string id, int n) => Device.Item(id, n);
         public void Menu(string id) => Device.Menu(id);
@@ -70,7 +70,7 @@ namespace MileLia.Host
             switch (parts[0])
             {
                 case "screen": return Screen();
-                case "tap": Tap(Arg(1)); break;
+                case "tap": parts = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries); Tap(Arg(1), parts.Length > 2 ? int.Parse(parts[2]) : 0); break;
                 case "type": Type(Arg(1), parts.Length > 2 ? parts[2] : ""); break;
                 case "item": Item(Arg(1), int.Parse(Arg(2))); break;
                 case "menu": Menu(Arg(1)); break;

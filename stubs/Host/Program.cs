@@ -1,5 +1,5 @@
 // Stand-in for the phone's launcher: `dotnet run --project stubs/Host [-- --data DIR]`, then one command a
-// line (screen, tap ID, type ID TEXT, item ID N, menu ID, back, attach, detach, eor TORQUE ANGLE, pick PATH,
+// line (screen, tap ID [N], type ID TEXT, item ID N, menu ID, back, attach, detach, eor TORQUE ANGLE, pick PATH,
 // wait MS, quit) from the terminal or a piped script.
 using System;
 using System.IO;

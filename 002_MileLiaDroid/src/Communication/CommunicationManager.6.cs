@@ -466,7 +466,9 @@ namespace MileLia.Droid.Communication
                             opeState = OperationProgress.NONE;
                         }
                         }
-                        if (!complete)
+                        // After the last step page the read goes on at offset 9 (below), not at
+                        // the next step page.
+                        if (!complete && !ToolConfigDictionary.ContainsKey(Constants.KEY_PAGE + (ActiveConfigCommonSettingsPage + Curr_Step)))
                         {
                             await Task.Delay(TOOL_COMMUNICATION_DELAY);
                             page++;

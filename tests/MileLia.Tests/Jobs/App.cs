@@ -51,7 +51,7 @@ namespace MileLia.Tests.Jobs
 
         public SimulatedTool Tool => host.Tool;
         public string Screen() => host.Screen();
-        public void Tap(string id) => host.Tap(id);
+        public void Tap(string id, int index = 0) => host.Tap(id, index);
         public void Type(string id, string text) => host.Type(id, text);
         public void Item(string id, int n) => host.Item(id, n);
         public void Menu(string id) => host.Menu(id);
@@ -86,7 +86,7 @@ namespace MileLia.Tests.Jobs
                 Wait(100);
                 screen = Screen();
             }
-            Assert.Contains(text, screen);
+            if (!screen.Contains(text)) throw new Xunit.Sdk.XunitException("Not shown: " + text + "\nScreen:\n" + screen);
             return screen;
         }
 

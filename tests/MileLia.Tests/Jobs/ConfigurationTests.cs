@@ -1,5 +1,3 @@
-using System.Reflection;
-using System.Runtime.Loader;
 using System.Text.RegularExpressions;
 
 namespace MileLia.Tests.Jobs
@@ -72,13 +70,6 @@ namespace MileLia.Tests.Jobs
         }
 
         /// <summary>Taps the `index`-th shown view with that id (e.g. a button in list row `index`).</summary>
-        static void TapAt(App app, string id, int index)
-        {
-            object host = typeof(App).GetField("host", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app);
-            var device = AssemblyLoadContext.GetLoadContext(host.GetType().Assembly).Assemblies.Select(a => a.GetType("StandIn.Device")).First(t => t != null);
-            device.GetMethod("Tap").Invoke(null, new object[] { id, index });
-        }
-
         /// <summary>Waits until the tool holds what `holds` checks (the app writes after its own delays).</summary>
         static void WaitTool(App app, Func<MileLia.Host.Tool.SimulatedTool, bool> holds, int ms = 15000)
         {
@@ -282,13 +273,13 @@ namespace MileLia.Tests.Jobs
             app.WaitFor("dialog_dark_text_message TextView \"At least one step is required.\"");
             app.Tap("dialog_gray_btn_cancel");
             app.Tap("buttonAddStepConfig");
-            TapAt(app, "imageViewCopyStepConfig", 1);
-            for (int row = 2; row <= 6; row++) TapAt(app, "buttonAddStepConfig", row);
+            app.Tap("imageViewCopyStepConfig", 1);
+            for (int row = 2; row <= 6; row++) app.Tap("buttonAddStepConfig", row);
             Assert.Contains("textViewTarget TextView \"8.Torque\"", app.Screen());
-            TapAt(app, "buttonAddStepConfig", 7);
+            app.Tap("buttonAddStepConfig", 7);
             app.WaitFor("dialog_dark_text_message TextView \"The maximum number of steps is reached.\"");
             app.Tap("dialog_gray_btn_cancel");
-            TapAt(app, "imageViewDeleteStepConfig", 7);
+            app.Tap("imageViewDeleteStepConfig", 7);
             Assert.DoesNotContain("8.Torque", app.Screen());
             app.Menu("menuSave");
             app.Tap("dialog_blue_btn_ok");
@@ -339,14 +330,14 @@ namespace MileLia.Tests.Jobs
             Assert.Contains(app.Tool.Requests, r => r.Command == 0x87 && r.Op == 0x9A && r.Value == 3);
             WaitMatch(app, "\"3 . Target - 10 Nm\"\\n.*\\n.*img=radio_button_selected");
 
-            TapAt(app, "imgEditConfig", 1);
+            app.Tap("imgEditConfig", 1);
             app.WaitFor("toolbar_title TextView \"Config 2\"");
             Quiet(app);
             Assert.Contains("txTargetTorqueVal TextView \"10\"", app.Screen());
 
             app.Menu("more_configurations");
             app.WaitFor("textViewTitle TextView \"8 . Target - 10 Nm\"");
-            TapAt(app, "imgEditConfig", 5);
+            app.Tap("imgEditConfig", 5);
             Choose(app, "alertMceTextViewBase_radioGroup", 0);
             WaitTool(app, tool => tool.Page(150)[2] == 1);
             var header = app.Tool.Page(150);

@@ -308,6 +308,8 @@ namespace MileLia.Tests.Jobs
             app.Type("EdtPassword", Password);
             app.Tap("btnLogIn");
             app.WaitFor("Activity: UserDetailsActivity");
+            // The login dialog stays up until the profile has loaded, as a user sees it.
+            for (int waited = 0; app.Screen().Contains("Dialog:") && waited < 10000; waited += 100) app.Wait(100);
         }
 
         /// <summary>
