@@ -681,8 +681,7 @@ namespace MileLia.Droid.Communication
                             modifiedData[i].Target = Util.ConvertNm_To_DisplayUnit(modifiedData[i].Target, modifiedData[i].DisplayUnit);
                         }
 
-                        // Here, unlike in SetLastPage, the base page itself is written and no +1
-                        // is added.
+                        // Here the base page itself is written; no step offset is added.
                         pagenumber = QxToolManager.GetInstance().UpdateActiveConfigurationPage(modifiedData[i].Config_ID - 1);
 
                         Command cmdSet = CommandGenerator.SetPack(toolId, (uint)Constants.WRITE_BULK, configStepPayLoad);
@@ -1113,8 +1112,8 @@ namespace MileLia.Droid.Communication
                         modifiedData.Target = Util.ConvertNm_To_DisplayUnit(modifiedData.Target, modifiedData.DisplayUnit);
                     }
 
-                    /* Adding '1' to Update Config starts from 1 */
-                    int pagenumber = Constants.ONE + QxToolManager.GetInstance().UpdateActiveConfigurationPage(modifiedData.Config_ID - 1);
+                    /* The last page is the reverse step, page 9 of the configuration whose header was just written. */
+                    int pagenumber = 9 + Constants.currentConfiguration;
                     // The helper is loaded with the step, trigger and direction before the payload
                     // is built, so the write goes out with them.
                     toolHelper.SetStepByStepDetail(modifiedData.Config_ID, modifiedData.ProgrammedSteps, Constants.X,
@@ -1127,15 +1126,11 @@ namespace MileLia.Droid.Communication
 
                     byte[] values = ToolConfigurationPayload_SetTool(toolHelper);
 
-                    byte[]  configStepPayLoad = CommandGenerator.WriteConfigPayload
-                    ((byte)Constants.CONFIGURATION_TIGHTENING_STEP_1, (byte)modifiedData.Cur_Num_Steps,
-                    (byte)modifiedData.Strategy, modifiedData.Target, (uint)modifiedData.LowerLimit);
-
-                    Command cmdSet = CommandGenerator.SetPack(toolId, (uint)Constants.WRITE_BULK, configStepPayLoad);
-
-                    cmdSet.PageNumber = pagenumber;
-                    cmdSet.CommunicationDelay = Constants.ZERO;
-                    WriteDataToTool(cmdSet);
+                    // The reverse step is packed from the last page's speeds and torque ceiling.
+                    configData.FreeSpeedInRPM = modifiedData.FreeSpeedInRPM;
+                    configData.FreeSpeedInFloat = modifiedData.FreeSpeedInFloat;
+                    configData.Torque_High_Limit = modifiedData.Torque_High_Limit;
+                    SetToolConfigToQxTool(pagenumber);
                 }
             }
             catch (Exception ex)

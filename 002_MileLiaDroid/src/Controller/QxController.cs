@@ -747,7 +747,8 @@ namespace MileLia.Droid.Controller
         {
             try
             {
-                await serviceConnection.Binder.GetService().ToolConfiguration_PrevailingTorque(ToolConfiguration, parameter, data);
+                // The default steps are written as slot `parameter`'s step pages (header, steps, read-back).
+                await serviceConnection.Binder.GetService().SetToolConfiguration(ToolConfiguration, data, parameter);
             }
             catch (Exception ex)
             {
@@ -758,7 +759,8 @@ namespace MileLia.Droid.Controller
         {
             try
             {
-                await serviceConnection.Binder.GetService().ToolConfiguration_TorqueAngle(ToolConfiguration, parameter, data);
+                // The default steps are written as slot `parameter`'s step pages (header, steps, read-back).
+                await serviceConnection.Binder.GetService().SetToolConfiguration(ToolConfiguration, data, parameter);
             }
             catch (Exception ex)
             {

@@ -894,17 +894,17 @@ namespace MileLia.Droid.ViewController
                                     if (QxToolManager.GetInstance().ToolInfo != null && QxToolManager.GetInstance().ToolInfo.ToolMaxTorque >= 200)
                                     {
                                         ReverseSpeedFloat = (float)value;
-                                        HomeToolSettingsFragment.stepsData[index - 1].FreeSpeedInFloat = (float)value;
+                                        HomeToolSettingsFragment.LastPagedata.FreeSpeedInFloat = (float)value;
                                         Config.ConfigsArray[index - 1].FreeSpeedInFloat = (float)value;
-                                        HomeToolSettingsFragment.stepsData[index - 1].ShiftDownSpeedInFloat = (float)shiftDownSpeed;
+                                        HomeToolSettingsFragment.LastPagedata.ShiftDownSpeedInFloat = (float)shiftDownSpeed;
                                         Config.ConfigsArray[index - 1].ShiftDownSpeedInFloat = (float)shiftDownSpeed;
                                     }
                                     else
                                     {
                                         ReverseSpeed = (int)value;
-                                        HomeToolSettingsFragment.stepsData[index - 1].FreeSpeedInRPM = (int)value;
+                                        HomeToolSettingsFragment.LastPagedata.FreeSpeedInRPM = (int)value;
                                         Config.ConfigsArray[index - 1].FreeSpeedInRPM = (int)value;
-                                        HomeToolSettingsFragment.stepsData[index - 1].ShiftDownSpeedInRPM = (int)shiftDownSpeed;
+                                        HomeToolSettingsFragment.LastPagedata.ShiftDownSpeedInRPM = (int)shiftDownSpeed;
                                         Config.ConfigsArray[index - 1].ShiftDownSpeedInRPM = (int)shiftDownSpeed;
                                     }
                                 }

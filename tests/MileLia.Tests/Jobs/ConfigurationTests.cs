@@ -209,6 +209,7 @@ namespace MileLia.Tests.Jobs
             app.Tap("RlGangDecrement");
             Quiet(app);
             app.Tap("RlReverseParameters");
+            Edit(app, "RlReverseSpeed", "40", "CommonSettingActivity");
             app.Tap("RlReverse");
             Quiet(app);
             app.Tap("RlControllerParameters");
@@ -227,13 +228,15 @@ namespace MileLia.Tests.Jobs
             Assert.Equal(new[] { 4, 5, 0x40, 1, 3, 3, 2500 }, new[] { header[6], header[4], header[8] & 0x40, header[21], header[22], header[23], BitConverter.ToInt32(header, 17) });
             // Step 1 byte 1: bit 5 gang decrement, bit 2 the completion beep.
             Assert.Equal(0x24, app.Tool.Page(101)[1] & 0x34);
+            // The reverse speed is the free speed of the reverse step (header+9), 400 motor steps per RPM; step 1 keeps its own.
+            Assert.Equal(new[] { 9, 16000, 30000 }, new[] { app.Tool.Page(109)[0], U16(app.Tool.Page(109), 39), U16(app.Tool.Page(101), 39) });
 
             app.Back();
             Quiet(app);
             app.Tap("list_item_commomSettings");
             var screen = app.WaitFor("Activity: CommonSettingActivity ");
             foreach (var shown in new[] { "TxtJumpToConfig TextView \"4\"", "TxtGangCountCommonSettings TextView \"5\"", "ImgGangDecrementToggle ImageView img=switchon",
-                "ImgReverseToggle ImageView img=switchoff", "ImgAssemblyCompleteToggle ImageView img=switchon", "TxtResetConfig TextView \"3\"",
+                "ImgReverseToggle ImageView img=switchoff", "TxtReverseSpeed TextView \"40\"", "ImgAssemblyCompleteToggle ImageView img=switchon", "TxtResetConfig TextView \"3\"",
                 "TxtSocketSelection TextView \"3\"", "TxtAudibleAlert TextView \"Completion\"", "TxtCycleDelay TextView \"2.5 sec\"" })
                 Assert.Contains(shown, screen);
         }
@@ -346,6 +349,26 @@ namespace MileLia.Tests.Jobs
             Assert.Equal(0, step[3]);
             Assert.Equal(new[] { 1f, 1.2f, 0.8f }, new[] { F(step, 15), F(step, 19), F(step, 23) });
             app.WaitFor("textViewTitle TextView \"6 . Target - 1 Nm\"");
+        }
+
+        [Theory]
+        [InlineData(false, new byte[] { 0, 1 }, "txStrategySelected TextView \"Step torque + Step angle\"")]
+        [InlineData(true, new byte[] { 1, 1, 0 }, "txtListHeader1 TextView \"Doubled down\"")]
+        public void AnEmptySlotIsProgrammedWithTheTorqueAngleOrPrevailingTorqueDefaults(bool assembly, byte[] strategies, string shown)
+        {
+            using var app = Connected(assembly, tool => EmptySlot(tool, 5));
+            app.Menu("more_configurations");
+            app.WaitFor("textViewTitle TextView \"8 . Target - 10 Nm\"");
+            app.Tap("imgEditConfig", 5);
+            // Torque-angle (industrial) or prevailing torque (assembly): a torque then an angle step, or angle, angle, torque.
+            Choose(app, "alertMceTextViewBase_radioGroup", 2);
+            Passcode(app);
+            int steps = strategies.Length;
+            WaitTool(app, tool => tool.Requests.Any(r => r.Command == 0x86 && r.Page == 150 + steps));
+            Assert.Equal(steps, app.Tool.Page(150)[2]);
+            Assert.Equal(strategies, Enumerable.Range(151, steps).Select(n => app.Tool.Page(n)[3]).ToArray());
+            Assert.All(Enumerable.Range(151, steps), n => Assert.Equal(1f, F(app.Tool.Page(n), 15)));
+            Assert.Contains(shown, app.WaitFor("toolbar_title TextView \"Viewing configuration 6\"", 15000));
         }
             [Fact]
         public void TheTorqueUnitChosenInAppSettingsIsWrittenToTheConfigurationAndValuesAreShownConverted()
