@@ -70,14 +70,14 @@ namespace MileLia.Host
             switch (parts[0])
             {
                 case "screen": return Screen();
-                case "tap": parts = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries); Tap(Arg(1), parts.Length > 2 ? int.Parse(parts[2]) : 0); break;
+                case "tap": Tap(Arg(1), parts.Length > 2 ? int.Parse(parts[2]) : 0); break;
                 case "type": Type(Arg(1), parts.Length > 2 ? parts[2] : ""); break;
                 case "item": Item(Arg(1), int.Parse(Arg(2))); break;
                 case "menu": Menu(Arg(1)); break;
                 case "back": Back(); break;
                 case "attach": Attach(); break;
                 case "detach": Detach(); break;
-                case "eor": parts = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries); Eor(F(1), F(2)); break;
+                case "eor": Eor(F(1), F(2)); break;
                 case "pick": Pick(line.Trim().Substring(4).Trim()); break;
                 case "wait": Wait(int.Parse(Arg(1))); break;
                 default: throw new DeviceException("unknown command: " + parts[0]);

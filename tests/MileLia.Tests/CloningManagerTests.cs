@@ -1,4 +1,3 @@
-using Xunit;
 using static MileLia.BusinessLogic.CloningManager;
 
 namespace MileLia.Tests

@@ -1,7 +1,6 @@
 using MileLia.BusinessLogic;
 using MileLia.Model;
 using MileLia.Utilities;
-using Xunit;
 using static MileLia.BusinessLogic.Constants;
 using TCM = MileLia.BusinessLogic.ToolConfigurationManager;
 

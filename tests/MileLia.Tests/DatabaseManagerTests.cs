@@ -1,7 +1,6 @@
 using MileLia.Database;
 using MileLia.Model;
 using SQLite;
-using Xunit;
 
 namespace MileLia.Tests
 {

@@ -1,12 +1,11 @@
 using MileLia.BusinessLogic;
-using Xunit;
 
 namespace MileLia.Tests
 {
     // A small TI COFF image: 22-byte file header, 28-byte optional header, 48-byte section headers, 16-bit words.
     public class MCEFileDownloadTests
     {
-        static byte[] Coff(params (string name, uint paddr, uint vaddr, byte[] data, byte[] reloc)[] sections)
+        internal static byte[] Coff(params (string name, uint paddr, uint vaddr, byte[] data, byte[] reloc)[] sections)
         {
             var header = new byte[22];
             BitConverter.GetBytes((ushort)0xC2).CopyTo(header, 0);

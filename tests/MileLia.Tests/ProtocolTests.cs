@@ -1,11 +1,11 @@
 using MileLia.BusinessLogic;
+using MileLia.Model;
 using MileLia.Utilities;
-using Xunit;
 using static MileLia.BusinessLogic.CommandParser;
 
 namespace MileLia.Tests
 {
-    // Request builders and reply parser against protocol.md §3/§4 (tool ID 78 56 34 12).
+    // Request builders and reply parser against protocol.md §3/§4 (tool ID 78 56 34 12), and the unit conversions.
     public class ProtocolTests
     {
         static readonly byte[] Id = { 0x78, 0x56, 0x34, 0x12 };
@@ -28,16 +28,42 @@ namespace MileLia.Tests
             { CommandGenerator.CommitWirelessParams(Id), "78563412 87 02 0100 FD" },
             { CommandGenerator.SetActiveConfigToTool(Id, 3), "78563412 87 9A 0300 63" },
             { CommandGenerator.SetDateTimeToTool(Id, Util.DateTimeToByteArray(new DateTime(2024, 3, 7, 14, 5, 9))), "78563412 91 E807 0E 05 09 07 03 FF EC" },
-            { CommandGenerator.AcknowledgeEOR(Id, BitConverter.GetBytes(1234)), "78563412 08 D2040000 2A" },
             { CommandGenerator.SetPack(Id, 40, new byte[64]), "78563412 86 2800" + Rep("00", 64) + "D8" },
             { CommandGenerator.SetPack(Id, 40, Counting), "78563412 86 2800" + Convert.ToHexString(Counting) + "B8" },
             // R7: reversed image id, 16 zeros, page count LE, firmware checksum, 0xFF fill, as a write of page 3000.
             { CommandGenerator.UploadSoftware(Id, new byte[] { 0x34, 0x12 }, 1504, new byte[] { 0x35, 0x32, 0x33, 0x04 }),
               "78563412 86 B80B 04333235" + Rep("00", 16) + "E005 3412" + Rep("FF", 40) + "9C" },
+            { CommandGenerator.MCEFirmwareCompleteSet(Id), "78563412 87 8A 0100 75" },
+            { CommandGenerator.WriteConfigPayload(2, 3, 1, 10f, 35200), StepPage },
         };
+
+        // Step 2 of 3, angle strategy, target 10.0f (00 00 20 41) at 15, lower limit 35200 (80 89 00 00) at 31.
+        static readonly string StepPage = "02 00 03 01" + Rep("00", 11) + "00002041" + Rep("00", 12) + "80890000" + Rep("00", 29);
 
         [Theory, MemberData(nameof(Requests))]
         public void RequestBytesMatchProtocol(byte[] built, string expected) => Assert.Equal(Hex(expected), built);
+
+        [Fact]
+        public void CommandSetPackIsFramedAsAPageWrite()
+        {
+            Command cmd = CommandGenerator.SetPack(Id, (uint)Constants.MSGTYPE_REQUEST_SET_PAGE, CommandGenerator.WriteConfigPayload(2, 3, 1, 10f, 35200));
+            cmd.PageNumber = 101;
+
+            Assert.Equal(Commands.SET_PAGE, cmd.CommandId);
+            Assert.Equal(Hex("78563412 86 6500" + StepPage + "2B"), CommandGenerator.SetPack(cmd.ToolId, cmd.PageNumber, cmd.Payload));
+        }
+
+        [Theory]
+        [InlineData(0, 2f, 2f)]
+        [InlineData(1, 11.3f, 100f)]
+        [InlineData(2, 13.56f, 10f)]
+        [InlineData(3, 1.5f, 15f)]
+        public void TorqueConvertsBothWaysPerUnit(int unit, float nm, float display)
+        {
+            Assert.Equal(display, Util.ConvertNm_To_DisplayUnit(nm, unit), 3);
+            Assert.Equal(nm, Util.ConvertDisplayUnit_To_Nm(display, unit), 3);
+            Assert.Equal(12.5f, Util.ConvertDisplayUnit_To_Nm(Util.ConvertNm_To_DisplayUnit(12.5f, unit), unit), 2);
+        }
 
         [Fact]
         public void PageReplyNeedsAWhole72ByteFrame()

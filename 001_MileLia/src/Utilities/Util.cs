@@ -526,8 +526,7 @@ namespace MileLia.Utilities
         }
 
         /// <summary>
-        /// Converts a torque in the display unit code (TorqueUnits numbering) to Nm, rounded to 3
-        /// decimals.
+        /// Converts a torque in the display unit code (TorqueUnits numbering) to Nm.
         /// </summary>
         public static float ConvertDisplayUnit_To_Nm(float torqueVal, int displayUnit)
         {

@@ -32,15 +32,10 @@ namespace MileLia.Droid.Database
 
         public static void ListTableNames(SQLiteConnection db)
         {
-            foreach (var table in db.Query<TableName>("SELECT name FROM sqlite_master WHERE type = 'table'"))
+            foreach (var table in db.QueryScalars<string>("SELECT name FROM sqlite_master WHERE type = 'table'"))
             {
-                Debug.WriteLine("Table: " + table.name);
+                Debug.WriteLine("Table: " + table);
             }
-        }
-
-        class TableName
-        {
-            public string name { get; set; }
         }
     }
 }

@@ -169,8 +169,7 @@ namespace MileLia.Droid.Utilities
 			(Constants.KEY_ASSEMBLY, Resource.String.assembly_mode), (Constants.KEY_INDUSTRIAL, Resource.String.remote_control));
 
 		public static string UpdateSelectedLanguageResourceString(Context context, string lang) => Localize(context, lang,
-			("", Resource.String.browser_default), (Constants.KEY_ENGLISH_US, Resource.String.english), (Constants.KEY_ENGLISH_UK, Resource.String.english),
-			(Constants.KEY_CHINESE_SIMPLIFIED, Resource.String.chinese), (Constants.KEY_CHINESE_TRADITIONAL, Resource.String.chinese),
+			("", Resource.String.browser_default), (Constants.KEY_ENGLISH_US, Resource.String.english), (Constants.KEY_CHINESE_SIMPLIFIED, Resource.String.chinese),
 			(Constants.KEY_FRENCH, Resource.String.french), (Constants.KEY_GERMAN, Resource.String.german), (Constants.KEY_SPANISH, Resource.String.spanish));
 
 		public static string UpdateConfigurationModeResourceString(Context context, string mode) => Localize(context, mode,
@@ -200,7 +199,6 @@ namespace MileLia.Droid.Utilities
 			(Constants.LOADING, Resource.String.data_loading_status),
 			(Constants.KEY_READ_CYCLE_LOGS, Resource.String.reading_cycle_logs_page),
 			(Constants.KEY_SUCCESS_RESTORE, Resource.String.RestoreSuccess),
-			(Constants.KEY_SUCCESS_BACKUP, Resource.String.backup_success),
 			(Constants.KEY_SUCCESS_LOAD_CONFIG, Resource.String.str_load_configuration_success),
 			(Constants.KEY_UNABLE_TO_LOAD_CONFIG, Resource.String.unable_to_load_config),
 			(Constants.KEY_NOTIFY_RESTORE_SAME_TOOL, Resource.String.status_restore_wait),
@@ -275,10 +273,6 @@ namespace MileLia.Droid.Utilities
 		/// </summary>
 		public static string FileSizeSuffix(long value)
 		{
-			if (value < 0)
-			{
-				return "-" + FileSizeSuffix(-value);
-			}
 			int i = 0;
 			decimal size = value;
 			while (size >= 1024 && i < SizeSuffixes.Length - 1)

@@ -11,10 +11,9 @@ using Android.Views;
 
 namespace Android.App
 {
-    public class Activity : ContextThemeWrapper
+    public class Activity : ContextWrapper
     {
-        public Activity() { Window = new PhoneWindow(this); }
-        protected Activity(IntPtr javaReference, JniHandleOwnership transfer) : this() { }
+        public Activity() : base(null) { Window = new Window(this); }
 
         internal enum State { Initial, Created, Started, Resumed, Paused, Stopped, Destroyed }
         internal State LifeState;
@@ -24,21 +23,19 @@ namespace Android.App
         internal bool IsFinishing;
         public View CurrentFocus => Window.Focused;
         public LayoutInflater LayoutInflater => LayoutInflater.From(this);
-        public MenuInflater MenuInflater => new MenuInflater(this);
+        public MenuInflater MenuInflater => new MenuInflater();
         public FragmentManager FragmentManager { get; } = new FragmentManager();
 
-        public void SetContentView(int layoutResID) { Window.Decor.RemoveAllViews(); LayoutInflater.Inflate(layoutResID, Window.Decor, true); }
+        public void SetContentView(int layoutResID) => Window.SetContent(LayoutInflater.Inflate(layoutResID, null));
         public void SetContentView(View view) => Window.SetContent(view);
         public View FindViewById(int id) => Window.Decor.FindViewById(id);
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
 
         public void RunOnUiThread(Action action) { if (Looper.MainLooper.IsCurrent) action(); else new Handler(Looper.MainLooper).Post(action); }
-        public void RunOnUiThread(Java.Lang.IRunnable action) => RunOnUiThread(action.Run);
-        public virtual void Finish() { IsFinishing = true; StandIn.Device.FinishActivity(this); }
+        public void Finish() { IsFinishing = true; StandIn.Device.FinishActivity(this); }
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
-        protected virtual void OnRestart() { }
         protected virtual void OnResume() { }
         protected virtual void OnPause() { }
         protected virtual void OnStop() { }
@@ -51,7 +48,7 @@ namespace Android.App
 
         // Called by the stand-in device, in the order Android calls them.
         internal void PerformCreate() { LifeState = State.Created; OnCreate(null); }
-        internal void PerformStart() { bool restart = LifeState == State.Stopped; LifeState = State.Started; if (restart) OnRestart(); OnStart(); }
+        internal void PerformStart() { LifeState = State.Started; OnStart(); }
         internal void PerformResume() { LifeState = State.Resumed; OnResume(); OnPostResume(); StandIn.Device.MeasureWindow(Window); if (OptionsMenu == null) InvalidateOptionsMenu(); }
         internal void PerformPause() { LifeState = State.Paused; OnPause(); }
         internal void PerformStop() { LifeState = State.Stopped; OnStop(); }
@@ -69,28 +66,27 @@ namespace Android.App
             menuPending = true;
             new Handler(Looper.MainLooper).Post(() => { menuPending = false; if (LifeState != State.Destroyed) BuildOptionsMenu(); });
         }
+        // The activity's menu items, then those of its fragments that have an options menu.
+        internal virtual List<Android.Support.V4.App.Fragment> MenuFragments => new List<Android.Support.V4.App.Fragment>();
         internal void BuildOptionsMenu()
         {
-            var menu = OptionsMenu ?? new StandIn.Menu(this);
+            var menu = OptionsMenu ?? new StandIn.Menu();
             menu.Clear();
-            bool show = OnCreateOptionsMenu(menu);
-            show |= CreateFragmentMenus(menu);
-            if (show) { show = OnPrepareOptionsMenu(menu); show |= PrepareFragmentMenus(menu); }
+            var fragments = MenuFragments;
+            bool show = OnCreateOptionsMenu(menu) | fragments.Count > 0;
+            foreach (var f in fragments) f.OnCreateOptionsMenu(menu, MenuInflater);
+            if (show)
+            {
+                show = OnPrepareOptionsMenu(menu) | fragments.Count > 0;
+                foreach (var f in fragments) f.OnPrepareOptionsMenu(menu);
+            }
             menu.Shown = show;
             OptionsMenu = menu;
         }
-        internal virtual bool CreateFragmentMenus(IMenu menu) => false;
-        internal virtual bool PrepareFragmentMenus(IMenu menu) => false;
-        internal virtual bool DispatchOptionsItem(IMenuItem item) => OnOptionsItemSelected(item);
+        internal bool DispatchOptionsItem(IMenuItem item) => OnOptionsItemSelected(item) || MenuFragments.Any(f => f.OnOptionsItemSelected(item));
 
         // ---- keys ----
-        public virtual bool DispatchKeyEvent(KeyEvent e)
-        {
-            if (Window.Focused is Android.Widget.TextView t && t.TypeKey(e)) return true;
-            if (e.KeyCode == Keycode.Back && e.Action == KeyEventActions.Up) { OnBackPressed(); return true; }
-            return false;
-        }
-
+        public bool DispatchKeyEvent(KeyEvent e) => Window.Focused is Android.Widget.TextView t && t.TypeKey(e);
     }
 
     // Android.App.FragmentManager (the framework one; the app only asks about its back stack, which holds nothing).
@@ -102,12 +98,11 @@ namespace Android.App
 
     public class ActionBar : Java.Lang.Object { }
     public class DownloadManager : Java.Lang.Object { }
-    public class AlertDialog : Dialog { public AlertDialog(Context context) : base(context) { } }
+    public class AlertDialog : Java.Lang.Object { }
 
     public class Application : ContextWrapper
     {
         static Application instance;
-        public Application() : base(null) { instance = this; }
         protected Application(IntPtr javaReference, JniHandleOwnership transfer) : base(null) { instance = this; }
         public static Context Context => instance;
         public override Context ApplicationContext => this;
@@ -153,17 +148,12 @@ namespace Android.App
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
-    public sealed class IntentFilterAttribute : Attribute
-    {
-        public IntentFilterAttribute(string[] actions) { Actions = actions; }
-        public string[] Actions { get; }
-    }
+    public sealed class IntentFilterAttribute : Attribute { public IntentFilterAttribute(string[] actions) { } }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
     public sealed class MetaDataAttribute : Attribute
     {
-        public MetaDataAttribute(string name) { Name = name; }
-        public string Name { get; }
+        public MetaDataAttribute(string name) { }
         public string Resource { get; set; }
     }
 }

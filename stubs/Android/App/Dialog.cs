@@ -6,19 +6,18 @@ namespace Android.App
 {
     public class Dialog : Java.Lang.Object
     {
-        public Dialog(Context context) { Context = context; Window = new PhoneWindow(context); }
+        public Dialog(Context context) { Context = context; Window = new Window(context); }
         public Context Context { get; }
         public Window Window { get; }
-        internal bool Cancelable = true, CanceledOnTouchOutside = true;
+        internal bool Cancelable = true;
 
-        public void SetContentView(int layoutResID) { Window.Decor.RemoveAllViews(); LayoutInflater.From(Context).Inflate(layoutResID, Window.Decor, true); }
+        public void SetContentView(int layoutResID) => Window.SetContent(LayoutInflater.From(Context).Inflate(layoutResID, null));
         public void SetContentView(View view) => Window.SetContent(view);
         public View FindViewById(int id) => Window.Decor.FindViewById(id);
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
         public void SetCancelable(bool flag) => Cancelable = flag;
-        public void SetCanceledOnTouchOutside(bool cancel) => CanceledOnTouchOutside = cancel;
+        public void SetCanceledOnTouchOutside(bool cancel) { }
         public void Show() => StandIn.Device.ShowDialog(this);
         public void Dismiss() => StandIn.Device.DismissDialog(this);
-        internal void Cancel() => Dismiss();
     }
 }

@@ -7,13 +7,12 @@ using Android.App;
 using Android.Content.PM;
 using Android.Content.Res;
 using Android.OS;
-using Android.Runtime;
 
 namespace Android.Content
 {
-    public enum FileCreationMode { Private = 0, Append = 32768 }
-    [Flags] public enum Bind { None = 0, AutoCreate = 1 }
-    [Flags] public enum ActivityFlags { GrantReadUriPermission = 1, NewTask = 268435456, ClearTop = 67108864 }
+    public enum FileCreationMode { Private = 0 }
+    [Flags] public enum Bind { AutoCreate = 1 }
+    [Flags] public enum ActivityFlags { GrantReadUriPermission = 1 }
 
     public abstract class Context : Java.Lang.Object
     {
@@ -22,19 +21,16 @@ namespace Android.Content
         public const string LayoutInflaterService = "layout_inflater";
 
         protected Context() { }
-        protected Context(IntPtr javaReference, JniHandleOwnership transfer) { }
 
-        public virtual Resources Resources => Resources.Shared;
+        public Resources Resources => Resources.Shared;
         public string GetString(int resId) => Resources.GetString(resId);
-        public string GetString(int resId, params object[] formatArgs) => Resources.GetString(resId, formatArgs);
-        public virtual AssetManager Assets => AssetManager.Shared;
-        public virtual PackageManager PackageManager => PackageManager.Shared;
-        public virtual string PackageName => PackageManager.Shared.Package;
+        public AssetManager Assets => AssetManager.Shared;
+        public PackageManager PackageManager => PackageManager.Shared;
+        public string PackageName => PackageManager.Shared.Package;
         public virtual Context ApplicationContext => Application.Context;
-        public Java.IO.File FilesDir { get { var d = Path.Combine(StandIn.Device.DataDir, "files"); Directory.CreateDirectory(d); return new Java.IO.File(d); } }
         public Java.IO.File GetDatabasePath(string name) { var d = Path.Combine(StandIn.Device.DataDir, "databases"); Directory.CreateDirectory(d); return new Java.IO.File(Path.Combine(d, name)); }
 
-        public virtual Java.Lang.Object GetSystemService(string name) => name switch
+        public Java.Lang.Object GetSystemService(string name) => name switch
         {
             LayoutInflaterService => Android.Views.LayoutInflater.From(this),
             _ => StandIn.Device.SystemService(name),
@@ -43,32 +39,28 @@ namespace Android.Content
         public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => SharedPreferences.Get(name);
         public Permission CheckSelfPermission(string permission) => Permission.Granted;
 
-        public virtual void StartActivity(Intent intent) => StandIn.Device.StartActivity(this, intent);
+        public void StartActivity(Intent intent) => StandIn.Device.StartActivity(intent);
         public void StartActivity(Type type) => StartActivity(new Intent(this, type));
 
         public bool BindService(Intent service, IServiceConnection conn, Bind flags) => StandIn.Device.BindService(this, service, conn);
         public void UnbindService(IServiceConnection conn) => StandIn.Device.UnbindService(conn);
         public Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) { StandIn.Device.RegisterReceiver(this, receiver, filter); return null; }
         public void UnregisterReceiver(BroadcastReceiver receiver) => StandIn.Device.UnregisterReceiver(receiver);
-        public void SendBroadcast(Intent intent) => StandIn.Device.SendBroadcast(intent);
     }
 
     public class ContextWrapper : Context
     {
         public ContextWrapper(Context @base) { }
-        protected ContextWrapper(IntPtr javaReference, JniHandleOwnership transfer) { }
     }
 
     public sealed class ComponentName : Java.Lang.Object
     {
-        public ComponentName(string pkg, string cls) { Name = pkg + "/" + cls; }
-        internal readonly string Name;
+        public ComponentName(string pkg, string cls) { }
     }
 
     public interface IServiceConnection
     {
         void OnServiceConnected(ComponentName name, IBinder service);
-        void OnServiceDisconnected(ComponentName name);
     }
 
     public abstract class BroadcastReceiver : Java.Lang.Object
@@ -89,15 +81,10 @@ namespace Android.Content
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionDial = "android.intent.action.DIAL";
         public const string ActionSendto = "android.intent.action.SENDTO";
-        public const string ActionSend = "android.intent.action.SEND";
         public const string ActionSendMultiple = "android.intent.action.SEND_MULTIPLE";
-        public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string ExtraStream = "android.intent.extra.STREAM";
-        public const string ExtraIntent = "android.intent.extra.INTENT";
-        public const string ExtraTitle = "android.intent.extra.TITLE";
 
         internal readonly Dictionary<string, object> ExtrasMap = new Dictionary<string, object>();
-        public Intent() { }
         public Intent(string action) { Action = action; }
         public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
         public Intent(Context packageContext, Type type) { Component = type; }
@@ -105,18 +92,15 @@ namespace Android.Content
         public string Action { get; set; }
         public Android.Net.Uri Data { get; private set; }
         public string Type { get; private set; }
-        public ActivityFlags Flags { get; private set; }
         internal Type Component { get; }
 
         public Intent SetData(Android.Net.Uri data) { Data = data; Type = null; return this; }
         public Intent SetType(string type) { Type = type; Data = null; return this; }
-        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
-        public static Intent CreateChooser(Intent target, string title) { var i = new Intent(ActionChooser); i.ExtrasMap[ExtraIntent] = target; i.ExtrasMap[ExtraTitle] = title; return i; }
+        public Intent AddFlags(ActivityFlags flags) => this;
         public ComponentName ResolveActivity(PackageManager pm) => new ComponentName(pm.Package, Component?.FullName ?? Action);
 
         public Intent PutExtra(string name, string value) { ExtrasMap[name] = value; return this; }
         public Intent PutExtra(string name, int value) { ExtrasMap[name] = value; return this; }
-        public Intent PutExtra(string name, long value) { ExtrasMap[name] = value; return this; }
         public Intent PutExtra(string name, double value) { ExtrasMap[name] = value; return this; }
         public Intent PutExtra(string name, float value) { ExtrasMap[name] = value; return this; }
         public Intent PutExtra(string name, bool value) { ExtrasMap[name] = value; return this; }
@@ -130,7 +114,6 @@ namespace Android.Content
         public double GetDoubleExtra(string name, double defaultValue) => Get(name, defaultValue);
         public float GetFloatExtra(string name, float defaultValue) => Get(name, defaultValue);
         public bool GetBooleanExtra(string name, bool defaultValue) => Get(name, defaultValue);
-        public Java.Lang.Object GetParcelableExtra(string name) => Get<Java.Lang.Object>(name, null);
         public bool HasExtra(string name) => ExtrasMap.ContainsKey(name);
         public Bundle Extras
         {

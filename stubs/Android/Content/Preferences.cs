@@ -40,7 +40,6 @@ namespace Android.Content
                 return p;
             }
         }
-        internal static void ForgetAll() { lock (open) open.Clear(); }
 
         SharedPreferences(string file)
         {
@@ -65,19 +64,17 @@ namespace Android.Content
         {
             readonly SharedPreferences prefs;
             readonly Dictionary<string, object> puts = new Dictionary<string, object>();
-            readonly HashSet<string> removes = new HashSet<string>();
             public Editor(SharedPreferences prefs) { this.prefs = prefs; }
             ISharedPreferencesEditor Put(string key, object value) { puts[key] = value; return this; }
             public ISharedPreferencesEditor PutInt(string key, int value) => Put(key, value);
             public ISharedPreferencesEditor PutLong(string key, long value) => Put(key, value);
             public ISharedPreferencesEditor PutString(string key, string value) => Put(key, value);
             public ISharedPreferencesEditor PutBoolean(string key, bool value) => Put(key, value);
-            public ISharedPreferencesEditor Remove(string key) { removes.Add(key); return this; }
+            public ISharedPreferencesEditor Remove(string key) => Put(key, null);
             public bool Commit()
             {
                 lock (prefs.map)
                 {
-                    foreach (var k in removes) prefs.map.Remove(k);
                     foreach (var kv in puts) if (kv.Value == null) prefs.map.Remove(kv.Key); else prefs.map[kv.Key] = kv.Value;
                     Directory.CreateDirectory(Path.GetDirectoryName(prefs.file));
                     var data = prefs.map.ToDictionary(kv => kv.Key, kv => kv.Value switch
@@ -85,7 +82,7 @@ namespace Android.Content
                         int i => new[] { "int", i.ToString() }, long l => new[] { "long", l.ToString() }, bool b => new[] { "bool", b.ToString() },
                         _ => new[] { "string", (string)kv.Value },
                     });
-                    File.WriteAllText(prefs.file, JsonSerializer.Serialize(data, new JsonSerializerOptions { WriteIndented = true }));
+                    File.WriteAllText(prefs.file, JsonSerializer.Serialize(data));
                 }
                 return true;
             }

@@ -11,7 +11,6 @@ namespace Android.Content.Res
 {
     public class Configuration : Java.Lang.Object
     {
-        public Configuration() { }
         public Configuration(Configuration o) { Locale = o?.Locale; }
         public Locale Locale { get; set; }
         public void SetLocale(Locale loc) => Locale = loc;
@@ -23,18 +22,14 @@ namespace Android.Content.Res
         public class NotFoundException : Java.Lang.RuntimeException { public NotFoundException(string m) : base(m) { } }
         public sealed class Theme : Java.Lang.Object { }
 
-        public Configuration Configuration { get; } = new Configuration { Locale = Locale.Default };
+        public Configuration Configuration { get; } = new Configuration(null) { Locale = Locale.Default };
         public DisplayMetrics DisplayMetrics { get; } = new DisplayMetrics();
         public void UpdateConfiguration(Configuration config, DisplayMetrics metrics) { if (config != null && config != Configuration) Configuration.Locale = config.Locale; }
 
         public string GetString(int id) => StandIn.Res.GetString(id);
-        public string GetString(int id, params object[] formatArgs) => StandIn.Res.JavaFormat(GetString(id), formatArgs);
         public string GetText(int id) => GetString(id);
-        public string[] GetStringArray(int id) => StandIn.Res.GetStringArray(id);
         public Color GetColor(int id) => new Color(StandIn.Res.GetColor(id));
-        public float GetDimension(int id) => StandIn.Res.GetDimension(id) * DisplayMetrics.Density;
-        public Drawable GetDrawable(int id) => new ResourceDrawable(id);
-        public Drawable GetDrawable(int id, Theme theme) => new ResourceDrawable(id);
+        public Drawable GetDrawable(int id, Theme theme) => new Drawable();
     }
 
     public class AssetManager : Java.Lang.Object
@@ -52,14 +47,13 @@ namespace Android.Content.Res
 namespace Android.Content.PM
 {
     public enum Permission { Denied = -1, Granted = 0 }
-    [Flags] public enum ConfigChanges { Orientation = 128, KeyboardHidden = 32, Keyboard = 16, Locale = 4, ScreenSize = 1024 }
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
-    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
+    [Flags] public enum ConfigChanges { Orientation = 128, KeyboardHidden = 32, Locale = 4, ScreenSize = 1024 }
+    public enum ScreenOrientation { Portrait = 1 }
+    public enum LaunchMode { Multiple = 0, SingleTop = 1 }
     [Flags] public enum PackageInfoFlags { None = 0 }
 
     public class PackageInfo : Java.Lang.Object
     {
-        public string PackageName { get; internal set; }
         public string VersionName { get; internal set; }
     }
 
@@ -68,17 +62,8 @@ namespace Android.Content.PM
     {
         internal static readonly PackageManager Shared = new PackageManager();
         XElement manifest;
-        XElement Manifest
-        {
-            get
-            {
-                if (manifest != null) return manifest;
-                var p = Path.Combine(StandIn.Res.AppDir, "Properties", "AndroidManifest.xml");
-                return manifest = File.Exists(p) ? XDocument.Load(p).Root : new XElement("manifest");
-            }
-        }
-        internal string Package => (string)Manifest.Attribute("package") ?? "com.standin.app";
-        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) =>
-            new PackageInfo { PackageName = packageName, VersionName = (string)Manifest.Attribute(StandIn.Res.AndroidNs + "versionName") ?? "1.0" };
+        XElement Manifest => manifest ??= XDocument.Load(Path.Combine(StandIn.Res.AppDir, "Properties", "AndroidManifest.xml")).Root;
+        internal string Package => (string)Manifest.Attribute("package");
+        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) => new PackageInfo { VersionName = (string)Manifest.Attribute(StandIn.Res.AndroidNs + "versionName") };
     }
 }

@@ -10,8 +10,8 @@ using Android.Hardware.Usb;
 
 namespace Hoho.Android.UsbSerial.Driver
 {
-    public enum StopBits { One = 1, OnePointFive = 3, Two = 2 }
-    public enum Parity { None = 0, Odd = 1, Even = 2, Mark = 3, Space = 4 }
+    public enum StopBits { One = 1 }
+    public enum Parity { None = 0 }
 
     public interface IUsbSerialDriver
     {
@@ -19,9 +19,9 @@ namespace Hoho.Android.UsbSerial.Driver
         IList<UsbSerialPort> Ports { get; }
     }
 
-    public abstract class UsbSerialPort : Java.Lang.Object
+    public class UsbSerialPort : Java.Lang.Object
     {
-        protected UsbSerialPort(IUsbSerialDriver driver, int portNumber) { Driver = driver; PortNumber = portNumber; }
+        internal UsbSerialPort(IUsbSerialDriver driver, int portNumber) { Driver = driver; PortNumber = portNumber; }
         public IUsbSerialDriver Driver { get; }
         public int PortNumber { get; }
         public int Write(byte[] src, int timeoutMillis)
@@ -35,10 +35,9 @@ namespace Hoho.Android.UsbSerial.Driver
 
     public class CdcAcmSerialDriver : Java.Lang.Object, IUsbSerialDriver
     {
-        public CdcAcmSerialDriver(UsbDevice device) { Device = device; Ports = new List<UsbSerialPort> { new CdcAcmSerialPort(this, 0) }; }
+        public CdcAcmSerialDriver(UsbDevice device) { Device = device; Ports = new List<UsbSerialPort> { new UsbSerialPort(this, 0) }; }
         public UsbDevice Device { get; }
         public IList<UsbSerialPort> Ports { get; }
-        sealed class CdcAcmSerialPort : UsbSerialPort { public CdcAcmSerialPort(IUsbSerialDriver d, int n) : base(d, n) { } }
     }
 
     public class ProbeTable : Java.Lang.Object
@@ -53,7 +52,6 @@ namespace Hoho.Android.UsbSerial.Driver
         readonly ProbeTable table;
         public UsbSerialProber(ProbeTable probeTable) { table = probeTable; }
         public static ProbeTable DefaultProbeTable => new ProbeTable();
-        public static UsbSerialProber DefaultProber => new UsbSerialProber(DefaultProbeTable);
 
         public Task<IList<IUsbSerialDriver>> FindAllDriversAsync(UsbManager usbManager)
         {
@@ -94,7 +92,6 @@ namespace Hoho.Android.UsbSerial.Extensions
 
         readonly UsbSerialPort port;
         BlockingCollection<byte[]> frames;
-        Thread reader;
         ISerialEndpoint endpoint;
         public SerialInputOutputManager(UsbSerialPort port) { this.port = port; }
         public int BaudRate { get; set; } = 9600;
@@ -116,8 +113,7 @@ namespace Hoho.Android.UsbSerial.Extensions
             IsOpen = true;
             lock (open) open.Add(this);
             var queue = frames;
-            reader = new Thread(() => Run(queue)) { IsBackground = true, Name = "SerialInputOutputManager" };
-            reader.Start();
+            new Thread(() => Run(queue)) { IsBackground = true, Name = "SerialInputOutputManager" }.Start();
         }
 
         void OnSend(byte[] frame) { try { frames?.Add((byte[])frame.Clone()); } catch (InvalidOperationException) { } }

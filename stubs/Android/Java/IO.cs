@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace Java.IO
 {
-    public class IOException : Java.Lang.Exception { public IOException() { } public IOException(string m) : base(m) { } }
+    public class IOException : Java.Lang.Exception { public IOException(string m) : base(m) { } }
     public class FileNotFoundException : IOException { public FileNotFoundException(string m) : base(m) { } }
 
     public class File : Java.Lang.Object
@@ -14,7 +14,6 @@ namespace Java.IO
         public File(string parent, string child) { Path = Storage(parent == null ? child : parent.TrimEnd('/') + "/" + child); }
         // On Android /sdcard is a link to the primary external storage (here <data>/sdcard).
         static string Storage(string p) => p != null && (p == "/sdcard" || p.StartsWith("/sdcard/")) ? Android.OS.Environment.ExternalStorageDirectory.Path + p.Substring(7) : p;
-        public File(File parent, string child) : this(parent?.Path, child) { }
         public string Path { get; }
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
         public string Name => System.IO.Path.GetFileName(Path.TrimEnd('/'));

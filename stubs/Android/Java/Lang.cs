@@ -1,24 +1,16 @@
 // Stand-in for Java.Lang (Mono.Android binding of java.lang): only what the app calls.
 using System;
 using System.Globalization;
-using Android.Runtime;
 
 namespace Java.Lang
 {
-    public class Object : IJavaObject, IDisposable
+    public class Object : IDisposable
     {
         public Object() { }
-        public Object(IntPtr handle, JniHandleOwnership transfer) { }
-        public IntPtr Handle => IntPtr.Zero;
-        public void Dispose() { Dispose(true); }
-        protected virtual void Dispose(bool disposing) { }
+        public void Dispose() { }
         // Xamarin's conversions between .NET values and Java objects.
         public static implicit operator Object(string value) => value == null ? null : new String(value);
         public static implicit operator Object(int value) => new Boxed(value);
-        public static implicit operator Object(long value) => new Boxed(value);
-        public static implicit operator Object(bool value) => new Boxed(value);
-        public static implicit operator Object(double value) => new Boxed(value);
-        public static implicit operator Object(float value) => new Boxed(value);
         public static explicit operator string(Object value) => value?.ToString();
         // A .NET value as the Java object Xamarin would hand over.
         internal static Object Wrap(object o) => o == null ? null : o as Object ?? (o is string s ? new String(s) : new Boxed(o));
@@ -29,17 +21,12 @@ namespace Java.Lang
     {
         internal readonly object Value;
         public Boxed(object value) { Value = value; }
-        public override string ToString() => Value is bool b ? (b ? "true" : "false") : System.Convert.ToString(Value, CultureInfo.InvariantCulture);
+        public override string ToString() => System.Convert.ToString(Value, CultureInfo.InvariantCulture);
         public override bool Equals(object o) => o is Boxed b && Equals(b.Value, Value);
         public override int GetHashCode() => Value.GetHashCode();
     }
 
-    public interface ICharSequence
-    {
-        char CharAt(int index);
-        int Length();
-        string ToString();
-    }
+    public interface ICharSequence { char CharAt(int index); int Length(); }
 
     public sealed class String : Object, ICharSequence
     {
@@ -71,13 +58,12 @@ namespace Java.Lang
 
     public class Throwable : System.Exception
     {
-        public Throwable() { }
         public Throwable(string message, System.Exception inner = null) : base(message, inner) { }
         public static Throwable FromException(System.Exception e) => e as Throwable ?? new Throwable(e.Message, e);
     }
-    public class Exception : Throwable { public Exception() { } public Exception(string m) : base(m) { } }
-    public class RuntimeException : Exception { public RuntimeException() { } public RuntimeException(string m) : base(m) { } }
-    public class IllegalArgumentException : RuntimeException { public IllegalArgumentException() { } public IllegalArgumentException(string m) : base(m) { } }
+    public class Exception : Throwable { public Exception(string m) : base(m) { } }
+    public class RuntimeException : Exception { public RuntimeException(string m) : base(m) { } }
+    public class IllegalArgumentException : RuntimeException { public IllegalArgumentException(string m) : base(m) { } }
     public class IllegalStateException : RuntimeException { public IllegalStateException(string m) : base(m) { } }
     public class NumberFormatException : IllegalArgumentException { public NumberFormatException(string m) : base(m) { } }
 
@@ -93,9 +79,6 @@ namespace Java.Lang
     public sealed class Math : Object
     {
         public static float Abs(float a) => System.Math.Abs(a);
-        public static int Abs(int a) => System.Math.Abs(a);
-        public static double Abs(double a) => System.Math.Abs(a);
-        public static long Abs(long a) => System.Math.Abs(a);
     }
 
     public sealed class JavaSystem : Object

@@ -6,15 +6,13 @@ namespace Java.Util
     public sealed class Locale : Java.Lang.Object
     {
         static Locale def;
-        public Locale(string language, string country = "") { Language = (language ?? "").ToLowerInvariant(); Country = (country ?? "").ToUpperInvariant(); }
+        public Locale(string language, string country = "") { Language = language.ToLowerInvariant(); }
         public string Language { get; }
-        public string Country { get; }
         public static Locale Default
         {
             get => def ??= new Locale(CultureInfo.CurrentCulture.TwoLetterISOLanguageName == "iv" ? "en" : CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
             set => def = value;
         }
-        public override string ToString() => Country == "" ? Language : Language + "_" + Country;
     }
 }
 

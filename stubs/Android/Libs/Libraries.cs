@@ -8,16 +8,15 @@ using Android.Util;
 
 namespace AndroidHUD
 {
-    public enum MaskType { None = 1, Clear = 2, Black = 3 }
+    public enum MaskType { Clear = 2, Black = 3 }
 
     public class AndHUD
     {
         public static AndHUD Shared { get; } = new AndHUD();
         // Shown to the host as a HUD message; it goes away after its timeout.
-        public void Show(Context context, string status = null, int progress = -1, MaskType maskType = MaskType.Black, TimeSpan? timeout = null,
-            Action clickCallback = null, bool centered = true, Action cancelCallback = null)
+        public void Show(Context context, string status = null, int progress = -1, MaskType maskType = MaskType.Black, TimeSpan? timeout = null)
             => StandIn.Device.ShowHud(status, progress, timeout);
-        public void Dismiss(Context context = null) => StandIn.Device.ShowHud(null, 0, null);
+        public void Dismiss(Context context = null) => StandIn.Device.ShowHud(null, -1, null);
     }
 }
 
@@ -25,8 +24,7 @@ namespace Plugin.FilePicker.Abstractions
 {
     public class FileData
     {
-        public FileData(string filePath, string fileName, byte[] data) { FilePath = filePath; FileName = fileName; DataArray = data; }
-        public string FilePath { get; }
+        public FileData(string fileName, byte[] data) { FileName = fileName; DataArray = data; }
         public string FileName { get; }
         public byte[] DataArray { get; }
     }
@@ -50,7 +48,7 @@ namespace Plugin.FilePicker
             public Task<FileData> PickFile(string[] allowedTypes = null)
             {
                 var path = StandIn.Device.TakePickedFile();
-                return Task.FromResult(path == null ? null : new FileData(path, Path.GetFileName(path), File.ReadAllBytes(path)));
+                return Task.FromResult(path == null ? null : new FileData(Path.GetFileName(path), File.ReadAllBytes(path)));
             }
         }
     }
@@ -66,7 +64,6 @@ namespace IntelHexFormatReader.Model
         public int ByteCount { get; set; }
         public int Address { get; set; }
         public byte[] Bytes { get; set; }
-        public int CheckSum { get; set; }
     }
 }
 
@@ -96,7 +93,7 @@ namespace IntelHexFormatReader
             if ((sum & 0xFF) != 0) throw new IOException("Checksum for line " + line + " is incorrect!");
             var data = new byte[count];
             Array.Copy(all, 4, data, 0, count);
-            return new IntelHexRecord { ByteCount = count, Address = all[1] << 8 | all[2], RecordType = (RecordType)all[3], Bytes = data, CheckSum = all[all.Length - 1] };
+            return new IntelHexRecord { ByteCount = count, Address = all[1] << 8 | all[2], RecordType = (RecordType)all[3], Bytes = data };
         }
     }
 }

@@ -1,15 +1,16 @@
 // Stand-in for small Android namespaces: Android.Net.Uri, Android.Media, Android.Animation, Android.Manifest, Android.Resource, and the namespaces/classes that `using` lines name.
-using System;
 using Android.Content;
 using Android.OS;
 
 namespace Android.Net
 {
-    public abstract class Uri : Java.Lang.Object, IParcelable
+    public sealed class Uri : Java.Lang.Object, IParcelable
     {
-        public static Uri Parse(string uriString) => new StringUri(uriString);
-        public static Uri FromFile(Java.IO.File file) => new StringUri(new System.Uri(file.AbsolutePath).AbsoluteUri);
-        sealed class StringUri : Uri { readonly string s; public StringUri(string s) { this.s = s ?? ""; } public override string ToString() => s; }
+        readonly string s;
+        Uri(string s) { this.s = s; }
+        public static Uri Parse(string uriString) => new Uri(uriString);
+        public static Uri FromFile(Java.IO.File file) => new Uri(new System.Uri(file.AbsolutePath).AbsoluteUri);
+        public override string ToString() => s;
     }
 }
 
@@ -30,20 +31,9 @@ namespace Android.Renderscripts { public sealed class ScriptGroup : Java.Lang.Ob
 
 namespace Android.Animation
 {
-    public abstract class Animator : Java.Lang.Object
-    {
-        public interface IAnimatorListener
-        {
-            void OnAnimationCancel(Animator animation);
-            void OnAnimationEnd(Animator animation);
-            void OnAnimationRepeat(Animator animation);
-            void OnAnimationStart(Animator animation);
-        }
-    }
-    public class ValueAnimator : Animator
-    {
-        public interface IAnimatorUpdateListener { void OnAnimationUpdate(ValueAnimator animation); }
-    }
+    // The stand-in runs no animations, so it calls no animation listener.
+    public abstract class Animator : Java.Lang.Object { public interface IAnimatorListener { } }
+    public class ValueAnimator : Animator { public interface IAnimatorUpdateListener { } }
 }
 
 namespace Android

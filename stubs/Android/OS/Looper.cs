@@ -9,42 +9,32 @@ namespace Android.OS
     public sealed class Looper : Java.Lang.Object
     {
         [ThreadStatic] static Looper current;
-        sealed class Entry { public long When, Seq; public Handler Target; public object Token; public Action Run; }
+        sealed class Entry { public long When; public Handler Target; public object Token; public Action Run; }
         readonly List<Entry> queue = new List<Entry>();
-        long seq;
         bool quit;
-        internal readonly System.Threading.Thread NativeThread;
 
         static readonly List<Looper> all = new List<Looper>();
-        Looper() { NativeThread = System.Threading.Thread.CurrentThread; Thread = new Java.Lang.Thread(NativeThread); lock (all) all.Add(this); }
+        Looper() { Thread = new Java.Lang.Thread(System.Threading.Thread.CurrentThread); lock (all) all.Add(this); }
         // The process ends: every looper stops.
         internal static void QuitAll() { Looper[] ls; lock (all) { ls = all.ToArray(); all.Clear(); } foreach (var l in ls) l.Quit(); }
 
         public Java.Lang.Thread Thread { get; }
         public static Looper MainLooper { get; private set; }
         public static Looper MyLooper() => current;
-        public static void Prepare()
-        {
-            if (current != null) throw new Java.Lang.RuntimeException("Only one Looper may be created per thread");
-            current = new Looper();
-        }
+        public static void Prepare() => current = new Looper();
         internal static void PrepareMainLooper() { Prepare(); MainLooper = current; }
-        public static void Loop()
-        {
-            var me = current ?? throw new Java.Lang.RuntimeException("No Looper; Looper.prepare() wasn't called on this thread.");
-            me.Run();
-        }
+        public static void Loop() => current.Run();
         public void Quit() { lock (queue) { quit = true; Monitor.PulseAll(queue); } }
 
         internal static long Now => System.Environment.TickCount64;
-        internal bool IsCurrent => System.Threading.Thread.CurrentThread == NativeThread;
+        internal bool IsCurrent => System.Threading.Thread.CurrentThread == Thread.Native;
 
         internal bool Enqueue(Handler target, object token, Action run, long delayMillis)
         {
             lock (queue)
             {
                 if (quit) return false;
-                var e = new Entry { When = Now + Math.Max(0, delayMillis), Seq = seq++, Target = target, Token = token, Run = run };
+                var e = new Entry { When = Now + Math.Max(0, delayMillis), Target = target, Token = token, Run = run };
                 int i = queue.Count;
                 while (i > 0 && queue[i - 1].When > e.When) i--;
                 queue.Insert(i, e);
@@ -98,26 +88,15 @@ namespace Android.OS
         readonly Looper looper;
         public LooperSynchronizationContext(Looper looper) { this.looper = looper; }
         public override void Post(SendOrPostCallback d, object state) => looper.Enqueue(null, null, () => d(state), 0);
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (looper.IsCurrent) { d(state); return; }
-            using var done = new ManualResetEventSlim();
-            Exception error = null;
-            looper.Enqueue(null, null, () => { try { d(state); } catch (Exception e) { error = e; } finally { done.Set(); } }, 0);
-            done.Wait();
-            if (error != null) throw error;
-        }
-        public override SynchronizationContext CreateCopy() => this;
     }
 
     public class Handler : Java.Lang.Object
     {
         public Handler() : this(Looper.MyLooper() ?? Looper.MainLooper) { }
-        public Handler(Looper looper) { Looper = looper ?? throw new Java.Lang.RuntimeException("Can't create handler inside thread that has not called Looper.prepare()"); }
+        public Handler(Looper looper) { Looper = looper; }
         public Looper Looper { get; }
 
         public bool Post(Action action) => Looper.Enqueue(this, action, action, 0);
-        public bool Post(Java.Lang.IRunnable r) => Looper.Enqueue(this, r, r.Run, 0);
         public bool PostDelayed(Action action, long delayMillis) => Looper.Enqueue(this, action, action, delayMillis);
         public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis) => Looper.Enqueue(this, r, r.Run, delayMillis);
         public bool SendMessage(Message msg) => Looper.Enqueue(this, msg, () => HandleMessage(msg), 0);

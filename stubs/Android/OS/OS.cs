@@ -1,5 +1,4 @@
 // Stand-in for Android.OS (Bundle, Build, Environment over the data folder, StatFs, StrictMode, SystemClock, Binder).
-using System;
 using System.Collections.Generic;
 using System.IO;
 
@@ -9,20 +8,16 @@ namespace Android.OS
     public interface IBinder { }
     public class Binder : Java.Lang.Object, IBinder { }
 
-    public class BaseBundle : Java.Lang.Object
+    public sealed class Bundle : Java.Lang.Object, IParcelable
     {
         internal readonly Dictionary<string, object> Map = new Dictionary<string, object>();
-        internal T Get<T>(string key, T def) => Map.TryGetValue(key, out var v) && v is T t ? t : def;
-    }
-
-    public sealed class Bundle : BaseBundle, IParcelable
-    {
+        T Get<T>(string key, T def) => Map.TryGetValue(key, out var v) && v is T t ? t : def;
         public void PutByteArray(string key, byte[] value) => Map[key] = value;
         public byte[] GetByteArray(string key) => Get<byte[]>(key, null);
         public int GetInt(string key) => Get(key, 0);
     }
 
-    public enum BuildVersionCodes { JellyBean = 16, JellyBeanMr1 = 17, M = 23, N = 24, O = 26, P = 28 }
+    public enum BuildVersionCodes { JellyBean = 16, N = 24, P = 28 }
 
     public static class Build
     {

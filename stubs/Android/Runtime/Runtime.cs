@@ -4,9 +4,7 @@ using System.Collections.Generic;
 
 namespace Android.Runtime
 {
-    public interface IJavaObject : IDisposable { IntPtr Handle { get; } }
-
-    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+    public enum JniHandleOwnership { DoNotTransfer = 0 }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
     public sealed class GeneratedEnumAttribute : Attribute { }
@@ -19,7 +17,7 @@ namespace Android.Runtime
         // Runs the app's generated Resource.UpdateIdValues once (it copies the app's ids into the libraries' Resource classes).
         public static void UpdateIdValues()
         {
-            if (done || StandIn.Res.ResourceType == null) return;
+            if (done) return;
             done = true;
             StandIn.Res.ResourceType.GetMethod("UpdateIdValues")?.Invoke(null, null);
         }

@@ -1,10 +1,8 @@
 // Stand-in machinery (not an Android API): what a person does with the device — find, tap, type, pick a row, choose a menu item, back —
 // and a text dump of the screen. Each call runs on the UI thread and waits for it.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Android.App;
 using Android.InputMethodServices;
 using Android.Support.Design.Widget;
 using Android.Support.V4.View;
@@ -24,14 +22,14 @@ namespace StandIn
             if (TopActivity != null) yield return TopActivity.Window.Decor;
         }
 
-        static IEnumerable<View> Walk(View v) { yield return v; foreach (var c in v.Children.ToList()) foreach (var x in Walk(c)) yield return x; }
+        static IEnumerable<View> Walk(View v) => new[] { v }.Concat((v as ViewGroup)?.ChildList.ToList().SelectMany(Walk) ?? Enumerable.Empty<View>());
 
         // The view whose Resource.Id name is `idName`: in the top dialog first, else the top activity's window; a shown one
         // first. `index` picks among the shown views with that id (e.g. the same id in list rows), in screen order.
-        public static View Find(string idName, int index = 0) => RunOnUi(() =>
+        static View Find(string idName, int index) => RunOnUi(() =>
         {
             FlushLayouts();
-            int id = idName.StartsWith("android:") ? Res.ParseId("@android:id/" + idName.Substring(8)) : Res.Id("Id", idName);
+            int id = Res.Id("Id", idName);
             foreach (var root in Roots())
             {
                 var all = Walk(root).Where(v => v.Id == id).ToList();
@@ -52,18 +50,17 @@ namespace StandIn
         internal static void TapView(View v)
         {
             if (!v.IsShown) throw new DeviceException("view " + Describe(v) + " is not shown");
-            long t = Android.OS.SystemClock.ElapsedRealtime();
-            var down = new MotionEvent(MotionEventActions.Down, 0, 0, t);
+            var down = new MotionEvent(MotionEventActions.Down);
             View taker = null;
             for (var x = v; x != null && taker == null; x = x.ParentGroup) if (x.DispatchTouch(down)) taker = x;
-            var up = new MotionEvent(MotionEventActions.Up, 0, 0, t + 60);
+            var up = new MotionEvent(MotionEventActions.Up);
             if (taker != null) taker.DispatchTouch(up);
-            else if (v.Window != null && TopActivity != null && TopActivity.Window == v.Window) { TopActivity.OnTouchEvent(down); TopActivity.OnTouchEvent(up); }
+            else if (v.Window != null && TopActivity?.Window == v.Window) { TopActivity.OnTouchEvent(down); TopActivity.OnTouchEvent(up); }
         }
 
         // The user taps the field and types `text` (replacing what it holds): on the app's own KeyboardView when one is
         // shown in the window, else on the soft keyboard into the focused field. "\n" (a newline, or backslash-n as typed
-        // on the console) presses Enter.
+        // on the console) presses Enter, which only the app's keyboard acts on.
         public static void Type(string idName, string text)
         {
             text = text.Replace("\\n", "\n");
@@ -76,11 +73,7 @@ namespace StandIn
                 if (keyboard != null) { foreach (var c in text) keyboard.Press(c); return; }
                 var target = v.Window?.Focused as EditText ?? throw new DeviceException(Describe(v) + " did not take the focus");
                 target.ClearByUser();
-                foreach (var c in text)
-                {
-                    if (c == '\n') { (TopActivity)?.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Enter)); continue; }
-                    target.Commit(c);
-                }
+                foreach (var c in text) if (c != '\n') target.Commit(c);
             });
             Idle();
         }
@@ -99,8 +92,8 @@ namespace StandIn
                     case AutoCompleteTextView ac:
                         if (ac.Adapter == null || n < 0 || n >= ac.Adapter.Count) throw new DeviceException("no drop-down item " + n);
                         ac.PickItem(n); break;
-                    case AdapterView av: Rows(() => av.ClickRow(n)); break;
-                    case RecyclerView rv: Rows(() => rv.ClickRow(n)); break;
+                    case AdapterView av: av.ClickRow(n); break;
+                    case RecyclerView rv: rv.ClickRow(n); break;
                     case TabLayout tl: if (tl.Pager == null) throw new DeviceException("the tab layout has no pager"); tl.Pager.CurrentItem = n; break;
                     case ViewPager vp: vp.CurrentItem = n; break;
                     case ViewGroup g:
@@ -112,7 +105,6 @@ namespace StandIn
             });
             Idle();
         }
-        static void Rows(Action a) { try { a(); } catch (ArgumentOutOfRangeException e) { throw new DeviceException(e.Message.Split('\n')[0].Split(" (Parameter")[0]); } }
 
         // An options-menu item (the toolbar's) or a drawer item by its Resource.Id name; "home" is the toolbar's home/drawer button.
         public static void Menu(string idName)
@@ -121,7 +113,7 @@ namespace StandIn
             {
                 var a = TopActivity ?? throw new DeviceException("no activity");
                 FlushLayouts();
-                if (idName == "home" || idName == "android:home")
+                if (idName == "home")
                 {
                     if (a is AppCompatActivity ac && ac.DrawerToggle is ActionBarDrawerToggle t && t.DrawerIndicatorEnabled)
                     {
@@ -134,7 +126,7 @@ namespace StandIn
                 }
                 int id = Res.Id("Id", idName);
                 if (a.OptionsMenu == null) a.BuildOptionsMenu();
-                var item = a.OptionsMenu.Shown ? a.OptionsMenu.All.FirstOrDefault(i => i.ItemId == id) : null;
+                var item = a.OptionsMenu.Shown ? a.OptionsMenu.Items.FirstOrDefault(i => i.ItemId == id) : null;
                 if (item != null)
                 {
                     if (!item.Visible || !item.Enabled) throw new DeviceException("menu item '" + idName + "' is " + (item.Visible ? "disabled" : "hidden"));
@@ -161,7 +153,7 @@ namespace StandIn
             RunOnUi(() =>
             {
                 var d = VisibleDialogs.FirstOrDefault();
-                if (d != null) { if (d.Cancelable) d.Cancel(); return; }
+                if (d != null) { if (d.Cancelable) d.Dismiss(); return; }
                 var a = TopActivity ?? throw new DeviceException("no activity");
                 var drawer = Walk(a.Window.Decor).OfType<DrawerLayout>().FirstOrDefault(x => x.IsOpen);
                 if (drawer != null) { drawer.CloseDrawers(); return; }
@@ -180,12 +172,12 @@ namespace StandIn
             FlushLayouts();
             var sb = new StringBuilder();
             var a = TopActivity;
-            if (a == null) { sb.AppendLine(AppFinished ? "(the app has closed)" : "(no activity)"); }
+            if (a == null) { sb.AppendLine("(the app has closed)"); }
             else
             {
                 sb.AppendLine("Activity: " + a.GetType().Name + "  [" + string.Join(" > ", Stack.Select(x => x.GetType().Name)) + "]");
                 if (a is Android.Support.V4.App.FragmentActivity fa && fa.SupportFragmentManager.Added.Count > 0)
-                    sb.AppendLine("Fragments: " + string.Join(", ", fa.SupportFragmentManager.Added.Select(f => f.GetType().Name + (f.Hidden ? " (hidden)" : ""))));
+                    sb.AppendLine("Fragments: " + string.Join(", ", fa.SupportFragmentManager.Added.Select(f => f.GetType().Name)));
                 if (a.OptionsMenu != null && a.OptionsMenu.Shown && a.OptionsMenu.Items.Any(i => i.Visible))
                     sb.AppendLine("Menu: " + string.Join(", ", a.OptionsMenu.Items.Where(i => i.Visible).Select(ItemText)));
             }
@@ -208,7 +200,7 @@ namespace StandIn
             if (line != null) { sb.Append(' ', depth * 2).AppendLine(line); depth++; }
             if (v is NavigationView nav)
             {
-                foreach (var i in ((Menu)nav.Menu).All.Where(i => i.Visible)) sb.Append(' ', depth * 2).AppendLine("menu " + ItemText(i));
+                foreach (var i in ((Menu)nav.Menu).Items.Where(i => i.Visible)) sb.Append(' ', depth * 2).AppendLine("menu " + ItemText(i));
             }
             if (v is TabLayout tl && tl.Pager != null)
                 sb.Append(' ', depth * 2).AppendLine("tabs: " + string.Join(" | ", tl.Titles.Select((t, i) => i == tl.Pager.CurrentItem ? "[" + t + "]" : t)));
@@ -216,7 +208,7 @@ namespace StandIn
             {
                 sb.Append(' ', depth * 2).AppendLine("(drawer closed" + (dl.LockMode == DrawerLayout.LockModeLockedClosed ? ", locked" : "") + ")");
                 foreach (var closed in dl.ChildList.Skip(1).SelectMany(Walk).OfType<NavigationView>())
-                    foreach (var i in ((Menu)closed.Menu).All.Where(i => i.Visible)) sb.Append(' ', depth * 2 + 2).AppendLine("menu " + ItemText(i));
+                    foreach (var i in ((Menu)closed.Menu).Items.Where(i => i.Visible)) sb.Append(' ', depth * 2 + 2).AppendLine("menu " + ItemText(i));
             }
             var vg = v as ViewGroup;
             if (vg == null) return;

@@ -20,22 +20,17 @@ namespace StandIn
 
     public static partial class Device
     {
-        public const int ToolVendorId = 7035, ToolProductId = 18;
-
-        public static string DataDir { get; private set; } = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), ".milelia-standin");
-        public static Application App { get; private set; }
-        public static bool AppFinished => started && Stack.Count == 0;
-        public static UsbManager Usb { get; } = new UsbManager();
+        public static string DataDir { get; private set; }
+        static readonly UsbManager usb = new UsbManager();
 
         static Thread uiThread;
         static Looper main;
-        static bool started;
         static readonly InputMethodManager imm = new InputMethodManager();
         internal static readonly List<Activity> Stack = new List<Activity>();
         static readonly List<Dialog> dialogs = new List<Dialog>();
         internal static readonly Dictionary<View, Android.Support.V4.App.Fragment> Fragments = new Dictionary<View, Android.Support.V4.App.Fragment>();
 
-        public sealed class Note { public string Text; public DateTime Shown; public TimeSpan Lasts; public bool Cancelled, Reported; internal object Source; }
+        sealed class Note { public string Text; public DateTime Shown; public TimeSpan Lasts; public bool Cancelled, Reported; public object Source; }
         static readonly List<Note> toasts = new List<Note>(), huds = new List<Note>();
         static readonly List<Intent> externals = new List<Intent>();
         static int externalsReported;
@@ -48,18 +43,10 @@ namespace StandIn
         // Starts the app as Android would: the Application (OnCreate on the UI thread), then the [Activity(MainLauncher = true)] activity.
         public static void Start(string appDir, string dataDir, Type resourceType, Type applicationType)
         {
-            if (started) throw new InvalidOperationException("already started");
             // A new process starts in the system's locale, whatever a previous run chose.
             System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = null;
-            Res.Reset();
-            lock (toasts) toasts.Clear();
-            lock (huds) huds.Clear();
-            lock (externals) { externals.Clear(); externalsReported = 0; }
-            lock (errors) { errors.Clear(); errorsReported = 0; }
-            lock (picks) picks.Clear();
-            Fragments.Clear();
-            Res.AppDir = appDir ?? AppContext.BaseDirectory;
-            if (dataDir != null) DataDir = Path.GetFullPath(dataDir);
+            Res.AppDir = appDir;
+            DataDir = Path.GetFullPath(dataDir);
             Directory.CreateDirectory(DataDir);
             Res.ResourceType = resourceType;
             using (var ready = new ManualResetEventSlim())
@@ -68,56 +55,47 @@ namespace StandIn
                 uiThread.Start();
                 ready.Wait();
             }
-            started = true;
             RunOnUi(() =>
             {
                 Android.Runtime.ResourceIdManager.UpdateIdValues();
-                var ctor = applicationType.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(IntPtr), typeof(Android.Runtime.JniHandleOwnership) }, null);
-                App = (Application)(ctor != null ? ctor.Invoke(new object[] { IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer }) : Activator.CreateInstance(applicationType, true));
-                try { App.OnCreate(); } catch (Exception e) { ReportUncaught(e); }
-                var launcher = applicationType.Assembly.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>(false)?.MainLauncher == true)
-                    ?? throw new DeviceException("no activity is marked [Activity(MainLauncher = true)]");
-                StartActivity(App, new Intent(App, launcher));
+                var app = (Application)Activator.CreateInstance(applicationType, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer }, null);
+                Safe(app.OnCreate);
+                var launcher = applicationType.Assembly.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>(false)?.MainLauncher == true);
+                StartActivity(new Intent(app, launcher));
             });
             Idle();
         }
 
         public static void Shutdown()
         {
-            if (!started) return;
             RunOnUi(() =>
             {
                 foreach (var a in Enumerable.Reverse(Stack).ToList()) Teardown(a);
                 Stack.Clear(); lock (dialogs) dialogs.Clear();
-                foreach (var b in bindings.ToList()) { bindings.Remove(b.Key); }
+                bindings.Clear();
                 foreach (var s in services.Values.ToList()) Safe(s.svc.OnDestroy);
                 services.Clear(); receivers.Clear();
             });
             Looper.QuitAll();
             Hoho.Android.UsbSerial.Extensions.SerialInputOutputManager.CloseAll();
-            lock (attached) attached.Clear();
             uiThread.Join(5000);
-            started = false;
-            Android.Content.SharedPreferences.ForgetAll();
         }
 
         // ---- the UI thread ----
 
-        public static bool OnUiThread => main != null && main.IsCurrent;
+        static bool OnUiThread => main.IsCurrent;
 
         public static void RunOnUi(Action action) => RunOnUi<object>(() => { action(); return null; });
 
         // Runs on the UI thread and waits; an exception thrown there is thrown here.
         public static T RunOnUi<T>(Func<T> func)
         {
-            if (main == null) throw new InvalidOperationException("the device is not started");
             if (OnUiThread) return func();
             T result = default; Exception error = null;
             using var done = new ManualResetEventSlim();
-            if (!main.Enqueue(null, null, () => { try { result = func(); } catch (Exception e) { error = e; } finally { done.Set(); } }, 0))
-                throw new InvalidOperationException("the UI thread has stopped");
+            main.Enqueue(null, null, () => { try { result = func(); } catch (Exception e) { error = e; } finally { done.Set(); } }, 0);
             done.Wait();
-            if (error != null) { if (error is DeviceException) throw new DeviceException(error.Message); System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw(); }
+            if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
             return result;
         }
 
@@ -138,8 +116,6 @@ namespace StandIn
             try { Java.Lang.Thread.DefaultUncaughtExceptionHandler?.UncaughtException(main?.Thread, Java.Lang.Throwable.FromException(e)); } catch { }
         }
         static void Safe(Action a) { try { a(); } catch (Exception e) { ReportUncaught(e); } }
-
-        public static IReadOnlyList<Exception> Errors { get { lock (errors) return errors.ToList(); } }
 
         static readonly Dictionary<object, Action> layouts = new Dictionary<object, Action>();
         internal static void PostLayout(object view, Action relayout)
@@ -169,37 +145,30 @@ namespace StandIn
             }
         }
 
-        internal static void MeasureWindow(Window w)
-        {
-            int ws = View.MeasureSpec.MakeMeasureSpec(1080, 0x40000000), hs = View.MeasureSpec.MakeMeasureSpec(1920, 0x40000000);
-            Safe(() => w.Decor.Measure(ws, hs));
-        }
+        internal static void MeasureWindow(Window w) => Safe(w.Decor.Measure);
 
         internal static Java.Lang.Object SystemService(string name) => name switch
         {
-            Context.UsbService => Usb,
+            Context.UsbService => usb,
             Context.InputMethodService => imm,
             _ => null,
         };
 
         // ---- activities ----
 
-        public static IReadOnlyList<Activity> Activities => main == null || OnUiThread ? Stack.ToList() : RunOnUi(() => Stack.ToList());
-        public static Activity TopActivity => main == null || OnUiThread ? Stack.LastOrDefault() : RunOnUi(() => Stack.LastOrDefault());
+        static Activity TopActivity => Stack.LastOrDefault();
 
         static readonly List<Intent> pendingLaunch = new List<Intent>();
         static readonly List<Activity> pendingFinish = new List<Activity>();
         static bool settlePosted;
 
-        internal static void StartActivity(Context from, Intent intent)
+        internal static void StartActivity(Intent intent)
         {
             if (intent.Component == null)
             {
                 lock (externals) externals.Add(intent);
                 return;
             }
-            if (!typeof(Activity).IsAssignableFrom(intent.Component) || intent.Component.IsAbstract)
-                throw new Java.Lang.RuntimeException("Unable to find explicit activity class " + intent.Component.FullName + "; have you declared this activity in your AndroidManifest.xml?");
             lock (pendingLaunch) pendingLaunch.Add(intent);
             PostSettle();
         }
@@ -211,8 +180,6 @@ namespace StandIn
             lock (pendingLaunch) { if (settlePosted) return; settlePosted = true; }
             new Handler(Looper.MainLooper).Post(Settle);
         }
-
-        static ActivityAttribute Attr(Activity a) => a.GetType().GetCustomAttribute<ActivityAttribute>(false);
 
         // Applies the pending starts and finishes in Android's order: the resumed activity pauses, new ones are created
         // and started, the new top resumes, then the covered one stops (and is finished if NoHistory) and finished ones are destroyed.
@@ -248,7 +215,7 @@ namespace StandIn
             if (oldTop != null && oldTop != newTop && Stack.Contains(oldTop))
             {
                 Safe(oldTop.PerformStop);
-                if (Attr(oldTop)?.NoHistory == true) { oldTop.IsFinishing = true; Stack.Remove(oldTop); Teardown(oldTop); }
+                if (oldTop.GetType().GetCustomAttribute<ActivityAttribute>(false)?.NoHistory == true) { oldTop.IsFinishing = true; Stack.Remove(oldTop); Teardown(oldTop); }
             }
         }
 
@@ -273,16 +240,14 @@ namespace StandIn
         }
         internal static void DismissDialog(Dialog d) { lock (dialogs) dialogs.Remove(d); }
 
-        // Open dialogs, top first.
-        public static IReadOnlyList<Dialog> Dialogs { get { lock (dialogs) return Enumerable.Reverse(dialogs).ToList(); } }
-        static IEnumerable<Dialog> VisibleDialogs => Dialogs.Where(d => !(d.Context is Activity a) || a == TopActivity);
+        // Open dialogs of the top activity (or of no activity), top first.
+        static IEnumerable<Dialog> VisibleDialogs { get { lock (dialogs) return Enumerable.Reverse(dialogs).Where(d => !(d.Context is Activity a) || a == TopActivity).ToList(); } }
 
         internal static void ShowToast(Android.Widget.Toast t)
         {
             lock (toasts) toasts.Add(new Note { Text = t.Text, Shown = DateTime.Now, Lasts = TimeSpan.FromSeconds(t.Duration == Android.Widget.ToastLength.Long ? 3.5 : 2), Source = t });
         }
         internal static void CancelToast(Android.Widget.Toast t) { lock (toasts) foreach (var n in toasts.Where(n => n.Source == t)) n.Cancelled = true; }
-        public static IReadOnlyList<string> Toasts { get { lock (toasts) return toasts.Select(n => n.Text).ToList(); } }
 
         internal static void ShowHud(string status, int progress, TimeSpan? timeout)
         {
@@ -293,12 +258,8 @@ namespace StandIn
                     huds.Add(new Note { Text = (status ?? "") + (progress >= 0 ? " (progress " + progress + ")" : ""), Shown = DateTime.Now, Lasts = timeout ?? TimeSpan.MaxValue });
             }
         }
-        public static IReadOnlyList<string> HudMessages { get { lock (huds) return huds.Select(n => n.Text).ToList(); } }
 
         static bool Active(Note n) => !n.Cancelled && (n.Lasts == TimeSpan.MaxValue || DateTime.Now - n.Shown < n.Lasts);
-
-        // Intents the app started for another app (browser, dialler, mail, share): recorded, not opened.
-        public static IReadOnlyList<Intent> ExternalIntents { get { lock (externals) return externals.ToList(); } }
 
         public static void Pick(string path) { lock (picks) picks.Enqueue(Path.GetFullPath(path)); }
         internal static string TakePickedFile() { lock (picks) return picks.Count > 0 ? picks.Dequeue() : null; }
@@ -328,7 +289,6 @@ namespace StandIn
         internal static bool BindService(Context from, Intent intent, IServiceConnection conn)
         {
             var type = intent.Component;
-            if (type == null || !typeof(Service).IsAssignableFrom(type)) return false;
             new Handler(Looper.MainLooper).Post(() =>
             {
                 if (!services.TryGetValue(type, out var s))
@@ -357,27 +317,14 @@ namespace StandIn
 
         // ---- USB ----
 
-        static readonly List<UsbDevice> attached = new List<UsbDevice>();
-
-        // Plugs in a USB-serial device with the tool's ids (or the given ones) whose wire is `endpoint`.
-        public static UsbDevice Attach(ISerialEndpoint endpoint, int vendorId = ToolVendorId, int productId = ToolProductId)
+        // Plugs in a USB-serial device with the tool's ids (VENDOR_ID 7035, PRODUCT_ID 18) whose wire is `endpoint`.
+        public static UsbDevice Attach(ISerialEndpoint endpoint)
         {
-            var d = new UsbDevice(vendorId, productId, endpoint);
-            lock (attached) attached.Add(d);
-            Usb.Attach(d);
+            var d = new UsbDevice(7035, 18, endpoint);
+            usb.Attach(d);
             return d;
         }
 
-        // Unplugs the given device (default: the last one attached).
-        public static void Detach(UsbDevice device = null)
-        {
-            lock (attached)
-            {
-                device ??= attached.LastOrDefault();
-                if (device == null) throw new DeviceException("no USB device is attached");
-                attached.Remove(device);
-            }
-            Usb.Detach(device);
-        }
+        public static void Detach(UsbDevice device) => usb.Detach(device);
     }
 }

@@ -6,7 +6,6 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 
 namespace Android.Support.V4.App
@@ -23,28 +22,8 @@ namespace Android.Support.V4.App
         protected override void OnPause() { base.OnPause(); SupportFragmentManager.Dispatch(); }
         protected override void OnStop() { base.OnStop(); SupportFragmentManager.Dispatch(); }
         protected override void OnDestroy() { base.OnDestroy(); SupportFragmentManager.Dispatch(); }
-        public override void OnBackPressed() => base.OnBackPressed();
-        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
 
-        IEnumerable<Fragment> MenuFragments => SupportFragmentManager.Added.Where(f => f.HasOptionsMenu && !f.Hidden).ToList();
-        internal override bool CreateFragmentMenus(IMenu menu)
-        {
-            bool any = false;
-            foreach (var f in MenuFragments) { f.OnCreateOptionsMenu(menu, MenuInflater); any = true; }
-            return any;
-        }
-        internal override bool PrepareFragmentMenus(IMenu menu)
-        {
-            bool any = false;
-            foreach (var f in MenuFragments) { f.OnPrepareOptionsMenu(menu); any = true; }
-            return any;
-        }
-        internal override bool DispatchOptionsItem(IMenuItem item)
-        {
-            if (OnOptionsItemSelected(item)) return true;
-            foreach (var f in MenuFragments) if (f.OnOptionsItemSelected(item)) return true;
-            return false;
-        }
+        internal override List<Fragment> MenuFragments => SupportFragmentManager.Added.Where(f => f.HasOptionsMenu).ToList();
     }
 
     public class Fragment : Java.Lang.Object
@@ -53,24 +32,20 @@ namespace Android.Support.V4.App
         internal int Level;          // 0 none, 1 created, 2 view + activity created, 3 started, 4 resumed
         internal int ContainerId;
         internal ViewGroup Container;
-        internal bool Hidden;
-        internal FragmentManager Manager;
         bool hasMenu;
 
         public FragmentActivity Activity { get; internal set; }
         public Context Context => Activity;
         public View View { get; internal set; }
-        internal bool IsAdded => Manager != null && Activity != null;
         public bool RetainInstance { get; set; }
         public bool HasOptionsMenu
         {
             get => hasMenu;
-            set { if (hasMenu == value) return; hasMenu = value; if (IsAdded && !Hidden) Activity.InvalidateOptionsMenu(); }
+            set { if (hasMenu == value) return; hasMenu = value; Activity?.InvalidateOptionsMenu(); }
         }
         Context Require() => Activity ?? throw new Java.Lang.IllegalStateException("Fragment " + GetType().Name + " not attached to a context.");
         public Resources Resources => Require().Resources;
         public string GetString(int resId) => Require().GetString(resId);
-        public string GetString(int resId, params object[] formatArgs) => Require().GetString(resId, formatArgs);
         public void StartActivity(Intent intent) => Require().StartActivity(intent);
 
         public virtual void OnAttach(Context context) { if (Activity != null) OnAttach((Android.App.Activity)Activity); }
@@ -82,9 +57,7 @@ namespace Android.Support.V4.App
         public virtual void OnResume() { }
         public virtual void OnPause() { }
         public virtual void OnStop() { }
-        public virtual void OnDestroyView() { }
         public virtual void OnDestroy() { }
-        public virtual void OnDetach() { }
         public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
         public virtual void OnPrepareOptionsMenu(IMenu menu) { }
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
@@ -129,7 +102,7 @@ namespace Android.Support.V4.App
         internal void Add(Fragment f, int containerId, ViewGroup container)
         {
             if (Added.Contains(f)) throw new Java.Lang.IllegalStateException("Fragment already added: " + f.GetType().Name);
-            f.ContainerId = containerId; f.Container = container; f.Manager = this; f.Hidden = false;
+            f.ContainerId = containerId; f.Container = container;
             Added.Add(f);
             MoveTo(f, Target);
             if (f.HasOptionsMenu) host.InvalidateOptionsMenu();
@@ -139,19 +112,8 @@ namespace Android.Support.V4.App
         {
             if (!Added.Remove(f)) return;
             MoveTo(f, 0);
-            f.Manager = null;
             if (f.HasOptionsMenu) host.InvalidateOptionsMenu();
         }
-
-        internal void SetHidden(Fragment f, bool hidden)
-        {
-            if (!Added.Contains(f)) return;
-            f.Hidden = hidden;
-            if (f.View != null) f.View.Visibility = hidden ? ViewStates.Gone : ViewStates.Visible;
-            if (f.HasOptionsMenu) host.InvalidateOptionsMenu();
-        }
-
-        internal IEnumerable<Fragment> InContainer(int containerId) => Added.Where(f => f.ContainerId == containerId).ToList();
 
         void MoveTo(Fragment f, int target)
         {
@@ -166,7 +128,6 @@ namespace Android.Support.V4.App
                         f.View = f.OnCreateView(LayoutInflater.From(host), container, null);
                         if (f.View != null)
                         {
-                            if (f.Hidden) f.View.Visibility = ViewStates.Gone;
                             container?.AddView(f.View);
                             StandIn.Device.Fragments[f.View] = f;
                         }
@@ -184,11 +145,10 @@ namespace Android.Support.V4.App
                     case 4: f.OnPause(); break;
                     case 3: f.OnStop(); break;
                     case 2:
-                        f.OnDestroyView();
-                        if (f.View != null) { (f.View.ParentGroup)?.RemoveView(f.View); StandIn.Device.Fragments.Remove(f.View); }
+                        if (f.View != null) { f.View.ParentGroup?.RemoveView(f.View); StandIn.Device.Fragments.Remove(f.View); }
                         f.View = null;
                         break;
-                    case 1: f.OnDestroy(); f.OnDetach(); f.Activity = null; break;
+                    case 1: f.OnDestroy(); f.Activity = null; break;
                 }
                 f.Level--;
             }
@@ -199,32 +159,25 @@ namespace Android.Support.V4.App
     {
         readonly FragmentManager fm;
         readonly List<Action> ops = new List<Action>();
-        bool committed;
         internal FragmentTransaction(FragmentManager fm) { this.fm = fm; }
 
         public FragmentTransaction Add(int containerViewId, Fragment fragment) { ops.Add(() => fm.Add(fragment, containerViewId, null)); return this; }
-        public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) => Add(containerViewId, fragment);
         public FragmentTransaction Replace(int containerViewId, Fragment fragment)
         {
             ops.Add(() =>
             {
-                foreach (var f in fm.InContainer(containerViewId)) if (f != fragment) fm.Remove(f);
+                foreach (var f in fm.Added.Where(f => f.ContainerId == containerViewId && f != fragment).ToList()) fm.Remove(f);
                 if (!fm.Added.Contains(fragment)) fm.Add(fragment, containerViewId, null);
             });
             return this;
         }
         public FragmentTransaction Remove(Fragment fragment) { ops.Add(() => fm.Remove(fragment)); return this; }
-        public FragmentTransaction Show(Fragment fragment) { ops.Add(() => fm.SetHidden(fragment, false)); return this; }
-        public int Commit()
-        {
-            if (committed) throw new Java.Lang.IllegalStateException("commit already called");
-            committed = true;
-            fm.Enqueue(ops);
-            return 0;
-        }
+        // No fragment is ever hidden, so there is nothing to show.
+        public FragmentTransaction Show(Fragment fragment) => this;
+        public int Commit() { fm.Enqueue(ops); return 0; }
     }
 
-    public class ActivityCompat : Android.Support.V4.Content.ContextCompat
+    public class ActivityCompat : Java.Lang.Object
     {
         // Every permission is granted; the answer comes back on the UI thread as on Android.
         public static void RequestPermissions(Android.App.Activity activity, string[] permissions, int requestCode)
@@ -255,8 +208,6 @@ namespace Android.Support.V4.App
 
 namespace Android.Support.V4.Content
 {
-    public class ContextCompat : Java.Lang.Object { }
-
     public class FileProvider : Java.Lang.Object
     {
         // A file:// URI for the file (no content provider is needed by the stand-in).

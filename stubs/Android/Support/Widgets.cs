@@ -1,10 +1,9 @@
-// Stand-in for the support-library widgets: ViewPager/PagerAdapter, DrawerLayout, AppCompat action bar and drawer toggle, RecyclerView, Toolbar, CardView, NavigationView, TabLayout.
+// Stand-in for the support-library widgets: ViewPager/PagerAdapter, DrawerLayout, AppCompat action bar and drawer toggle, RecyclerView, Toolbar, NavigationView, TabLayout.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
 using Android.Content.Res;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
@@ -25,15 +24,9 @@ namespace Android.Support.V4.View
 
     public class ViewPager : ViewGroup
     {
-        public ViewPager(Context context) : base(context) { }
         public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        public interface IOnPageChangeListener
-        {
-            void OnPageScrollStateChanged(int state);
-            void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels);
-            void OnPageSelected(int position);
-        }
+        public interface IOnPageChangeListener { void OnPageSelected(int position); }
 
         PagerAdapter adapter;
         int current;
@@ -74,46 +67,32 @@ namespace Android.Support.V4.Widget
 
     public class DrawerLayout : ViewGroup
     {
-        public const int LockModeUnlocked = 0, LockModeLockedClosed = 1, LockModeLockedOpen = 2;
-        public DrawerLayout(Context context) : base(context) { }
+        public const int LockModeUnlocked = 0, LockModeLockedClosed = 1;
         public DrawerLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        public interface IDrawerListener
-        {
-            void OnDrawerClosed(View drawerView);
-            void OnDrawerOpened(View drawerView);
-            void OnDrawerSlide(View drawerView, float slideOffset);
-            void OnDrawerStateChanged(int newState);
-        }
-        public class DrawerOpenedEventArgs : EventArgs { public DrawerOpenedEventArgs(View drawerView) { DrawerView = drawerView; } public View DrawerView { get; } }
+        // The app's only drawer listener is its ActionBarDrawerToggle, whose indicator the stand-in does not draw.
+        public interface IDrawerListener { }
+        public class DrawerOpenedEventArgs : EventArgs { }
 
-        readonly List<IDrawerListener> listeners = new List<IDrawerListener>();
         public event EventHandler<DrawerOpenedEventArgs> DrawerOpened;
         internal int LockMode;
         internal bool IsOpen;
         View Drawer => ChildList.Skip(1).FirstOrDefault();
 
-        public void AddDrawerListener(IDrawerListener listener) => listeners.Add(listener);
+        public void AddDrawerListener(IDrawerListener listener) { }
         public void SetDrawerLockMode(int lockMode)
         {
             LockMode = lockMode;
             if (lockMode == LockModeLockedClosed) CloseDrawers();
-            else if (lockMode == LockModeLockedOpen) Open();
         }
-        public void CloseDrawers()
-        {
-            if (!IsOpen) return;
-            IsOpen = false;
-            foreach (var l in listeners.ToList()) l.OnDrawerClosed(Drawer);
-        }
+        public void CloseDrawers() => IsOpen = false;
         // The user swipes the drawer open (or taps the toggle).
         internal bool Open()
         {
             if (IsOpen) return true;
             if (LockMode == LockModeLockedClosed || Drawer == null) return false;
             IsOpen = true;
-            foreach (var l in listeners.ToList()) l.OnDrawerOpened(Drawer);
-            DrawerOpened?.Invoke(this, new DrawerOpenedEventArgs(Drawer));
+            DrawerOpened?.Invoke(this, new DrawerOpenedEventArgs());
             return true;
         }
         internal override bool IsChildShown(View child) => child != Drawer || IsOpen;
@@ -123,21 +102,20 @@ namespace Android.Support.V4.Widget
 namespace Android.Support.V7.App
 {
     using Android.Support.V4.Widget;
-    using View = Android.Views.View;
 
-    public abstract class ActionBar : Java.Lang.Object
+    public class ActionBar : Java.Lang.Object
     {
+        internal ActionBar() { }
         public string Title { get; set; }
         internal bool HomeAsUp;
         public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => HomeAsUp = showHomeAsUp;
         public void SetDisplayShowHomeEnabled(bool showHome) { }
     }
-    sealed class ToolbarActionBar : ActionBar { }
 
     public class AppCompatActivity : Android.Support.V4.App.FragmentActivity
     {
         public ActionBar SupportActionBar { get; private set; }
-        public void SetSupportActionBar(Android.Support.V7.Widget.Toolbar toolbar) { SupportActionBar = toolbar == null ? null : new ToolbarActionBar(); }
+        public void SetSupportActionBar(Android.Support.V7.Widget.Toolbar toolbar) { SupportActionBar = toolbar == null ? null : new ActionBar(); }
         internal ActionBarDrawerToggle DrawerToggle;
     }
 
@@ -152,10 +130,6 @@ namespace Android.Support.V7.App
         public bool DrawerIndicatorEnabled { get; set; } = true;
         public void SyncState() { }
         public void OnConfigurationChanged(Configuration newConfig) { }
-        public void OnDrawerClosed(View drawerView) { }
-        public void OnDrawerOpened(View drawerView) { }
-        public void OnDrawerSlide(View drawerView, float slideOffset) { }
-        public void OnDrawerStateChanged(int newState) { }
     }
 }
 
@@ -163,27 +137,12 @@ namespace Android.Support.V7.Widget
 {
     using View = Android.Views.View;
 
-    public class Toolbar : ViewGroup
-    {
-        public Toolbar(Context context) : base(context) { }
-        public Toolbar(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
+    public class Toolbar : ViewGroup { public Toolbar(Context context, IAttributeSet attrs) : base(context, attrs) { } }
 
-    public class CardView : FrameLayout
-    {
-        public CardView(Context context) : base(context) { }
-        public CardView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
-    public class LinearLayoutManager : RecyclerView.LayoutManager
-    {
-        public LinearLayoutManager(Context context) { }
-        public LinearLayoutManager(Context context, int orientation, bool reverseLayout) { }
-    }
+    public class LinearLayoutManager : RecyclerView.LayoutManager { public LinearLayoutManager(Context context) { } }
 
     public class RecyclerView : ViewGroup
     {
-        public RecyclerView(Context context) : base(context) { }
         public RecyclerView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public abstract class LayoutManager : Java.Lang.Object { }
@@ -242,7 +201,7 @@ namespace Android.Support.V7.Widget
                     if (i < holders.Count) holders[i] = h; else holders.Add(h);
                 }
                 adapter.OnBindViewHolder(h, i);
-                if (h.ItemView.ParentGroup != null) h.ItemView.ParentGroup.RemoveView(h.ItemView);
+                h.ItemView.ParentGroup?.RemoveView(h.ItemView);
                 AddView(h.ItemView);
             }
             for (int i = holders.Count - 1; i >= n; i--) { adapter.OnViewRecycled(holders[i]); holders.RemoveAt(i); }
@@ -250,68 +209,44 @@ namespace Android.Support.V7.Widget
 
         internal void ClickRow(int n)
         {
-            var row = GetChildAt(n) ?? throw new ArgumentOutOfRangeException(nameof(n), "no row " + n);
+            var row = GetChildAt(n) ?? throw new StandIn.DeviceException("no row " + n);
             StandIn.Device.TapView(row.HasOnClickListeners ? row : StandIn.Device.FirstClickable(row) ?? row);
         }
     }
 }
 
-namespace Android.Support.Design.Internal
-{
-    public class ScrimInsetsFrameLayout : FrameLayout
-    {
-        public ScrimInsetsFrameLayout(Context context) : base(context) { }
-        public ScrimInsetsFrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-}
+namespace Android.Support.Design.Internal { public static class StandInNamespace { } }
 
 namespace Android.Support.Design.Widget
 {
     using Android.Support.V4.View;
     using View = Android.Views.View;
 
-    public class NavigationView : Android.Support.Design.Internal.ScrimInsetsFrameLayout
+    public class NavigationView : FrameLayout
     {
-        public NavigationView(Context context) : base(context) { Menu = new StandIn.Menu(context); }
-        public NavigationView(Context context, IAttributeSet attrs) : base(context, attrs) { Menu = new StandIn.Menu(context); }
+        public NavigationView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public class NavigationItemSelectedEventArgs : EventArgs
         {
-            public NavigationItemSelectedEventArgs(bool handled, IMenuItem menuItem) { Handled = handled; MenuItem = menuItem; }
-            public bool Handled { get; set; }
+            internal NavigationItemSelectedEventArgs(IMenuItem menuItem) { MenuItem = menuItem; }
             public IMenuItem MenuItem { get; }
         }
         public event EventHandler<NavigationItemSelectedEventArgs> NavigationItemSelected;
-        internal readonly List<View> Headers = new List<View>();
+        readonly List<View> headers = new List<View>();
 
-        public IMenu Menu { get; }
-        public void InflateMenu(int resId) => new MenuInflater(Context).Inflate(resId, Menu);
-        public View GetHeaderView(int index) => index >= 0 && index < Headers.Count ? Headers[index] : null;
-        internal View InflateHeaderView(int res) { var v = LayoutInflater.From(Context).Inflate(res, this, false); Headers.Add(v); AddView(v, Headers.Count - 1); return v; }
-        public void SetCheckedItem(int id) { foreach (var i in ((StandIn.Menu)Menu).All) if (i.Checkable || i.ItemId == id) i.SetChecked(i.ItemId == id); }
-        internal bool Select(IMenuItem item)
-        {
-            if (NavigationItemSelected == null) return false;
-            var a = new NavigationItemSelectedEventArgs(true, item);
-            NavigationItemSelected(this, a);
-            return a.Handled;
-        }
+        public IMenu Menu { get; } = new StandIn.Menu();
+        public void InflateMenu(int resId) => ((StandIn.Menu)Menu).Inflate(resId);
+        public View GetHeaderView(int index) => index >= 0 && index < headers.Count ? headers[index] : null;
+        internal void InflateHeaderView(int res) { var v = LayoutInflater.From(Context).Inflate(res, this, false); headers.Add(v); AddView(v); }
+        public void SetCheckedItem(int id) { if (Menu.FindItem(id) is StandIn.MenuItem i) i.Checked = true; }
+        internal void Select(IMenuItem item) => NavigationItemSelected?.Invoke(this, new NavigationItemSelectedEventArgs(item));
     }
 
-    public class TabLayout : HorizontalScrollView
+    public class TabLayout : FrameLayout
     {
-        public TabLayout(Context context) : base(context) { }
         public TabLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         internal ViewPager Pager;
         public void SetupWithViewPager(ViewPager viewPager) { Pager = viewPager; }
-        internal IEnumerable<string> Titles
-        {
-            get
-            {
-                var a = Pager?.Adapter;
-                if (a == null) yield break;
-                for (int i = 0; i < a.Count; i++) yield return a.GetPageTitleFormatted(i)?.ToString() ?? "";
-            }
-        }
+        internal IEnumerable<string> Titles => Enumerable.Range(0, Pager?.Adapter?.Count ?? 0).Select(i => Pager.Adapter.GetPageTitleFormatted(i)?.ToString() ?? "");
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for Android.Text, Android.Text.Style and Android.Text.Method: spannable text, input filters, watchers.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Android.Graphics;
 using Android.Views;
 using Java.Lang;
@@ -12,43 +11,26 @@ namespace Android.Text
     public interface ISpannable : ISpanned { }
     public interface IEditable : ISpannable { }
 
-    [Flags]
-    public enum SpanTypes { ExclusiveExclusive = 33, ExclusiveInclusive = 34, InclusiveExclusive = 17, InclusiveInclusive = 18 }
-
-    [Flags]
-    public enum InputTypes
-    {
-        Null = 0, ClassText = 1, ClassNumber = 2, ClassPhone = 3, ClassDatetime = 4, MaskClass = 15,
-        NumberFlagSigned = 0x1000, NumberFlagDecimal = 0x2000,
-        TextVariationEmailAddress = 0x20, TextVariationPassword = 0x80, TextVariationVisiblePassword = 0x90,
-        NumberVariationPassword = 0x10, TextFlagCapSentences = 0x4000, TextFlagMultiLine = 0x20000,
-    }
+    [Flags] public enum SpanTypes { ExclusiveExclusive = 33 }
+    [Flags] public enum InputTypes { Null = 0, ClassText = 1, ClassNumber = 2, MaskClass = 15, NumberFlagDecimal = 0x2000 }
 
     public class SpannableString : Java.Lang.Object, ISpannable
     {
         readonly string text;
         internal readonly List<(Java.Lang.Object what, int start, int end)> Spans = new List<(Java.Lang.Object, int, int)>();
         public SpannableString(string source) { text = source ?? ""; }
-        public SpannableString(ICharSequence source) { text = source?.ToString() ?? ""; if (source is SpannableString s) Spans.AddRange(s.Spans); }
         public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags)
         {
             if (start < 0 || end > text.Length || start > end) throw new IndexOutOfRangeException("setSpan (" + start + " ... " + end + ") ends beyond length " + text.Length);
             Spans.Add((what, start, end));
         }
-        public int Length() => text.Length;
         public char CharAt(int index) => text[index];
+        public int Length() => text.Length;
         public override string ToString() => text;
     }
 
     // The editable text handed to ITextWatcher.AfterTextChanged.
-    sealed class EditableText : Java.Lang.Object, IEditable
-    {
-        readonly string text;
-        public EditableText(string text) { this.text = text; }
-        public int Length() => text.Length;
-        public char CharAt(int index) => text[index];
-        public override string ToString() => text;
-    }
+    sealed class EditableText : SpannableString, IEditable { public EditableText(string text) : base(text) { } }
 
     public interface IInputFilter
     {
@@ -75,24 +57,16 @@ namespace Android.Text
         void OnTextChanged(ICharSequence s, int start, int before, int count);
     }
 
-    public class TextChangedEventArgs : EventArgs
-    {
-        public TextChangedEventArgs(IEnumerable<char> text, int start, int beforeCount, int afterCount) { Text = text; Start = start; BeforeCount = beforeCount; AfterCount = afterCount; }
-        public IEnumerable<char> Text { get; }
-        public int Start { get; }
-        public int BeforeCount { get; }
-        public int AfterCount { get; }
-    }
+    public class TextChangedEventArgs : EventArgs { }
 }
 
 namespace Android.Text.Style
 {
-    public abstract class CharacterStyle : Java.Lang.Object { }
-    public abstract class MetricAffectingSpan : CharacterStyle { }
-    public class ForegroundColorSpan : CharacterStyle { public ForegroundColorSpan(int color) { ForegroundColor = color; } public int ForegroundColor { get; } }
-    public class AbsoluteSizeSpan : MetricAffectingSpan { public AbsoluteSizeSpan(int size, bool dip = false) { Size = size; } public int Size { get; } }
-    public class StyleSpan : MetricAffectingSpan { public StyleSpan(TypefaceStyle style) { Style = style; } public TypefaceStyle Style { get; } }
-    public abstract class ClickableSpan : CharacterStyle { public abstract void OnClick(View widget); }
+    // Styles are not drawn by the stand-in; a clickable span is clicked through its text view.
+    public class ForegroundColorSpan : Java.Lang.Object { public ForegroundColorSpan(int color) { } }
+    public class AbsoluteSizeSpan : Java.Lang.Object { public AbsoluteSizeSpan(int size, bool dip = false) { } }
+    public class StyleSpan : Java.Lang.Object { public StyleSpan(TypefaceStyle style) { } }
+    public abstract class ClickableSpan : Java.Lang.Object { public abstract void OnClick(View widget); }
     // A link of a resource string: a click views its URL in another app.
     internal sealed class URLSpan : ClickableSpan
     {
@@ -106,23 +80,16 @@ namespace Android.Text.Method
 {
     public interface IMovementMethod { }
     public interface IKeyListener { }
-    public abstract class BaseMovementMethod : Java.Lang.Object, IMovementMethod { }
-    public class ScrollingMovementMethod : BaseMovementMethod { }
-    public class LinkMovementMethod : ScrollingMovementMethod
+    public class LinkMovementMethod : Java.Lang.Object, IMovementMethod
     {
-        static LinkMovementMethod instance;
-        public static IMovementMethod Instance => instance ??= new LinkMovementMethod();
+        public static IMovementMethod Instance { get; } = new LinkMovementMethod();
     }
-    public abstract class NumberKeyListener : Java.Lang.Object, IKeyListener
-    {
-        internal abstract bool Accepts(char c);
-    }
-    public class DigitsKeyListener : NumberKeyListener
+    public class DigitsKeyListener : Java.Lang.Object, IKeyListener
     {
         readonly string accepted;
         DigitsKeyListener(string accepted) { this.accepted = accepted; }
-        public static DigitsKeyListener GetInstance(string accepted) => new DigitsKeyListener(accepted ?? "");
-        internal override bool Accepts(char c) => accepted.IndexOf(c) >= 0;
+        public static DigitsKeyListener GetInstance(string accepted) => new DigitsKeyListener(accepted);
+        internal bool Accepts(char c) => accepted.IndexOf(c) >= 0;
     }
 }
 

@@ -2,11 +2,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Xml.Linq;
 
 namespace Android.Util
 {
-    public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2 }
+    public enum ComplexUnitType { Dip = 1 }
 
     public sealed class Log : Java.Lang.Object
     {
@@ -16,18 +15,8 @@ namespace Android.Util
         public static int Debug(string tag, string msg) => Write("D", tag, msg);
     }
 
-    public interface IAttributeSet
-    {
-        string GetAttributeValue(string namespaceUri, string name);
-    }
-
-    // The attributes of one layout element.
-    sealed class XmlAttributeSet : Java.Lang.Object, IAttributeSet
-    {
-        readonly XElement e;
-        public XmlAttributeSet(XElement e) { this.e = e; }
-        public string GetAttributeValue(string namespaceUri, string name) => (string)e.Attribute(XName.Get(name, namespaceUri ?? ""));
-    }
+    // The stand-in's views read no layout attributes beyond those the inflater applies.
+    public interface IAttributeSet { }
 
     public class SparseBooleanArray : Java.Lang.Object
     {
@@ -40,8 +29,5 @@ namespace Android.Util
         public bool ValueAt(int index) => map.Values.ElementAt(index);
     }
 
-    public class DisplayMetrics : Java.Lang.Object
-    {
-        public float Density => 1f;
-    }
+    public class DisplayMetrics : Java.Lang.Object { }
 }

@@ -12,7 +12,7 @@ using Android.Util;
 namespace Android.Views
 {
     public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
-    public enum ViewFocusability { NotFocusable = 0, Focusable = 1, FocusableAuto = 16 }
+    public enum ViewFocusability { NotFocusable = 0, Focusable = 1 }
 
     public class View : Java.Lang.Object
     {
@@ -21,7 +21,7 @@ namespace Android.Views
         public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context) { }
         protected View(IntPtr javaReference, JniHandleOwnership transfer) { }
 
-        public Context Context { get; internal set; }
+        public Context Context { get; }
         public int Id { get; set; } = -1;
         public Java.Lang.Object Tag { get; set; }
         public virtual ViewStates Visibility { get; set; }
@@ -36,7 +36,7 @@ namespace Android.Views
 
         internal ViewGroup ParentGroup;
         internal Window AttachedWindow;
-        internal Window Window { get { var v = this; while (v.ParentGroup != null) v = v.ParentGroup; return v.AttachedWindow; } }
+        internal Window Window => RootView.AttachedWindow;
 
         public View RootView { get { var v = this; while (v.ParentGroup != null) v = v.ParentGroup; return v; } }
         public IBinder WindowToken => Window?.Token;
@@ -59,23 +59,21 @@ namespace Android.Views
         public virtual View FindViewById(int id) => id == Id ? this : null;
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
 
+        // Xamarin's C# events over a listener: the first handler added makes an implementor the listener.
+        internal static T Listen<T>(ref T implementor, Action<T> setListener) where T : new()
+        {
+            if (implementor == null) setListener(implementor = new T());
+            return implementor;
+        }
+
         // ---- click ----
         IOnClickListener clickListener;
         ClickImpl clickImpl;
         sealed class ClickImpl : Java.Lang.Object, IOnClickListener { public EventHandler Handler; public void OnClick(View v) => Handler?.Invoke(v, EventArgs.Empty); }
-        public event EventHandler Click
-        {
-            add { if (clickImpl == null) { clickImpl = new ClickImpl(); SetOnClickListener(clickImpl); } clickImpl.Handler += value; }
-            remove { if (clickImpl != null) clickImpl.Handler -= value; }
-        }
+        public event EventHandler Click { add => Listen(ref clickImpl, SetOnClickListener).Handler += value; remove => clickImpl.Handler -= value; }
         public void SetOnClickListener(IOnClickListener l) { if (l != null) Clickable = true; clickListener = l; }
         public bool HasOnClickListeners => clickListener != null;
-        internal virtual bool PerformClick()
-        {
-            if (clickListener == null) return false;
-            clickListener.OnClick(this);
-            return true;
-        }
+        internal virtual void PerformClick() => clickListener?.OnClick(this);
 
         // ---- touch ----
         IOnTouchListener touchListener;
@@ -83,21 +81,13 @@ namespace Android.Views
         sealed class TouchImpl : Java.Lang.Object, IOnTouchListener
         {
             public EventHandler<TouchEventArgs> Handler;
-            public bool OnTouch(View v, MotionEvent e) { if (Handler == null) return false; var a = new TouchEventArgs(true, e); Handler(v, a); return a.Handled; }
+            public bool OnTouch(View v, MotionEvent e) { var a = new TouchEventArgs(); Handler?.Invoke(v, a); return a.Handled; }
         }
-        public event EventHandler<TouchEventArgs> Touch
-        {
-            add { if (touchImpl == null) { touchImpl = new TouchImpl(); SetOnTouchListener(touchImpl); } touchImpl.Handler += value; }
-            remove { if (touchImpl != null) touchImpl.Handler -= value; }
-        }
+        public event EventHandler<TouchEventArgs> Touch { add => Listen(ref touchImpl, SetOnTouchListener).Handler += value; remove => touchImpl.Handler -= value; }
         public void SetOnTouchListener(IOnTouchListener l) => touchListener = l;
 
         // A touch event as Android dispatches it to this view: listener first, then OnTouchEvent.
-        internal bool DispatchTouch(MotionEvent e)
-        {
-            if (touchListener != null && Enabled && touchListener.OnTouch(this, e)) return true;
-            return OnTouchEvent(e);
-        }
+        internal bool DispatchTouch(MotionEvent e) => touchListener != null && Enabled && touchListener.OnTouch(this, e) || OnTouchEvent(e);
 
         public virtual bool OnTouchEvent(MotionEvent e)
         {
@@ -109,35 +99,28 @@ namespace Android.Views
         }
 
         // ---- focus ----
-        IOnFocusChangeListener focusListener;
         FocusImpl focusImpl;
         sealed class FocusImpl : Java.Lang.Object, IOnFocusChangeListener
         {
             public EventHandler<FocusChangeEventArgs> Handler;
             public void OnFocusChange(View v, bool hasFocus) => Handler?.Invoke(v, new FocusChangeEventArgs(hasFocus));
         }
-        public event EventHandler<FocusChangeEventArgs> FocusChange
-        {
-            add { if (focusImpl == null) { focusImpl = new FocusImpl(); focusListener = focusImpl; } focusImpl.Handler += value; }
-            remove { if (focusImpl != null) focusImpl.Handler -= value; }
-        }
-        public IOnFocusChangeListener OnFocusChangeListener { get => focusListener; set => focusListener = value; }
-        internal void NotifyFocus(bool hasFocus) => focusListener?.OnFocusChange(this, hasFocus);
+        public event EventHandler<FocusChangeEventArgs> FocusChange { add => Listen(ref focusImpl, l => OnFocusChangeListener = l).Handler += value; remove => focusImpl.Handler -= value; }
+        public IOnFocusChangeListener OnFocusChangeListener { get; set; }
+        internal void NotifyFocus(bool hasFocus) => OnFocusChangeListener?.OnFocusChange(this, hasFocus);
 
         public virtual bool RequestFocus()
         {
-            if (!Focusable || !FocusableInTouchMode || Visibility != ViewStates.Visible) return false;
-            var w = Window;
-            if (w == null) return false;
-            w.SetFocus(this);
+            if (!Focusable || !FocusableInTouchMode || Visibility != ViewStates.Visible || Window == null) return false;
+            Window.SetFocus(this);
             return true;
         }
         public void SetFocusable(ViewFocusability focusable) => Focusable = focusable != ViewFocusability.NotFocusable;
 
-        // ---- looks (remembered, not drawn) ----
-        public void SetBackgroundResource(int resid) => Background = resid == 0 ? null : new ResourceDrawable(resid);
-        public void SetBackgroundColor(Color color) => Background = new ColorDrawable(color);
-        public void SetBackgroundDrawable(Drawable d) => Background = d;
+        // ---- looks (not drawn) ----
+        public void SetBackgroundResource(int resid) { }
+        public void SetBackgroundColor(Color color) { }
+        public void SetBackgroundDrawable(Drawable d) { }
         public void SetPadding(int left, int top, int right, int bottom) { }
         public void RefreshDrawableState() { }
         public void Invalidate() { }
@@ -146,32 +129,18 @@ namespace Android.Views
         public static class MeasureSpec
         {
             public static int GetSize(int measureSpec) => measureSpec & 0x3fffffff;
-            public static int MakeMeasureSpec(int size, int mode) => (size & 0x3fffffff) | (mode & unchecked((int)0xc0000000));
         }
         protected int SuggestedMinimumHeight => 0;
-        public static int GetDefaultSize(int size, int measureSpec)
-        {
-            int mode = measureSpec & unchecked((int)0xc0000000);
-            return mode == 0 ? size : MeasureSpec.GetSize(measureSpec);
-        }
-        protected void SetMeasuredDimension(int w, int h) { }
-        protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec) => SetMeasuredDimension(GetDefaultSize(0, widthMeasureSpec), GetDefaultSize(0, heightMeasureSpec));
-        // One layout pass (the stand-in runs it when a window is shown).
-        internal virtual void Measure(int w, int h) => OnMeasure(w, h);
-
-        internal virtual IEnumerable<View> Children => Enumerable.Empty<View>();
-        internal virtual void OnAttached() { }
+        public static int GetDefaultSize(int size, int measureSpec) => (measureSpec & unchecked((int)0xc0000000)) == 0 ? size : MeasureSpec.GetSize(measureSpec);
+        protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec) { }
+        // One layout pass, each view measured EXACTLY to the 1080x1920 screen (the stand-in runs it when a window is shown).
+        internal virtual void Measure() => OnMeasure(0x40000000 | 1080, 0x40000000 | 1920);
 
         public interface IOnClickListener { void OnClick(View v); }
         public interface IOnTouchListener { bool OnTouch(View v, MotionEvent e); }
         public interface IOnFocusChangeListener { void OnFocusChange(View v, bool hasFocus); }
 
-        public class TouchEventArgs : EventArgs
-        {
-            public TouchEventArgs(bool handled, MotionEvent e) { Handled = handled; Event = e; }
-            public bool Handled { get; set; }
-            public MotionEvent Event { get; }
-        }
+        public class TouchEventArgs : EventArgs { public bool Handled { get; set; } = true; }
         public class FocusChangeEventArgs : EventArgs
         {
             public FocusChangeEventArgs(bool hasFocus) { HasFocus = hasFocus; }
@@ -179,35 +148,27 @@ namespace Android.Views
         }
     }
 
-    public interface IViewParent { }
-
-    public abstract class ViewGroup : View, IViewParent
+    public abstract class ViewGroup : View
     {
-        protected ViewGroup(Context context) : base(context) { }
         protected ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected ViewGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         internal readonly List<View> ChildList = new List<View>();
-        internal override IEnumerable<View> Children => ChildList;
         public int ChildCount => ChildList.Count;
         public View GetChildAt(int index) => index >= 0 && index < ChildList.Count ? ChildList[index] : null;
-        public void AddView(View child) => AddView(child, -1);
-        public virtual void AddView(View child, int index)
+        public virtual void AddView(View child)
         {
             if (child.ParentGroup != null) throw new Java.Lang.IllegalStateException("The specified child already has a parent. You must call removeView() on the child's parent first.");
             child.ParentGroup = this;
-            if (index < 0 || index > ChildList.Count) ChildList.Add(child); else ChildList.Insert(index, child);
+            ChildList.Add(child);
         }
         internal void RemoveView(View child)
         {
             if (!ChildList.Remove(child)) return;
             var w = Window;
-            if (w != null && w.Focused != null && (w.Focused == child || IsAncestor(child, w.Focused))) w.SetFocus(null);
+            for (var f = w?.Focused; f != null; f = f.ParentGroup) if (f == child) { w.SetFocus(null); break; }
             child.ParentGroup = null;
         }
         internal void RemoveAllViews() { foreach (var c in ChildList.ToList()) RemoveView(c); }
-        static bool IsAncestor(View a, View v) { for (var p = v.ParentGroup; p != null; p = p.ParentGroup) if (p == a) return true; return false; }
 
         internal virtual bool IsChildShown(View child) => true;
 
@@ -226,6 +187,6 @@ namespace Android.Views
             return false;
         }
 
-        internal override void Measure(int w, int h) { base.Measure(w, h); foreach (var c in ChildList.ToList()) c.Measure(w, h); }
+        internal override void Measure() { base.Measure(); foreach (var c in ChildList.ToList()) c.Measure(); }
     }
 }

@@ -1,36 +1,25 @@
 // Stand-in for the rest of Android.Views: windows, inflaters, menus, input events, gestures, input methods.
 using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Xml.Linq;
 using Android.Content;
 using Android.Graphics.Drawables;
 using Android.OS;
-using Android.Runtime;
 
 namespace Android.Views
 {
-    [Flags] public enum GravityFlags { NoGravity = 0, Left = 3, Right = 5, Top = 48, Bottom = 80, CenterVertical = 16, CenterHorizontal = 1, Center = 17, Start = 8388611, End = 8388613 }
-    [Flags] public enum SoftInput { StateUnspecified = 0, StateHidden = 2, StateAlwaysHidden = 3, StateVisible = 4, AdjustResize = 16, AdjustPan = 32 }
+    [Flags] public enum GravityFlags { Right = 5, Center = 17 }
+    [Flags] public enum SoftInput { StateHidden = 2, StateAlwaysHidden = 3, AdjustPan = 32 }
     public enum WindowFeatures { NoTitle = 1 }
-    [Flags] public enum WindowManagerFlags { DrawsSystemBarBackgrounds = int.MinValue, KeepScreenOn = 128 }
+    [Flags] public enum WindowManagerFlags { DrawsSystemBarBackgrounds = int.MinValue }
+    public class InflateException : Java.Lang.RuntimeException { public InflateException(string m) : base(m) { } }
+    public class WindowManagerBadTokenException : Java.Lang.RuntimeException { public WindowManagerBadTokenException(string m) : base(m) { } }
 
-    public class ContextThemeWrapper : ContextWrapper
+    public class Window : Java.Lang.Object
     {
-        public ContextThemeWrapper() : base(null) { }
-        protected ContextThemeWrapper(IntPtr javaReference, JniHandleOwnership transfer) : base(null) { }
-    }
-
-    // A window token (what View.WindowToken returns while the view is in a window).
-    sealed class WindowToken : Binder { }
-
-    public abstract class Window : Java.Lang.Object
-    {
-        internal readonly IBinder Token = new WindowToken();
+        internal readonly IBinder Token = new Binder();
         internal View Focused;
-        internal DecorFrame Decor;
-        internal readonly Context Owner;
-        internal Window(Context owner) { Owner = owner; Decor = new DecorFrame(owner, this); }
+        // The root of the window's views.
+        internal readonly ViewGroup Decor;
+        internal Window(Context owner) { Decor = new Android.Widget.FrameLayout(owner, null) { AttachedWindow = this }; }
         public View DecorView => Decor;
         public bool RequestFeature(WindowFeatures featureId) => true;
         public void SetBackgroundDrawable(Drawable drawable) { }
@@ -46,17 +35,8 @@ namespace Android.Views
         }
     }
 
-    sealed class PhoneWindow : Window { public PhoneWindow(Context owner) : base(owner) { } }
-
-    // The root of a window's views.
-    sealed class DecorFrame : ViewGroup
-    {
-        public DecorFrame(Context c, Window w) : base(c) { AttachedWindow = w; }
-    }
-
     public abstract class LayoutInflater : Java.Lang.Object
     {
-        internal Context Ctx;
         public static LayoutInflater From(Context context) => new StandIn.Inflater(context);
         public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
         public abstract View Inflate(int resource, ViewGroup root, bool attachToRoot);
@@ -64,9 +44,7 @@ namespace Android.Views
 
     public class MenuInflater : Java.Lang.Object
     {
-        readonly Context context;
-        public MenuInflater(Context context) { this.context = context; }
-        public void Inflate(int menuRes, IMenu menu) => StandIn.MenuXml.Inflate(menuRes, (StandIn.Menu)menu);
+        public void Inflate(int menuRes, IMenu menu) => ((StandIn.Menu)menu).Inflate(menuRes);
     }
 
     public interface IMenu
@@ -86,118 +64,70 @@ namespace Android.Views
         IMenuItem SetVisible(bool visible);
     }
 
-    public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3 }
+    public enum MotionEventActions { Down = 0, Up = 1 }
 
-    public abstract class InputEvent : Java.Lang.Object { }
-
-    public sealed class MotionEvent : InputEvent
+    // A touch of the stand-in's finger, which taps at (0, 0).
+    public sealed class MotionEvent : Java.Lang.Object
     {
-        readonly float x, y;
-        internal MotionEvent(MotionEventActions action, float x, float y, long time) { Action = action; this.x = x; this.y = y; EventTime = time; }
+        internal MotionEvent(MotionEventActions action) { Action = action; }
         public MotionEventActions Action { get; }
-        internal readonly long EventTime;
-        public float GetX() => x;
-        public float GetY() => y;
+        public float GetX() => 0;
+        public float GetY() => 0;
     }
 
-    public enum KeyEventActions { Down = 0, Up = 1 }
+    public enum KeyEventActions { Down = 0 }
     [Flags] public enum KeyEventFlags { SoftKeyboard = 2, KeepTouchMode = 4 }
     [Flags] public enum MetaKeyStates { None = 0 }
 
-    public enum Keycode
-    {
-        Unknown = 0, Num0 = 7, Num1 = 8, Num2 = 9, Num3 = 10, Num4 = 11, Num5 = 12, Num6 = 13, Num7 = 14, Num8 = 15, Num9 = 16,
-        Star = 17, Pound = 18, A = 29, Z = 54, Comma = 55, Period = 56, Space = 62, Enter = 66, Del = 67, Minus = 69, Back = 4,
-    }
+    public enum Keycode { Unknown = 0, Num0 = 7, Num9 = 16, Period = 56, Enter = 66, Del = 67 }
 
-    public class KeyEvent : InputEvent
+    public class KeyEvent : Java.Lang.Object
     {
         public KeyEvent(long downTime, long eventTime, KeyEventActions action, Keycode code, int repeat, MetaKeyStates metaState, int deviceId, int scancode, KeyEventFlags flags)
-        { Action = action; KeyCode = code; }
-        internal KeyEvent(KeyEventActions action, Keycode code) { Action = action; KeyCode = code; }
-        public KeyEventActions Action { get; }
+        { KeyCode = code; }
         public Keycode KeyCode { get; }
-        // The character a key types (digits, letters, '.', ',', '-', ' '), or '\0'.
+        // The character a key of the app's keyboards types (digits, '.'), or '\0'.
         internal char Char => KeyCode switch
         {
             >= Keycode.Num0 and <= Keycode.Num9 => (char)('0' + (KeyCode - Keycode.Num0)),
-            >= Keycode.A and <= Keycode.Z => (char)('a' + (KeyCode - Keycode.A)),
-            Keycode.Period => '.', Keycode.Comma => ',', Keycode.Minus => '-', Keycode.Space => ' ', Keycode.Star => '*', Keycode.Pound => '#',
+            Keycode.Period => '.',
             _ => '\0',
         };
         internal static Keycode CodeFor(char c) => c switch
         {
             >= '0' and <= '9' => Keycode.Num0 + (c - '0'),
-            >= 'a' and <= 'z' => Keycode.A + (c - 'a'),
-            >= 'A' and <= 'Z' => Keycode.A + (c - 'A'),
-            '.' => Keycode.Period, ',' => Keycode.Comma, '-' => Keycode.Minus, ' ' => Keycode.Space, '\n' => Keycode.Enter, '\b' => Keycode.Del,
+            '.' => Keycode.Period, '\n' => Keycode.Enter, '\b' => Keycode.Del,
             _ => Keycode.Unknown,
         };
     }
 
     public class GestureDetector : Java.Lang.Object
     {
-        public interface IOnGestureListener
-        {
-            bool OnDown(MotionEvent e);
-            bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY);
-            void OnLongPress(MotionEvent e);
-            bool OnScroll(MotionEvent e1, MotionEvent e2, float distanceX, float distanceY);
-            void OnShowPress(MotionEvent e);
-            bool OnSingleTapUp(MotionEvent e);
-        }
-
-        public class SimpleOnGestureListener : Java.Lang.Object, IOnGestureListener
+        public class SimpleOnGestureListener : Java.Lang.Object
         {
             public virtual bool OnDown(MotionEvent e) => false;
             public virtual bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY) => false;
-            public virtual void OnLongPress(MotionEvent e) { }
-            public virtual bool OnScroll(MotionEvent e1, MotionEvent e2, float distanceX, float distanceY) => false;
-            public virtual void OnShowPress(MotionEvent e) { }
-            public virtual bool OnSingleTapUp(MotionEvent e) => false;
         }
 
-        readonly IOnGestureListener listener;
-        MotionEvent down;
-        public GestureDetector(Context context, IOnGestureListener listener) { this.listener = listener; }
-        public GestureDetector(IOnGestureListener listener) { this.listener = listener; }
+        readonly SimpleOnGestureListener listener;
+        public GestureDetector(Context context, SimpleOnGestureListener listener) { this.listener = listener; }
 
-        public bool OnTouchEvent(MotionEvent e)
-        {
-            switch (e.Action)
-            {
-                case MotionEventActions.Down: down = e; return listener.OnDown(e);
-                case MotionEventActions.Up:
-                    if (down == null) return false;
-                    float dx = e.GetX() - down.GetX(), dy = e.GetY() - down.GetY();
-                    float dt = Math.Max(1, e.EventTime - down.EventTime) / 1000f;
-                    var d = down; down = null;
-                    if (Math.Abs(dx) < 8 && Math.Abs(dy) < 8) return listener.OnSingleTapUp(e);
-                    return listener.OnFling(d, e, dx / dt, dy / dt);
-                default: return false;
-            }
-        }
+        // A tap (the stand-in's finger does not move, so it never flings): the listener hears the down.
+        public bool OnTouchEvent(MotionEvent e) => e.Action == MotionEventActions.Down && listener.OnDown(e);
     }
 }
 
 namespace Android.Views.InputMethods
 {
-    [Flags] public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
-    [Flags] public enum ShowFlags { Implicit = 1, Forced = 2 }
+    [Flags] public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1 }
+    [Flags] public enum ShowFlags { Implicit = 1 }
 
     public class InputMethodManager : Java.Lang.Object
     {
-        // Whether the soft keyboard is up (the stand-in has none to draw).
-        internal bool Shown;
-        public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags) { Shown = false; return windowToken != null; }
-        public bool ShowSoftInput(View view, ShowFlags flags) { Shown = view != null; return Shown; }
+        // The stand-in has no soft keyboard to show or hide.
+        public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags) => windowToken != null;
+        public bool ShowSoftInput(View view, ShowFlags flags) => view != null;
     }
 }
 
 namespace Android.Views.Animations { public static class StandInNamespace { } }
-
-namespace Android.Views
-{
-    public class InflateException : Java.Lang.RuntimeException { public InflateException(string m, Exception inner = null) : base(m) { } }
-    public class WindowManagerBadTokenException : Java.Lang.RuntimeException { public WindowManagerBadTokenException(string m) : base(m) { } }
-}

@@ -4,21 +4,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 
 namespace Android.Widget
 {
-    public interface IListAdapter
-    {
-        int Count { get; }
-        Java.Lang.Object GetItem(int position);
-        long GetItemId(int position);
-        View GetView(int position, View convertView, ViewGroup parent);
-    }
-
-    public abstract class BaseAdapter : Java.Lang.Object, IListAdapter
+    public abstract class BaseAdapter : Java.Lang.Object
     {
         internal event Action Changed;
         public abstract int Count { get; }
@@ -37,51 +28,26 @@ namespace Android.Widget
 
     public class ArrayAdapter : BaseAdapter
     {
-        internal readonly Context Ctx;
-        internal readonly int Resource, TextViewId;
+        readonly Context ctx;
         internal readonly List<object> Items = new List<object>();
-        public ArrayAdapter(Context context, int resource) : this(context, resource, 0) { }
-        public ArrayAdapter(Context context, int resource, int textViewResourceId) { Ctx = context; Resource = resource; TextViewId = textViewResourceId; }
+        public ArrayAdapter(Context context, int resource) { ctx = context; }
         public override int Count => Items.Count;
         public override Java.Lang.Object GetItem(int position) => Java.Lang.Object.Wrap(Items[position]);
         public override long GetItemId(int position) => position;
         public void Clear() { Items.Clear(); NotifyDataSetChanged(); }
         public void AddAll(ICollection collection) { Items.AddRange(collection.Cast<object>()); NotifyDataSetChanged(); }
-        public override View GetView(int position, View convertView, ViewGroup parent)
-        {
-            var view = convertView ?? (StandIn.Res.Name("Layout", Resource)?.StartsWith("android:") == true
-                ? new TextView(Ctx) { Id = Android.Resource.Id.Text1 }
-                : LayoutInflater.From(Ctx).Inflate(Resource, parent, false));
-            var text = TextViewId == 0 ? view as TextView : view.FindViewById<TextView>(TextViewId);
-            if (text != null) text.Text = Items[position]?.ToString() ?? "";
-            return view;
-        }
+        // A row as Android's one-line item layouts show it: the item's text (the app's own adapters inflate theirs).
+        public override View GetView(int position, View convertView, ViewGroup parent) => new TextView(ctx) { Text = Items[position]?.ToString() ?? "" };
     }
 
     public class ArrayAdapter<T> : ArrayAdapter
     {
-        public ArrayAdapter(Context context, int resource, IList<T> objects) : this(context, resource, 0, objects) { }
-        public ArrayAdapter(Context context, int resource, int textViewResourceId, IList<T> objects) : base(context, resource, textViewResourceId)
-        { if (objects != null) Items.AddRange(objects.Cast<object>()); }
+        public ArrayAdapter(Context context, int resource, IList<T> objects) : base(context, resource) { if (objects != null) Items.AddRange(objects.Cast<object>()); }
+        public ArrayAdapter(Context context, int resource, int textViewResourceId, IList<T> objects) : this(context, resource, objects) { }
         public new T GetItem(int position) => (T)Items[position];
-        public void AddAll(ICollection<T> collection) { Items.AddRange(collection.Cast<object>()); NotifyDataSetChanged(); }
     }
 
-    public interface IExpandableListAdapter
-    {
-        int GroupCount { get; }
-        int GetChildrenCount(int groupPosition);
-        Java.Lang.Object GetGroup(int groupPosition);
-        Java.Lang.Object GetChild(int groupPosition, int childPosition);
-        long GetGroupId(int groupPosition);
-        long GetChildId(int groupPosition, int childPosition);
-        bool HasStableIds { get; }
-        View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent);
-        View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent);
-        bool IsChildSelectable(int groupPosition, int childPosition);
-    }
-
-    public abstract class BaseExpandableListAdapter : Java.Lang.Object, IExpandableListAdapter
+    public abstract class BaseExpandableListAdapter : Java.Lang.Object
     {
         internal event Action Changed;
         public abstract int GroupCount { get; }
@@ -99,20 +65,15 @@ namespace Android.Widget
 
     public abstract class AdapterView : ViewGroup
     {
-        protected AdapterView(Context context) : base(context) { }
         protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
-            public AdapterView Parent { get; }
-            public View View { get; }
+            internal ItemClickEventArgs(int position) { Position = position; }
             public int Position { get; }
-            public long Id { get; }
         }
         public event EventHandler<ItemClickEventArgs> ItemClick;
-        internal bool HasItemClick => ItemClick != null;
-        internal void RaiseItemClick(View v, int position, long id) => ItemClick?.Invoke(this, new ItemClickEventArgs(this, v, position, id));
+        internal void RaiseItemClick(int position) => ItemClick?.Invoke(this, new ItemClickEventArgs(position));
 
         View emptyView;
         public View EmptyView { get => emptyView; set { emptyView = value; UpdateEmpty(); } }
@@ -126,45 +87,31 @@ namespace Android.Widget
         }
 
         // Rows are rebuilt on the UI looper after a change, as Android re-lays them out after notify.
-        bool pending;
-        internal void RequestRows()
-        {
-            if (pending) return;
-            pending = true;
-            StandIn.Device.PostLayout(this, () => { pending = false; Rebuild(); UpdateEmpty(); });
-        }
+        internal void RequestRows() => StandIn.Device.PostLayout(this, () => { Rebuild(); UpdateEmpty(); });
         internal abstract void Rebuild();
         // Row n as the user sees it (list row, or expandable group/child row).
         internal abstract void ClickRow(int n);
     }
 
-    public abstract class AbsListView : AdapterView
+    public class ListView : AdapterView
     {
-        protected AbsListView(Context context) : base(context) { }
-        protected AbsListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
-    public class ListView : AbsListView
-    {
-        public ListView(Context context) : base(context) { }
         public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        IListAdapter adapter;
-        public IListAdapter Adapter
+        BaseAdapter adapter;
+        public BaseAdapter Adapter
         {
             get => adapter;
             set
             {
-                if (adapter is BaseAdapter old) old.Changed -= RequestRows;
+                if (adapter != null) adapter.Changed -= RequestRows;
                 adapter = value;
-                if (adapter is BaseAdapter b) b.Changed += RequestRows;
+                if (adapter != null) adapter.Changed += RequestRows;
                 RemoveAllViews(); // a new adapter gets no rows of the old one to recycle, as on Android
                 RequestRows();
             }
         }
-        internal int Selection;
-        public void SetSelection(int position) => Selection = position;
         internal override int ItemCount => adapter?.Count ?? 0;
+        public void SetSelection(int position) { }
 
         internal override void Rebuild()
         {
@@ -180,46 +127,35 @@ namespace Android.Widget
 
         internal override void ClickRow(int n)
         {
-            var row = GetChildAt(n) ?? throw new ArgumentOutOfRangeException(nameof(n), "no row " + n);
+            var row = GetChildAt(n) ?? throw new StandIn.DeviceException("no row " + n);
             if (row.HasOnClickListeners) StandIn.Device.TapView(row);
-            else RaiseItemClick(row, n, adapter.GetItemId(n));
+            else RaiseItemClick(n);
         }
     }
 
     public class ExpandableListView : ListView
     {
-        public ExpandableListView(Context context) : base(context) { }
         public ExpandableListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        public class ChildClickEventArgs : EventArgs
-        {
-            public ChildClickEventArgs(bool handled, ExpandableListView parent, View clickedView, int groupPosition, int childPosition, long id)
-            { Handled = handled; Parent = parent; ClickedView = clickedView; GroupPosition = groupPosition; ChildPosition = childPosition; Id = id; }
-            public bool Handled { get; set; }
-            public ExpandableListView Parent { get; }
-            public View ClickedView { get; }
-            public int GroupPosition { get; }
-            public int ChildPosition { get; }
-            public long Id { get; }
-        }
-        public class GroupExpandEventArgs : EventArgs { public GroupExpandEventArgs(int groupPosition) { GroupPosition = groupPosition; } public int GroupPosition { get; } }
-        public class GroupCollapseEventArgs : EventArgs { public GroupCollapseEventArgs(int groupPosition) { GroupPosition = groupPosition; } public int GroupPosition { get; } }
+        public class ChildClickEventArgs : EventArgs { }
+        public class GroupExpandEventArgs : EventArgs { internal GroupExpandEventArgs(int groupPosition) { GroupPosition = groupPosition; } public int GroupPosition { get; } }
+        public class GroupCollapseEventArgs : EventArgs { }
 
         public event EventHandler<ChildClickEventArgs> ChildClick;
         public event EventHandler<GroupExpandEventArgs> GroupExpand;
         public event EventHandler<GroupCollapseEventArgs> GroupCollapse;
 
-        IExpandableListAdapter exAdapter;
+        BaseExpandableListAdapter exAdapter;
         readonly HashSet<int> expanded = new HashSet<int>();
         // Each row: (group, child or -1), in the order they show.
         readonly List<(int g, int c)> rows = new List<(int, int)>();
 
-        public void SetAdapter(IExpandableListAdapter adapter)
+        public void SetAdapter(BaseExpandableListAdapter adapter)
         {
-            if (exAdapter is BaseExpandableListAdapter old) old.Changed -= RequestRows;
+            if (exAdapter != null) exAdapter.Changed -= RequestRows;
             exAdapter = adapter;
             expanded.Clear();
-            if (adapter is BaseExpandableListAdapter b) b.Changed += RequestRows;
+            adapter.Changed += RequestRows;
             RequestRows();
         }
 
@@ -234,7 +170,7 @@ namespace Android.Widget
         public bool CollapseGroup(int groupPos)
         {
             if (!expanded.Remove(groupPos)) return false;
-            GroupCollapse?.Invoke(this, new GroupCollapseEventArgs(groupPos));
+            GroupCollapse?.Invoke(this, new GroupCollapseEventArgs());
             RequestRows();
             return true;
         }
@@ -269,16 +205,12 @@ namespace Android.Widget
 
         internal override void ClickRow(int n)
         {
-            if (n < 0 || n >= rows.Count) throw new ArgumentOutOfRangeException(nameof(n), "no row " + n);
+            if (n < 0 || n >= rows.Count) throw new StandIn.DeviceException("no row " + n);
             var (g, c) = rows[n];
             var v = ChildList[n];
             if (v.HasOnClickListeners) { StandIn.Device.TapView(v); return; }
-            if (c >= 0)
-            {
-                if (ChildClick != null && exAdapter.IsChildSelectable(g, c)) ChildClick(this, new ChildClickEventArgs(true, this, v, g, c, exAdapter.GetChildId(g, c)));
-                return;
-            }
-            if (expanded.Contains(g)) CollapseGroup(g); else ExpandGroup(g);
+            if (c >= 0) { if (exAdapter.IsChildSelectable(g, c)) ChildClick?.Invoke(this, new ChildClickEventArgs()); }
+            else if (expanded.Contains(g)) CollapseGroup(g); else ExpandGroup(g);
         }
     }
 }

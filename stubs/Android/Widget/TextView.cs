@@ -23,12 +23,11 @@ namespace Android.Widget
         protected TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         string text = "";
-        internal SpannableString Spannable;
+        SpannableString spannable;
         internal int Cursor;
         readonly List<ITextWatcher> watchers = new List<ITextWatcher>();
         IInputFilter[] filters = new IInputFilter[0];
         InputTypes inputType;
-        IKeyListener keyListener;
 
         public string Text { get => text; set => SetText(value, BufferType.Normal); }
         public string Hint { get; set; }
@@ -37,9 +36,7 @@ namespace Android.Widget
         // As on Android, a movement method makes the text view focusable and clickable, so it takes the touch.
         public IMovementMethod MovementMethod { get => movementMethod; set { movementMethod = value; if (value != null) Focusable = Clickable = true; } }
         public bool ShowSoftInputOnFocus { get; set; } = true;
-        public float TextSize { get; set; } = 14;
-        internal Typeface Typeface;
-        internal Color? TextColor;
+        public float TextSize { get; set; }
         public int Length() => text.Length;
 
         public InputTypes InputType
@@ -48,24 +45,22 @@ namespace Android.Widget
             set
             {
                 inputType = value;
-                var cls = value & InputTypes.MaskClass;
-                keyListener = cls == InputTypes.ClassNumber
-                    ? DigitsKeyListener.GetInstance("0123456789" + ((value & InputTypes.NumberFlagSigned) != 0 ? "-" : "") + ((value & InputTypes.NumberFlagDecimal) != 0 ? "." : ""))
-                    : cls == InputTypes.ClassPhone ? DigitsKeyListener.GetInstance("0123456789+-*#(). ") : null;
+                KeyListener = (value & InputTypes.MaskClass) == InputTypes.ClassNumber
+                    ? DigitsKeyListener.GetInstance("0123456789" + ((value & InputTypes.NumberFlagDecimal) != 0 ? "." : "")) : null;
             }
         }
-        public IKeyListener KeyListener { get => keyListener; set => keyListener = value; }
+        public IKeyListener KeyListener { get; set; }
 
-        public void SetText(string text, BufferType type) { Spannable = null; Change(0, this.text.Length, text ?? "", filters, false); }
-        public void SetText(ICharSequence text, BufferType type) { SetText(text?.ToString(), type); Spannable = text as SpannableString; }
+        public void SetText(string text, BufferType type) { spannable = null; Change(0, this.text.Length, text ?? "", filters, false); }
+        public void SetText(ICharSequence text, BufferType type) { SetText(text?.ToString(), type); spannable = text as SpannableString; }
         public void SetText(int resid) => SetText(StandIn.Res.GetString(resid), BufferType.Normal);
         public void Append(string text) => Change(this.text.Length, this.text.Length, text ?? "", new IInputFilter[0], true);
         public void Append(ICharSequence text) => Append(text?.ToString());
 
-        public void SetTextColor(Color color) => TextColor = color;
+        public void SetTextColor(Color color) { }
         public void SetLinkTextColor(Color color) { }
         public void SetTextSize(ComplexUnitType unit, float size) => TextSize = size;
-        public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = tf;
+        public void SetTypeface(Typeface tf, TypefaceStyle style) { }
         public void SetFilters(IInputFilter[] filters) => this.filters = filters ?? new IInputFilter[0];
         public void SetCursorVisible(bool visible) { }
 
@@ -77,25 +72,19 @@ namespace Android.Widget
             public EventHandler<TextChangedEventArgs> Handler;
             public void AfterTextChanged(IEditable s) { }
             public void BeforeTextChanged(ICharSequence s, int start, int count, int after) { }
-            public void OnTextChanged(ICharSequence s, int start, int before, int count) => Handler?.Invoke(this, new TextChangedEventArgs(s.ToString(), start, before, count));
+            public void OnTextChanged(ICharSequence s, int start, int before, int count) => Handler?.Invoke(this, new TextChangedEventArgs());
         }
         ChangedImpl changedImpl;
-        public event EventHandler<TextChangedEventArgs> TextChanged
-        {
-            add { if (changedImpl == null) { changedImpl = new ChangedImpl(); AddTextChangedListener(changedImpl); } changedImpl.Handler += value; }
-            remove { if (changedImpl != null) changedImpl.Handler -= value; }
-        }
+        public event EventHandler<TextChangedEventArgs> TextChanged { add => Listen(ref changedImpl, AddTextChangedListener).Handler += value; remove => changedImpl.Handler -= value; }
 
         // Replaces [start, end) with insert: filters first (as Android's Editable does), then the watchers in order.
         // A user edit leaves the cursor after the inserted text; setText leaves it at 0.
         internal void Change(int start, int end, string insert, IEnumerable<IInputFilter> useFilters, bool userEdit)
         {
             string before = text;
-            if (!userEdit) { start = 0; end = before.Length; }
             foreach (var f in useFilters)
             {
-                var dest = userEdit ? new SpannableString(before) : new SpannableString("");
-                var o = f.FilterFormatted(new Java.Lang.String(insert), 0, insert.Length, dest, userEdit ? start : 0, userEdit ? end : 0);
+                var o = f.FilterFormatted(new Java.Lang.String(insert), 0, insert.Length, new SpannableString(userEdit ? before : ""), userEdit ? start : 0, userEdit ? end : 0);
                 if (o != null) insert = o.ToString();
             }
             var ws = watchers.ToList();
@@ -106,11 +95,10 @@ namespace Android.Widget
             foreach (var w in ws) w.AfterTextChanged(new EditableText(text));
         }
 
-        // A key typed into this view (hardware/soft keyboard): digits and letters insert at the cursor, Del deletes before it.
+        // A key typed into this view (soft keyboard): digits and '.' insert at the cursor, Del deletes before it.
         internal bool TypeKey(KeyEvent e)
         {
             if (!(this is EditText) || !Enabled) return false;
-            if (e.Action != KeyEventActions.Down) return true;
             int at = System.Math.Min(Cursor, text.Length);
             if (e.KeyCode == Keycode.Del) { if (at > 0) Change(at - 1, at, "", new IInputFilter[0], true); return true; }
             char c = e.Char;
@@ -122,7 +110,7 @@ namespace Android.Widget
         // The keyboard commits one character at the cursor (the key listener may refuse it, the filters may change it).
         internal void Commit(char c)
         {
-            if (keyListener is NumberKeyListener n && !n.Accepts(c)) return;
+            if (KeyListener is DigitsKeyListener d && !d.Accepts(c)) return;
             int at = System.Math.Min(Cursor, text.Length);
             Change(at, at, c.ToString(), filters, true);
         }
@@ -131,9 +119,9 @@ namespace Android.Widget
 
         public override bool OnTouchEvent(MotionEvent e)
         {
-            if (e.Action == MotionEventActions.Up && MovementMethod is LinkMovementMethod && Spannable != null && Enabled)
+            if (e.Action == MotionEventActions.Up && MovementMethod is LinkMovementMethod && spannable != null && Enabled)
             {
-                var span = Spannable.Spans.Select(s => s.what).OfType<Android.Text.Style.ClickableSpan>().FirstOrDefault();
+                var span = spannable.Spans.Select(s => s.what).OfType<Android.Text.Style.ClickableSpan>().FirstOrDefault();
                 if (span != null) { span.OnClick(this); return true; }
             }
             return base.OnTouchEvent(e);
@@ -157,17 +145,15 @@ namespace Android.Widget
 
     public class AutoCompleteTextView : EditText
     {
-        public AutoCompleteTextView(Context context) : base(context) { }
         public AutoCompleteTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public int Threshold { get; set; } = 2;
-        public IListAdapter Adapter { get; set; }
+        public BaseAdapter Adapter { get; set; }
         public event EventHandler<AdapterView.ItemClickEventArgs> ItemClick;
         // The user picks row `position` of the drop-down: the text becomes that item and ItemClick is raised.
         internal void PickItem(int position)
         {
-            var item = Adapter.GetItem(position);
-            SetText(item?.ToString() ?? "", BufferType.Normal);
-            ItemClick?.Invoke(this, new AdapterView.ItemClickEventArgs(null, this, position, Adapter.GetItemId(position)));
+            SetText(Adapter.GetItem(position)?.ToString() ?? "", BufferType.Normal);
+            ItemClick?.Invoke(this, new AdapterView.ItemClickEventArgs(position));
         }
     }
 
@@ -184,17 +170,11 @@ namespace Android.Widget
         protected CompoundButton(Context context) : base(context) { }
         protected CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        public interface IOnCheckedChangeListener { void OnCheckedChanged(CompoundButton buttonView, bool isChecked); }
-        public class CheckedChangeEventArgs : EventArgs
-        {
-            public CheckedChangeEventArgs(bool isChecked) { IsChecked = isChecked; }
-            public bool IsChecked { get; }
-        }
+        public interface IOnCheckedChangeListener { }
+        public void SetOnCheckedChangeListener(IOnCheckedChangeListener l) { }
 
         bool isChecked, broadcasting;
-        IOnCheckedChangeListener listener;
-        internal Action<CompoundButton, bool> GroupHook;
-        internal int ButtonDrawable;
+        internal Action<CompoundButton> GroupHook;
         public bool Checked
         {
             get => isChecked;
@@ -204,37 +184,18 @@ namespace Android.Widget
                 isChecked = value;
                 if (broadcasting) return;   // as Android: no re-entrant broadcast from a listener
                 broadcasting = true;
-                try { listener?.OnCheckedChanged(this, value); GroupHook?.Invoke(this, value); }
+                try { GroupHook?.Invoke(this); }
                 finally { broadcasting = false; }
             }
         }
-        public void SetOnCheckedChangeListener(IOnCheckedChangeListener l) => listener = l;
-        sealed class CheckedImpl : Java.Lang.Object, IOnCheckedChangeListener
-        {
-            public EventHandler<CheckedChangeEventArgs> Handler;
-            public void OnCheckedChanged(CompoundButton b, bool c) => Handler?.Invoke(b, new CheckedChangeEventArgs(c));
-        }
-        CheckedImpl checkedImpl;
-        public event EventHandler<CheckedChangeEventArgs> CheckedChange
-        {
-            add { if (checkedImpl == null) { checkedImpl = new CheckedImpl(); listener = checkedImpl; } checkedImpl.Handler += value; }
-            remove { if (checkedImpl != null) checkedImpl.Handler -= value; }
-        }
-        public void SetButtonDrawable(int resid) => ButtonDrawable = resid;
+        public void SetButtonDrawable(int resid) { }
         public virtual void Toggle() => Checked = !Checked;
-        internal override bool PerformClick() { Toggle(); return base.PerformClick(); }
+        internal override void PerformClick() { Toggle(); base.PerformClick(); }
     }
 
     public class CheckBox : CompoundButton
     {
-        public CheckBox(Context context) : base(context) { }
         public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
-    public class Switch : CompoundButton
-    {
-        public Switch(Context context) : base(context) { }
-        public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     public class RadioButton : CompoundButton

@@ -11,9 +11,9 @@ using static MileLia.Host.Tool.ToolImage;
 namespace MileLia.Host.Tool
 {
     /// <summary>A request the tool received: command byte, page (-1 if none), execute op and value.</summary>
-    public sealed record ToolRequest(byte Command, int Page, int Op, int Value, bool ChecksumOk);
+    public sealed record ToolRequest(byte Command, int Page, int Op, int Value);
 
-    /// <summary>The tool's answer to an execute that installs firmware.</summary>
+    /// <summary>The tool's answer to an execute that installs firmware; Reason says why it refused.</summary>
     public sealed record FirmwareVerdict(string Kind, bool Accepted, string Reason);
 
     public sealed class SimulatedTool : IDisposable
@@ -72,7 +72,7 @@ namespace MileLia.Host.Tool
                     if (!RequestLength.TryGetValue(command, out int length))
                     {
                         // Unknown command: resynchronise by dropping what is buffered; no reply.
-                        requests.Add(new ToolRequest(command, -1, -1, -1, false));
+                        requests.Add(new ToolRequest(command, -1, -1, -1));
                         input.Clear();
                         break;
                     }
@@ -87,28 +87,26 @@ namespace MileLia.Host.Tool
         void Handle(byte[] f)
         {
             byte command = f[4];
-            // Every request's checksum covers the bytes between the command byte and the checksum.
-            bool ok = Checksum(f, 5, f.Length - 6) == f[f.Length - 1];
             int page = U16(f, 5);
             switch (command)
             {
                 case 0x85:
                 case 0x8A:
                     // A multi-page read is answered with its first page only.
-                    requests.Add(new ToolRequest(command, page, -1, command == 0x8A ? U16(f, 7) : -1, ok));
+                    requests.Add(new ToolRequest(command, page, -1, command == 0x8A ? U16(f, 7) : -1));
                     Reply(0x05, new[] { f[5], f[6] }.Concat(Read(page)).ToArray());
                     break;
                 case 0x86:
-                    requests.Add(new ToolRequest(command, page, -1, -1, ok));
+                    requests.Add(new ToolRequest(command, page, -1, -1));
                     Store(page, f.Skip(7).Take(PageSize).ToArray());
                     Reply(0x06, new[] { f[5], f[6] });
                     break;
                 case 0x87:
-                    requests.Add(new ToolRequest(command, -1, f[5], U16(f, 6), ok));
+                    requests.Add(new ToolRequest(command, -1, f[5], U16(f, 6)));
                     Reply(0x07, new[] { Execute(f[5], U16(f, 6)) });
                     break;
                 case 0x91:
-                    requests.Add(new ToolRequest(command, -1, -1, -1, ok));
+                    requests.Add(new ToolRequest(command, -1, -1, -1));
                     byte[] date = f.Skip(5).Take(8).ToArray();
                     if (TryDate(date, 0, out DateTime t)) clockOffset = t - DateTime.Now;
                     else date = Date(Clock);
@@ -116,7 +114,7 @@ namespace MileLia.Host.Tool
                     break;
                 case 0x08:
                     // End-of-run acknowledgement: no reply; it echoes the report's lifetime count.
-                    requests.Add(new ToolRequest(command, -1, -1, (int)U32(f, 5), ok));
+                    requests.Add(new ToolRequest(command, -1, -1, (int)U32(f, 5)));
                     eorAcknowledged = U32(f, 5) == lastEorLifetime;
                     break;
             }
@@ -169,6 +167,8 @@ namespace MileLia.Host.Tool
             else if (page == McePage && mceMode && !mceComplete) mcePages++;
         }
 
+        DateTime Clock => DateTime.Now + clockOffset;
+
         bool LargeMap => DisplayVersion.Contains("100.") || DisplayVersion.StartsWith("12");
         #endregion
 
@@ -200,7 +200,7 @@ namespace MileLia.Host.Tool
         bool Install(string kind, byte[] id)
         {
             string refused = CheckImage(id, false);
-            verdicts.Add(new FirmwareVerdict(kind, refused == null, refused ?? "image check packet matches the received rows"));
+            verdicts.Add(new FirmwareVerdict(kind, refused == null, refused));
             imageStarted = false;
             if (refused != null) return false;
             if (kind == "Display")
@@ -215,17 +215,11 @@ namespace MileLia.Host.Tool
 
         bool InstallMce()
         {
-            string refused, accepted = null;
+            string refused = null;
             if (imageStarted && Read(ImagePage).Take(4).SequenceEqual(MceImageId)) refused = CheckImage(MceImageId, true);
-            else if (!mceJump) refused = "no MCE image received (no page-3062 jump, no MCE image-check packet)";
-            else if (mcePages == 0) refused = "no MCE page written after the page-3062 jump";
-            else if (!mceComplete) refused = "MCE image not closed (no 87 8A 01 after its pages)";
-            else
-            {
-                refused = null;
-                accepted = mcePages + " MCE pages received; no frame carries the MCE checksum to the tool";
-            }
-            verdicts.Add(new FirmwareVerdict("MCE", refused == null, refused ?? accepted ?? "image check packet matches the received rows"));
+            // Otherwise it takes a closed image (page-3062 jump, 87 8A 0, its pages, 87 8A 1) unchecked: no frame carries its checksum.
+            else if (!mceComplete) refused = "no closed MCE image after a page-3062 jump";
+            verdicts.Add(new FirmwareVerdict("MCE", refused == null, refused));
             imageStarted = mceJump = mceMode = mceComplete = false;
             if (refused != null) return false;
             Version v = GetVersion(P(0), 13);
@@ -264,18 +258,16 @@ namespace MileLia.Host.Tool
         /// <summary>
         /// Runs a tightening cycle with the given result: counters, gang and a cycle-log page are
         /// updated, and a 0x04 end-of-run report is sent when EOR is on (page 60 [14] bit 0).
-        /// Returns whether the report was sent.
         /// </summary>
-        public bool Eor(float torque, float angle)
+        public void Eor(float torque, float angle)
         {
             lock (gate)
             {
                 byte[] report = Cycle(torque, (int)Math.Round(angle));
-                if ((P(60)[14] & 1) == 0) return false;
+                if ((P(60)[14] & 1) == 0) return;
                 lastEorLifetime = U32(report, 4);
                 eorAcknowledged = false;
                 Reply(0x04, report);
-                return true;
             }
         }
 
@@ -339,7 +331,6 @@ namespace MileLia.Host.Tool
         public uint LifetimeCycles { get { lock (gate) return U32(P(0), 29); } }
         public uint CycleCount { get { lock (gate) return U32(P(0), 47); } }
         public int PulseCount { get { lock (gate) return U16(P(0), 55); } }
-        public int CycleLogCount { get { lock (gate) return (P(0)[8] & 1) == 1 ? LogMax : (int)U32(P(0), 4); } }
 
         public string DisplayVersion
         {
@@ -353,8 +344,6 @@ namespace MileLia.Host.Tool
             set { lock (gate) PutVersion(P(0), 13, new Version(value)); }
         }
 
-        public byte[] ToolId { get { lock (gate) return (byte[])toolId.Clone(); } }
-        public DateTime Clock => DateTime.Now + clockOffset;
         public bool EorAcknowledged { get { lock (gate) return eorAcknowledged; } }
         public IReadOnlyList<ToolRequest> Requests { get { lock (gate) return requests.ToArray(); } }
         public IReadOnlyList<FirmwareVerdict> FirmwareVerdicts { get { lock (gate) return verdicts.ToArray(); } }

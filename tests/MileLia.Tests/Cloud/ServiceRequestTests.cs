@@ -1,52 +1,21 @@
 using System.Net;
-using System.Net.Sockets;
-using HelpDesk;
 using MileLia.Model;
-using MileLia.Services;
 using Newtonsoft.Json;
-using Xunit;
 
 namespace MileLia.Tests.Cloud
 {
-    /// <summary>
-    /// ServiceRequest against the help-desk stand-in, started per test on a free loopback port and
-    /// reached through MILELIA_CLOUD_URL: one flow per cloud job.
-    /// </summary>
-    [Collection("Cloud")]
-    public class ServiceRequestTests : IDisposable
+    /// <summary>ServiceRequest against the help-desk stand-in: one flow per cloud job.</summary>
+    public class ServiceRequestTests : CloudTest
     {
-        const string Email = "ann@x.test", Password = "secret", Serial = "QXSN000000000123";
-        readonly string dir = Directory.CreateTempSubdirectory("helpdesk").FullName;
-        readonly HelpDeskServer server;
-        readonly ServiceRequest service;
+        const string Email = "ann@x.test", Serial = "QXSN000000000123";
 
         public ServiceRequestTests()
         {
-            var mce = Directory.CreateDirectory(Path.Combine(dir, "articles", "TagStart_MCEFirmware_TagEnd", "mce 1.3.0.0")).FullName;
+            var mce = Directory.CreateDirectory(Path.Combine(Dir, "articles", "TagStart_MCEFirmware_TagEnd", "mce 1.3.0.0")).FullName;
             File.WriteAllBytes(Path.Combine(mce, "qx_mce.out"), new byte[] { 1, 2, 3, 250 });
-            Directory.CreateDirectory(Path.Combine(dir, "articles", "TagStart_DisplayFirmware_TagEnd", "temp"));
-            File.WriteAllText(Path.Combine(dir, "codes.json"), "[" + string.Join(",", Enumerable.Range(1, 5).Select(i => $"{{\"error_code\":\"E0{i}\",\"code_description\":\"Code {i}\"}}")) + "]");
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            server = HelpDeskServer.Start(port, Path.Combine(dir, "articles"), Path.Combine(dir, "codes.json"));
-            Environment.SetEnvironmentVariable("MILELIA_CLOUD_URL", server.Url);
-            service = new ServiceRequest();
-        }
-
-        public void Dispose()
-        {
-            server.Dispose();
-            Environment.SetEnvironmentVariable("MILELIA_CLOUD_URL", null);
-            Directory.Delete(dir, true);
-        }
-
-        async Task<long> SignUp()
-        {
-            var reply = await service.SignUp(new UserRegistration.NewUser { name = "Ann", email = Email, verified = true });
-            Assert.True((await service.SetPassword(reply.user.id, new UserPassword { password = Password })).IsSuccessStatusCode);
-            return reply.user.id;
+            Directory.CreateDirectory(Path.Combine(Dir, "articles", "TagStart_DisplayFirmware_TagEnd", "temp"));
+            File.WriteAllText(Path.Combine(Dir, "codes.json"), "[" + string.Join(",", Enumerable.Range(1, 5).Select(i => $"{{\"error_code\":\"E0{i}\",\"code_description\":\"Code {i}\"}}")) + "]");
+            Start(Path.Combine(Dir, "articles"), Path.Combine(Dir, "codes.json"));
         }
 
         async Task<ResponseModel.RootObjectResponse> Login(string password, HttpStatusCode expected)
@@ -62,7 +31,7 @@ namespace MileLia.Tests.Cloud
         [Fact]
         public async Task SignUpSetPasswordAndLogin()
         {
-            long id = await SignUp();
+            long id = await Account("Ann", Email);
             var again = await service.SignUp(new UserRegistration.NewUser { name = "Ann", email = Email, verified = true });
             Assert.Null(again.user);
             Assert.Contains(Email, again.details.email[0].description);
@@ -76,7 +45,7 @@ namespace MileLia.Tests.Cloud
         [Fact]
         public async Task OrganisationSiteAndRelationships()
         {
-            long id = await SignUp();
+            long id = await Account("Ann", Email);
             Assert.Equal(0, (await service.AutocompleteOrganisations("Acm")).count);
             var org = (await service.CreateOrganisation(new OrganisationInput.Organization { name = "Acme" })).organization;
             Assert.Null((await service.CreateOrganisation(new OrganisationInput.Organization { name = "acme" })).organization);
@@ -103,7 +72,7 @@ namespace MileLia.Tests.Cloud
         [Fact]
         public async Task AddFindListAndDeleteTool()
         {
-            long id = await SignUp();
+            long id = await Account("Ann", Email);
             AddToolModel.RootObjectAddTool Tool() => new AddToolModel.RootObjectAddTool { data = new AddToolModel.Data { attributes = new AddToolModel.Attributes { model_number = "QXXAP1020E01", serial_number = Serial, remarks = "", created_by = id } } };
             var tool = (await service.AddTool(Tool())).data;
             Assert.Null((await service.AddTool(Tool())).data);
@@ -120,7 +89,7 @@ namespace MileLia.Tests.Cloud
         [Fact]
         public async Task ErrorCodesPagedWithCredentials()
         {
-            await SignUp();
+            await Account("Ann", Email);
             Assert.Null((await service.Dynamicerrorcodes(Email, "wrong")).data);
             var page = await service.Dynamicerrorcodes(Email, Password);
             var codes = page.data.Select(d => d.attributes.error_code).ToList();

@@ -11,39 +11,13 @@ namespace MileLia.Tests.Jobs
         static readonly int[] BackupPages = new[] { 50, 60 }.Concat(Enumerable.Range(100, 80)).ToArray();
         static readonly string DefaultName = "QXX-00000000123-" + DateTime.Now.ToString("MMddyy");
 
-        static App Home()
-        {
-            var app = new App();
-            app.WaitFor("LegalScreenActivity");
-            app.Tap("btn_license_continue");
-            app.Tap("BtnNext");
-            return app;
-        }
-
-        /// <summary>
-        /// Plugs the tool in and waits until the app has read it, set its clock and read the active
-        /// configuration (800 ms a page): the line is then quiet for a second.
-        /// </summary>
-        static void Connect(App app)
-        {
-            int from = app.Tool.Requests.Count;
-            app.Attach();
-            for (int n = -1, quiet = 0, waited = 0; quiet < 5 || !app.Tool.Requests.Skip(from).Any(r => r.Command == 0x91); waited += 200)
-            {
-                Assert.True(waited < 20000, "the app did not finish reading the tool");
-                app.Wait(200);
-                quiet = app.Tool.Requests.Count == n ? quiet + 1 : 0;
-                n = app.Tool.Requests.Count;
-            }
-        }
-
         /// <summary>From Cloning: unplugs the tool, changes it, plugs it in on Tool settings and comes back.</summary>
         static void Reconnect(App app, Action change)
         {
             Drawer(app, "tool_settings");
             app.Detach();
             change();
-            Connect(app);
+            app.Connect();
             Drawer(app, "cloning");
         }
 
@@ -69,11 +43,7 @@ namespace MileLia.Tests.Jobs
             app.Item("lstCloneFeatures", 1);
             app.Item("lst_files", 0);
             app.Tap("btn_restore");
-            if (app.Screen().Contains("pin_hidden_edittext"))
-            {
-                app.Type("pin_hidden_edittext", "1234");
-                app.Tap("dialog_blue_btn_ok");
-            }
+            if (app.Screen().Contains("pin_hidden_edittext")) app.Passcode();
         }
 
         /// <summary>Waits for the result dialog, closes it and goes back to Cloning.</summary>
@@ -87,20 +57,11 @@ namespace MileLia.Tests.Jobs
         static List<int> Writes(App app, int from) =>
             app.Tool.Requests.Skip(from).Where(r => r.Command == 0x86).Select(r => r.Page).ToList();
 
-        static void Patch(App app, int page, int offset, params byte[] bytes)
-        {
-            byte[] p = app.Tool.Page(page);
-            bytes.CopyTo(p, offset);
-            app.Tool.SetPage(page, p);
-        }
-
-        static string Single(string folder) => Assert.Single(Directory.GetFiles(folder));
-
         [Fact]
         public void BackupWritesEveryConfigurationAndSettingsPageAndRefusesABlankOrExistingName()
         {
-            using var app = Home();
-            Connect(app);
+            using var app = App.Home();
+            app.Connect();
             Drawer(app, "cloning");
             app.Item("lstCloneFeatures", 0);
             Assert.Contains("\"" + DefaultName + "\"", app.Screen());
@@ -127,9 +88,9 @@ namespace MileLia.Tests.Jobs
         [Fact]
         public void RestoreWritesTheBackupOntoAnotherToolKeepingItsPasscodeAndMac()
         {
-            using var app = Home();
-            Patch(app, 60, 0, 0x78, 0x56); // the backed-up tool's passcode is 5678
-            Connect(app);
+            using var app = App.Home();
+            app.Patch(60, 0, 0x78, 0x56); // the backed-up tool's passcode is 5678
+            app.Connect();
             Backup(app);
             var backup = BackupPages.ToDictionary(n => n, n => app.Tool.Page(n));
 
@@ -137,9 +98,9 @@ namespace MileLia.Tests.Jobs
             byte[] mac = { 0x00, 0x12, 0x4B, 0x00, 0x01, 0xA2, 0xB3, 0xC9 };
             Reconnect(app, () =>
             {
-                Patch(app, 50, 0, mac); Patch(app, 50, 11, 3);
-                Patch(app, 60, 0, 0x34, 0x12); Patch(app, 60, 20, 25);
-                Patch(app, 101, 15, BitConverter.GetBytes(12.5f));
+                app.Patch(50, 0, mac); app.Patch(50, 11, 3);
+                app.Patch(60, 0, 0x34, 0x12); app.Patch(60, 20, 25);
+                app.Patch(101, 15, BitConverter.GetBytes(12.5f));
             });
             app.Item("lstCloneFeatures", 1);
             Assert.DoesNotContain("Please select a file", app.Screen());
@@ -163,19 +124,19 @@ namespace MileLia.Tests.Jobs
         [Fact]
         public void RestoreChecksTheToolAgainstTheBackupBeforeWriting()
         {
-            using var app = Home();
-            Connect(app);
+            using var app = App.Home();
+            app.Connect();
             Backup(app);
             byte[] page0 = app.Tool.Page(0), page20 = app.Tool.Page(20), page50 = app.Tool.Page(50);
             int from = app.Tool.Requests.Count;
 
             // Another model (characters 3..7 of the model number differ): refused.
-            Reconnect(app, () => Patch(app, 20, 0, "QXXAA1020E01"u8.ToArray()));
+            Reconnect(app, () => app.Patch(20, 0, "QXXAA1020E01"u8.ToArray()));
             Restore(app);
             Result(app, "Unable to restore since the connected model is different from the backup model");
 
             // The same tool asks first; once confirmed, a backup for a higher max torque is refused.
-            Reconnect(app, () => { app.Tool.SetPage(20, page20); Patch(app, 0, 21, BitConverter.GetBytes(15f)); });
+            Reconnect(app, () => { app.Tool.SetPage(20, page20); app.Patch(0, 21, BitConverter.GetBytes(15f)); });
             Restore(app);
             app.WaitFor("Trying to restore to the same tool");
             app.Tap("dialog_blue_btn_ok");
@@ -185,7 +146,7 @@ namespace MileLia.Tests.Jobs
 
             // Another tool whose radio software is a step lower: a note, then the wireless page's
             // transmit power is raised one step (a slower line keeps the note up while it writes).
-            Reconnect(app, () => { Patch(app, 0, 17, 0, 2, 0, 1); Patch(app, 0, 21, BitConverter.GetBytes(20f)); Patch(app, 50, 7, 0xC9); });
+            Reconnect(app, () => { app.Patch(0, 17, 0, 2, 0, 1); app.Patch(0, 21, BitConverter.GetBytes(20f)); app.Patch(50, 7, 0xC9); });
             app.Tool.ReplyDelayMs = 30;
             Restore(app);
             app.WaitFor("Trying to copy from anaren radio board to cel radio board");
@@ -194,7 +155,7 @@ namespace MileLia.Tests.Jobs
             Assert.Equal(page50[11] + 1, app.Tool.Page(50)[11]);
 
             // A QXC keeps its own wireless page: the writes start at the general settings.
-            Reconnect(app, () => { app.Tool.SetPage(0, page0); Patch(app, 20, 0, "QXCAP1020E01"u8.ToArray()); });
+            Reconnect(app, () => { app.Tool.SetPage(0, page0); app.Patch(20, 0, "QXCAP1020E01"u8.ToArray()); });
             from = app.Tool.Requests.Count;
             Restore(app);
             Result(app, "Restore completed successfully");
@@ -205,8 +166,8 @@ namespace MileLia.Tests.Jobs
         [Fact]
         public void SaveToolLogsWritesOneRowPerLogPageAndShareHandsTheTickedFilesOn()
         {
-            using var app = Home();
-            Connect(app);
+            using var app = App.Home();
+            app.Connect();
             Drawer(app, "tool_logs");
             app.Menu("action_save");
             app.Tap("btn_save");
@@ -235,9 +196,9 @@ namespace MileLia.Tests.Jobs
         [Fact]
         public void SaveToolLogsOfAToolWithoutLogsSaysSoAndTheScreenStaysUsable()
         {
-            using var app = Home();
-            Patch(app, 0, 4, 0, 0, 0, 0);
-            Connect(app);
+            using var app = App.Home();
+            app.Patch(0, 4, 0, 0, 0, 0);
+            app.Connect();
             Drawer(app, "tool_logs");
             app.Menu("action_save");
             app.Tap("btn_save");
@@ -252,7 +213,7 @@ namespace MileLia.Tests.Jobs
         [Fact]
         public void AuditLogListsTheRecordsAndExportsThem()
         {
-            using var app = Home();
+            using var app = App.Home();
             Drawer(app, "audit_logs");
             app.WaitFor("No records found");
             app.Menu("action_export");
@@ -260,14 +221,14 @@ namespace MileLia.Tests.Jobs
             Assert.Empty(Directory.GetFiles(app.Sdcard("MileLia/AuditLogs")));
 
             Drawer(app, "tool_settings");
-            Connect(app);
+            app.Connect();
             Backup(app);
             Drawer(app, "audit_logs");
             var screen = app.WaitFor("Backup file saved");
             Assert.Contains("\"connected\"", screen);
             app.Menu("action_export");
             app.WaitFor("Audit logs exported to sdcard>MileLia>AuditLogs>AuditLogs_");
-            var lines = File.ReadAllLines(Single(app.Sdcard("MileLia/AuditLogs")));
+            var lines = File.ReadAllLines(Assert.Single(Directory.GetFiles(app.Sdcard("MileLia/AuditLogs"))));
             Assert.Equal(new[] { "Backup file saved", "Tool configuration file validated", "connected" }, lines.Skip(1).Select(l => l.Split(',')[3]));
             Assert.All(lines.Skip(1), l => Assert.Equal("QXSN000000000123", l.Split(',')[2]));
         }

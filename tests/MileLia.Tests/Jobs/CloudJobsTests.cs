@@ -1,107 +1,39 @@
-using System.Net;
-using System.Net.Sockets;
-using HelpDesk;
 using MileLia.Model;
-using MileLia.Services;
+using MileLia.Tests.Cloud;
 using Newtonsoft.Json;
 
 namespace MileLia.Tests.Jobs
 {
     /// <summary>
     /// The account jobs (sign in, register, profile, my tools, cloud error codes) from the app's start
-    /// against the help-desk stand-in, started per test on a free loopback port.
+    /// against the help-desk stand-in.
     /// </summary>
-    [Collection("Cloud")]
-    public class CloudJobsTests : IDisposable
+    public class CloudJobsTests : CloudTest
     {
-        const string Password = "Secret1@", Serial = "QXSN000000000123";
-        readonly string dir = Directory.CreateTempSubdirectory("helpdesk").FullName;
-        readonly HelpDeskServer server;
-        readonly ServiceRequest service;
+        const string Serial = "QXSN000000000123";
 
         public CloudJobsTests()
         {
-            File.WriteAllText(Path.Combine(dir, "codes.json"), "[" + string.Join(",", Enumerable.Range(1, 3).Select(i => $"{{\"error_code\":\"C9{i}\",\"code_description\":\"Cloud code {i}\"}}")) + "]");
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            server = HelpDeskServer.Start(port, null, Path.Combine(dir, "codes.json"));
-            Environment.SetEnvironmentVariable("MILELIA_CLOUD_URL", server.Url);
-            service = new ServiceRequest();
+            File.WriteAllText(Path.Combine(Dir, "codes.json"), "[" + string.Join(",", Enumerable.Range(1, 3).Select(i => $"{{\"error_code\":\"C9{i}\",\"code_description\":\"Cloud code {i}\"}}")) + "]");
+            Start(null, Path.Combine(Dir, "codes.json"));
         }
-
-        public void Dispose()
-        {
-            server.Dispose();
-            Environment.SetEnvironmentVariable("MILELIA_CLOUD_URL", null);
-            Directory.Delete(dir, true);
-        }
-
-        /// <summary>An account the service already holds, as a real one would: the user and a password.</summary>
-        async Task<long> Account(string name, string email)
-        {
-            long id = (await service.SignUp(new UserRegistration.NewUser { name = name, email = email, verified = true })).user.id;
-            Assert.True((await service.SetPassword(id, new UserPassword { password = Password })).IsSuccessStatusCode);
-            return id;
-        }
-
-        static App Home()
-        {
-            var app = new App();
-            app.WaitFor("LegalScreenActivity");
-            app.Tap("btn_license_continue");
-            app.Tap("BtnNext");
-            return app;
-        }
-
-        /// <summary>The drawer's account header.</summary>
-        static void OpenAccount(App app)
-        {
-            app.Menu("home");
-            app.Tap("navigation_header_container");
-        }
-
-        static void SignIn(App app, string email, string password)
-        {
-            app.Type("EdtMailID", email);
-            app.Type("EdtPassword", password);
-            app.Tap("btnLogIn");
-        }
-
-        /// <summary>Waits until the screen passes `done` (e.g. a wait dialog has gone); returns it.</summary>
-        static string Until(App app, Func<string, bool> done, int ms = 10000)
-        {
-            string screen = app.Screen();
-            for (int waited = 0; !done(screen) && waited < ms; waited += 100)
-            {
-                app.Wait(100);
-                screen = app.Screen();
-            }
-            Assert.True(done(screen), screen);
-            return screen;
-        }
-
-        static string Settled(App app) => Until(app, s => !s.Contains("Dialog:"));
 
         [Fact]
         public async Task SignInStoresTheUserAndOpensTheProfileAWrongPasswordStoresNothing()
         {
             await Account("Ann", "ann@x.test");
-            using var app = Home();
+            using var app = App.Home();
             OpenAccount(app);
-            app.WaitFor("Activity: LoginActivity");
             SignIn(app, "ann@x.test", "wrong");
             app.WaitFor("Invalid email or password");
             app.Tap("dialog_blue_btn_ok");
             app.Back();
             OpenAccount(app);
-            app.WaitFor("Activity: LoginActivity");
 
-            SignIn(app, "ann@x.test", Password);
+            SignIn(app, "ann@x.test");
             var screen = app.WaitFor("Activity: UserDetailsActivity");
             Assert.Contains("[Profile]", screen);
-            Settled(app);
+            app.WaitGone("Dialog:");
             app.Back();
             OpenAccount(app);
             Assert.Contains("username TextView \"Ann\"", app.WaitFor("Activity: UserDetailsActivity"));
@@ -110,7 +42,7 @@ namespace MileLia.Tests.Jobs
         [Fact]
         public async Task RegisterRefusesABadEmailAndMismatchedPasswordsBeforeAnyCall()
         {
-            using var app = Home();
+            using var app = App.Home();
             OpenAccount(app);
             app.Tap("btnregister");
             app.Type("editTextName", "Bob");
@@ -136,7 +68,7 @@ namespace MileLia.Tests.Jobs
         [Fact]
         public async Task RegisterCreatesTheUserThenANewOrganisationAndSiteRelatedASiteWithoutDashIsRefused()
         {
-            using var app = Home();
+            using var app = App.Home();
             OpenAccount(app);
             app.Tap("btnregister");
             app.Type("editTextName", "Bob");
@@ -147,7 +79,7 @@ namespace MileLia.Tests.Jobs
             app.Tap("buttonSignup");
             app.WaitFor("Activity: Site_OrgActivity");
             app.Type("edtOrg", "Zeta");
-            Settled(app);
+            app.WaitGone("Dialog:");
             app.Type("edtSite", "ZetaNorth");
             app.Tap("btnRegister");
             app.WaitFor("Invalid site name");
@@ -176,14 +108,14 @@ namespace MileLia.Tests.Jobs
             string siteId = (await service.CreateSite(site)).data.id;
             await service.UserSiteRelationship(new RelationshipModel.RootObjectRelationship { data = new RelationshipModel.Data { relationship_type = "users_sites", source = $"zen:user:{id}", target = siteId } });
 
-            using var app = Home();
+            using var app = App.Home();
             OpenAccount(app);
-            SignIn(app, "cy@x.test", Password);
+            SignIn(app, "cy@x.test");
             var screen = app.WaitFor("SiteName TextView \"Acme-North\"");
             Assert.Contains("OrganisationName TextView \"Acme\"", screen);
             Assert.Contains("username TextView \"Cy\"", screen);
             Assert.Contains("description TextView \"cy@x.test\"", screen);
-            Settled(app);
+            app.WaitGone("Dialog:");
             app.Tap("button_signout");
             app.WaitFor("Activity: MainActivity  [MainActivity]");
             OpenAccount(app);
@@ -194,29 +126,29 @@ namespace MileLia.Tests.Jobs
         public async Task MyToolsAddsTheAttachedToolOnceFindsItByExternalIdAndDeleteUnlinksIt()
         {
             long id = await Account("Dee", "dee@x.test");
-            using var app = Home();
+            using var app = App.Home();
             app.Attach();
             app.WaitFor("QXXAP1020E01");
             OpenAccount(app);
-            SignIn(app, "dee@x.test", Password);
+            SignIn(app, "dee@x.test");
             app.WaitFor("Activity: UserDetailsActivity");
             app.Item("tabs", 1);
             string row = $"usertoolserialnumbertextview TextView \"{Serial}\"";
-            var screen = Until(app, s => s.Contains("Button_Delete") && !s.Contains("Dialog:"));
+            var screen = app.Until(s => s.Contains("Button_Delete") && !s.Contains("Dialog:"));
             Assert.DoesNotContain(row, screen);
             Assert.Contains($"Serialno TextView \"{Serial}\"", screen);
 
             app.Tap("Button_Delete");
-            Assert.DoesNotContain("Button_Delete", Until(app, s => s.Contains(row) && !s.Contains("Dialog:")));
+            Assert.DoesNotContain("Button_Delete", app.Until(s => s.Contains(row) && !s.Contains("Dialog:")));
             var tool = (await service.Toolwithexternalid(Serial)).Single();
             Assert.Equal(tool.id, (await service.ToolsDashboard(id)).Single().id);
 
             app.Tap("deleteusertoolbutton");
-            Assert.DoesNotContain(row, Until(app, s => s.Contains("Button_Delete") && !s.Contains("Dialog:")));
+            Assert.DoesNotContain(row, app.Until(s => s.Contains("Button_Delete") && !s.Contains("Dialog:")));
             Assert.Empty(await service.ToolsDashboard(id));
 
             app.Tap("Button_Delete");
-            Until(app, s => s.Contains(row) && !s.Contains("Dialog:"));
+            app.Until(s => s.Contains(row) && !s.Contains("Dialog:"));
             Assert.Equal(tool.id, (await service.Toolwithexternalid(Serial)).Single().id);
             Assert.Equal(tool.id, (await service.ToolsDashboard(id)).Single().id);
         }
@@ -225,22 +157,21 @@ namespace MileLia.Tests.Jobs
         public async Task ErrorCodesRefreshAsksToSignInWithNoUserThenPagesThroughTheServiceAndReplacesTheList()
         {
             await Account("Eve", "eve@x.test");
-            using var app = Home();
+            using var app = App.Home();
             app.Menu("qx_tool_diagnostics");
             app.Tap("frame_error_codes");
             app.WaitFor("\"E001\"");
             app.Tap("btnRefresh_v3");
             app.WaitFor("Please log in to refresh the error codes.");
             app.Tap("dialog_blue_btn_ok");
-            app.WaitFor("Activity: LoginActivity");
-            SignIn(app, "eve@x.test", Password);
+            SignIn(app, "eve@x.test");
             app.WaitFor("Activity: UserDetailsActivity");
-            Settled(app);
+            app.WaitGone("Dialog:");
             app.Back();
             app.WaitFor("Activity: ErrorCodesDescActivity");
 
             app.Tap("btnRefresh_v3");
-            var screen = Until(app, s => s.Contains("\"C93\"") && !s.Contains("Dialog:"));
+            var screen = app.Until(s => s.Contains("\"C93\"") && !s.Contains("Dialog:"));
             Assert.Contains("\"Cloud code 1\"", screen);
             Assert.Contains("\"C92\"", screen);
             Assert.DoesNotContain("\"E001\"", screen);

@@ -9,53 +9,19 @@ namespace MileLia.Tests.Jobs
     /// </summary>
     public class ConfigurationTests
     {
-        static App Connected(bool assembly = false, Action<MileLia.Host.Tool.SimulatedTool> prepare = null)
+        static App Connected(bool assembly = false, Action<App> prepare = null)
         {
-            var app = new App();
-            app.WaitFor("LegalScreenActivity");
-            app.Tap("btn_license_continue");
-            if (assembly) Choose(app, "RlUserMode", 0);
-            app.Tap("BtnNext");
-            prepare?.Invoke(app.Tool);
-            app.Attach();
+            var app = App.Home(a => { if (assembly) a.Choose("RlUserMode", 0); });
+            prepare?.Invoke(app);
+            app.Connect();
             app.WaitFor("toolbar_title TextView \"Active configuration 1\"", 15000);
-            Quiet(app);
             return app;
-        }
-
-        static void Choose(App app, string row, int n)
-        {
-            app.Tap(row);
-            app.Item("alertMceTextViewBase_radioGroup", n);
-            app.Tap("btnYes");
         }
 
         /// <summary>Types the tool passcode when the app asks for it.</summary>
         static void Passcode(App app)
         {
-            if (!app.Screen().Contains("pin_hidden_edittext")) return;
-            app.Type("pin_hidden_edittext", "1234");
-            app.Tap("dialog_blue_btn_ok");
-        }
-
-        /// <summary>Waits until the tool has had no request for a while (the app's writes and read-back are over).</summary>
-        static void Quiet(App app, int ms = 500)
-        {
-            for (int n = -1, waited = 0; waited < 20000; waited += 100)
-            {
-                int now = app.Tool.Requests.Count;
-                if (now == n && waited >= ms) return;
-                if (now != n) { n = now; waited = 0; }
-                app.Wait(100);
-            }
-        }
-
-        static string WaitGone(App app, string text, int ms = 15000)
-        {
-            string screen = app.Screen();
-            for (int waited = 0; screen.Contains(text) && waited < ms; waited += 100) { app.Wait(100); screen = app.Screen(); }
-            Assert.DoesNotContain(text, screen);
-            return screen;
+            if (app.Screen().Contains("pin_hidden_edittext")) app.Passcode();
         }
 
         /// <summary>Types a value on an edit screen opened from `row`, gives the passcode if asked and waits for `back`.</summary>
@@ -65,24 +31,8 @@ namespace MileLia.Tests.Jobs
             app.Type("EdtValue", value + "\n");
             Passcode(app);
             app.WaitFor("Activity: " + back + " ", 15000);
-            Quiet(app);
+            app.Quiet();
             return app.Screen();
-        }
-
-        /// <summary>Taps the `index`-th shown view with that id (e.g. a button in list row `index`).</summary>
-        /// <summary>Waits until the tool holds what `holds` checks (the app writes after its own delays).</summary>
-        static void WaitTool(App app, Func<MileLia.Host.Tool.SimulatedTool, bool> holds, int ms = 15000)
-        {
-            for (int waited = 0; !holds(app.Tool) && waited < ms; waited += 100) app.Wait(100);
-            Quiet(app);
-        }
-
-        static string WaitMatch(App app, string pattern, int ms = 10000)
-        {
-            string screen = app.Screen();
-            for (int waited = 0; !Regex.IsMatch(screen, pattern) && waited < ms; waited += 100) { app.Wait(100); screen = app.Screen(); }
-            Assert.Matches(pattern, screen);
-            return screen;
         }
 
         static float F(byte[] p, int o) => BitConverter.ToSingle(p, o);
@@ -117,16 +67,17 @@ namespace MileLia.Tests.Jobs
                 "txTaShiftDownSpeedVal TextView \"30 RPM\"", "txTaAcclerationVal TextView \"50\"", "txStepTimeOutVal TextView \"20 sec\"" })
                 Assert.Contains(shown, screen);
 
-            Choose(app, "RlTaDirection", 0);
-            Quiet(app, 1000);
+            app.Choose("RlTaDirection", 0);
+            app.Quiet(1000);
             Assert.Equal(1, app.Tool.Page(101)[1] & 1);
             app.WaitFor("txTaDirection TextView \"Reverse\"");
         }
-            [Fact]
+
+        [Fact]
         public void ChangingTheStrategyWritesTheStepsOfAngleAndPrevailingTorqueAndTorqueAngle()
         {
             using var app = Connected(assembly: true);
-            Choose(app, "RlStrategy", 1);
+            app.Choose("RlStrategy", 1);
             Passcode(app);
             var screen = Edit(app, "RlTargetValue", "90");
             var step = app.Tool.Page(101);
@@ -136,8 +87,8 @@ namespace MileLia.Tests.Jobs
             Assert.Contains("txTargetTorqueVal TextView \"90°\"", screen);
 
             // Prevailing torque (assembly mode): final torque and idle are angle steps, doubled down a torque step.
-            Choose(app, "RlStrategy", 2);
-            Quiet(app, 1000);
+            app.Choose("RlStrategy", 2);
+            app.Quiet(1000);
             Assert.Equal(3, app.Tool.Page(100)[2]);
             Assert.Equal(new byte[] { 1, 1, 0 }, new[] { app.Tool.Page(101)[3], app.Tool.Page(102)[3], app.Tool.Page(103)[3] });
             screen = app.WaitFor("txtListHeader1 TextView \"Doubled down\"");
@@ -145,18 +96,19 @@ namespace MileLia.Tests.Jobs
 
             // Torque + angle (industrial mode): a torque step, then an angle step.
             app.Menu("teldarel_qx_settings");
-            Choose(app, "RlUserMode", 1);
+            app.Choose("RlUserMode", 1);
             app.Menu("tool_settings");
             app.WaitFor("toolbar_title TextView \"Active configuration 1\"");
-            Quiet(app);
-            Choose(app, "RlStrategy", 2);
-            Quiet(app, 1000);
+            app.Quiet();
+            app.Choose("RlStrategy", 2);
+            app.Quiet(1000);
             Assert.Equal(2, app.Tool.Page(100)[2]);
             Assert.Equal(new byte[] { 0, 1 }, new[] { app.Tool.Page(101)[3], app.Tool.Page(102)[3] });
             screen = app.WaitFor("txtListHeader1 TextView \"Step2\"");
             Assert.Contains("txStrategySelected TextView \"Step torque + Step angle\"", screen);
         }
-            /// <summary>Types `value` on the edit screen opened from `row`; the app refuses it with `message` and writes nothing.</summary>
+
+        /// <summary>Types `value` on the edit screen opened from `row`; the app refuses it with `message` and writes nothing.</summary>
         static void Refused(App app, string row, string value, string message)
         {
             if (row != null) app.Tap(row);
@@ -192,7 +144,8 @@ namespace MileLia.Tests.Jobs
             Refused(app, null, "0", "EOR buffer count must be between 1 and 1200");
             Assert.Equal(0, Writes(app));
         }
-            [Fact]
+
+        [Fact]
         public void CommonSettingsAreWrittenToTheConfigurationHeaderAndShownAgainWhenReadBack()
         {
             using var app = Connected();
@@ -200,27 +153,27 @@ namespace MileLia.Tests.Jobs
             app.WaitFor("Activity: CommonSettingActivity ");
             app.Tap("RlAutoJumpToConfig");
             Passcode(app);
-            Quiet(app);
+            app.Quiet();
             Assert.Equal(1, app.Tool.Page(100)[6]);
-            Choose(app, "RlConfig", 3);
-            Quiet(app);
+            app.Choose("RlConfig", 3);
+            app.Quiet();
             app.Tap("RlGangParameters");
             Edit(app, "RlGangCount", "5", "CommonSettingActivity");
             app.Tap("RlGangDecrement");
-            Quiet(app);
+            app.Quiet();
             app.Tap("RlReverseParameters");
             Edit(app, "RlReverseSpeed", "40", "CommonSettingActivity");
             app.Tap("RlReverse");
-            Quiet(app);
+            app.Quiet();
             app.Tap("RlControllerParameters");
             app.Tap("RlAssemblyComplete");
-            Quiet(app);
-            Choose(app, "RlResetConfigTo", 2);
-            Quiet(app);
-            Choose(app, "RlSocketSelection", 3);
-            Quiet(app);
-            Choose(app, "RlAudibleAert", 2);
-            Quiet(app);
+            app.Quiet();
+            app.Choose("RlResetConfigTo", 2);
+            app.Quiet();
+            app.Choose("RlSocketSelection", 3);
+            app.Quiet();
+            app.Choose("RlAudibleAert", 2);
+            app.Quiet();
             Edit(app, "RlCycleDelay", "2.5", "CommonSettingActivity");
 
             var header = app.Tool.Page(100);
@@ -232,7 +185,7 @@ namespace MileLia.Tests.Jobs
             Assert.Equal(new[] { 9, 16000, 30000 }, new[] { app.Tool.Page(109)[0], U16(app.Tool.Page(109), 39), U16(app.Tool.Page(101), 39) });
 
             app.Back();
-            Quiet(app);
+            app.Quiet();
             app.Tap("list_item_commomSettings");
             var screen = app.WaitFor("Activity: CommonSettingActivity ");
             foreach (var shown in new[] { "TxtJumpToConfig TextView \"4\"", "TxtGangCountCommonSettings TextView \"5\"", "ImgGangDecrementToggle ImageView img=switchon",
@@ -240,16 +193,17 @@ namespace MileLia.Tests.Jobs
                 "TxtSocketSelection TextView \"3\"", "TxtAudibleAlert TextView \"Completion\"", "TxtCycleDelay TextView \"2.5 sec\"" })
                 Assert.Contains(shown, screen);
         }
-            [Fact]
+
+        [Fact]
         public void EtsModeIsWrittenAndTheAppOffersToEnableEtsWhenItIsOff()
         {
-            using var app = Connected(prepare: tool => { var p60 = tool.Page(60); p60[28] &= 0xF7; tool.SetPage(60, p60); });
+            using var app = Connected(prepare: a => a.Patch(60, 28, (byte)(a.Tool.Page(60)[28] & 0xF7)));
             app.Tap("list_item_commomSettings");
             app.Tap("RlETSMode");
             app.WaitFor("dialog_dark_text_message TextView \"ETS is disabled. Do you want to enable it?\"");
             app.Tap("dialog_blue_btn_ok");
             Passcode(app);
-            Quiet(app);
+            app.Quiet();
             Assert.Equal(0x08, app.Tool.Page(60)[28] & 0x08);
 
             // Direct (0) is shown as "Disabled" on the common settings screen.
@@ -261,12 +215,13 @@ namespace MileLia.Tests.Jobs
                 app.Tap("frame_ets_" + modes[m]);
                 Passcode(app);
                 app.WaitFor("Activity: CommonSettingActivity ");
-                Quiet(app);
+                app.Quiet();
                 Assert.Equal(m, app.Tool.Page(100)[32]);
                 Assert.Contains("TxtETSModeSelectedTA TextView \"" + shown[m] + "\"", app.Screen());
             }
         }
-            [Fact]
+
+        [Fact]
         public void ModifyStepsAddsCopiesDeletesAndSavesTheStepsButKeepsOneAndAtMostEight()
         {
             using var app = Connected();
@@ -287,8 +242,8 @@ namespace MileLia.Tests.Jobs
             app.Menu("menuSave");
             app.Tap("dialog_blue_btn_ok");
             Passcode(app);
-            var screen = app.WaitFor("Activity: MainActivity ", 15000);
-            Quiet(app);
+            app.WaitFor("Activity: MainActivity ", 15000);
+            app.Quiet();
             Assert.Equal(7, app.Tool.Page(100)[2]);
             // An added step: torque strategy, target 1 Nm, limits +-20 %.
             var added = app.Tool.Page(102);
@@ -296,29 +251,29 @@ namespace MileLia.Tests.Jobs
             Assert.Equal(new[] { 1f, 1.2f, 0.8f }, new[] { F(added, 15), F(added, 19), F(added, 23) });
             Assert.Equal(10f, F(app.Tool.Page(101), 15));
             Assert.Equal(1f, F(app.Tool.Page(107), 15));
-            Assert.Contains("txtListHeader1 TextView \"Step7\"", app.WaitFor("txtListHeader1 TextView \"Step7\""));
+            app.WaitFor("txtListHeader1 TextView \"Step7\"");
 
             app.Menu("action_reset");
             app.Menu("deleteAllSteps");
             app.Tap("dialog_blue_btn_ok");
             app.WaitFor("Activity: MainActivity ", 15000);
-            Quiet(app, 1000);
+            app.Quiet(1000);
             Assert.Equal(1, app.Tool.Page(100)[2]);
-            screen = app.Screen();
-            Assert.DoesNotContain("Step2", screen);
+            Assert.DoesNotContain("Step2", app.Screen());
         }
-            static void EmptySlot(MileLia.Host.Tool.SimulatedTool tool, int k)
+
+        static void EmptySlot(App app, int k)
         {
             var header = new byte[64];
             header[0] = (byte)(k + 1);
-            tool.SetPage(100 + 10 * k, header);
-            for (int n = 1; n <= 9; n++) tool.SetPage(100 + 10 * k + n, new byte[64]);
+            app.Tool.SetPage(100 + 10 * k, header);
+            for (int n = 1; n <= 9; n++) app.Tool.SetPage(100 + 10 * k + n, new byte[64]);
         }
 
         [Fact]
         public void ConfigurationSlotsAreListedSetActiveOpenedAndAnEmptyOneIsProgrammedWithDefaults()
         {
-            using var app = Connected(prepare: tool => EmptySlot(tool, 5));
+            using var app = Connected(prepare: a => EmptySlot(a, 5));
             app.Menu("more_configurations");
             var screen = app.WaitFor("textViewTitle TextView \"8 . Target - 10 Nm\"");
             Assert.Contains("textViewTitle TextView \"6 . Target - 0 Nm\"", screen);
@@ -328,24 +283,23 @@ namespace MileLia.Tests.Jobs
             Passcode(app);
             app.WaitFor("Do you want to make configuration 3 active?");
             app.Tap("dialog_blue_btn_ok");
-            Quiet(app, 1000);
+            app.Quiet(1000);
             Assert.Equal(2, app.Tool.ActiveConfiguration);
             Assert.Contains(app.Tool.Requests, r => r.Command == 0x87 && r.Op == 0x9A && r.Value == 3);
-            WaitMatch(app, "\"3 . Target - 10 Nm\"\\n.*\\n.*img=radio_button_selected");
+            app.Until(s => Regex.IsMatch(s, "\"3 . Target - 10 Nm\"\\n.*\\n.*img=radio_button_selected"));
 
             app.Tap("imgEditConfig", 1);
             app.WaitFor("toolbar_title TextView \"Config 2\"");
-            Quiet(app);
+            app.Quiet();
             Assert.Contains("txTargetTorqueVal TextView \"10\"", app.Screen());
 
             app.Menu("more_configurations");
             app.WaitFor("textViewTitle TextView \"8 . Target - 10 Nm\"");
             app.Tap("imgEditConfig", 5);
-            Choose(app, "alertMceTextViewBase_radioGroup", 0);
-            WaitTool(app, tool => tool.Page(150)[2] == 1);
-            var header = app.Tool.Page(150);
+            app.Choose("alertMceTextViewBase_radioGroup", 0);
+            app.Until(() => app.Tool.Page(150)[2] == 1, 15000);
+            app.Quiet();
             var step = app.Tool.Page(151);
-            Assert.Equal(1, header[2]);
             Assert.Equal(0, step[3]);
             Assert.Equal(new[] { 1f, 1.2f, 0.8f }, new[] { F(step, 15), F(step, 19), F(step, 23) });
             app.WaitFor("textViewTitle TextView \"6 . Target - 1 Nm\"");
@@ -356,31 +310,33 @@ namespace MileLia.Tests.Jobs
         [InlineData(true, new byte[] { 1, 1, 0 }, "txtListHeader1 TextView \"Doubled down\"")]
         public void AnEmptySlotIsProgrammedWithTheTorqueAngleOrPrevailingTorqueDefaults(bool assembly, byte[] strategies, string shown)
         {
-            using var app = Connected(assembly, tool => EmptySlot(tool, 5));
+            using var app = Connected(assembly, a => EmptySlot(a, 5));
             app.Menu("more_configurations");
             app.WaitFor("textViewTitle TextView \"8 . Target - 10 Nm\"");
             app.Tap("imgEditConfig", 5);
             // Torque-angle (industrial) or prevailing torque (assembly): a torque then an angle step, or angle, angle, torque.
-            Choose(app, "alertMceTextViewBase_radioGroup", 2);
+            app.Choose("alertMceTextViewBase_radioGroup", 2);
             Passcode(app);
             int steps = strategies.Length;
-            WaitTool(app, tool => tool.Requests.Any(r => r.Command == 0x86 && r.Page == 150 + steps));
+            app.Until(() => app.Tool.Requests.Any(r => r.Command == 0x86 && r.Page == 150 + steps), 15000);
+            app.Quiet();
             Assert.Equal(steps, app.Tool.Page(150)[2]);
             Assert.Equal(strategies, Enumerable.Range(151, steps).Select(n => app.Tool.Page(n)[3]).ToArray());
             Assert.All(Enumerable.Range(151, steps), n => Assert.Equal(1f, F(app.Tool.Page(n), 15)));
             Assert.Contains(shown, app.WaitFor("toolbar_title TextView \"Viewing configuration 6\"", 15000));
         }
-            [Fact]
+
+        [Fact]
         public void TheTorqueUnitChosenInAppSettingsIsWrittenToTheConfigurationAndValuesAreShownConverted()
         {
             using var app = Connected();
             app.Menu("teldarel_qx_settings");
-            WaitGone(app, "Backup in progress");
-            Quiet(app); // the screen reads the common settings of every configuration first
-            Choose(app, "RlTorqueUnits", 1);
+            app.WaitGone("Backup in progress", 15000);
+            app.Quiet(); // the screen reads the common settings of every configuration first
+            app.Choose("RlTorqueUnits", 1);
             Passcode(app);
-            WaitTool(app, tool => tool.Page(100)[1] == 1);
-            Assert.Equal(1, app.Tool.Page(100)[1]);
+            app.Until(() => app.Tool.Page(100)[1] == 1, 15000);
+            app.Quiet();
             Assert.Equal(10f, F(app.Tool.Page(101), 15));
             Assert.Contains("txtTorqueUnitsSelected TextView \"In-lbs\"", app.Screen());
 
@@ -389,7 +345,8 @@ namespace MileLia.Tests.Jobs
             Assert.Contains("txTargetTorqueValUnit TextView \"In-lbs\"", screen);
             Assert.Contains("txTaTorqueHighLimitSelected TextView \"106.19 In-lbs\"", screen);
         }
-            [Fact]
+
+        [Fact]
         public void ToolSetupAndEorSetupAreWrittenToTheGeneralSettingsPage()
         {
             using var app = Connected();
@@ -397,13 +354,13 @@ namespace MileLia.Tests.Jobs
             app.WaitFor("txtETSToggle TextView \"On\"");
             app.Tap("RlETSToggle");
             Passcode(app);
-            Quiet(app);
+            app.Quiet();
             app.Tap("RlInterlock");
-            Quiet(app);
+            app.Quiet();
             app.Tap("RlSmartSocket");
-            Quiet(app);
-            Choose(app, "RlConfigurationMode", 2);
-            Quiet(app);
+            app.Quiet();
+            app.Choose("RlConfigurationMode", 2);
+            app.Quiet();
             var p60 = app.Tool.Page(60);
             // [28] bit 3 ETS, [2] bit 0 interlock, [23] smart socket, [3] configuration mode
             Assert.Equal(new[] { 0, 1, 1, 2 }, new[] { p60[28] & 0x08, p60[2] & 1, p60[23], p60[3] });
@@ -414,9 +371,9 @@ namespace MileLia.Tests.Jobs
             app.Tap("RlEORSetup");
             app.WaitFor("TxtEORBuffering TextView \"EOR buffering on\"");
             app.Tap("RLEORBuffering");
-            Quiet(app);
+            app.Quiet();
             app.Tap("RLEORRetry");
-            Quiet(app);
+            app.Quiet();
             Edit(app, "RLEORBufferCount", "250", "EORSetupActivity");
             p60 = app.Tool.Page(60);
             // [14] bit 0 EOR, [22] bit 0 retry, [20..21] buffer count
@@ -425,7 +382,8 @@ namespace MileLia.Tests.Jobs
             Assert.Contains("TxtEORBuffering TextView \"EOR buffering off\"", screen);
             Assert.Contains("TxtEORRetry TextView \"EOR retry on\"", screen);
         }
-            [Fact]
+
+        [Fact]
         public void TheActiveConfigurationIsSavedToACfgFileAndLoadedBackOntoTheTool()
         {
             using var app = Connected();
@@ -443,12 +401,10 @@ namespace MileLia.Tests.Jobs
             app.Tap("btnSaveConfig");
             app.WaitFor("toolbar_message TextView \"A file with this name already exists\"");
             app.Back();
-            Quiet(app);
+            app.Quiet();
 
             // Meanwhile the configuration on the tool is changed (target 5 Nm, no reverse step).
-            var step = app.Tool.Page(101);
-            BitConverter.GetBytes(5f).CopyTo(step, 15);
-            app.Tool.SetPage(101, step);
+            app.Patch(101, 15, BitConverter.GetBytes(5f));
             app.Tool.SetPage(109, new byte[64]);
 
             app.Menu("action_load");
@@ -460,7 +416,7 @@ namespace MileLia.Tests.Jobs
             app.Tap("dialog_blue_btn_ok");
             app.Menu("home");
             app.WaitFor("Activity: MainActivity ");
-            Quiet(app);
+            app.Quiet();
             Assert.Contains("txTargetTorqueVal TextView \"10\"", app.Screen());
         }
     }

@@ -1,11 +1,7 @@
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using HelpDesk;
 using MileLia.BusinessLogic;
 using MileLia.Host.Tool;
-using MileLia.Model;
-using MileLia.Services;
+using MileLia.Tests.Cloud;
 using static MileLia.Droid.Utilities.Constants;
 
 namespace MileLia.Tests.Jobs
@@ -18,35 +14,14 @@ namespace MileLia.Tests.Jobs
     {
         const string DisplayDone = "The display firmware was updated successfully.";
 
-        internal static App Home()
-        {
-            var app = new App();
-            app.WaitFor("LegalScreenActivity");
-            app.Tap("btn_license_continue");
-            app.Tap("BtnNext");
-            return app;
-        }
-
         /// <summary>Home with the tool attached and read (the tool's versions set first, as it reports them).</summary>
         internal static App Connected(string display = null, string motor = null)
         {
-            var app = Home();
+            var app = App.Home();
             if (display != null) app.Tool.DisplayVersion = display;
             if (motor != null) app.Tool.MotorVersion = motor;
-            AttachAndRead(app);
+            app.Connect();
             return app;
-        }
-
-        /// <summary>Attaches the tool on the home screen; its connect walk has ended when the tool has had no request for a second.</summary>
-        static void AttachAndRead(App app)
-        {
-            app.Attach();
-            app.WaitFor("QXXAP1020E01");
-            for (int count = -1, waited = 0; count != app.Tool.Requests.Count && waited < 20000; waited += 1000)
-            {
-                count = app.Tool.Requests.Count;
-                app.Wait(1000);
-            }
         }
 
         /// <summary>Drawer → Diagnostics → Firmware management → the display or MCE tile.</summary>
@@ -75,36 +50,17 @@ namespace MileLia.Tests.Jobs
 
         internal static readonly byte[] Image = Enumerable.Range(1, 64).Select(i => (byte)i).ToArray();
 
-        /// <summary>
-        /// A small TI COFF `.out` (22-byte header, no optional header, 48-byte section headers, 16-bit
-        /// words) with one section per (word address, bytes).
-        /// </summary>
-        internal static byte[] Coff(params (uint address, byte[] data)[] sections)
-        {
-            var file = new byte[22].ToList();
-            file[2] = (byte)sections.Length;
-            int raw = 22 + 48 * sections.Length;
-            foreach (var (address, data) in sections)
-            {
-                var header = new byte[48];
-                Encoding.ASCII.GetBytes(".text").CopyTo(header, 0);
-                BitConverter.GetBytes(address).CopyTo(header, 8);
-                BitConverter.GetBytes(address).CopyTo(header, 12);
-                BitConverter.GetBytes(data.Length / 2).CopyTo(header, 16);
-                BitConverter.GetBytes(raw).CopyTo(header, 20);
-                file.AddRange(header);
-                raw += data.Length;
-            }
-            foreach (var (_, data) in sections) file.AddRange(data);
-            return file.ToArray();
-        }
+        /// <summary>A TI COFF `.out` with one `.text` section per (word address, bytes).</summary>
+        internal static byte[] Coff(params (uint address, byte[] data)[] sections) =>
+            MCEFileDownloadTests.Coff(sections.Select(s => (".text", s.address, s.address, s.data, (byte[])null)).ToArray());
 
-        static void Package(App app, string path, byte[] content)
+        internal static void Put(string file, byte[] content)
         {
-            string file = app.Sdcard("MileLia/Firmware/" + path);
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllBytes(file, content);
         }
+
+        static void Package(App app, string path, byte[] content) => Put(app.Sdcard("MileLia/Firmware/" + path), content);
 
         /// <summary>The (command, page or op) of each firmware request, from the first image start packet.</summary>
         internal static List<(byte, int)> FirmwareRequests(SimulatedTool tool) =>
@@ -181,7 +137,7 @@ namespace MileLia.Tests.Jobs
             app.Tap("display_frame");
             PickAndConfirm(app, "Do you want to upload the new display firmware?");
             app.WaitFor("Activity: ProgressBarActivity");
-            for (int waited = 0; !FirmwareRequests(app.Tool).Contains((0x86, 3002)) && waited < 10000; waited += 100) app.Wait(100);
+            app.Until(() => FirmwareRequests(app.Tool).Contains((0x86, 3002)));
             Assert.Equal(new (byte, int)[] { (0x86, 3000), (0x85, 3000), (0x86, 3001), (0x85, 3001), (0x86, 3002) }, FirmwareRequests(app.Tool).Take(5));
             Assert.Equal(Image, app.Tool.Page(3001));
         }
@@ -194,9 +150,9 @@ namespace MileLia.Tests.Jobs
             Package(app, "Downloads/Display/bootloader/bootloader.hex", Hex(0x0000, Image));
             OpenFirmware(app, "display_frame");
             PickAndConfirm(app, "Do you want to upload the new display firmware?");
-            for (int waited = 0; !FirmwareRequests(app.Tool).Contains((0x85, 3001)) && waited < 10000; waited += 50) app.Wait(50);
+            app.Until(() => FirmwareRequests(app.Tool).Contains((0x85, 3001)));
             app.Tool.SetPage(3001, new byte[64]);
-            for (int waited = 0; app.Tool.FirmwareVerdicts.Count == 0 && waited < 10000; waited += 100) app.Wait(100);
+            app.Until(() => app.Tool.FirmwareVerdicts.Count > 0);
             var verdict = app.Tool.FirmwareVerdicts.Single();
             Assert.False(verdict.Accepted);
             Assert.StartsWith("checksum", verdict.Reason);
@@ -206,7 +162,7 @@ namespace MileLia.Tests.Jobs
         [Fact]
         public void UpdateAsksNoPasscodeAndIsRefusedWithoutAToolAndAControllerAt0000AsksForAReset()
         {
-            using var app = Home();
+            using var app = App.Home();
             Package(app, "Downloads/MCE/MCE 1.3.0.0/qx_mce.out", Coff((0x300020, Image)));
             OpenFirmware(app, "mce_frame");
             app.Tap("radio_button");
@@ -222,7 +178,7 @@ namespace MileLia.Tests.Jobs
 
             app.Tool.MotorVersion = "0.0.0.0";
             app.Menu("tool_settings");
-            AttachAndRead(app);
+            app.Connect();
             OpenFirmware(app, "mce_frame");
             app.WaitFor("Please reset the controller.");
             app.Tap("btnYes");
@@ -256,6 +212,7 @@ namespace MileLia.Tests.Jobs
             Assert.Empty(app.Tool.FirmwareVerdicts);
             app.Tap("dialog_blue_btn_ok");
             Assert.Contains("The motor firmware was updated successfully.", app.WaitFor("Success"));
+            app.Until(() => app.Tool.FirmwareVerdicts.Count > 0);                  // the app shows success before the commit goes out
             Assert.True(app.Tool.FirmwareVerdicts.Single().Accepted);
             Assert.Equal("1.2.0.1", app.Tool.MotorVersion);
         }
@@ -265,70 +222,35 @@ namespace MileLia.Tests.Jobs
     /// Firmware from the help centre: the Cloud tabs list the articles of their label for a signed-in
     /// user, a tap downloads the attachment, and Update installs it.
     /// </summary>
-    [Collection("Cloud")]
-    public class FirmwareCloudTests : IDisposable
+    public class FirmwareCloudTests : CloudTest
     {
-        const string Password = "Secret1@";
-        readonly string dir = Directory.CreateTempSubdirectory("firmware-cloud").FullName;
-        readonly HelpDeskServer server;
-
         public FirmwareCloudTests()
         {
-            Article("TagStart_DisplayFirmware_TagEnd/display 3.2.0.0/qx_irdisplay.hex", FirmwareTests.Hex(0x1000, FirmwareTests.Image));
-            Article("TagStart_MCEFirmware_TagEnd/mce 1.3.0.0/qx_mce.out", FirmwareTests.Coff((0x300020, FirmwareTests.Image)));
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            server = HelpDeskServer.Start(port, dir, null);
-            Environment.SetEnvironmentVariable("MILELIA_CLOUD_URL", server.Url);
-        }
-
-        void Article(string path, byte[] content)
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, path)));
-            File.WriteAllBytes(Path.Combine(dir, path), content);
-        }
-
-        public void Dispose()
-        {
-            server.Dispose();
-            Environment.SetEnvironmentVariable("MILELIA_CLOUD_URL", null);
-            Directory.Delete(dir, true);
-        }
-
-        /// <summary>An account on the help desk, then signed in on the login screen as a user does.</summary>
-        static async Task SignIn(App app)
-        {
-            var service = new ServiceRequest();
-            long id = (await service.SignUp(new UserRegistration.NewUser { name = "Ann", email = "ann@x.test", verified = true })).user.id;
-            Assert.True((await service.SetPassword(id, new UserPassword { password = Password })).IsSuccessStatusCode);
-            app.WaitFor("Activity: LoginActivity");
-            app.Type("EdtMailID", "ann@x.test");
-            app.Type("EdtPassword", Password);
-            app.Tap("btnLogIn");
-            app.WaitFor("Activity: UserDetailsActivity");
-            // The login dialog stays up until the profile has loaded, as a user sees it.
-            for (int waited = 0; app.Screen().Contains("Dialog:") && waited < 10000; waited += 100) app.Wait(100);
+            FirmwareTests.Put(Path.Combine(Dir, "TagStart_DisplayFirmware_TagEnd/display 3.2.0.0/qx_irdisplay.hex"), FirmwareTests.Hex(0x1000, FirmwareTests.Image));
+            FirmwareTests.Put(Path.Combine(Dir, "TagStart_MCEFirmware_TagEnd/mce 1.3.0.0/qx_mce.out"), FirmwareTests.Coff((0x300020, FirmwareTests.Image)));
+            Start(Dir, null);
         }
 
         /// <summary>
         /// The tile's Cloud tab with no stored user asks to sign in; its OK opens Login, and back on the
         /// tab the signed-in user's articles are listed; the article is downloaded.
         /// </summary>
-        static async Task<App> Downloaded(string tile, string tabs, string prompt, string article)
+        async Task<App> Downloaded(string tile, string tabs, string prompt, string article)
         {
+            await Account("Ann", "ann@x.test");
             var app = FirmwareTests.Connected();
             FirmwareTests.OpenFirmware(app, tile);
             app.Item(tabs, 1);
             app.WaitFor(prompt);
             app.Tap("dialog_blue_btn_ok");
-            await SignIn(app);
+            SignIn(app, "ann@x.test");
+            app.WaitFor("Activity: UserDetailsActivity");
+            // The login dialog stays up until the profile has loaded, as a user sees it.
+            app.WaitGone("Dialog:");
             app.Back();
             app.WaitFor(article);
             app.Tap("imgDownload");
-            for (int waited = 0; app.Screen().Contains("Dialog:") && waited < 10000; waited += 100) app.Wait(100);
-            Assert.DoesNotContain("Dialog:", app.Screen());
+            app.WaitGone("Dialog:");
             return app;
         }
 
@@ -342,7 +264,7 @@ namespace MileLia.Tests.Jobs
             app.WaitFor("Please check the tool faceplate.");
             app.Tap("dialog_blue_btn_ok");
             app.WaitFor("Activity: ProgressBarActivity");
-            for (int waited = 0; app.Tool.Requests.Count(r => r.Page == 1) < 2 && waited < 10000; waited += 100) app.Wait(100);
+            app.Until(() => app.Tool.Requests.Count(r => r.Page == 1) >= 2);
             var sent = app.Tool.Requests.SkipWhile(r => r.Page != 3062).Take(3).Select(r => (r.Command, r.Page, r.Op)).ToList();
             Assert.Equal(new (byte, int, int)[] { (0x86, 3062, -1), (0x87, -1, 0x8A), (0x86, 1, -1) }, sent);
         }
@@ -357,7 +279,7 @@ namespace MileLia.Tests.Jobs
             app.WaitFor("Firmware updates are recommended. Do you want to continue?");
             app.Tap("dialog_blue_btn_ok");
             app.WaitFor("Activity: ProgressBarActivity");
-            for (int waited = 0; !FirmwareTests.FirmwareRequests(app.Tool).Contains((0x86, 3002)) && waited < 10000; waited += 100) app.Wait(100);
+            app.Until(() => FirmwareTests.FirmwareRequests(app.Tool).Contains((0x86, 3002)));
             Assert.Equal(FirmwareTests.Image, app.Tool.Page(3001));
         }
     }
@@ -367,27 +289,17 @@ namespace MileLia.Tests.Jobs
     {
         static byte[] Row(DisplayFirmwareManager image, int row) => Enumerable.Range(0, 64).Select(j => image.FlashImageIDData[row, j]).ToArray();
 
-        [Fact]
-        public void DisplayAndTempImagesAre1504PagesFrom08001000SummedFromTheFillByteBeforeToTheByteBeforeTheLast()
+        [Theory]
+        [InlineData(FirmwareTypes.Display, 0x1000, 1504)]
+        [InlineData(FirmwareTypes.Temp, 0x1000, 1504)]
+        [InlineData(FirmwareTypes.BootLoader, 0x0000, 64)]
+        public void DisplayAndTempImagesAre1504PagesFrom08001000TheBootloader64From08000000SummedFromTheFillByteBeforeToTheByteBeforeTheLast(FirmwareTypes type, int address, int pages)
         {
-            foreach (var type in new[] { FirmwareTypes.Display, FirmwareTypes.Temp })
-            {
-                var image = new DisplayFirmwareManager(Encoding.ASCII.GetString(FirmwareTests.Hex(0x1000, FirmwareTests.Image)), type);
-                Assert.Equal(1504, image.FlashNoOfPages);
-                Assert.Equal(FirmwareTests.Image, Row(image, 0));
-                Assert.All(Row(image, 1503), b => Assert.Equal(0xFF, b));
-                int sum = 0xFF + 2080 + 0xFF * (1504 * 64 - 64) - 0xFF;
-                Assert.Equal(new[] { (byte)sum, (byte)(sum >> 8) }, image.DisplayFirmwareCheckSum);
-            }
-        }
-
-        [Fact]
-        public void BootloaderImageIs64PagesFrom08000000()
-        {
-            var image = new DisplayFirmwareManager(Encoding.ASCII.GetString(FirmwareTests.Hex(0x0000, FirmwareTests.Image)), FirmwareTypes.BootLoader);
-            Assert.Equal(64, image.FlashNoOfPages);
+            var image = new DisplayFirmwareManager(Encoding.ASCII.GetString(FirmwareTests.Hex(address, FirmwareTests.Image)), type);
+            Assert.Equal(pages, image.FlashNoOfPages);
             Assert.Equal(FirmwareTests.Image, Row(image, 0));
-            int sum = 0xFF + 2080 + 0xFF * (64 * 64 - 64) - 0xFF;
+            Assert.All(Row(image, pages - 1), b => Assert.Equal(0xFF, b));
+            int sum = 0xFF + 2080 + 0xFF * (pages * 64 - 64) - 0xFF;
             Assert.Equal(new[] { (byte)sum, (byte)(sum >> 8) }, image.DisplayFirmwareCheckSum);
         }
 

@@ -1,8 +1,4 @@
-using System.Net;
-using System.Net.Sockets;
-using HelpDesk;
-using MileLia.Model;
-using MileLia.Services;
+using MileLia.Tests.Cloud;
 
 namespace MileLia.Tests.Jobs
 {
@@ -15,20 +11,16 @@ namespace MileLia.Tests.Jobs
         /// <summary>The home screen with the tool attached and its active configuration shown.</summary>
         static App Connected()
         {
-            var app = new App();
-            WaitFor(app, "LegalScreenActivity");
-            app.Tap("btn_license_continue");
-            app.Tap("BtnNext");
-            app.Attach();
-            WaitFor(app, "Active configuration 1", 20000);
+            var app = App.Home();
+            app.Connect();
+            app.WaitFor("Active configuration 1");
             return app;
         }
 
         static void Passcode(App app)
         {
-            WaitFor(app, "pin_hidden_edittext");
-            app.Type("pin_hidden_edittext", "1234");
-            app.Tap("dialog_blue_btn_ok");
+            app.WaitFor("pin_hidden_edittext");
+            app.Passcode();
         }
 
         static void Open(App app, string drawerItem, string row, string activity)
@@ -36,32 +28,7 @@ namespace MileLia.Tests.Jobs
             app.Menu("home");
             app.Menu(drawerItem);
             app.Tap(row);
-            WaitFor(app, "Activity: " + activity);
-        }
-
-        static void Until(App app, Func<bool> done, int ms = 10000)
-        {
-            for (int waited = 0; !done() && waited < ms; waited += 100) app.Wait(100);
-            Assert.True(done(), app.Screen());
-        }
-
-        /// <summary>As App.WaitFor, with the whole screen in the failure message.</summary>
-        internal static string WaitFor(App app, string text, int ms = 10000)
-        {
-            string screen = app.Screen();
-            for (int waited = 0; !screen.Contains(text) && waited < ms; waited += 100)
-            {
-                app.Wait(100);
-                screen = app.Screen();
-            }
-            Assert.True(screen.Contains(text), "not found: " + text + "\n" + screen);
-            return screen;
-        }
-
-        /// <summary>Waits until the tool has had no request for a second (a read-back walk has ended).</summary>
-        static void Quiet(App app)
-        {
-            for (int count = -1, seconds = 0; count != app.Tool.Requests.Count && seconds < 15; seconds++, app.Wait(1000)) count = app.Tool.Requests.Count;
+            app.WaitFor("Activity: " + activity);
         }
 
         static float F32(App app, int page, int offset) => BitConverter.ToSingle(app.Tool.Page(page), offset);
@@ -74,18 +41,18 @@ namespace MileLia.Tests.Jobs
             Open(app, "qx_tool_diagnostics", "framelayout_tool_calibration", "ToolCalibrationActivity");
             app.Type("CurrentEditText", "1.1\n");
             Passcode(app);
-            Until(app, () => F32(app, 40, 8) == 1.1f);
+            app.Until(() => F32(app, 40, 8) == 1.1f);
             app.Item("tabs", 1);
-            WaitFor(app, "tvCurrentVal TextView \"1.1\"");
+            app.WaitFor("tvCurrentVal TextView \"1.1\"");
 
-            Quiet(app);
+            app.Quiet(1000);
             app.Item("tabs", 0);
             app.Type("CurrentAscTextView", "0.055\n");
-            Until(app, () => F32(app, 40, 20) == 0.055f);
-            Quiet(app);
+            app.Until(() => F32(app, 40, 20) == 0.055f);
+            app.Quiet(1000);
             app.Back();
             app.Tap("framelayout_tool_calibration");
-            var screen = WaitFor(app, "CurrentAscTextView EditText \"0.055\"");
+            var screen = app.WaitFor("CurrentAscTextView EditText \"0.055\"");
             Assert.Contains("CurrentEditText EditText \"1.1\"", screen);
         }
 
@@ -96,11 +63,11 @@ namespace MileLia.Tests.Jobs
             Open(app, "qx_tool_diagnostics", "framelayout_tool_calibration", "ToolCalibrationActivity");
             byte[] page40 = app.Tool.Page(40);
             app.Type("CurrentEditText", "1.21\n");
-            Assert.Contains("Incorrect input", WaitFor(app, "Dialog:"));
+            Assert.Contains("Incorrect input", app.WaitFor("Dialog:"));
             Assert.Contains("CurrentEditText EditText \"0\"", app.Screen());
             app.Tap("dialog_blue_btn_ok");
             app.Type("CurrentAscTextView", "0.039\n");
-            Assert.Contains("Incorrect input", WaitFor(app, "Dialog:"));
+            Assert.Contains("Incorrect input", app.WaitFor("Dialog:"));
             Assert.Equal(page40, app.Tool.Page(40));
         }
 
@@ -115,16 +82,16 @@ namespace MileLia.Tests.Jobs
             foreach (var (tool, measured) in new[] { (10f, "10.5"), (10.2f, "10.4"), (9.8f, "10.1") })
             {
                 app.Eor(tool, 100);
-                WaitFor(app, "Activity: EnterMeasuredReadingsActivity");
+                app.WaitFor("Activity: EnterMeasuredReadingsActivity");
                 app.Type("edtValue", measured + "\n");
-                WaitFor(app, "Activity: ToolCalibrationActivity");
+                app.WaitFor("Activity: ToolCalibrationActivity");
             }
-            var screen = WaitFor(app, "tvResultantValue TextView \"1.03\"");
+            var screen = app.WaitFor("tvResultantValue TextView \"1.03\"");
             Assert.Contains("toolReadingValue TextView \"9.80\"", screen);
             Assert.Contains("measuredReadingValue TextView \"10.10\"", screen);
 
             app.Menu("action_statistics");
-            screen = WaitFor(app, "Activity: StatisticsActivity");
+            screen = app.WaitFor("Activity: StatisticsActivity");
             Assert.Contains("tvCycleCount TextView \"3\"", screen);
             Assert.Contains("tvToolcpReading TextView \"3.33\"", screen);
             Assert.Contains("tvToolCpkReading TextView \"3.33\"", screen);
@@ -133,11 +100,11 @@ namespace MileLia.Tests.Jobs
             app.Back();
 
             app.Tap("btnSendActive");
-            Assert.Contains("New TR value: 1.03", WaitFor(app, "Dialog:"));
+            Assert.Contains("New TR value: 1.03", app.WaitFor("Dialog:"));
             app.Tap("dialog_blue_btn_ok");
             Passcode(app);
-            Until(app, () => F32(app, 40, 8) == 1.03f);
-            WaitFor(app, "tvCurrentVal TextView \"1.03\"");
+            app.Until(() => F32(app, 40, 8) == 1.03f);
+            app.WaitFor("tvCurrentVal TextView \"1.03\"");
         }
 
         [Fact]
@@ -149,9 +116,9 @@ namespace MileLia.Tests.Jobs
             app.Tap("btn_start_calibration");
             app.Tap("btnYes");
             app.Eor(10, 100);
-            WaitFor(app, "Activity: EnterMeasuredReadingsActivity");
+            app.WaitFor("Activity: EnterMeasuredReadingsActivity");
             app.Type("edtValue", "12.1\n");
-            var screen = WaitFor(app, "Please enter a value within 20 % of the tool reading");
+            var screen = app.WaitFor("Please enter a value within 20 % of the tool reading");
             Assert.Contains("Activity: EnterMeasuredReadingsActivity", screen);
         }
 
@@ -160,16 +127,16 @@ namespace MileLia.Tests.Jobs
         {
             using var app = Connected();
             Open(app, "ets_setup", "RlInterfaceSetup", "InterfaceSetupActivity");
-            WaitFor(app, "txtHeadLightTimeoutValue TextView \"0\"");
+            app.WaitFor("txtHeadLightTimeoutValue TextView \"0\"");
             app.Tap("rlHeadLightTimeout");
             app.Type("EdtValue", "45\n");
             Passcode(app);
-            WaitFor(app, "txtHeadLightTimeoutValue TextView \"45\"");
+            app.WaitFor("txtHeadLightTimeoutValue TextView \"45\"");
             Assert.Equal(45000, I32(app, 60, 5));
 
             app.Tap("rlSleepTimeout");
             app.Type("EdtValue", "600\n");
-            WaitFor(app, "txtSleepTimeoutValue TextView \"600\"");
+            app.WaitFor("txtSleepTimeoutValue TextView \"600\"");
             Assert.Equal(600000, I32(app, 60, 9));
         }
 
@@ -178,22 +145,18 @@ namespace MileLia.Tests.Jobs
         {
             using var app = Connected();
             Open(app, "ets_setup", "RlWirelessSetup", "WirelessSetupActivity");
-            app.Tap("rlRFChannel");
-            app.Item("alertMceTextViewBase_radioGroup", 9);
-            app.Tap("btnYes");
+            app.Choose("rlRFChannel", 9);
             Passcode(app);
-            WaitFor(app, "txtRFChannelValue TextView \"20\"");
+            app.WaitFor("txtRFChannelValue TextView \"20\"");
             Assert.Equal(9, app.Tool.Page(50)[10]);
 
-            app.Tap("rlTransmitPower");
-            app.Item("alertMceTextViewBase_radioGroup", 3);
-            app.Tap("btnYes");
-            WaitFor(app, "txtTransmitPowerValue TextView \"3\"");
+            app.Choose("rlTransmitPower", 3);
+            app.WaitFor("txtTransmitPowerValue TextView \"3\"");
             Assert.Equal(3, app.Tool.Page(50)[11]);
 
             app.Tap("rlPanId");
             app.Type("EdtValue", "4321\n");
-            WaitFor(app, "txtPANIdValue TextView \"4321\"");
+            app.WaitFor("txtPANIdValue TextView \"4321\"");
             Assert.Equal(4321, BitConverter.ToUInt16(app.Tool.Page(50), 8));
         }
 
@@ -207,7 +170,7 @@ namespace MileLia.Tests.Jobs
             {
                 app.Tap(row);
                 app.Type("EdtValue", value + "\n");
-                WaitFor(app, message);
+                app.WaitFor(message);
                 app.Tap("dialog_blue_btn_ok");
                 app.Back();
             }
@@ -215,51 +178,26 @@ namespace MileLia.Tests.Jobs
             app.Tap("RlWirelessSetup");
             app.Tap("rlPanId");
             app.Type("EdtValue", "65535\n");
-            WaitFor(app, "PAN ID is out of range");
+            app.WaitFor("PAN ID is out of range");
             Assert.Equal(page50, app.Tool.Page(50));
             Assert.Equal(page60, app.Tool.Page(60));
         }
     }
 
-    /// <summary>
-    /// Change password (profile) against the help-desk stand-in, started per test on a free
-    /// loopback port.
-    /// </summary>
-    [Collection("Cloud")]
-    public class ChangePasswordTests : IDisposable
+    /// <summary>Change password (profile) against the help-desk stand-in.</summary>
+    public class ChangePasswordTests : CloudTest
     {
-        static string WaitFor(App app, string text) => ScreensTests.WaitFor(app, text);
-        const string Email = "ann@x.test", Password = "Secret1@", NewPassword = "Newpass2#";
-        readonly HelpDeskServer server;
-        readonly ServiceRequest service;
+        const string Email = "ann@x.test", NewPassword = "Newpass2#";
 
-        public ChangePasswordTests()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            server = HelpDeskServer.Start(port, null, null);
-            Environment.SetEnvironmentVariable("MILELIA_CLOUD_URL", server.Url);
-            service = new ServiceRequest();
-        }
-
-        public void Dispose()
-        {
-            server.Dispose();
-            Environment.SetEnvironmentVariable("MILELIA_CLOUD_URL", null);
-        }
+        public ChangePasswordTests() => Start(null, null);
 
         /// <summary>A user with an account on the service, signed in through the app's profile.</summary>
         async Task<App> SignedIn()
         {
-            long id = (await service.SignUp(new UserRegistration.NewUser { name = "Ann", email = Email, verified = true })).user.id;
-            Assert.True((await service.SetPassword(id, new UserPassword { password = Password })).IsSuccessStatusCode);
-            var app = new App();
-            WaitFor(app, "LegalScreenActivity");
-            app.Tap("btn_license_continue");
-            app.Tap("BtnNext");
-            SignIn(app, Password);
+            await Account("Ann", Email);
+            var app = App.Home();
+            OpenAccount(app);
+            SignIn(app, Email);
             Profile(app);
             return app;
         }
@@ -267,19 +205,9 @@ namespace MileLia.Tests.Jobs
         /// <summary>The profile with the user's details loaded; its wait dialog closes after the last fetch.</summary>
         static void Profile(App app)
         {
-            WaitFor(app, "description TextView \"" + Email + "\"");
-            for (int waited = 0; app.Screen().Contains("Dialog:") && waited < 10000; waited += 100) app.Wait(100);
+            app.WaitFor("description TextView \"" + Email + "\"");
+            app.WaitGone("Dialog:");
             app.Wait(1500);
-        }
-
-        static void SignIn(App app, string password)
-        {
-            app.Menu("home");
-            app.Tap("navigation_header_container");
-            WaitFor(app, "Activity: LoginActivity");
-            app.Type("EdtMailID", Email);
-            app.Type("EdtPassword", password);
-            app.Tap("btnLogIn");
         }
 
         [Fact]
@@ -287,21 +215,23 @@ namespace MileLia.Tests.Jobs
         {
             using var app = await SignedIn();
             app.Tap("changePasswordTextView");
-            WaitFor(app, "Activity: ChangePasswordActivity");
+            app.WaitFor("Activity: ChangePasswordActivity");
             app.Type("edtNewPassword", NewPassword);
             app.Type("edtConfirmPwd", NewPassword);
             app.Tap("changepassword");
-            WaitFor(app, "Your password has been changed.");
+            app.WaitFor("Your password has been changed.");
             app.Tap("dialog_blue_btn_ok");
             Profile(app);
             app.Tap("button_signout");
 
-            SignIn(app, Password);
-            WaitFor(app, "Invalid email or password");
+            OpenAccount(app);
+            SignIn(app, Email);
+            app.WaitFor("Invalid email or password");
             app.Tap("dialog_blue_btn_ok");
             app.Back();
-            SignIn(app, NewPassword);
-            WaitFor(app, "Activity: UserDetailsActivity");
+            OpenAccount(app);
+            SignIn(app, Email, NewPassword);
+            app.WaitFor("Activity: UserDetailsActivity");
         }
 
         [Fact]
@@ -309,15 +239,15 @@ namespace MileLia.Tests.Jobs
         {
             using var app = await SignedIn();
             app.Tap("changePasswordTextView");
-            WaitFor(app, "Activity: ChangePasswordActivity");
+            app.WaitFor("Activity: ChangePasswordActivity");
             app.Type("edtNewPassword", "newpass");
-            var screen = WaitFor(app, "txterror TextView \"Invalid password\"");
+            var screen = app.WaitFor("txterror TextView \"Invalid password\"");
             Assert.Contains("changepassword Button \"Change password\" disabled", screen);
 
             app.Type("edtNewPassword", NewPassword);
             app.Type("edtConfirmPwd", "Newpass3#");
             app.Tap("changepassword");
-            WaitFor(app, "The passwords do not match");
+            app.WaitFor("The passwords do not match");
             Assert.True((await service.Login(Email, Password)).IsSuccessStatusCode);
         }
     }

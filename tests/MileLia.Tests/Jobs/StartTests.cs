@@ -2,24 +2,14 @@ using System.Text.RegularExpressions;
 
 namespace MileLia.Tests.Jobs
 {
+    /// <summary>
+    /// A language change sets the process's default culture (MileLiaApplication), which every app
+    /// started in this test process shares, so these tests run apart from the others.
+    /// </summary>
+    [CollectionDefinition(nameof(StartTests), DisableParallelization = true)]
+    [Collection(nameof(StartTests))]
     public class StartTests
     {
-        static App FirstRun()
-        {
-            var app = new App();
-            app.WaitFor("LegalScreenActivity");
-            app.Tap("btn_license_continue");
-            app.Tap("BtnNext");
-            return app;
-        }
-
-        static void Choose(App app, string row, int n)
-        {
-            app.Tap(row);
-            app.Item("alertMceTextViewBase_radioGroup", n);
-            app.Tap("btnYes");
-        }
-
         static int Rows(string screen, string id) => Regex.Matches(screen, id + " TextView").Count;
 
         [Fact]
@@ -41,23 +31,12 @@ namespace MileLia.Tests.Jobs
         }
 
         [Fact]
-        public void NextOpensVirtualModeWhenItIsOnAndNoToolIsAttached()
-        {
-            using var app = new App();
-            app.WaitFor("LegalScreenActivity");
-            app.Tap("btn_license_continue");
-            app.Tap("VirtualModeToggle");
-            app.Tap("BtnNext");
-            Assert.DoesNotContain("locked", app.WaitFor("Fragments: VirtualModeFragment"));
-        }
-
-        [Fact]
         public void LanguageAndUserModePersistAcrossARestart()
         {
-            using var app = FirstRun();
+            using var app = App.Home();
             app.Menu("teldarel_qx_settings");
-            Choose(app, "RlLanguageSelection", 3);
-            Choose(app, "RlUserMode", 0);
+            app.Choose("RlLanguageSelection", 3);
+            app.Choose("RlUserMode", 0);
             app.Restart();
             app.Menu("teldarel_qx_settings");
             var screen = app.WaitFor("txtLanguageSelected TextView \"French\"");
@@ -67,13 +46,13 @@ namespace MileLia.Tests.Jobs
         [Fact]
         public void ChoosingTheCurrentLanguageChangesNothing()
         {
-            using var app = FirstRun();
+            using var app = App.Home();
             app.Menu("teldarel_qx_settings");
             app.Menu("home");
             app.Back();
             // A language change would reload the drawer's menu (its titles as the drawer shows them).
             var before = app.WaitFor("menu tool_settings \"Configuration\"");
-            Choose(app, "RlLanguageSelection", 0);
+            app.Choose("RlLanguageSelection", 0);
             Assert.Equal(before, app.Screen());
         }
 
@@ -82,7 +61,7 @@ namespace MileLia.Tests.Jobs
         {
             using var app = new App();
             app.WaitFor("LegalScreenActivity");
-            Choose(app, "layout_language_dropdown", 1);
+            app.Choose("layout_language_dropdown", 1);
             app.WaitFor("FrgAppSettings_textview_current_choice TextView \"Spanish\"");
             app.Tap("layout_language_dropdown");
             Assert.Contains("#1 RadioButton \"Español\" checked", app.Screen());
@@ -96,7 +75,7 @@ namespace MileLia.Tests.Jobs
         [Fact]
         public void AboutShowsTheVersionAndItsLinksOpenTheBrowserMailAndDialer()
         {
-            using var app = FirstRun();
+            using var app = App.Home();
             app.Menu("about_app");
             app.WaitFor("AppVersionTxt TextView \"App version v1.0\"");
             app.Tap("TxtMoreInfo");
@@ -112,7 +91,7 @@ namespace MileLia.Tests.Jobs
         [Fact]
         public void EveryDrawerItemOpensItsScreenWithNoToolAndTheAccountHeaderOpensLogin()
         {
-            using var app = FirstRun();
+            using var app = App.Home();
             foreach (var (item, fragment) in new[] { ("more_configurations", "MoreConfigurations"), ("cloning", "Clone"), ("tool_logs", "ToolLogs"),
                 ("audit_logs", "AuditLogs"), ("qx_tool_diagnostics", "ToolDiagnostics"), ("ets_setup", "ToolSetup"),
                 ("teldarel_qx_settings", "AppSettings"), ("about_app", "AppAbout"), ("tool_settings", "HomeToolSettings") })
@@ -126,28 +105,10 @@ namespace MileLia.Tests.Jobs
         }
 
         [Fact]
-        public void InVirtualModeTheToolOnlyDrawerItemsAreGreyed()
+        public void NextOpensVirtualModeWhenItIsOnAndTheAssetsAreImportedOnceAndListedFromTheDatabase()
         {
-            using var app = FirstRun();
-            app.Menu("teldarel_qx_settings");
-            app.Tap("VirtualModeToggle");
-            app.Menu("home");
-            var screen = app.Screen();
-            foreach (var title in new[] { "More configurations", "Cloning", "Tool logs", "Audit logs", "Tool diagnostics", "Tool setup" })
-                Assert.Contains("\"" + title + "\" (disabled)", screen);
-            Assert.DoesNotContain("\"Settings\" (disabled)", screen);
-            app.Menu("tool_settings");
-            app.WaitFor("Fragments: VirtualModeFragment");
-        }
-
-        [Fact]
-        public void TheAssetsAreImportedOnceAndListedFromTheDatabase()
-        {
-            using var app = new App();
-            app.WaitFor("LegalScreenActivity");
-            app.Tap("btn_license_continue");
-            app.Tap("VirtualModeToggle");
-            app.Tap("BtnNext");
+            using var app = App.Home(a => a.Tap("VirtualModeToggle"));
+            Assert.DoesNotContain("locked", app.WaitFor("Fragments: VirtualModeFragment"));
             app.Tap("rl_model_number");
             Assert.Equal(5, Rows(app.WaitFor("QXXPT1200H01"), "textViewModelListItem"));
             app.Restart();
@@ -161,7 +122,7 @@ namespace MileLia.Tests.Jobs
         [Fact]
         public void TheErrorCodeSearchFiltersTheLocalListByCode()
         {
-            using var app = FirstRun();
+            using var app = App.Home();
             app.Menu("qx_tool_diagnostics");
             app.Tap("frame_error_codes");
             app.WaitFor("Activity: ErrorCodesDescActivity");

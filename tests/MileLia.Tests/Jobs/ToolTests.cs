@@ -1,5 +1,3 @@
-using MileLia.Host.Tool;
-
 namespace MileLia.Tests.Jobs
 {
     /// <summary>
@@ -11,68 +9,36 @@ namespace MileLia.Tests.Jobs
         const string Connected = "\"QXXAP1020E01\nconnected\"";
 
         /// <summary>Past the first-run screens; `prepare` sets the tool up before it is plugged in.</summary>
-        static App Attached(Action<SimulatedTool> prepare = null)
+        static App Attached(Action<App> prepare = null)
         {
-            var app = new App();
-            app.WaitFor("LegalScreenActivity");
-            app.Tap("btn_license_continue");
-            app.Tap("BtnNext");
-            prepare?.Invoke(app.Tool);
-            app.Attach();
-            app.WaitFor("\"Active configuration");
+            var app = App.Home();
+            prepare?.Invoke(app);
+            app.Connect();
             app.WaitFor(Connected);
-            Settled(app);
+            app.WaitGone("Dialog:");
             return app;
         }
 
-        static void Edit(SimulatedTool tool, int page, Action<byte[]> edit)
-        {
-            var p = tool.Page(page);
-            edit(p);
-            tool.SetPage(page, p);
-        }
-
-        static void Until(App app, Func<bool> done)
-        {
-            for (int waited = 0; !done() && waited < 5000; waited += 50) app.Wait(50);
-            Assert.True(done());
-        }
-
-        /// <summary>Waits until the app has done its reads (no request for `quietMs`) and no dialog is open.</summary>
-        static void Settled(App app, int quietMs = 400)
-        {
-            for (int n = -1, quiet = 0, waited = 0; quiet < quietMs && waited < 10000; waited += 50)
-            {
-                n = app.Tool.Requests.Count;
-                app.Wait(50);
-                quiet = n == app.Tool.Requests.Count ? quiet + 50 : 0;
-            }
-            Until(app, () => !app.Screen().Contains("Dialog:"));
-        }
-
-        static int Requests(App app, byte command, int op = -1) =>
-            app.Tool.Requests.Count(r => r.Command == command && (op < 0 || r.Op == op));
+        /// <summary>The factory resets the tool has been sent.</summary>
+        static int Resets(App app) => app.Tool.Requests.Count(r => r.Command == 0x87 && r.Op == 0xA6);
 
         /// <summary>Settings → Torque units → the unit in row `row` → OK; a passcode is typed when the dialog asks.</summary>
         static void ChooseUnit(App app, int row, string passcode = null)
         {
             app.Menu("teldarel_qx_settings");
-            Settled(app);
-            app.Tap("RlTorqueUnits");
-            app.Item("alertMceTextViewBase_radioGroup", row);
-            app.Tap("btnYes");
-            if (passcode == null) return;
-            app.Type("pin_hidden_edittext", passcode);
-            app.Tap("dialog_blue_btn_ok");
+            app.Quiet(400);
+            app.WaitGone("Dialog:");
+            app.Choose("RlTorqueUnits", row);
+            if (passcode != null) app.Passcode(passcode);
         }
 
         [Fact]
         public void AttachShowsTheToolConnectedAuditsItAndReadsTheActiveConfigurationDetachShowsNotConnected()
         {
-            using var app = Attached(tool =>
+            using var app = Attached(a =>
             {
-                Edit(tool, 0, p => p[51] = 1);                                        // configuration 2 is active
-                Edit(tool, 111, p => BitConverter.GetBytes(11f).CopyTo(p, 15));       // its target: 11 Nm
+                a.Patch(0, 51, 1);                                                    // configuration 2 is active
+                a.Patch(111, 15, BitConverter.GetBytes(11f));                         // its target: 11 Nm
             });
             var screen = app.WaitFor("toolbar_title TextView \"Active configuration 2\"");
             Assert.Contains("txTargetTorqueVal TextView \"11\"", screen);
@@ -90,11 +56,12 @@ namespace MileLia.Tests.Jobs
         [Fact]
         public void ToolInformationShowsTheToolsModelSerialVersionsAndCalibration()
         {
-            using var app = Attached(tool =>
+            using var app = Attached(a =>
             {
-                tool.DisplayVersion = "3.1.0.7";
-                tool.MotorVersion = "1.4.0.2";
-                Edit(tool, 40, p => { BitConverter.GetBytes(1.05f).CopyTo(p, 8); BitConverter.GetBytes(0.052f).CopyTo(p, 20); });
+                a.Tool.DisplayVersion = "3.1.0.7";
+                a.Tool.MotorVersion = "1.4.0.2";
+                a.Patch(40, 8, BitConverter.GetBytes(1.05f));
+                a.Patch(40, 20, BitConverter.GetBytes(0.052f));
             });
             app.Menu("action_Toolinfo");
             var screen = app.WaitFor("Activity: ToolInfoActivity");
@@ -134,14 +101,14 @@ namespace MileLia.Tests.Jobs
             app.Tap("BtncancelReset");
             app.WaitFor("ToolDiagnosticsFragment");
             app.Wait(200);
-            Assert.Equal(0, Requests(app, 0x87, 0xA6));
+            Assert.Equal(0, Resets(app));
             Assert.Equal(1234u, app.Tool.LifetimeCycles);
 
             app.Tap("tool_reset_frame");
             app.Tap("BtnOkReset");
             app.WaitFor("The tool was reset to factory settings.");
-            Until(app, () => app.Tool.LifetimeCycles == 0);
-            Assert.Equal(1, Requests(app, 0x87, 0xA6));
+            app.Until(() => app.Tool.LifetimeCycles == 0);
+            Assert.Equal(1, Resets(app));
             Assert.Equal((0u, 0), (app.Tool.CycleCount, app.Tool.PulseCount));
             app.Tap("dialog_blue_btn_ok");
             app.WaitFor("ToolDiagnosticsFragment");
@@ -151,11 +118,11 @@ namespace MileLia.Tests.Jobs
         public void EndOfRunShowsTheFooterIsStoredAndShownInTheChosenUnitASecondReplacesIt()
         {
             // The configuration holds In-lbs as its unit (the app takes it as the chosen unit) and a gang of 3.
-            using var app = Attached(tool => Edit(tool, 100, p => { p[1] = 1; p[4] = 3; }));
+            using var app = Attached(a => { a.Patch(100, 1, 1); a.Patch(100, 4, 3); });
             app.Eor(11, 700);
             var screen = app.WaitFor("txt_EORTorqueLimit TextView \"97.35 In-lbs\"");
             Assert.Contains("txt_EORAngleLimit TextView \"700\"", screen);
-            Until(app, () => app.Tool.EorAcknowledged);
+            app.Until(() => app.Tool.EorAcknowledged);
 
             app.Menu("action_EOR");
             screen = app.WaitFor("Activity: EndOfRunActivity");
@@ -180,39 +147,26 @@ namespace MileLia.Tests.Jobs
         }
 
         [Fact]
-        public void AWrongPasscodeIsRefusedTheRightOneGrantsWritesUntilDetach()
+        public void TheToolsPasscodeFromPage60IsCheckedAWrongOneIsRefusedTheRightOneGrantsWritesUntilDetach()
         {
-            using var app = Attached();
-            ChooseUnit(app, 1, "9999");
+            using var app = Attached(a => a.Patch(60, 0, 0x21, 0x43));                // the tool's passcode is 4321, not the usual 1234
+            ChooseUnit(app, 1, "1234");
             app.WaitFor("Invalid tool passcode");
             app.Tap("dialog_blue_btn_ok");
             app.Wait(300);
             Assert.Equal(0, app.Tool.Page(100)[1]);
 
-            ChooseUnit(app, 1, "1234");
+            ChooseUnit(app, 1, "4321");
             app.WaitFor("txtTorqueUnitsSelected TextView \"In-lbs\"");
-            Until(app, () => app.Tool.Page(100)[1] == 1);
+            app.Until(() => app.Tool.Page(100)[1] == 1);
 
             ChooseUnit(app, 2);                                                        // no passcode asked
-            Until(app, () => app.Tool.Page(100)[1] == 2);
+            app.Until(() => app.Tool.Page(100)[1] == 2);
 
             app.Detach();
-            app.Attach();
-            app.WaitFor(Connected);
-            Settled(app, 1000);                                                        // the configuration read pauses 800 ms a page
+            app.Connect();
             ChooseUnit(app, 0);
             app.WaitFor("pin_hidden_edittext");
-        }
-
-        [Fact]
-        public void ThePasscodeCheckedIsTheOneThePage60BytesHoldHighByteFirst()
-        {
-            using var app = Attached(tool => Edit(tool, 60, p => { p[0] = 0x21; p[1] = 0x43; }));
-            ChooseUnit(app, 1, "1234");
-            app.WaitFor("Invalid tool passcode");
-            app.Tap("dialog_blue_btn_ok");
-            ChooseUnit(app, 1, "4321");
-            Until(app, () => app.Tool.Page(100)[1] == 1);
         }
     }
 }

@@ -9,12 +9,7 @@ namespace MileLia.Tests.Jobs
         // First run with virtual mode turned on in App settings: Next opens the virtual Tool settings (demo model).
         static App Virtual()
         {
-            var app = new App();
-            app.WaitFor("LegalScreenActivity");
-            app.Tap("btn_license_continue");
-            app.WaitFor("VirtualModeToggle");
-            app.Tap("VirtualModeToggle");
-            app.Tap("BtnNext");
+            var app = App.Home(a => a.Tap("VirtualModeToggle"));
             app.WaitFor("VirtualModeFragment");
             return app;
         }
@@ -62,11 +57,7 @@ namespace MileLia.Tests.Jobs
         [Fact]
         public void VirtualModeFromSettingsMakesToolSettingsVirtualGreysToolItemsAndAPickedModelApplies()
         {
-            using var app = new App();
-            app.WaitFor("LegalScreenActivity");
-            app.Tap("btn_license_continue");
-            app.WaitFor("BtnNext");
-            app.Tap("BtnNext");
+            using var app = App.Home();
             app.Menu("teldarel_qx_settings");
             app.Tap("VirtualModeToggle");
             var settings = app.WaitFor("img=ic_toggle_on_icon");

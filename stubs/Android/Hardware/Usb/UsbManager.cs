@@ -1,12 +1,10 @@
 // Stand-in for Android.Hardware.Usb (contract C2): UsbManager lists the devices the host attaches and broadcasts attach/detach.
 using System.Collections.Generic;
-using System.Linq;
 using Android.Content;
-using Android.OS;
 
 namespace Android.Hardware.Usb
 {
-    public class UsbDevice : Java.Lang.Object, IParcelable
+    public class UsbDevice : Java.Lang.Object
     {
         static int nextId = 1001;
         public UsbDevice(int vendorId, int productId, ISerialEndpoint endpoint)
@@ -21,14 +19,12 @@ namespace Android.Hardware.Usb
         public string DeviceName { get; }
         internal ISerialEndpoint Endpoint { get; }
         internal bool Attached;
-        public override string ToString() => "UsbDevice[" + DeviceName + ", vid=" + VendorId + ", pid=" + ProductId + "]";
     }
 
     public class UsbManager : Java.Lang.Object
     {
         public const string ActionUsbDeviceAttached = "android.hardware.usb.action.USB_DEVICE_ATTACHED";
         public const string ActionUsbDeviceDetached = "android.hardware.usb.action.USB_DEVICE_DETACHED";
-        public const string ExtraDevice = "device";
 
         readonly Dictionary<string, UsbDevice> devices = new Dictionary<string, UsbDevice>();
         public IDictionary<string, UsbDevice> DeviceList { get { lock (devices) return new Dictionary<string, UsbDevice>(devices); } }
@@ -36,13 +32,13 @@ namespace Android.Hardware.Usb
         public void Attach(UsbDevice device)
         {
             lock (devices) { devices[device.DeviceName] = device; device.Attached = true; }
-            StandIn.Device.SendBroadcast(new Intent(ActionUsbDeviceAttached).PutExtra(ExtraDevice, device));
+            StandIn.Device.SendBroadcast(new Intent(ActionUsbDeviceAttached));
         }
 
         public void Detach(UsbDevice device)
         {
             lock (devices) { if (!devices.Remove(device.DeviceName)) return; device.Attached = false; }
-            StandIn.Device.SendBroadcast(new Intent(ActionUsbDeviceDetached).PutExtra(ExtraDevice, device));
+            StandIn.Device.SendBroadcast(new Intent(ActionUsbDeviceDetached));
         }
     }
 }
