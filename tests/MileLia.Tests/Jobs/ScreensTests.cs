@@ -134,6 +134,7 @@ namespace MileLia.Tests.Jobs
             app.WaitFor("txtHeadLightTimeoutValue TextView \"45\"");
             Assert.Equal(45000, I32(app, 60, 5));
 
+            app.Quiet();                                                            // the rows take taps again once the tool is read back
             app.Tap("rlSleepTimeout");
             app.Type("EdtValue", "600\n");
             app.WaitFor("txtSleepTimeoutValue TextView \"600\"");
@@ -150,10 +151,12 @@ namespace MileLia.Tests.Jobs
             app.WaitFor("txtRFChannelValue TextView \"20\"");
             Assert.Equal(9, app.Tool.Page(50)[10]);
 
+            app.Quiet();
             app.Choose("rlTransmitPower", 3);
             app.WaitFor("txtTransmitPowerValue TextView \"3\"");
             Assert.Equal(3, app.Tool.Page(50)[11]);
 
+            app.Quiet();
             app.Tap("rlPanId");
             app.Type("EdtValue", "4321\n");
             app.WaitFor("txtPANIdValue TextView \"4321\"");
