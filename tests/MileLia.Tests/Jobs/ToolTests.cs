@@ -14,6 +14,7 @@ namespace MileLia.Tests.Jobs
             var app = App.Home();
             prepare?.Invoke(app);
             app.Connect();
+            app.WaitFor("toolbar_title TextView \"Active configuration");              // the configuration read is over
             app.WaitFor(Connected);
             app.WaitGone("Dialog:");
             return app;
