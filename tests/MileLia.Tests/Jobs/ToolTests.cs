@@ -134,6 +134,7 @@ namespace MileLia.Tests.Jobs
             Assert.Contains("status_text_view TextView \"1/3\"", screen);
             Assert.Contains("CyclestatusTextview TextView \"Passed\"", screen);
 
+            app.Quiet();                                                            // no exchange with the tool is in flight when the next cycle ends
             app.Eor(13, 800);
             screen = app.WaitFor("textview_torque TextView \"115.04\"");
             Assert.Contains("CyclestatusTextview TextView \"Failed\"", screen);
