@@ -121,6 +121,7 @@ namespace MileLia.Droid.Communication
                     ToolInfo.PulseCount = page0.DebugCounter1;
                     ToolInfo.ActiveToolConfiguration = page0.ActiveConfig;
                     ToolInfo.ToolMotorSWVersion = page0.MotorSoftwareVersion;
+                    ToolInfo.LifeTimeCycleCount = page0.LifeTimeCycleCount;
                     // PulseCount is reversed in place after being assigned. If the getter hands
                     // back a reference to page0's array, page0.DebugCounter1 is reversed too.
                     Array.Reverse(ToolInfo.PulseCount);
@@ -360,9 +361,14 @@ namespace MileLia.Droid.Communication
                     {
                         NumberOfTrails = 0;
                         // This is a fixed 800 ms pause between configuration page reads, not
-                        // TOOL_COMMUNICATION_DELAY.
+                        // TOOL_COMMUNICATION_DELAY. A reply whose read was replaced during the
+                        // pause by a new configuration read (e.g. after a re-plug) is dropped.
+                        var configuration = ToolConfigDictionary;
                         await Task.Delay(800);
-                        ToolConfigurationPagesResponse(command);
+                        if (configuration == ToolConfigDictionary)
+                        {
+                            ToolConfigurationPagesResponse(command);
+                        }
                     }
                     else if (command.CommandId == CommandParser.Commands.SET_PAGE)
                     {

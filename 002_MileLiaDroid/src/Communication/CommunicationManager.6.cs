@@ -433,9 +433,8 @@ namespace MileLia.Droid.Communication
                         string value1 = Util.ByteArrayToHexString(cmd.Payload);
                         LogStr = LogStr + "Page Number: " + cmd.PageNumber + "\n";
                         LogStr = LogStr + "Page Payload: " + Util.ByteArrayToHexString(cmd.Payload) + "\n";
-                        // The replies to the two reads sent back to back (the next step and offset
-                        // 9) each come here after their own 800 ms pause and can overlap, so each
-                        // page is added and the count checked under a lock.
+                        // Each reply comes here after its own 800 ms pause and replies can
+                        // overlap, so each page is added and the count checked under a lock.
                         bool complete;
                         lock (ToolConfigDictionary)
                         {
@@ -466,23 +465,21 @@ namespace MileLia.Droid.Communication
                             opeState = OperationProgress.NONE;
                         }
                         }
-                        // After the last step page the read goes on at offset 9 (below), not at
-                        // the next step page.
-                        if (!complete && !ToolConfigDictionary.ContainsKey(Constants.KEY_PAGE + (ActiveConfigCommonSettingsPage + Curr_Step)))
+                        // When the last step page has just arrived, the read jumps once to the
+                        // page at offset 9 of the configuration. This is the page that
+                        // SetToolConfigToQxTool packs as the reverse step.
+                        if (!complete && page == ActiveConfigCommonSettingsPage + Curr_Step)
+                        {
+                            page = ActiveConfigCommonSettingsPage + 9;
+                            GetAllPages(page);
+                        }
+                        else if (!complete && !ToolConfigDictionary.ContainsKey(Constants.KEY_PAGE + (ActiveConfigCommonSettingsPage + Curr_Step)))
                         {
                             await Task.Delay(TOOL_COMMUNICATION_DELAY);
                             page++;
                             GetAllPages(page);
                         }
 
-                    }
-                    // Once the last step page is present, the read jumps to the page at offset 9
-                    // of the configuration. This is the page that SetToolConfigToQxTool packs as
-                    // the reverse step.
-                    if (ToolConfigDictionary.ContainsKey(Constants.KEY_PAGE + (ActiveConfigCommonSettingsPage + Curr_Step)))
-                    {
-                        page = ActiveConfigCommonSettingsPage + 9;
-                        GetAllPages(page);
                     }
                 }
                 else
@@ -693,10 +690,7 @@ namespace MileLia.Droid.Communication
                     {
                         foreach (KeyValuePair<string, string> value in MoreConfigCurrentDictionary)
                         {
-                            if (!ToolConfigDictionary.ContainsKey(value.Key))
-                            {
-                                ToolConfigDictionary.Add(value.Key, value.Value);
-                            }
+                            ToolConfigDictionary[value.Key] = value.Value;
                         }
                         _listener.ToolConfiguration(ToolConfigDictionary);
                         opeState = OperationProgress.NONE;

@@ -901,12 +901,9 @@ namespace MileLia.Droid.Communication
         }
         public void SetRFChannelValue(int value)
         {
-            // The channel goes to byte 10 and byte 11 is written as 0. Byte 11 is the byte
-            // SetTransmitPowerValue writes, so changing the channel also resets that byte.
+            // The channel goes to byte 10.
             byte[] bytes_wireless_channel = new byte[] { Convert.ToByte(value) };
-            byte[] frequency_wireless = new byte[] { Convert.ToByte(0) };
             Array.Copy(bytes_wireless_channel, 0, TransientDataPage, TOOL_MEMORYMAP_PAGE, 1);
-            Array.Copy(frequency_wireless, 0, TransientDataPage, 11, 1);
             opeState = OperationProgress.TRANSIENT_PAGE;
             var data = CommandGenerator.SetPack(toolId, TOOL_WIRELESS_PAGE, TransientDataPage);
             ProcessMessage(data);

@@ -1148,7 +1148,7 @@ namespace MileLia.Droid.ViewController
             TxtEORAngleLimit.Text = eorData.EOR_Peak_Angle.ToString();
 
             Util.TorqueUnits torqueUnits = Util.TorqueDispUnits(Utility.GetSelectedTorqueUnits());
-            var torque = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Inlbs, torqueUnits);
+            var torque = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Nm, torqueUnits);
             TxtEORTorqueLimit.Text = Math.Round(torque, 2).ToString() + " " + Util.UpdateUnit(torqueUnits.ToString());
 
             // Cases where both values are out of limits are handled first. Otherwise angle and

@@ -774,9 +774,9 @@ namespace MileLia.Droid.ViewController
             //Torque
             Util.TorqueUnits toolTorqueUnits = Util.TorqueDispUnits(Utility.GetSelectedTorqueUnits());
 
-            // Peak torque arrives in inch-pounds and is converted to the unit the user selected
+            // Peak torque arrives in Nm and is converted to the unit the user selected
             // before it is rounded to two decimals.
-            float torqueDisplayValue = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Inlbs, toolTorqueUnits);
+            float torqueDisplayValue = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Nm, toolTorqueUnits);
 
             TxtEORTorqueLimit.Text = MathF.Round(torqueDisplayValue, 2) + " " + Util.UpdateUnit(toolTorqueUnits.ToString());
 

@@ -592,10 +592,10 @@ namespace MileLia.Droid.ViewController
             EORGangCountProgressbarImage.Visibility = ViewStates.Gone;
             TxtEORAngleLimit.Text = eorData.EOR_Peak_Angle.ToString();
             Util.TorqueUnits selectedTorqueUnits = Util.TorqueDispUnits(Utility.GetSelectedTorqueUnits());
-            // The peak torque arrives in lbin and is converted to the units the user picked before
+            // The peak torque arrives in Nm and is converted to the units the user picked before
             // it is shown. The result is rounded to two decimals, so for example 12.3456 is shown
             // as "12.35" followed by the unit label.
-            float torque = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Inlbs, selectedTorqueUnits);
+            float torque = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Nm, selectedTorqueUnits);
             TxtEORTorqueLimit.Text = System.MathF.Round(torque,2).ToString() + " " + Util.UpdateUnit(selectedTorqueUnits.ToString());
             // Only the four pairings where both angle and torque are out of range are checked
             // here. If just one of the two is out, control falls to the else branch, and each

@@ -393,10 +393,10 @@ namespace MileLia.Droid.ViewController
             EORGangCountProgressbarImage.Visibility = ViewStates.Gone;
             TxtEORAngleLimit.Text = eorData.EOR_Peak_Angle.ToString();
 
-            // Peak torque arrives in lb-in and is converted to the user's selected display unit.
+            // Peak torque arrives in Nm and is converted to the user's selected display unit.
             Util.TorqueUnits selectedDispUnits = Util.TorqueDispUnits(Utility.GetSelectedTorqueUnits());
-            // Base torque units - LBIN
-            float torquetextValue = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Inlbs, selectedDispUnits);
+            // Base torque units - Nm
+            float torquetextValue = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Nm, selectedDispUnits);
 
             // Rounded to 2 decimals before the unit label is added, for example 12.3456 becomes
             // "12.35" plus the unit.

@@ -732,11 +732,11 @@ namespace MileLia.Droid.ViewController
             // count text is cleared.
             EORGangCountProgressbarImage.Visibility = ViewStates.Gone;
             TxtEORAngleLimit.Text = eorData.EOR_Peak_Angle.ToString();
-            // The tool reports peak torque in inch-pounds. It is converted to the unit chosen in
+            // The tool reports peak torque in Nm. It is converted to the unit chosen in
             // the app and rounded to two decimals. For example, a converted 12.3456 is shown as
             // "12.35" followed by the unit label.
             TorqueUnits torqueUnits = TorqueDispUnits(Droid.Utilities.Utility.GetSelectedTorqueUnits());
-            float convertTorqueVal = UpdateTorqueParams(eorData.EOR_Peak_Torque, TorqueUnits.Inlbs, torqueUnits);
+            float convertTorqueVal = UpdateTorqueParams(eorData.EOR_Peak_Torque, TorqueUnits.Nm, torqueUnits);
             TxtEORTorqueLimit.Text = MathF.Round(convertTorqueVal, 2) + " " + UpdateUnit(torqueUnits.ToString());
 
             // The four combined cases cover a cycle where both angle and torque are outside their

@@ -326,7 +326,7 @@ namespace MileLia.Droid.ViewController
                 string selection = edtOrg.Text;
                 if (stringOrglst.Contains(selection, StringComparer.OrdinalIgnoreCase))
                 {
-                    index = stringOrglst.FindIndex(x => x.StartsWith(selection, StringComparison.OrdinalIgnoreCase));
+                    index = stringOrglst.FindIndex(x => x.Equals(selection, StringComparison.InvariantCultureIgnoreCase));
                     OrgPos = index;
                 }
                 // A preset organisation counts as chosen, even though it was never picked from the
@@ -387,7 +387,7 @@ namespace MileLia.Droid.ViewController
             string selection = edtOrg.Text;
             if (stringOrglst.Contains(selection, StringComparer.OrdinalIgnoreCase))
             {
-                index = stringOrglst.FindIndex(x => x.StartsWith(selection, StringComparison.OrdinalIgnoreCase));
+                index = stringOrglst.FindIndex(x => x.Equals(selection, StringComparison.InvariantCultureIgnoreCase));
                 OrgPos = index;
             }
             isorgavailable = true;
@@ -512,7 +512,7 @@ namespace MileLia.Droid.ViewController
                     string selection = edtOrg.Text;
                     if (stringOrglst.Contains(selection, StringComparer.OrdinalIgnoreCase))
                     {
-                        index = stringOrglst.FindIndex(x => x.StartsWith(selection, StringComparison.OrdinalIgnoreCase));
+                        index = stringOrglst.FindIndex(x => x.Equals(selection, StringComparison.InvariantCultureIgnoreCase));
                         OrgPos = index;
                     }
 
@@ -763,7 +763,7 @@ namespace MileLia.Droid.ViewController
                     string selection = edtOrg.Text;
                     if (stringOrglst.Contains(selection, StringComparer.OrdinalIgnoreCase))
                     {
-                        index = stringOrglst.FindIndex(x => x.StartsWith(selection, StringComparison.OrdinalIgnoreCase));
+                        index = stringOrglst.FindIndex(x => x.Equals(selection, StringComparison.InvariantCultureIgnoreCase));
                         OrgPos = index;
                     }
 

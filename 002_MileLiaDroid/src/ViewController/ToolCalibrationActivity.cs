@@ -104,7 +104,7 @@ namespace MileLia.Droid.ViewController
                 {
                     measuredFragment.GetUpdatedData(new ToolCalibrationModel
                     {
-                        ToolReading = eorData.EOR_Peak_Torque,
+                        ToolReading = System.Math.Round(eorData.EOR_Peak_Torque, 2),
                         IsReadingAvailable = true,
                         HighTorqueValue = eorData.EOR_Torque_High_Lim,
                         LowTorqueValue = eorData.EOR_Torque_Low_Lim

@@ -578,9 +578,9 @@ namespace MileLia.Droid.ViewController
 
             var torqueUnits = Util.TorqueDispUnits(Utility.GetSelectedTorqueUnits());
 
-            // Peak torque arrives in lbf·in and is converted to the user's chosen units before
+            // Peak torque arrives in Nm and is converted to the user's chosen units before
             // display.
-            float peakTorque = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Inlbs, torqueUnits);
+            float peakTorque = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Nm, torqueUnits);
 
             TxtEORTorqueLimit.Text = MathF.Round(peakTorque, 2) + " " + Util.UpdateUnit(torqueUnits.ToString());
 

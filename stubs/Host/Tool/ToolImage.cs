@@ -1,5 +1,5 @@
 // Stand-in for the tool (a device): the simulated tool's memory pages — the default image it starts
-// with and the byte layouts it reads and writes (protocol.md §2, §5.1, §10.2).
+// with and the byte layouts it reads and writes.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -44,7 +44,7 @@ namespace MileLia.Host.Tool
         /// <summary>Configuration k (0-based) header page: 100+10k, then 2200+10(k-10) on the large map.</summary>
         internal static int ConfigPage(int k) => k < 10 ? 100 + 10 * k : 2200 + 10 * (k - 10);
 
-        /// <summary>The default image of protocol.md §10.2.</summary>
+        /// <summary>The default image.</summary>
         internal static Dictionary<int, byte[]> Default(byte[] toolId)
         {
             var pages = new Dictionary<int, byte[]>();
@@ -85,7 +85,7 @@ namespace MileLia.Host.Tool
             byte[] p60 = New(60);
             p60[0] = 0x34; p60[1] = 0x12;                   // passcode "1234"
             p60[4] = 1;                                     // head light on
-            Put(p60, 5, 30); Put(p60, 9, 300);              // head-light and sleep timeouts
+            Put(p60, 5, 30000); Put(p60, 9, 300000);        // head-light and sleep timeouts (ms)
             p60[14] = 1;                                    // EOR on
             toolId.CopyTo(p60, 15);                         // location id = tool id
             Put16(p60, 20, 10);                             // EOR buffer count

@@ -93,6 +93,18 @@ namespace MileLia.Tests.Jobs
             Assert.Equal(new byte[] { 0x04, 0x33, 0x32, 0x35, 0xE0, 0x05 }, check.Take(4).Concat(check.Skip(20).Take(2)));
             Assert.True(app.Tool.FirmwareVerdicts.Single().Accepted);
             Assert.Equal("3.1.0.1", app.Tool.DisplayVersion);
+
+            // Re-plugged at home, the tool's active configuration is read with its reverse page once, and a second update ends.
+            app.WaitFor("Activity: FirmwareDisplayActivity", 20000);
+            app.Back();
+            app.Back();
+            int from = app.Tool.Requests.Count;
+            app.Detach();
+            app.Connect();
+            Assert.Equal(1, app.Tool.Requests.Skip(from).Count(r => r.Page == 109));
+            OpenFirmware(app, "display_frame");
+            PickAndConfirm(app, "Do you want to upload the new display firmware?");
+            app.WaitFor(DisplayDone, 60000);
         }
 
         [Fact]

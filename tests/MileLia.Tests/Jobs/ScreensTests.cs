@@ -127,7 +127,7 @@ namespace MileLia.Tests.Jobs
         {
             using var app = Connected();
             Open(app, "ets_setup", "RlInterfaceSetup", "InterfaceSetupActivity");
-            app.WaitFor("txtHeadLightTimeoutValue TextView \"0\"");
+            app.WaitFor("txtHeadLightTimeoutValue TextView \"30\"");
             app.Tap("rlHeadLightTimeout");
             app.Type("EdtValue", "45\n");
             Passcode(app);
@@ -146,15 +146,15 @@ namespace MileLia.Tests.Jobs
         {
             using var app = Connected();
             Open(app, "ets_setup", "RlWirelessSetup", "WirelessSetupActivity");
-            app.Choose("rlRFChannel", 9);
-            Passcode(app);
-            app.WaitFor("txtRFChannelValue TextView \"20\"");
-            Assert.Equal(9, app.Tool.Page(50)[10]);
-
-            app.Quiet();
             app.Choose("rlTransmitPower", 3);
+            Passcode(app);
             app.WaitFor("txtTransmitPowerValue TextView \"3\"");
             Assert.Equal(3, app.Tool.Page(50)[11]);
+
+            app.Quiet();
+            app.Choose("rlRFChannel", 9);
+            app.WaitFor("txtRFChannelValue TextView \"20\"");
+            Assert.Equal((9, 3), (app.Tool.Page(50)[10], app.Tool.Page(50)[11]));     // the transmit power stays
 
             app.Quiet();
             app.Tap("rlPanId");

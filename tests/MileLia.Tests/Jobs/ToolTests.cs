@@ -89,8 +89,18 @@ namespace MileLia.Tests.Jobs
             screen = app.WaitFor("LifeTimeCycleCount TextView \"1235\"");
             Assert.Contains("PulseCount TextView \"7440\"", screen);                  // 6 poles × 2 turns more
             Assert.Contains("PulseCountLastCycle TextView \"12\"", screen);
+            Assert.Contains("txtEorTorqueLimit TextView \"10 Nm\"", screen);
             Assert.Equal((1235u, 7440), (app.Tool.LifetimeCycles, app.Tool.PulseCount));
             Assert.True(app.Tool.Requests.Count(r => r.Command == 0x85 && r.Page == 0) > reads);
+
+            // A cycle run while Tool settings is open shows in the counts when Tool usage opens again.
+            app.Back();
+            app.Menu("tool_settings");
+            app.Eor(10, 700);
+            app.Quiet();
+            app.Menu("qx_tool_diagnostics");
+            app.Tap("framelayout_tool_usage");
+            app.WaitFor("LifeTimeCycleCount TextView \"1236\"");
         }
 
         [Fact]

@@ -373,7 +373,7 @@ namespace MileLia.Droid.ViewController.Fragments
             EORGangCountProgressbarImage.Visibility = ViewStates.Gone;
             TxtEORAngleLimit.Text = eorData.EOR_Peak_Angle.ToString();
             MileLia.Utilities.Util.TorqueUnits torqueUnit = MileLia.Utilities.Util.TorqueDispUnits(Utility.GetSelectedTorqueUnits());
-            float TORQUE = MileLia.Utilities.Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, MileLia.Utilities.Util.TorqueUnits.Inlbs, torqueUnit);
+            float TORQUE = MileLia.Utilities.Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, MileLia.Utilities.Util.TorqueUnits.Nm, torqueUnit);
             TxtEORTorqueLimit.Text = MathF.Round(TORQUE, 2).ToString() + " " + MileLia.Utilities.Util.UpdateUnit(torqueUnit.ToString());
 
 

@@ -116,9 +116,9 @@ namespace MileLia.Droid.ViewController.Fragments
                         foreach (var a in DisplayList)
                         {
                             FirmwareUpdateModel firmwareUpdateModel = new FirmwareUpdateModel();
-                            // The local folder uses the lowercased name. A folder is created only
+                            // The local folder uses the article name. A folder is created only
                             // when it resolves inside the cloud folder.
-                            var path = System.IO.Path.Combine(new Java.IO.File(Constants.DisplayFirmwareCloudPath).AbsolutePath, a.name.ToLower());
+                            var path = System.IO.Path.Combine(new Java.IO.File(Constants.DisplayFirmwareCloudPath).AbsolutePath, a.name);
                             // Entries whose name contains "100." are neither listed nor given a
                             // folder.
                             if (a.name.Contains("100.") != true)

@@ -288,10 +288,10 @@ namespace MileLia.Droid.ViewController.Fragments
 
             TorqueUnits torqueDispUnits = TorqueDispUnits(Utility.GetSelectedTorqueUnits());
 
-            // The tool reports peak torque in LB_INCH. It is converted to the user's selected
+            // The tool reports peak torque in Nm. It is converted to the user's selected
             // display unit before rounding to two decimals, so 12.3456 shows as "12.35" followed
             // by the unit label.
-            float torqueValueConv2Disp = UpdateTorqueParams(eorData.EOR_Peak_Torque, TorqueUnits.Inlbs, torqueDispUnits);
+            float torqueValueConv2Disp = UpdateTorqueParams(eorData.EOR_Peak_Torque, TorqueUnits.Nm, torqueDispUnits);
 
             TxtEORTorqueLimit.Text = System.MathF.Round(torqueValueConv2Disp, 2).ToString() + " " + UpdateUnit(torqueDispUnits.ToString());
 

@@ -468,9 +468,9 @@ namespace MileLia.Droid.ViewController.Fragments
             TxtEORAngleLimit.Text = eorData.EOR_Peak_Angle.ToString();
 
             Util.TorqueUnits selectedUnits = Util.TorqueDispUnits(Utility.GetSelectedTorqueUnits());
-            // The peak torque is stored in lb·in and is converted to the user's selected unit for
-            // display only. The limit comparisons below use the raw lb·in values.
-            float torqueValue = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Inlbs, selectedUnits);
+            // The peak torque is stored in Nm and is converted to the user's selected unit for
+            // display only. The limit comparisons below use the raw Nm values.
+            float torqueValue = Util.UpdateTorqueParams(eorData.EOR_Peak_Torque, Util.TorqueUnits.Nm, selectedUnits);
             // Rounded to 2 decimals, so for example 12.3456 displays as "12.35" followed by the
             // unit label.
             TxtEORTorqueLimit.Text = MathF.Round(torqueValue, 2) + " " + Util.UpdateUnit(selectedUnits.ToString());
