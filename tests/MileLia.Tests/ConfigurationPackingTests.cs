@@ -6,7 +6,7 @@ using TCM = MileLia.BusinessLogic.ToolConfigurationManager;
 
 namespace MileLia.Tests
 {
-    // Pages packed by ToolConfigurationManager and read back by QxUtility (protocol.md §5.1).
+    // Pages packed by ToolConfigurationManager and read back by QxUtility.
     // Tool: 4 poles, ASC 0.5, max motor speed 30000, max torque 20 Nm -> output 500 rpm, so motor speed = rpm * 60.
     public class ConfigurationPackingTests
     {

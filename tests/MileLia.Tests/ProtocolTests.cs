@@ -5,7 +5,7 @@ using static MileLia.BusinessLogic.CommandParser;
 
 namespace MileLia.Tests
 {
-    // Request builders and reply parser against protocol.md §3/§4 (tool ID 78 56 34 12), and the unit conversions.
+    // Request builders and reply parser (tool ID 78 56 34 12), and the unit conversions.
     public class ProtocolTests
     {
         static readonly byte[] Id = { 0x78, 0x56, 0x34, 0x12 };
@@ -30,7 +30,7 @@ namespace MileLia.Tests
             { CommandGenerator.SetDateTimeToTool(Id, Util.DateTimeToByteArray(new DateTime(2024, 3, 7, 14, 5, 9))), "78563412 91 E807 0E 05 09 07 03 FF EC" },
             { CommandGenerator.SetPack(Id, 40, new byte[64]), "78563412 86 2800" + Rep("00", 64) + "D8" },
             { CommandGenerator.SetPack(Id, 40, Counting), "78563412 86 2800" + Convert.ToHexString(Counting) + "B8" },
-            // R7: reversed image id, 16 zeros, page count LE, firmware checksum, 0xFF fill, as a write of page 3000.
+            // Reversed image id, 16 zeros, page count LE, firmware checksum, 0xFF fill, as a write of page 3000.
             { CommandGenerator.UploadSoftware(Id, new byte[] { 0x34, 0x12 }, 1504, new byte[] { 0x35, 0x32, 0x33, 0x04 }),
               "78563412 86 B80B 04333235" + Rep("00", 16) + "E005 3412" + Rep("FF", 40) + "9C" },
             { CommandGenerator.MCEFirmwareCompleteSet(Id), "78563412 87 8A 0100 75" },

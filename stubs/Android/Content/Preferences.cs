@@ -1,4 +1,4 @@
-// Stand-in for Android.Content.ISharedPreferences: persisted as <data>/shared_prefs/<name>.json (contract C3).
+// Stand-in for Android.Content.ISharedPreferences: persisted as <data>/shared_prefs/<name>.json.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for Hoho.Android.UsbSerial (UsbSerialForAndroid), contract C2: ports write to the attached device's endpoint, the I/O manager raises one DataReceived per frame.
+// Stand-in for Hoho.Android.UsbSerial (UsbSerialForAndroid): ports write to the attached device's endpoint, the I/O manager raises one DataReceived per frame.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

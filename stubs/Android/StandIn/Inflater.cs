@@ -1,4 +1,4 @@
-// Stand-in machinery (not an Android API): layout inflation from Resources/layout/<name>.xml by element name (contract C1).
+// Stand-in machinery (not an Android API): layout inflation from Resources/layout/<name>.xml by element name.
 using System;
 using System.Collections.Generic;
 using System.Linq;

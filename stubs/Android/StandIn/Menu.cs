@@ -1,4 +1,4 @@
-// Stand-in machinery (not an Android API): option and drawer menus read from Resources/menu/<name>.xml (contract C1).
+// Stand-in machinery (not an Android API): option and drawer menus read from Resources/menu/<name>.xml.
 using System.Collections.Generic;
 using System.Linq;
 using Android.Graphics.Drawables;

@@ -1,4 +1,4 @@
-// Stand-in machinery (not an Android API): resources read from the app folder by name (contract C1).
+// Stand-in machinery (not an Android API): resources read from the app folder by name.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

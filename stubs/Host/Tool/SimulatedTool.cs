@@ -1,6 +1,6 @@
 // Stand-in for the tool (a device): a simulated cordless tightening tool on the USB-serial line. It
 // frames the bytes the app writes, answers one reply frame per request computed from its 64-byte
-// pages, and sends end-of-run reports on command (protocol.md §1.1, §3, §4, §7, §10).
+// pages, and sends end-of-run reports on command.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -3,9 +3,9 @@ using System.Text.RegularExpressions;
 namespace MileLia.Tests.Jobs
 {
     /// <summary>
-    /// Issue 9: the tightening configurations on the tool, from the program's start with the
+    /// The tightening configurations on the tool, from the program's start with the
     /// simulated tool attached and the passcode "1234" given when the app asks. Each job asserts
-    /// what the tool holds (its pages, protocol.md §5.1) and what the screen shows.
+    /// what the tool holds (its pages) and what the screen shows.
     /// </summary>
     public class ConfigurationTests
     {

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 
 namespace MileLia.Tests.Jobs
 {
-    /// <summary>Virtual mode (jobs.md 33–36, 5): a configuration built, saved, loaded and shared with no tool.</summary>
+    /// <summary>Virtual mode: a configuration built, saved, loaded and shared with no tool.</summary>
     public class VirtualModeTests
     {
         // First run with virtual mode turned on in App settings: Next opens the virtual Tool settings (demo model).

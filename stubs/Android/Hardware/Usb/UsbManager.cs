@@ -1,4 +1,4 @@
-// Stand-in for Android.Hardware.Usb (contract C2): UsbManager lists the devices the host attaches and broadcasts attach/detach.
+// Stand-in for Android.Hardware.Usb: UsbManager lists the devices the host attaches and broadcasts attach/detach.
 using System.Collections.Generic;
 using Android.Content;
 
