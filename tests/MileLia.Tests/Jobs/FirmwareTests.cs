@@ -94,7 +94,8 @@ namespace MileLia.Tests.Jobs
             Assert.True(app.Tool.FirmwareVerdicts.Single().Accepted);
             Assert.Equal("3.1.0.1", app.Tool.DisplayVersion);
 
-            // Re-plugged at home, the tool's active configuration is read with its reverse page once, and a second update ends.
+            // Re-plugged at home, the tool's active configuration is read with its reverse page once; back from Tool info
+            // home reads it again, and a second update started at once ends.
             app.WaitFor("Activity: FirmwareDisplayActivity", 20000);
             app.Back();
             app.Back();
@@ -102,6 +103,10 @@ namespace MileLia.Tests.Jobs
             app.Detach();
             app.Connect();
             Assert.Equal(1, app.Tool.Requests.Skip(from).Count(r => r.Page == 109));
+            app.Menu("tool_settings");
+            app.Menu("action_Toolinfo");
+            app.WaitFor("Activity: ToolInfoActivity");
+            app.Back();
             OpenFirmware(app, "display_frame");
             PickAndConfirm(app, "Do you want to upload the new display firmware?");
             app.WaitFor(DisplayDone, 60000);

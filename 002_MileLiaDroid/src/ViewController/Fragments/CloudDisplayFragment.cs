@@ -65,7 +65,7 @@ namespace MileLia.Droid.ViewController.Fragments
                 // serial port already exists, so without a port it keeps its previous value or
                 // stays null.
                 controller = QxController.GetInstance(mActivity, port);
-                controller.SetListener(mActivity);
+                controller.SetListener(Activity);
             }
         }
         public override async void OnResume()

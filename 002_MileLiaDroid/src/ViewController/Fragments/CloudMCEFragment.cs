@@ -51,7 +51,7 @@ namespace MileLia.Droid.ViewController.Fragments
             if(port != null)
             {
                 controller = QxController.GetInstance(mActivity, port);
-                controller.SetListener(mActivity);
+                controller.SetListener(Activity);
             }
 
         }

@@ -61,10 +61,9 @@ namespace MileLia.Droid.ViewController.Fragments
 
             if (port != null)
             {
-                // mActivity is assigned in OnCreateView, which runs after OnCreate. At this point
-                // it is still null unless a fragment instance is reused.
+                // mActivity is assigned only in OnCreateView, after OnCreate, so the listener is the fragment's Activity.
                 controller = QxController.GetInstance(mActivity, port);
-                controller.SetListener(mActivity);
+                controller.SetListener(Activity);
             }
 
         }
