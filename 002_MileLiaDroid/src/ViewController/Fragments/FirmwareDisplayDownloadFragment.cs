@@ -61,7 +61,8 @@ namespace MileLia.Droid.ViewController.Fragments
 
             if (port != null)
             {
-                // mActivity is assigned only in OnCreateView, after OnCreate, so the listener is the fragment's Activity.
+                // mActivity is assigned only in OnCreateView, after OnCreate, so the listener is
+                // the fragment's Activity.
                 controller = QxController.GetInstance(mActivity, port);
                 controller.SetListener(Activity);
             }
