@@ -229,7 +229,10 @@ namespace MileLia.Tests.Jobs
             app.Menu("action_export");
             app.WaitFor("Audit logs exported to sdcard>MileLia>AuditLogs>AuditLogs_");
             var lines = File.ReadAllLines(Assert.Single(Directory.GetFiles(app.Sdcard("MileLia/AuditLogs"))));
-            Assert.Equal(new[] { "Backup file saved", "Tool configuration file validated", "connected" }, lines.Skip(1).Select(l => l.Split(',')[3]));
+            // Newest first by the second-resolution time; the validation and the backup may share a second, so their order is free.
+            var events = lines.Skip(1).Select(l => l.Split(',')[3]).ToArray();
+            Assert.Equal(new[] { "Backup file saved", "Tool configuration file validated" }, events.Take(2).OrderBy(e => e));
+            Assert.Equal("connected", events[2]);
             Assert.All(lines.Skip(1), l => Assert.Equal("QXSN000000000123", l.Split(',')[2]));
         }
     }
