@@ -94,8 +94,9 @@ namespace MileLia.Tests.Jobs
             Assert.True(app.Tool.FirmwareVerdicts.Single().Accepted);
             Assert.Equal("3.1.0.1", app.Tool.DisplayVersion);
 
-            // Re-plugged at home, the tool's active configuration is read with its reverse page once; back from Tool info
-            // home reads it again, and a second update started at once ends.
+            // Re-plugged at home, the tool's active configuration is read with its reverse page once. The Configuration
+            // screen reads its block again on its start and on the return from Tool info; those reads end on the display
+            // screen opened at once, which then asks for no page again, and a second update ends.
             app.WaitFor("Activity: FirmwareDisplayActivity", 20000);
             app.Back();
             app.Back();
@@ -108,6 +109,10 @@ namespace MileLia.Tests.Jobs
             app.WaitFor("Activity: ToolInfoActivity");
             app.Back();
             OpenFirmware(app, "display_frame");
+            app.Quiet(1000);
+            int asked = app.Tool.Requests.Count;
+            app.Wait(1500);
+            Assert.Equal(asked, app.Tool.Requests.Count);
             PickAndConfirm(app, "Do you want to upload the new display firmware?");
             app.WaitFor(DisplayDone, 60000);
         }
