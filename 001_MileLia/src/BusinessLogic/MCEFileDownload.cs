@@ -243,6 +243,7 @@ namespace MileLia.BusinessLogic
                                     }
                                     catch (Exception)
                                     {
+                                        continue;
                                     }
 
                                     AddData(mCEFileSectionHeader.VirtualAddress, ptrHex, dataLen);
