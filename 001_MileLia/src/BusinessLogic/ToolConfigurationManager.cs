@@ -256,10 +256,9 @@ namespace MileLia.BusinessLogic
             {
                 if (ConfigData != null)
                 {
-                    // BitConverter.GetBytes on Step_Timeout gives the low 2 bytes in little-endian
-                    // order. This raw value skips the seconds-to-ms scaling done in
-                    // CreateStepOnePack.
-                    Array.Copy(BitConverter.GetBytes(ConfigData.Step_Timeout), 0, payload, 4, 2);
+                    // The timeout is scaled and packed the same way as in CreateStepOnePack, so
+                    // values under 1000 are taken as seconds and scaled to ms.
+                    Array.Copy(Util.ConvertIntToBytes(ConfigData.Step_Timeout < 1000 ? ConfigData.Step_Timeout * 1000 : ConfigData.Step_Timeout), 0, payload, 4, 2);
                 }
             }
             #endregion
