@@ -171,8 +171,8 @@ namespace MileLia.Utilities
             eor.EOR_Config_ID = Convert.ToInt32(payload[17]);
             eor.EOR_Torque_High_Lim = Util.ByteArrayToFloat(EOR_Torque_High_Lim);
             eor.EOR_Peak_Angle = Util.ConvertBytesToInt(EOR_Peak_Angle);
-            // Only bit 0 of byte 55 is taken as the strategy here, unlike the two-bit field read
-            // from the same byte in GetCycleLogData.
+            // The strategy is bit 0 of byte 55; the top two bits are the ETS mode read in
+            // GetCycleLogData.
             eor.EOR_Strategy = payload[55] & 0x01;
             eor.EOR_Peak_Torque = Util.ByteArrayToFloat(EOR_Peak_Torque);
             eor.EOR_Torque_Low_Lim = Util.ByteArrayToFloat(EOR_Torque_Low_Lim);
@@ -193,16 +193,15 @@ namespace MileLia.Utilities
             eor.HighCurrentFailure = payload[19] & 0x10;
             eor.HigTemperatureFailure = payload[19] & 0x20;
             eor.CurrentOffsetFailure = payload[19] & 0x80;
-            // A byte has no bit 0x100, so masks of that size always give zero for a single payload
-            // byte.
-            eor.ShuntCalibrationFailure = payload[19] & 0x100;
+            // Bit 0x40 of each status byte is read as its own flag.
+            eor.ShuntCalibrationFailure = payload[19] & 0x40;
             eor.TorqueOffsetFailure = payload[20] & 0x01;
             eor.TransducerFailure = payload[20] & 0x02;
             eor.StepTimeout = payload[20] & 0x04;
             eor.ConfigurationDownloadTimeout = payload[20] & 0x08;
             eor.HighTorque = payload[20] & 0x10;
             eor.HighAngle = payload[20] & 0x20;
-            eor.CurrentPlausibilityHigh = payload[20] & 0x100;
+            eor.CurrentPlausibilityHigh = payload[20] & 0x40;
             eor.LowTorque = payload[20] & 0x80;
             eor.LowAngle = payload[21] & 0x01;
             eor.CurrentPlausibilityLowFailure = payload[21] & 0x02;
@@ -211,7 +210,7 @@ namespace MileLia.Utilities
             eor.BrakeTimeout = payload[21] & 0x10;
             eor.FailuretoSendEOR = payload[21] & 0x20;
             eor.StateMachineReset = payload[21] & 0x80;
-            eor.InvalidConfiguration = payload[21] & 0x100;
+            eor.InvalidConfiguration = payload[21] & 0x40;
             eor.StepIncomplete = payload[22] & 0x01;
             eor.TareCompensationFault = (payload[22] & 0x02);
             eor.Spare = (payload[22] & 0x04);
@@ -219,7 +218,7 @@ namespace MileLia.Utilities
             eor.LowBusVoltage = (payload[22] & 0x10);
             eor.CriticalLowBatteryFault = (payload[22] & 0x20);
             eor.ToolShuttingDown = (payload[22] & 0x80);
-            eor.Wakeup = (payload[22] & 0x100);
+            eor.Wakeup = (payload[22] & 0x40);
             return eor;
         }
 
@@ -430,19 +429,19 @@ namespace MileLia.Utilities
             ConfigurationData configuration = new ConfigurationData();
             byte[] target = new byte[4];
             Array.Copy(payload, 15, target, 0, 4);
-            Util.ByteArrayToFloat(target);
+            configuration.Target = Util.ByteArrayToFloat(target);
 
             byte[] angle_Low_Limit = new byte[4];
             Array.Copy(payload, 31, angle_Low_Limit, 0, 4);
-            Util.ByteArrayToFloat(angle_Low_Limit);
+            configuration.Angle_Low_Limit = (uint)BitConverter.ToInt32(angle_Low_Limit, 0);
 
             byte[] torque_High_Limit = new byte[4];
             Array.Copy(payload, 19, torque_High_Limit, 0, 4);
-            Util.ByteArrayToFloat(torque_High_Limit);
+            configuration.Torque_High_Limit = Util.ByteArrayToFloat(torque_High_Limit);
 
             byte[] torque_Low_Limit = new byte[4];
             Array.Copy(payload, 23, torque_Low_Limit, 0, 4);
-            Util.ByteArrayToFloat(torque_Low_Limit);
+            configuration.Torque_Low_Limit = Util.ByteArrayToFloat(torque_Low_Limit);
 
             return configuration;
         }
@@ -534,7 +533,7 @@ namespace MileLia.Utilities
             int lowAngle = Motor_FaultCode & lowAngleMask;
             // Torque and angle verdicts are only worked out on the Fail branch. On Pass, all three
             // results are written as "Pass" without looking at the limit bits a second time.
-            if (cycleFault == 1 || highTorque > 0 || lowTorque > 0 || highAngle > 0 || lowAngle > 0)
+            if (cycleFault > 0 || highTorque > 0 || lowTorque > 0 || highAngle > 0 || lowAngle > 0)
             {
                 cycleLogResult.CycleResult = "Fail";
                 cycleLogResult.TorqueResult = Util.CycleResultStatus(highTorque, lowTorque);
