@@ -56,7 +56,7 @@ namespace MileLia.Droid.Adapters
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            // Any failure, such as a missing attributes object, is swallowed and the row keeps
+            // Any other failure is swallowed and the row keeps
             // whatever text it had.
             try
             {
@@ -79,8 +79,8 @@ namespace MileLia.Droid.Adapters
                 // Every bind overwrites both texts, because recycled rows carry the previous
                 // item's values.
                 vh.position = position;
-                vh.TxtErrorCode.Text = sList[position].attributes.error_code;
-                vh.TxtErrorDesc.Text = sList[position].attributes.code_description;
+                vh.TxtErrorCode.Text = sList[position].attributes?.error_code ?? string.Empty;
+                vh.TxtErrorDesc.Text = sList[position].attributes?.code_description ?? string.Empty;
             }
             catch (Exception)
             {
