@@ -107,8 +107,8 @@ namespace MileLia.Droid.Adapters
                 }
                 // Binding a child makes its step the current step, both on the tool manager's
                 // config and in StepId. The current step follows whichever row was drawn last, not
-                // the row that was tapped. The click handlers below read StepId and Cur_Step, so
-                // they see the step of the most recent bind.
+                // the row that was tapped. The strategy click handler below reads Cur_Step, so it
+                // sees the step of the most recent bind.
                 if (QxToolManager.GetInstance().UpdateConfig != null)
                 {
                     QxToolManager.GetInstance().UpdateConfig.Cur_Step = (groupPosition + 1);
@@ -289,9 +289,10 @@ namespace MileLia.Droid.Adapters
                     holder.RlDirection.Click += (sender, e) =>
                     {
                         Init(convertView);
-                            // StepId is the step of the last bound row, which may not be the row
-                            // whose direction was tapped.
-                            _homeToolSettingsFragment.SendDirectionData(holder.TxtDirectionVal.Text, StepId);
+                            // The step is taken from the tapped row's position in the list.
+                            int flatPos = _listView.GetPositionForView(convertView);
+                            int tappedStep = ExpandableListView.GetPackedPositionGroup(_listView.GetExpandableListPosition(flatPos)) + 1;
+                            _homeToolSettingsFragment.SendDirectionData(holder.TxtDirectionVal.Text, tappedStep);
                     };
                 }
                 if (!holder.RlTaTargetAngleVal.HasOnClickListeners)

@@ -91,6 +91,12 @@ namespace Android.Widget
         internal abstract void Rebuild();
         // Row n as the user sees it (list row, or expandable group/child row).
         internal abstract void ClickRow(int n);
+        // Flat position of the row that holds view (the row or a view inside it).
+        public int GetPositionForView(View view)
+        {
+            for (var v = view; v != null; v = v.ParentGroup) if (v.ParentGroup == this) return ChildList.IndexOf(v);
+            return -1;
+        }
     }
 
     public class ListView : AdapterView
@@ -182,6 +188,8 @@ namespace Android.Widget
             var (g, c) = rows[flatListPosition];
             return c < 0 ? ((long)g & 0x7FFFFFFF) << 32 : long.MinValue | ((long)g & 0x7FFFFFFF) << 32 | (uint)c;
         }
+
+        public static int GetPackedPositionGroup(long packedPosition) => packedPosition == 0xFFFFFFFFL ? -1 : (int)((packedPosition >> 32) & 0x7FFFFFFF);
 
         internal override int ItemCount => exAdapter?.GroupCount ?? 0;
 
