@@ -33,6 +33,7 @@ namespace MileLia.Droid.Adapters
         List<int> checkBoxes;
         public static bool isFileExists = false;
         RadioButton mCurrentlyCheckedRB;
+        int mCheckedPosition = -1;
         public event EventHandler<int> ItemClick;
         int checkStoragePlace;
         List<FirmwareUpdateModel> Filenames;
@@ -72,6 +73,9 @@ namespace MileLia.Droid.Adapters
             try
             {
                 firmwareDownloadViewHolder = holder as FirmwareDisplayDownloadViewHolder;
+                firmwareDownloadViewHolder.position = position;
+                firmwareDownloadViewHolder.btnradio.Checked = position == mCheckedPosition;
+                firmwareDownloadViewHolder.btnradio.SetBackgroundResource(position == mCheckedPosition ? Resource.Drawable.radio_btn : Resource.Drawable.radio_btn_unselected);
                 // Text starts from the model's size string. For a cloud item that is already on
                 // the device it is replaced below by the real file size.
                 firmwareDownloadViewHolder.FileName.Text = Filenames[position].Filename;
@@ -107,7 +111,8 @@ namespace MileLia.Droid.Adapters
                         }
                         // Whole kilobytes, rounded down by integer division. For example 150,000
                         // bytes gives 146.
-                        firmwareDownloadViewHolder.FileSize.Text = (filetag.Length / 1024).ToString() + "Kbs";
+                        if (filetag.Exists)
+                            firmwareDownloadViewHolder.FileSize.Text = (filetag.Length / 1024).ToString() + "Kbs";
                         firmwareDownloadViewHolder.FileSize.Visibility = ViewStates.Visible;
 
                     }
@@ -132,11 +137,14 @@ namespace MileLia.Droid.Adapters
                // The image is marked as downloaded before the await, so a rebind during the
                // download shows it as present. This handler calls the cloud fragment, which only
                // the cloud constructor sets.
+               if (!firmwareDownloadViewHolder.handlersAttached)
+               {
+               firmwareDownloadViewHolder.handlersAttached = true;
                firmwareDownloadViewHolder.imgDownloadImage.Click += async (c, d) =>
                 {
                     firmwareDownloadViewHolder.btnradio.Visibility = ViewStates.Visible;
-                    Filenames[position].isDownloaded = true;
-                    await _cloudFragment.DownloadFile(position);
+                    Filenames[firmwareDownloadViewHolder.position].isDownloaded = true;
+                    await _cloudFragment.DownloadFile(firmwareDownloadViewHolder.position);
                 }; 
                 
 
@@ -154,15 +162,16 @@ namespace MileLia.Droid.Adapters
                             {
                                 firmwareDownloadViewHolder.btnradio.Visibility = ViewStates.Visible;
 
-                                _cloudFragment.UploadSelectedFile(position);
+                                _cloudFragment.UploadSelectedFile(firmwareDownloadViewHolder.position);
                             }
                             else
                             {
                                 firmwareDownloadViewHolder.btnradio.Visibility = ViewStates.Visible;
                                 firmwareDownloadViewHolder.imgDownloadImage.Visibility = ViewStates.Invisible;
-                                _fragment.UploadSelectedFile(position);
+                                _fragment.UploadSelectedFile(firmwareDownloadViewHolder.position);
                             }
                             mCurrentlyCheckedRB = firmwareDownloadViewHolder.btnradio;
+                            mCheckedPosition = firmwareDownloadViewHolder.position;
                             mCurrentlyCheckedRB.Checked = true;
                             
                             firmwareDownloadViewHolder.btnradio.SetBackgroundResource(Resource.Drawable.radio_btn);
@@ -171,23 +180,25 @@ namespace MileLia.Droid.Adapters
 
                         // Picking a different row unchecks the old button and resets its image
                         // before the new one is marked and sent.
-                        if (mCurrentlyCheckedRB != firmwareDownloadViewHolder.btnradio)
+                        if (mCheckedPosition != firmwareDownloadViewHolder.position)
                         {
                             mCurrentlyCheckedRB.Checked = false;
                             mCurrentlyCheckedRB.SetBackgroundResource(Resource.Drawable.radio_btn_unselected);
                             firmwareDownloadViewHolder.btnradio.Checked = true;
                             if (checkStoragePlace == 1)
-                                _cloudFragment.UploadSelectedFile(position);
+                                _cloudFragment.UploadSelectedFile(firmwareDownloadViewHolder.position);
                             else
-                                _fragment.UploadSelectedFile(position);
+                                _fragment.UploadSelectedFile(firmwareDownloadViewHolder.position);
                             firmwareDownloadViewHolder.btnradio.SetBackgroundResource(Resource.Drawable.radio_btn);
                             mCurrentlyCheckedRB = firmwareDownloadViewHolder.btnradio;
+                            mCheckedPosition = firmwareDownloadViewHolder.position;
                         }
 
                     }
                 };
 
 
+                }
             }
             catch (Exception e)
             {
@@ -220,6 +231,7 @@ namespace MileLia.Droid.Adapters
             public TextView FileSize;
             public RadioButton btnradio;
             public int position;
+            public bool handlersAttached;
             public ImageView imgDownloadImage;
 
             public FirmwareDisplayDownloadViewHolder(View itemView, Action<int> listener) : base(itemView)
