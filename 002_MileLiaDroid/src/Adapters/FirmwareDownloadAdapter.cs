@@ -79,7 +79,8 @@ namespace MileLia.Droid.Adapters
                         FileInfo bootloaderHex = new FileInfo(System.IO.Path.Combine(path, "qx_mce.out"));
                         // Size in whole kilobytes by integer division, for example 2,048 bytes
                         // gives 2.
-                        firmwareDownloadViewHolder.FileSize.Text = (bootloaderHex.Length / 1024).ToString() + "Kbs";
+                        if (bootloaderHex.Exists)
+                            firmwareDownloadViewHolder.FileSize.Text = (bootloaderHex.Length / 1024).ToString() + "Kbs";
                         firmwareDownloadViewHolder.FileSize.Visibility = ViewStates.Visible;
                     }
                     else
@@ -98,13 +99,19 @@ namespace MileLia.Droid.Adapters
                 }
                
 
+                firmwareDownloadViewHolder.position = position;
+                if (firmwareDownloadViewHolder.handlersAttached)
+                    return;
+                firmwareDownloadViewHolder.handlersAttached = true;
+
                 // Marks the entry downloaded before the await so rows bound meanwhile show it as
                 // available.
                 firmwareDownloadViewHolder.imgDownloadImage.Click += async(c, d) => 
                 {
+                    int pos = firmwareDownloadViewHolder.position;
                     firmwareDownloadViewHolder.btnradio.Visibility = ViewStates.Visible;
-                    Filenames[position].isDownloaded = true;
-                    await _cloudFragment.DownloadFile(position);
+                    Filenames[pos].isDownloaded = true;
+                    await _cloudFragment.DownloadFile(pos);
                 };
 
 
@@ -119,9 +126,9 @@ namespace MileLia.Droid.Adapters
                             mCurrentlyCheckedRB = firmwareDownloadViewHolder.btnradio;
                             mCurrentlyCheckedRB.Checked = true;
                             if (checkStoragePlace == 0)
-                                _fragment.UploadSelectedFile(position);
+                                _fragment.UploadSelectedFile(firmwareDownloadViewHolder.position);
                             else
-                                _cloudFragment.UploadSelectedFile(position);
+                                _cloudFragment.UploadSelectedFile(firmwareDownloadViewHolder.position);
                             firmwareDownloadViewHolder.btnradio.SetBackgroundResource(Resource.Drawable.radio_btn);
                         }
 
@@ -135,9 +142,9 @@ namespace MileLia.Droid.Adapters
                             firmwareDownloadViewHolder.btnradio.SetBackgroundResource(Resource.Drawable.radio_btn);
                             mCurrentlyCheckedRB = firmwareDownloadViewHolder.btnradio;
                             if (checkStoragePlace == 0)
-                                _fragment.UploadSelectedFile(position);
+                                _fragment.UploadSelectedFile(firmwareDownloadViewHolder.position);
                             else
-                                _cloudFragment.UploadSelectedFile(position);
+                                _cloudFragment.UploadSelectedFile(firmwareDownloadViewHolder.position);
                         }
 
                     }
@@ -168,6 +175,7 @@ namespace MileLia.Droid.Adapters
             public RadioButton btnradio;
             public ImageView imgDownloadImage;
             public int position;
+            public bool handlersAttached;
 
             public FirmwareDownloadViewHolder(View itemView, Action<int> listener) : base(itemView)
             {
