@@ -99,27 +99,29 @@ namespace MileLia.Droid.Adapters
                 holder.TargetStrategy.Text = (position + 1).ToString() + "." + _context.Resources.GetString(Resource.String.torqueAngle_string);
             }
 
-            // The handlers are attached only for the first position a recycled view is bound to;
-            // later binds of that view keep calling the activity with that first position.
+            // The handlers are attached once per view; they read the position last bound to the
+            // view from its holder, so a recycled view calls the activity with its current step.
+            holder.position = position;
+            ModifyStepsViewHolder rowHolder = holder;
             if (!holder.DeleteStepConfig.HasOnClickListeners)
                 holder.DeleteStepConfig.Click += (sender, e) =>
                 {
-                    ((ModifyStepsActivity)_context).DeleteStep(position + 1);
+                    ((ModifyStepsActivity)_context).DeleteStep(rowHolder.position + 1);
                 };
             if (!holder.CopyStepConfig.HasOnClickListeners)
                 holder.CopyStepConfig.Click += (sender, e) =>
                 {
-                    ((ModifyStepsActivity)_context).CopyStep(position + 1);
+                    ((ModifyStepsActivity)_context).CopyStep(rowHolder.position + 1);
                 };
             if (!holder.EditStepConfigImg.HasOnClickListeners)
                 holder.EditStepConfigImg.Click += (sender, e) =>
                 {
-                    ((ModifyStepsActivity)_context).EditToolSteps(position + 1);
+                    ((ModifyStepsActivity)_context).EditToolSteps(rowHolder.position + 1);
                 };
             if (!holder.AddStepConfig.HasOnClickListeners)
                 holder.AddStepConfig.Click += (sender, e) =>
                 {
-                    ((ModifyStepsActivity)_context).AddStep(position + 1);
+                    ((ModifyStepsActivity)_context).AddStep(rowHolder.position + 1);
                 };
 
             return convertView;
