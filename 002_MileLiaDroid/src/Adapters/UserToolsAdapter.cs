@@ -62,21 +62,32 @@ namespace MileLia.Droid.Adapters
             if (MyToolsFragment.selectall)
             {
                 item.SelectedCheckBox.Checked = true;
+                SelectedIds.Put(position, true);
                 listener.Checkedchange(position, true);
             }
-            // Each bind adds another handler to a recycled row and never removes one, so a reused
-            // row reports once per bind, with the bound position of each.
+            else
+            {
+                item.SelectedCheckBox.Checked = SelectedIds.Get(position);
+                item.SelectedCheckBox.SetButtonDrawable(item.SelectedCheckBox.Checked ? Resource.Drawable.Checkedcheckbox : Resource.Drawable.Uncheckedcheckbox);
+            }
+            // Handlers are attached once per row and report the position of the row's latest bind.
+            item.position = position;
+            if (!item.HandlersAttached)
+            {
+            item.HandlersAttached = true;
             item.SelectedCheckBox.Click += delegate
             {
                 if (item.SelectedCheckBox.Checked)
                 {
                     item.SelectedCheckBox.SetButtonDrawable(Resource.Drawable.Checkedcheckbox);
-                    listener.Checkedchange(position, true);
+                    SelectedIds.Put(item.position, true);
+                    listener.Checkedchange(item.position, true);
                 }
                 else
                 {
                     item.SelectedCheckBox.SetButtonDrawable(Resource.Drawable.Uncheckedcheckbox);
-                    listener.Checkedchange(position, false);
+                    SelectedIds.Put(item.position, false);
+                    listener.Checkedchange(item.position, false);
                 }
                     
 
@@ -87,8 +98,9 @@ namespace MileLia.Droid.Adapters
             // inserted without rebinding, the reported position can refer to a different item.
             item.DeleteButton.Click += async delegate
             {
-                listener.deletetool(position);
+                listener.deletetool(item.position);
             };
+            }
             
         }
 
@@ -120,6 +132,7 @@ namespace MileLia.Droid.Adapters
             public CheckBox SelectedCheckBox;
             public Button DeleteButton;
             public int position;
+            public bool HandlersAttached;
             
             /// <summary>
             /// The click action passed in is not stored or wired to any view here, so OnClick and
