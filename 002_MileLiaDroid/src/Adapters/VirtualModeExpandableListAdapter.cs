@@ -99,8 +99,8 @@ namespace MileLia.Droid.Adapters
 			if (AppSettingsFragment.VirtualModeUpdateConfig != null)
 			{
 				// The app-wide config is told which step is on screen, one-based: group 0 becomes
-				// step 1. It is overwritten every time a row is bound, so it holds the step of the
-				// last row drawn.
+				// step 1. It is overwritten every time a row is bound, and again with the tapped
+				// row's step when one of its editors is tapped.
 				AppSettingsFragment.VirtualModeUpdateConfig.Cur_Step = (groupPosition + 1);
 			}
 
@@ -130,8 +130,8 @@ namespace MileLia.Droid.Adapters
 			holder.TxtAcclerationVal.Text = (_listDataChild[groupPosition].Acceleration).ToString();
 
 			// Binding a row also records this step's strategy and direction as the current global
-			// selection. Whichever row was bound last decides what the editors opened later will
-			// see.
+			// selection. A tap on a row's editor records that row's strategy again before the
+			// editor opens.
 			Utility.UpdateSelectedStrategy(_listDataChild[groupPosition].Strategy);
 			Utility.GetSelectedStrategyPostion();
 
@@ -413,8 +413,7 @@ namespace MileLia.Droid.Adapters
 					else if (Utility.GetSelectedUserMode().Equals(Constants.KEY_INDUSTRIAL, StringComparison.OrdinalIgnoreCase))
 					{
 						// In industrial torque strategy both conditions must hold: the global
-						// strategy and this row's label. A mismatch after a different row was
-						// bound makes the tap do nothing.
+						// strategy and this row's label. A mismatch makes the tap do nothing.
 						if (Utility.GetSelectedStrategy().Equals(Constants.KEY_TORQUE, StringComparison.OrdinalIgnoreCase)
 						   && holder.TxtStrategySelected.Text == "Torque")
 						{
@@ -596,6 +595,22 @@ namespace MileLia.Droid.Adapters
 
 			convertView.Tag = holder;
 
+			// When the view is already in the list (a tap), its step becomes the current one.
+			SelectStepForView(convertView);
+		}
+
+		private void SelectStepForView(View view)
+		{
+			int group = ExpandableListView.GetPackedPositionGroup(_listView.GetExpandableListPosition(_listView.GetPositionForView(view)));
+			if (group < 0 || group >= _listDataHeader.Count)
+			{
+				return;
+			}
+			if (AppSettingsFragment.VirtualModeUpdateConfig != null)
+			{
+				AppSettingsFragment.VirtualModeUpdateConfig.Cur_Step = (group + 1);
+			}
+			Utility.UpdateSelectedStrategy(_listDataHeader[group].Equals("Cut In Zone Settings") ? 2 : _listDataChild[group].Strategy);
 		}
 
 		public override Java.Lang.Object GetGroup(int groupPosition)
