@@ -127,36 +127,40 @@ namespace MileLia.Droid.Adapters
             {
                 holder.TargetStrategy.Text = (position + 1).ToString() + "." + _context.Resources.GetString(Resource.String.Angle_Mode_msg);
             }
+            holder.DeleteStepConfig.Tag = position;
+            holder.CopyStepConfig.Tag = position;
+            holder.EditStepConfigImg.Tag = position;
+            holder.AddStepConfig.Tag = position;
             // A handler is added only when the view has none yet, so a recycled row does not gain
             // a second handler each time it is redrawn.
             if (!holder.DeleteStepConfig.HasOnClickListeners)
             {
                 // The activity gets a 1-based step number, matching the number shown in the row.
                 // The context must be a VirtualModeModifyStepsActivity or the cast throws.
-                holder.DeleteStepConfig.Click += delegate
+                holder.DeleteStepConfig.Click += delegate (object sender, System.EventArgs e)
                 {
-                    ((VirtualModeModifyStepsActivity)_context).DeleteStep(position+1);
+                    ((VirtualModeModifyStepsActivity)_context).DeleteStep((int)((View)sender).Tag + 1);
                 };
             }
             if (!holder.CopyStepConfig.HasOnClickListeners)
             {
-                holder.CopyStepConfig.Click += delegate
+                holder.CopyStepConfig.Click += delegate (object sender, System.EventArgs e)
                 {
-                    ((VirtualModeModifyStepsActivity)_context).CopyStep(position + 1);
+                    ((VirtualModeModifyStepsActivity)_context).CopyStep((int)((View)sender).Tag + 1);
                 };
             }
             if (!holder.EditStepConfigImg.HasOnClickListeners)
             {
-                holder.EditStepConfigImg.Click += delegate
+                holder.EditStepConfigImg.Click += delegate (object sender, System.EventArgs e)
                 {
-                    ((VirtualModeModifyStepsActivity)_context).EditToolSteps(position+1);
+                    ((VirtualModeModifyStepsActivity)_context).EditToolSteps((int)((View)sender).Tag + 1);
                 };
             }
             if (!holder.AddStepConfig.HasOnClickListeners)
             {
-                holder.AddStepConfig.Click += delegate
+                holder.AddStepConfig.Click += delegate (object sender, System.EventArgs e)
                 {
-                    ((VirtualModeModifyStepsActivity)_context).AddStep(position+1);
+                    ((VirtualModeModifyStepsActivity)_context).AddStep((int)((View)sender).Tag + 1);
                 };
             }
             return convertView;

@@ -12,6 +12,7 @@ namespace Java.Lang
         public static implicit operator Object(string value) => value == null ? null : new String(value);
         public static implicit operator Object(int value) => new Boxed(value);
         public static explicit operator string(Object value) => value?.ToString();
+        public static explicit operator int(Object value) => (int)((Boxed)value).Value;
         // A .NET value as the Java object Xamarin would hand over.
         internal static Object Wrap(object o) => o == null ? null : o as Object ?? (o is string s ? new String(s) : new Boxed(o));
     }
