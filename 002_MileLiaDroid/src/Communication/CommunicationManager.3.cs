@@ -473,10 +473,9 @@ namespace MileLia.Droid.Communication
                     #region //GetAllPages
                     // The fallback walks the tool's pages in a fixed chain: 0, 3, 10, 20, 21, 30,
                     // 40, then the wireless page, then the general settings page (60), each case
-                    // requesting the next page. Because of the command.PageNumber <=
-                    // TOOL_WIRELESS_PAGE term, this condition also matches -1 and other low pages,
-                    // which reach the switch and match no case.
-                    if ((command != null && command.PageNumber >= 0 && command.PageNumber <= TOOL_USER_CALIBRATION_SETTINGS_PAGE) || command.PageNumber <= TOOL_WIRELESS_PAGE || (command.PageNumber == TOOL_GENERAL_SETTINGS_PAGE && FetchToolPasscodeBool))
+                    // requesting the next page. The wireless page is matched exactly, so -1 falls
+                    // through to the branches below.
+                    if ((command != null && command.PageNumber >= 0 && command.PageNumber <= TOOL_USER_CALIBRATION_SETTINGS_PAGE) || command.PageNumber == TOOL_WIRELESS_PAGE || (command.PageNumber == TOOL_GENERAL_SETTINGS_PAGE && FetchToolPasscodeBool))
                     {
                         Log.Error(TAG, "Page Number: " + command.PageNumber);
                         switch (command.PageNumber)
