@@ -155,10 +155,10 @@ namespace MileLia.Droid.Communication
                     // The delay gives the tool time to take the page before the next one is sent.
                     await Task.Delay(TOOL_COMMUNICATION_DELAY * 2);
 
-                    // Step 2 reuses the same configData and replaces only the strategy. Every
-                    // other field is rewritten with the same values as the torque step.
+                    // Step 2 reuses the same configData and replaces the step number and the
+                    // strategy. Every other field is rewritten with the same values as the torque step.
                     StepsProgrammedInConfig1 = configData.ProgrammedSteps;
-                    configData.Cur_Step = 1;
+                    configData.Cur_Step = 2;
                     // UpdateConfig is dereferenced here with no null check, even though the page
                     // selection just above allows it to be null.
                     configData.Config_ID = QxToolManager.GetInstance().UpdateConfig.Config_ID;
@@ -380,9 +380,6 @@ namespace MileLia.Droid.Communication
                 {
                     LogStr += "Else SetToolConfiguration\n";
                 }
-                // This second call runs even when ToolConfiguration is null. It is not awaited, so
-                // its exceptions are not caught here and it can overlap with SaveToFile.
-                ToolConfigurationforMoreSteps(QxToolManager.GetInstance().UpdateActiveConfigurationPage(QxToolManager.GetInstance().UpdateConfig.Config_ID - 1));
                 SaveToFile(LogStr);
             }
             catch (Exception ec)
