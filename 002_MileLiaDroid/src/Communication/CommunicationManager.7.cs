@@ -243,7 +243,7 @@ namespace MileLia.Droid.Communication
                 {
                     if (WifiSettingValidations == RestoreValidations.WRITE_ALL)
                     {
-                        CommandGenerator.CommitWirelessParams(toolId);
+                        ProcessMessage(CommandGenerator.CommitWirelessParams(toolId));
                         _listener.OnRestore(Constants.KEY_SUCCESS_RESTORE);
                         opeState = OperationProgress.NONE;
                         SaveToFile(LogStr);
