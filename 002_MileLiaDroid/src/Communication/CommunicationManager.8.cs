@@ -211,6 +211,7 @@ namespace MileLia.Droid.Communication
                     {
 						// In the single-step case, the general page is written with no delay
 						// before it.
+						RequestedPageNumber = _requestedPage;
 						SetToolConfigToQxTool(_requestedPage);
 						await Task.Delay(120);
 						await SetLastPage(ToolConfigDictionary, XmlConstants.FALSE, HomeToolSettingsFragment.LastPagedata);
@@ -245,6 +246,7 @@ namespace MileLia.Droid.Communication
 
 						// This final step write waits for the communication delay before sending.
 						await Task.Delay(TOOL_COMMUNICATION_DELAY);
+						RequestedPageNumber = _requestedPage;
 						SetToolConfigToQxTool(_requestedPage);
 					}
 				}
