@@ -335,7 +335,8 @@ namespace MileLia.Droid.Controller
                     }
 
                     // write tool configuration data to local dictionary
-                    configsData.Add(configIDPage, UpdateConfig);
+                    if (ToolConfigDict.ContainsKey(Constants.KEY_PAGE + configIDPage.ToString()))
+                        configsData.Add(configIDPage, UpdateConfig);
 
                     // Update active tool configuration
                     UpdateActiveConfigurationPage(Constants.ToolConfigurationID);
