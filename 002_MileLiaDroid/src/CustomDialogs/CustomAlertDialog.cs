@@ -115,6 +115,7 @@ namespace MileLia.Droid.CustomDialogs
             }
             catch (Exception)
             {
+                dialog = null;
             }
         }
 
@@ -198,6 +199,7 @@ namespace MileLia.Droid.CustomDialogs
             }
             catch (Exception)
             {
+                dialog = null;
             }
         }
 

@@ -106,6 +106,7 @@ namespace MileLia.Droid.CustomDialogs
             }
             catch (Exception)
             {
+                dialog = null;
             }
         }        
 
@@ -196,6 +197,7 @@ namespace MileLia.Droid.CustomDialogs
             }
             catch (Exception)
             {
+                dialog = null;
             }
         }
 
