@@ -253,6 +253,7 @@ namespace MileLia.Droid.CustomDialogs
 
         public void OnTextChanged(Java.Lang.ICharSequence s, int start, int before, int count)
         {
+            CustomPasscodeAlertDialog.passcode = "";
             // Resets all boxes first so exactly one box is highlighted afterward, or none at four
             // characters.
             CustomPasscodeAlertDialog.SetDefaultPinBackground(CustomPasscodeAlertDialog.mPinFirstDigitEditText);
