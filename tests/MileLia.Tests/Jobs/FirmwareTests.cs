@@ -326,10 +326,10 @@ namespace MileLia.Tests.Jobs
         }
 
         [Fact]
-        public void LinesEndingInLfAloneLoseTheirLastDigitAndGiveNoImage()
+        public void LinesEndingInLfAloneGiveTheSameImage()
         {
             string lf = Encoding.ASCII.GetString(FirmwareTests.Hex(0x1000, FirmwareTests.Image)).Replace("\r\n", "\n");
-            Assert.Null(new DisplayFirmwareManager(lf, FirmwareTypes.Display).FlashImageIDData);
+            Assert.Equal(FirmwareTests.Image, Row(new DisplayFirmwareManager(lf, FirmwareTypes.Display), 0));
         }
     }
 }

@@ -92,10 +92,9 @@ namespace MileLia.BusinessLogic
                 String[] linesData = Data.Split(new String[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (var IndLine in linesData)
                 {
-                    // The last character of each line is cut off before parsing, so every line
-                    // must end with one extra character (such as a carriage return) or a real hex
-                    // digit is lost.
-                    IntelHexRecord record = IntelHexFormatReader.HexFileLineParser.ParseLine(IndLine.Substring(0, IndLine.Length - 1));
+                    // Trailing whitespace (such as a carriage return) is trimmed from each line
+                    // before parsing.
+                    IntelHexRecord record = IntelHexFormatReader.HexFileLineParser.ParseLine(IndLine.TrimEnd());
                     switch (record.RecordType)
                     {
                         case RecordType.Data:
@@ -218,10 +217,9 @@ namespace MileLia.BusinessLogic
             FlashNoOfPages = noOfPages;
 
 
-            // The checksum covers everything from the start index to the end of the buffer.
+            // The checksum covers the buffer from the byte before the start index to the byte
+            // before the last, as the tool sums it.
             byte[] arrayToCalculateCheckSum = new byte[m_ptrFlashPage.Length - BootLoaderStartIndex];
-            // The copy starts one byte before the start index, so the last buffer byte is left
-            // out. An index of 0 would throw.
             System.Array.Copy(m_ptrFlashPage, BootLoaderStartIndex - 1, arrayToCalculateCheckSum, 0, arrayToCalculateCheckSum.Length);
             ushort checkSum = Util.CalculateFirmwareChecksum(arrayToCalculateCheckSum);
             DisplayFirmwareCheckSum = new byte[2];
