@@ -57,10 +57,10 @@ namespace MileLia.Droid.Utilities
 				mStackFrag.Insert(0, fragment);
 			}
 			else fragmentTransaction.Replace(Resource.Id.content_frame, fragment);
-			// With shouldAdd true, a fragment found above ends up in mStackFrag twice.
+			// With shouldAdd true, a fragment found above is not inserted into mStackFrag again.
 			if (shouldAdd)
 			{
-				mStackFrag.Insert(0, fragment);
+				if (index < 0) mStackFrag.Insert(0, fragment);
 				mStacks[tag].Insert(0, fragment);
 			}
 			fragmentTransaction.Commit();
@@ -80,9 +80,9 @@ namespace MileLia.Droid.Utilities
 			mStacks[fragmentTag].First().OnPause();
 			// destroy or remove current fragment from container list
 			mStackFrag.Remove(mStacks[fragmentTag].First());
-			// mStacks itself is never popped, so First() still returns the same fragment that was
-			// just removed.
+			// The top fragment is popped from mStacks, so First() then returns the previous one.
 			var frag = mStacks[fragmentTag].First();
+			mStacks[fragmentTag].RemoveAt(0);
 			fragmentTransaction.Remove(frag);
 			mStacks[fragmentTag].First().OnResume();
 			fragmentTransaction.Show(mStacks[fragmentTag].First());
