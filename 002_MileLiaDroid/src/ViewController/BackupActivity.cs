@@ -192,9 +192,9 @@ namespace MileLia.Droid.ViewController
             {
                 if (grantResults.Length > 0 && grantResults[0] == Permission.Granted && grantResults[1] == Permission.Granted)
                 {
-                    // After the permission grant the backup is started directly with the current
-                    // name, without the checks in StartBackup.
-                    controller.BackupData(edtFileName.Text.ToString());
+                    // After the permission grant the backup goes through the same checks as a
+                    // click on the save button.
+                    StartBackup();
                 }
             }
 
