@@ -42,10 +42,12 @@ namespace MileLia.Droid.ViewController
                 // to avoid endless re-entry.
                 edittext.RemoveTextChangedListener(this);
                 string criteria = edittext.Text;
-                // Drops the last character, which is the separator just typed. For example, "1.2."
+                // Drops the last character just typed, which is the separator. For example, "1.2."
                 // becomes "1.2" and "." becomes "".
                 if (validateCommaDecimal(criteria))
-                    criteria = criteria.Remove(criteria.Length - 1, 1);
+                    criteria = count > 0 && start + count <= criteria.Length
+                        ? criteria.Remove(start + count - 1, 1)
+                        : criteria.Remove(criteria.Length - 1, 1);
 
                 edittext.Text = criteria;
                 edittext.AddTextChangedListener(this);
