@@ -1509,8 +1509,8 @@ namespace MileLia.Droid.ViewController
         {
             List<string> audibleAlert = new List<string>();
             audibleAlert.Add(Constants.KEY_OFF);
-            audibleAlert.Add(Constants.KEY_GANGCOMPLETE);
             audibleAlert.Add(Constants.KEY_FAILED);
+            audibleAlert.Add(Constants.KEY_GANGCOMPLETE);
 
             return audibleAlert[position];
         }
@@ -1666,8 +1666,8 @@ namespace MileLia.Droid.ViewController
         {
             Utility.UpdateSelectedAudibleAlert(selectedIndex);
             isDataEdited = false;
-            // The label comes from the constant list in GetSelectedAudibleAlert, which has its own
-            // index order.
+            // The label comes from the constant list in GetSelectedAudibleAlert, which uses the
+            // same index order as the picker.
             TxtAudibleAlert.Text = Utility.UpdateAudibleAlertResourceString(this, GetSelectedAudibleAlert(selectedIndex));
             if (selectedIndex == 0)
             {
