@@ -139,7 +139,7 @@ namespace MileLia.Droid.ViewController
  
 				// This branch is for single-row "N" model tools. It always reads the configuration
 				// at KEY_ConfigIndex1 and always shows the number 1.
-				if (QxToolManager.GetInstance().ToolInfo !=null && modelNumber.Equals("N") && position ==0)
+				if (QxToolManager.GetInstance().ToolInfo !=null && modelNumber != null && modelNumber.Equals("N") && position ==0)
                 {
 					// A value of 2 in the strategy list for this position means prevailing torque
 					// in assembly mode. In industrial mode it means torque plus angle. Both show
