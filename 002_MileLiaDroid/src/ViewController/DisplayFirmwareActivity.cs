@@ -180,7 +180,7 @@ namespace MileLia.Droid.ViewController
             Constants.TempFile_required = 0;
             Constants.Bootloader_required = 0;
 
-            if (DisplayCurrentVersion != null)
+            if (!string.IsNullOrEmpty(DisplayCurrentVersion))
             {
                 // System.Version throws on a string that is not two to four dot-separated numbers,
                 // so the stored display version must be in that form before this runs.
@@ -311,9 +311,8 @@ namespace MileLia.Droid.ViewController
                 this.circularbar.Visibility = ViewStates.Visible;
                 this.progressText.Visibility = ViewStates.Visible;
 
-                // When no file content is loaded, the button is disabled and the progress views
-                // stay visible. It is not enabled again until progress reaches 100, an OK on
-                // BACKUP_IN_PROGRESS, or the activity is recreated.
+                // When no file content is loaded, the progress views are hidden again and the
+                // button stays enabled.
                 if (!string.IsNullOrEmpty(contents))
                 {
                     BtnUploadFirmware.Enabled = false;
@@ -344,7 +343,8 @@ namespace MileLia.Droid.ViewController
                 }
                 else
                 {
-                    BtnUploadFirmware.Enabled = false;
+                    this.circularbar.Visibility = ViewStates.Gone;
+                    this.progressText.Visibility = ViewStates.Gone;
                 }
             }
 
@@ -599,7 +599,7 @@ namespace MileLia.Droid.ViewController
         }
         /// <summary>
         /// This uses fileData from the last pick. Any exception while parsing or sending is caught
-        /// here, so nothing is uploaded and no message is shown.
+        /// here, so nothing is uploaded, the upload controls are reset and the error is shown.
         /// </summary>
         public void UploadMCEFirmware()
         {
@@ -630,9 +630,16 @@ namespace MileLia.Droid.ViewController
 
                 controller.UploadMCESoftware(firmwareImage, imageSize, checkSum, Constants.FirmwareTypes.MCE);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                this.RunOnUiThread(() =>
+                {
+                    this.BtnUploadFirmware.Enabled = true;
+                    this.circularbar.Visibility = ViewStates.Gone;
+                    this.progressText.Visibility = ViewStates.Gone;
+                    CustomAlertDialog.ShowDialog(this, GetString(Resource.String.strWarning), ex.Message, false, false, true, this,
+                          AlertDialogIdentifiers.TOOL_DISCONNECTED);
+                });
             }
 
         }
