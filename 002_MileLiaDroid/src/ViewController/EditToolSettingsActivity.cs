@@ -119,7 +119,7 @@ namespace MileLia.Droid.ViewController
             EdtValue.InputType = InputTypes.Null;
             // The ViewFocusability overload exists only on newer API levels. Older devices use the
             // boolean property.
-            if (Build.VERSION.SdkInt > BuildVersionCodes.N)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 isTextPreexists = true;
                 EdtValue.SetFocusable(ViewFocusability.Focusable);
@@ -633,13 +633,12 @@ namespace MileLia.Droid.ViewController
                 // ConfigsArray is rebuilt from scratch each time. Values written to it earlier are
                 // replaced by copies of the current TempUpdateConfig fields.
                 QxToolManager.GetInstance().TempUpdateConfig.ConfigsArray = new System.Collections.Generic.List<CustomConfigurationData>();
-                CustomConfigurationData updateConfig = new CustomConfigurationData();
                 // The loop runs Cur_Step - 1 times, so ConfigsArray ends with one entry per step
-                // after the first. Example: Cur_Step 3 gives two entries. One updateConfig object
-                // is created before the loop and added on every pass, so every entry refers to
-                // that same object.
+                // after the first. Example: Cur_Step 3 gives two entries. Each pass creates its own
+                // updateConfig object.
                 for (int i = 1; i <= QxToolManager.GetInstance().UpdateConfig.Cur_Step - 1; i++)
                 {
+                    CustomConfigurationData updateConfig = new CustomConfigurationData();
                     updateConfig.Acceleration = QxToolManager.GetInstance().TempUpdateConfig.Acceleration;
                     updateConfig.AngleLowLimit = QxToolManager.GetInstance().TempUpdateConfig.AngleLowLimit;
                     updateConfig.Angle_High_Limit = QxToolManager.GetInstance().TempUpdateConfig.Angle_High_Limit;
@@ -1100,7 +1099,7 @@ namespace MileLia.Droid.ViewController
                             {
                                 // For a pistol tool the point must lie strictly below the target.
                                 // For an angle tool it may equal the target.
-                                if (value >= 0 && value <= Constants.MAX_THRESHOLD_PISTOL && value < Config.Target)
+                                if (value >= 0 && value <= Constants.MAX_THRESHOLD_PISTOL && value < Config.ConfigsArray[Config.Cur_Step - 2].Target)
                                 {
                                     if (IsUpdate)
                                     {
@@ -1118,7 +1117,7 @@ namespace MileLia.Droid.ViewController
                             }
                             else if (Constants.ToolTypeId.Equals(Constants.ANGLE_TOOL))
                             {
-                                if (value >= 0 && value <= Constants.MAX_THRESHOLD_ANGLE && value <= Config.Target)
+                                if (value >= 0 && value <= Constants.MAX_THRESHOLD_ANGLE && value <= Config.ConfigsArray[Config.Cur_Step - 2].Target)
                                 {
                                     if (IsUpdate)
                                     {
@@ -1135,7 +1134,7 @@ namespace MileLia.Droid.ViewController
                                 }
                             }
                         }
-                        else if (value >= 0 && value < Config.Target)
+                        else if (value >= 0 && value < Config.ConfigsArray[Config.Cur_Step - 2].Target)
                         {
                             if (IsUpdate)
                             {
@@ -1195,7 +1194,7 @@ namespace MileLia.Droid.ViewController
                                 }
                             }
                         }
-                        else if (value >= 0 && value <= Config.Torque_High_Limit && value < finalTorquevalue)
+                        else if (value >= 0 && value <= Config.ConfigsArray[Config.Cur_Step - 2].Torque_High_Limit && value < finalTorquevalue)
                         {
                             if (IsUpdate)
                             {
@@ -1632,7 +1631,7 @@ namespace MileLia.Droid.ViewController
                     // The angle scale constant is rounded to 4 decimals here before the speed is
                     // computed. The free-speed validator passes it unrounded.
                     float maxMotorSpeedInRPM = Util.ToolOutputSpeedInRPM(QxToolManager.GetInstance().ToolInfo.ToolMaxMotorSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
-                    float freeSpeed = (QxToolManager.GetInstance().ToolInfo.ToolMaxTorque >= 200) ? Config.FreeSpeedInFloat : Config.FreeSpeedInRPM;
+                    float freeSpeed = (QxToolManager.GetInstance().ToolInfo.ToolMaxTorque >= 200) ? Config.ConfigsArray[Config.Cur_Step - 2].FreeSpeedInFloat : Config.ConfigsArray[Config.Cur_Step - 2].FreeSpeedInRPM;
                     // The shift-down speed must be at least 10% of the maximum output speed and no
                     // more than either the free speed or 100% of the maximum. Example, with a 1000
                     // rpm maximum and a free speed of 800: the accepted range is 100 to 800.
@@ -1863,7 +1862,7 @@ namespace MileLia.Droid.ViewController
                 // Tools below 200 Nm take speeds as whole RPM, so the parsed value is truncated
                 // before validation.
                 int value = (int)result;
-                // The torque-angle strategy has its own free-speed rule, applied to step 1 only.
+                // The torque-angle strategy has its own free-speed rule.
                 if (Utility.GetSelectedStrategy().Equals(Constants.KEY_TORQUEANGLE, StringComparison.OrdinalIgnoreCase))
                 {
                     if (QxToolManager.GetInstance().TempUpdateConfig != null && QxToolManager.GetInstance().ToolInfo != null && QxToolManager.GetInstance().ValidateUserSelectedStrategy() && !Utility.GetSelectedStrategy().Equals(Constants.KEY_PREVAILINGTORQUE, StringComparison.OrdinalIgnoreCase))
@@ -2150,9 +2149,9 @@ namespace MileLia.Droid.ViewController
                     // Forcing Cur_Step to 9 makes ValidateAndUpdateFreeSpeed treat the entry as
                     // the reverse step. That routes the value into ReverseSpeed or
                     // ReverseSpeedFloat and into the last ConfigsArray entry, not the current
-                    // step. Note that this sets TempUpdateConfig, while the validator below is
-                    // passed UpdateConfig.
-                    QxToolManager.GetInstance().TempUpdateConfig.Cur_Step = 9;
+                    // step. The marker is set on UpdateConfig, the config the validator below is
+                    // passed, whose last ConfigsArray entry is the reverse page.
+                    QxToolManager.GetInstance().UpdateConfig.Cur_Step = 9;
                     if (QxToolManager.GetInstance().ToolInfo != null && QxToolManager.GetInstance().ToolInfo.ToolMaxTorque >= 200)
                     {
                         isValid = ValidateAndUpdateFreeSpeed(result, QxToolManager.GetInstance().UpdateConfig, IsUpdate, isValid);
@@ -2552,10 +2551,10 @@ namespace MileLia.Droid.ViewController
                 {
                     if (Config != null && Config.ConfigsArray != null && Config.Cur_Step > 1)
                     {
-                        float target = Config.Target;
+                        float target = Config.ConfigsArray[Config.Cur_Step - 2].Target;
                         int value = (int)finalValue;
                         // The high limit may not be below the target. Its ceiling is 110% of the
-                        // maximum target angle. Both branches compare against Config.Target.
+                        // maximum target angle. Each branch compares against its own step's target.
                         if (value >= target && value <= Util.GetPercentVal(MileLia.BusinessLogic.ToolTighteningStrategyDefaults.ANGLE_STEP_MAX_TARGET_ANGLE, 110f))
                         {
                             if (IsUpdate)
@@ -2662,16 +2661,15 @@ namespace MileLia.Droid.ViewController
         {
             try
             {
-                // This validator only acts when Cur_Step is 1. For any other step it returns
-                // isValid unchanged, which is false as called from ValidateConfigData.
-                if (Config != null && Config.ConfigsArray != null && Config.Cur_Step == 1)
+                // Step 1 is handled by the first branch below. Later steps use the second branch,
+                // which reads and writes ConfigsArray[Cur_Step - 2].
+                if (Config != null)
                 {
                     float maxMotorSpeedInRPM = 0;
                     if (QxToolManager.GetInstance().ToolInfo != null)
                         maxMotorSpeedInRPM = Util.ToolOutputSpeedInRPM(QxToolManager.GetInstance().ToolInfo.ToolMaxMotorSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
-                    // The strategy name comes from the intent extra, not from Utility. If the
-                    // extra is missing, Equals throws and the catch returns false.
-                    if ((this.Intent.GetStringExtra(Constants.KEY_CURRENT_CONFIGURATION_STRATEGY)).Equals(Resources.GetString(Resource.String.str_torque_angle), StringComparison.OrdinalIgnoreCase))
+                    // Step 1, or a configuration without step entries, uses the top-level fields.
+                    if (Config.ConfigsArray == null || Config.Cur_Step <= 1)
                     {
                         float shiftDownSpeed = (QxToolManager.GetInstance().ToolInfo.ToolMaxTorque >= 200) ? Config.ShiftDownSpeedInFloat : Config.ShiftDownSpeedInRPM;
                         if (finalValue >= Util.GetPercentVal(maxMotorSpeedInRPM, 10) && finalValue <= Util.GetPercentVal(maxMotorSpeedInRPM, 110))
