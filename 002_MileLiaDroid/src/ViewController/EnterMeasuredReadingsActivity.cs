@@ -49,7 +49,7 @@ namespace MileLia.Droid.ViewController
 
             //show keyboards.
             //disable default onscreen keyboard.
-            if ((int)Build.VERSION.SdkInt > 24)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 isTextPreexists = true;
                 edtValue.SetFocusable(ViewFocusability.Focusable); // call firstly
@@ -98,7 +98,8 @@ namespace MileLia.Droid.ViewController
             tvToolReadings.Text = GetString(Resource.String.str_tool_readings) + System.Convert.ToString(toolReading);
             mKeyboardView.Keyboard = customKeyboard;
 
-            edtValue.FocusedByDefault = true;
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
+                edtValue.FocusedByDefault = true;
             mKeyboardView.OnKeyboardActionListener = this;
             OpenKeyboard();
         }
@@ -252,7 +253,9 @@ namespace MileLia.Droid.ViewController
                 // The text is parsed as a float and widened to double, so it carries float
                 // precision. Parsing uses the current culture, which matches the decimal separator
                 // allowed by the key listener set in CheckKeyboard.
-                double measuredReading = float.Parse(edtValue.Text);
+                if (!float.TryParse(edtValue.Text, out float parsedReading))
+                    return false;
+                double measuredReading = parsedReading;
 
                 if (measuredReading >= lowerTolerance && measuredReading <= upperTolerance)
                 {

@@ -17,7 +17,7 @@ namespace Android.OS
         public int GetInt(string key) => Get(key, 0);
     }
 
-    public enum BuildVersionCodes { JellyBean = 16, N = 24, P = 28 }
+    public enum BuildVersionCodes { JellyBean = 16, N = 24, O = 26, P = 28 }
 
     public static class Build
     {
