@@ -109,8 +109,8 @@ namespace MileLia.Droid.ViewController
         /// <summary>
         /// Refresh handler. Requires internet and a stored user with isLoggedIn set. It follows
         /// "links.next" until the feed reports no further page, then flattens all pages into one
-        /// list. Any exception is swallowed, so a failed request leaves the wait dialog up and the
-        /// previous list in place.
+        /// list. Any exception closes the wait dialog and is shown in a toast; the list on screen
+        /// stays in place.
         /// </summary>
         private async void FetchErrorCodesAsync(object sender, EventArgs e)
         {
@@ -129,7 +129,7 @@ namespace MileLia.Droid.ViewController
                             // Both fields are reset before the request, so a refresh that fails
                             // midway does not leave stale pages mixed with new ones.
                             dynamicErrorCodesList = new List<RootObjectDynamicErrorCode>();
-                            dynamicErrorCodes = new RootObjectDynamicErrorCode();
+                            dynamicErrorCodes = null;
                             userdata = MileLiaApplication.Instance.DbManager.ListUserData();
                             // Non-cancellable wait dialog, closed on both the success path and the
                             // empty-result path.
@@ -158,7 +158,7 @@ namespace MileLia.Droid.ViewController
 
                                 for (int i = 0; i < dynamicErrorCodesList.Count; i++)
                                 {
-                                    for (int j = 0; j < dynamicErrorCodesList[i].data.Count; j++)
+                                    for (int j = 0; dynamicErrorCodesList[i].data != null && j < dynamicErrorCodesList[i].data.Count; j++)
                                     {
                                         dynamicErrorCodes.data.Add(dynamicErrorCodesList[i].data[j]);
                                     }
@@ -178,6 +178,7 @@ namespace MileLia.Droid.ViewController
                             }
                             else
                             {
+                                dynamicErrorCodes = null;
                                 CustomAlertDialog.DismissDialog();
                                 // The OK button of this dialog (through OnOk) opens LoginActivity.
                                 CustomAlertDialog.ShowDialog(this, Resources.GetString(Resource.String.INFORMATION), Resources.GetString(Resource.String.NORECORD), false, true, true, this, AlertDialogIdentifiers.BOOTLOADER_FILE);
@@ -194,8 +195,12 @@ namespace MileLia.Droid.ViewController
                     CustomAlertDialog.ShowDialog(this, Resources.GetString(Resource.String.NowifiConnecation), Resources.GetString(Resource.String.Nowificonn), false, false, true, this, AlertDialogIdentifiers.BACKUP_IN_PROGRESS);
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                if (dynamicErrorCodes != null && dynamicErrorCodes.data == null)
+                    dynamicErrorCodes = null;
+                CustomAlertDialog.DismissDialog();
+                Toast.MakeText(this, ex.Message, ToastLength.Long).Show();
             }
         }
 
@@ -248,7 +253,7 @@ namespace MileLia.Droid.ViewController
             }
             else
             {
-                var filterredErrorCode = dynamicErrorCodes.data.Where(item => item.attributes.error_code.Contains(searchText)).ToList();
+                var filterredErrorCode = dynamicErrorCodes.data.Where(item => item.attributes != null && item.attributes.error_code.Contains(searchText)).ToList();
                 mainList.Adapter = new DynamicErrorCodeAdapter(this, filterredErrorCode);
             }
         }
