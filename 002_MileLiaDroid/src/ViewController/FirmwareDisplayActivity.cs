@@ -187,6 +187,8 @@ namespace MileLia.Droid.ViewController
 
             if (serviceRequest.Check_for_InternetAsync())
             {
+                try
+                {
                 firmware = await serviceRequest.FirmwareDisplayData();
                 var f = new Java.IO.File(Constants.FirmwareDirectory);
                 var DisplayPath = System.IO.Path.Combine(@f.AbsolutePath, "Display");
@@ -217,7 +219,11 @@ namespace MileLia.Droid.ViewController
                     }
                 }
 
-                CustomAlertDialog.DismissDialog();
+                }
+                finally
+                {
+                    CustomAlertDialog.DismissDialog();
+                }
             }
             else
             {
