@@ -460,7 +460,8 @@ namespace MileLia.Droid.ViewController
             handler.PostDelayed(new Java.Lang.Runnable(() =>
             {
                 controller.ToolUsageData();
-                MCEFirmwareVersion.Text = "v" + QxToolManager.GetInstance().ToolInfo.ToolMotorSWVersion;
+                if (QxToolManager.GetInstance().ToolInfo != null && QxToolManager.GetInstance().ToolInfo.ToolMotorSWVersion != null)
+                    MCEFirmwareVersion.Text = "v" + QxToolManager.GetInstance().ToolInfo.ToolMotorSWVersion;
             }), 80);
         }
         /// <summary>
