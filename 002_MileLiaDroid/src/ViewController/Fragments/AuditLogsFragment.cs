@@ -78,6 +78,7 @@ namespace MileLia.Droid.ViewController.Fragments
             // not applied.
             var view = inflater.Inflate(Resource.Layout.fragment_auditlogs_layout, null);
 
+            mActivity = (MainActivity)Activity;
             var gestureListener = new SwipeGestureListener(mActivity, this);
             _detector = new GestureDetector(mActivity, gestureListener);
             lstAuditLogs = view.FindViewById<ListView>(Resource.Id.lstAuditLogs);
@@ -97,9 +98,8 @@ namespace MileLia.Droid.ViewController.Fragments
 
             lstAuditLogs.SetOnTouchListener(this);
             fileMgr = new FileManager();
-            // mActivity is assigned only here, after the gesture listener and detector above have
-            // already been built. Those two lines receive whatever mActivity held before, which is
-            // null on the first creation.
+            // mActivity is also assigned above, before the gesture listener and detector are
+            // built, so those two lines receive the host activity.
             mActivity = (MainActivity)Activity;
             ///This sets the empty  TextView to be displayed when the list is empty
             lstAuditLogs.EmptyView = view.FindViewById<TextView>(Resource.Id.EmptyListTxt);
@@ -183,7 +183,7 @@ namespace MileLia.Droid.ViewController.Fragments
             var savePath = fileMgr.CreatePathToFile(FileManager.AUDIT_LOGS, auditRecordFileName);
 
             // Only Java exceptions are caught and logged. The media scan and the success dialog
-            // below still run after one of them is caught.
+            // below are skipped after one of them is caught.
             try
             {
                 using (var writer = new CsvFileWriter(savePath))
@@ -235,6 +235,7 @@ namespace MileLia.Droid.ViewController.Fragments
             catch (Java.Lang.Exception ex)
             {
                 Android.Util.Log.Debug("Exception", ex.ToString());
+                return;
             }
             // The media scan makes the new file visible to other apps and to USB file browsers
             // without a device restart.

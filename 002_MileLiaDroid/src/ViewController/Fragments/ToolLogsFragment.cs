@@ -76,16 +76,14 @@ namespace MileLia.Droid.ViewController.Fragments
             // Passing a null root means the layout parameters of the root element are not applied
             // against the container.
             view = inflater.Inflate(Resource.Layout.ToolLogsFragment, null);
-            // mActivity is still null here on the first call, because it is only assigned below.
-            // The gesture listener and detector receive whatever value it holds at this point.
+            // This cast throws if the host is not a MainActivity. Everything below depends on
+            // mActivity being set.
+            mActivity = (MainActivity)Activity;
             var customGestureListener = new SwipeGestureListener(mActivity, this);
             _detector = new GestureDetector(mActivity, customGestureListener);
             view.SetOnTouchListener(this);
             InitComp(view);
 
-            // This cast throws if the host is not a MainActivity. Everything below depends on
-            // mActivity being set.
-            mActivity = (MainActivity)Activity;
             // The list is only filled once storage permission is granted. Without it, the list
             // stays at whatever state it already had.
             if (mActivity.CheckReadWritePermissions())
