@@ -48,6 +48,7 @@ namespace MileLia.Droid.ViewController.Fragments
         {
             base.OnCreate(savedInstanceState);
             port = Constants.SerialPort;
+            mActivity = (FirmwareMCEActivity)Activity;
             if(port != null)
             {
                 controller = QxController.GetInstance(mActivity, port);
