@@ -288,6 +288,7 @@ namespace MileLia.Droid.ViewController.Fragments
             }
             catch (System.Exception s)
             {
+                content = null;
                 CustomAlertDialog.ShowDialog(mActivity, this.GetString(Resource.String.title_sorry), this.GetString(Resource.String.error_notSelected), false, false, true, this, AlertDialogIdentifiers.BACKPRESSED);
 
             }
@@ -410,7 +411,7 @@ namespace MileLia.Droid.ViewController.Fragments
 
                 case AlertDialogIdentifiers.ETSMODE_SELECT:
                     int enumValue = pref.GetInt("firmwareType", 0);
-                    if (MileLia.Droid.Controller.QxController.IsConnected == true)
+                    if (MileLia.Droid.Controller.QxController.IsConnected == true && QxToolManager.GetInstance().ToolInfo != null)
                     {
                         // A display on a 2.x version accepts only the temp file, and only when the
                         // motor version is exactly 2.0.0.1. Every other combination shows a

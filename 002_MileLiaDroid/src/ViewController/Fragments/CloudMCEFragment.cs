@@ -217,6 +217,7 @@ namespace MileLia.Droid.ViewController.Fragments
             }
             catch (Exception)
             {
+                content = null;
                 CustomAlertDialog.ShowDialog(mActivity, GetString(Resource.String.no_Records),
                 GetString(Resource.String.Updatefirmware), false, false, true, this, AlertDialogIdentifiers.BACKPRESSED);
             }

@@ -145,14 +145,14 @@ namespace MileLia.Droid.ViewController.Fragments
                 var dir = new Java.IO.File(Utilities.Constants.DisplayFirmwareLocalPath).AbsolutePath;
                 var filePath = Path.Combine(dir, path);
                 // The update button only appears after the file has been read successfully. If
-                // reading fails, the catch shows a warning instead, and content keeps whatever it
-                // held before.
+                // reading fails, the catch shows a warning instead, and content is cleared.
                 content = File.ReadAllBytes(filePath);
                 btnUpdateFirmware.Visibility = ViewStates.Visible;
                 btnDisableFirmware.Visibility = ViewStates.Gone;
             }
             catch (Exception ex)
             {
+                content = null;
                 // The warning text depends on the folder. Temp and bootloader share one message,
                 // and every other folder gets the display image message.
                 if (filenames[position].Filename.Equals("bootloader", StringComparison.OrdinalIgnoreCase) || filenames[position].Filename.Equals("temp", StringComparison.OrdinalIgnoreCase))
@@ -356,7 +356,7 @@ namespace MileLia.Droid.ViewController.Fragments
                     // stored. It is read before this upload's own detail step runs, so it reflects
                     // earlier uploads.
                     int firmwareType = pref.GetInt("firmwareType", 0);
-                    if (QxController.IsConnected == true)
+                    if (QxController.IsConnected == true && QxToolManager.GetInstance().ToolInfo != null)
                     {
                         if (QxToolManager.GetInstance().ToolInfo != null && QxToolManager.GetInstance().ToolInfo.ToolDisplaySWVersion.StartsWith("2"))
                         {
@@ -475,7 +475,7 @@ namespace MileLia.Droid.ViewController.Fragments
                         {
                             if (!path.Contains("Display 2.1.1.0", StringComparison.OrdinalIgnoreCase))
                             {
-                                if (!path.Equals("temp", StringComparison.OrdinalIgnoreCase) || !path.Equals("bootloader", StringComparison.OrdinalIgnoreCase))
+                                if (!Path.GetDirectoryName(path).Equals("temp", StringComparison.OrdinalIgnoreCase) && !Path.GetDirectoryName(path).Equals("bootloader", StringComparison.OrdinalIgnoreCase))
                                 {
                                     if (QxController.IsConnected == true)
                                     {

@@ -133,6 +133,7 @@ namespace MileLia.Droid.ViewController.Fragments
             }
             catch (Exception e)
             {
+                content = null;
                 CustomAlertDialog.ShowDialog(mActivity, GetString(Resource.String.alert), GetString(Resource.String.must_allow_storage_permission), false, false, true, this, AlertDialogIdentifiers.BACKPRESSED);
             }
         }
