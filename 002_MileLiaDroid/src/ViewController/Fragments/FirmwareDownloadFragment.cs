@@ -40,6 +40,7 @@ namespace MileLia.Droid.ViewController.Fragments
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            mActivity = (FirmwareMCEActivity)Activity;
             FetchFilesFromStorage();
             // The port is taken from the shared Constants at creation time and is not read again
             // later.
