@@ -2100,8 +2100,8 @@ namespace MileLia.Droid.ViewController.Fragments
                         foreach (CustomConfigurationData finalStep in QxToolManager.GetInstance().configsData[(QxToolManager.GetInstance().UpdateConfig.Config_ID - 1) * 10 + 100 + 2000].ConfigsArray)
                         {
                             // The timeout is converted to seconds in place on the cached step
-                            // objects, so running this again converts values that were already
-                            // converted.
+                            // objects; GetSeconds leaves values under 1000 as they are, so a
+                            // second run changes nothing.
                             finalStep.Step_Timeout = Util.GetSeconds(finalStep.Step_Timeout);
                             Utility.UpdateSelectedStrategy(finalStep.Strategy);
                             stepsData.Add(finalStep);
@@ -2500,15 +2500,16 @@ namespace MileLia.Droid.ViewController.Fragments
         /// </summary>
         public void SetCurrentConfigActive()
         {
-            QxToolManager.GetInstance().ToolInfo.ActiveToolConfiguration = QxToolManager.GetInstance().UpdateConfig.Config_ID;
+            QxToolManager.GetInstance().ToolInfo.ActiveToolConfiguration = QxToolManager.GetInstance().UpdateConfig.Config_ID - 1;
             Constants.ToolConfigurationID = QxToolManager.GetInstance().UpdateConfig.Config_ID - 1;
-            controller.SetActiveToolConfiguration(QxToolManager.GetInstance().ToolInfo.ActiveToolConfiguration);
+            // The tool numbers configurations from one.
+            controller.SetActiveToolConfiguration(QxToolManager.GetInstance().UpdateConfig.Config_ID);
             handler.PostDelayed(new Java.Lang.Runnable(() =>
             {
                 controller.ToolUsageData();
             }), 3000);
             IsActiveConfig = true;
-            mActivity.SetToolbarTitle(GetString(Resource.String.ActiveConfigurations) + (" " + QxToolManager.GetInstance().ToolInfo.ActiveToolConfiguration.ToString()));
+            mActivity.SetToolbarTitle(GetString(Resource.String.ActiveConfigurations) + (" " + (QxToolManager.GetInstance().ToolInfo.ActiveToolConfiguration + 1).ToString()));
         }
 
         public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
