@@ -49,9 +49,14 @@ namespace MileLia.Droid.ViewController.Fragments
             _context = context;
         }
 
+        public ManualCalibrationFragment()
+        {
+        }
+
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            if (_context == null) _context = Activity as ToolCalibrationActivity;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -141,7 +146,8 @@ namespace MileLia.Droid.ViewController.Fragments
         void TouchTextField(object sender, View.TouchEventArgs e)
         {
             currentValue.RequestFocus();
-            AscCurrentValue.FocusedByDefault = false;
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
+                AscCurrentValue.FocusedByDefault = false;
             ToolCalibrationActivity.isTextPreexists = true;
             this._context.OpenKeyboard();
 
@@ -149,7 +155,8 @@ namespace MileLia.Droid.ViewController.Fragments
         void TouchASCField(object sender, View.TouchEventArgs e)
         {
             AscCurrentValue.RequestFocus();
-            currentValue.FocusedByDefault = false;
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
+                currentValue.FocusedByDefault = false;
             ToolCalibrationActivity.isTextPreexists = true;
             this._context.OpenKeyboard();
         }
@@ -178,6 +185,7 @@ namespace MileLia.Droid.ViewController.Fragments
         /// </summary>
         public void SendUserValueToTool()
         {
+            if (controller == null) ConnectToTool();
             if (currentValue.IsFocused)
             {
                 if (QxController.IsConnected)
@@ -323,7 +331,7 @@ namespace MileLia.Droid.ViewController.Fragments
                 // a second failure dialog.
                 if (string.IsNullOrEmpty(currentValue.Text))
                 {
-                    CustomAlertDialog.ShowDialog(this.Context, GetString(Resource.String.String_Failed), GetString(Resource.String.String_IncorrectInput), false, true, true, this, AlertDialogIdentifiers.RESET_ASC);
+                    CustomAlertDialog.ShowDialog(this.Context, GetString(Resource.String.String_Failed), GetString(Resource.String.String_IncorrectInput), false, true, true, this, AlertDialogIdentifiers.BACKUP_IN_PROGRESS);
                     return false;
                 }
 
@@ -517,6 +525,7 @@ namespace MileLia.Droid.ViewController.Fragments
         /// </summary>
         public void OnOk(AlertDialogIdentifiers dialogEnum)
         {
+            if (controller == null) ConnectToTool();
             switch (dialogEnum)
             {
                 case AlertDialogIdentifiers.RESET_TR:
