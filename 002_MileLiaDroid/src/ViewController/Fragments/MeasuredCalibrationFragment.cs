@@ -224,11 +224,13 @@ namespace MileLia.Droid.ViewController.Fragments
                 double NumeratorForMeasured = 0;
                 foreach (var model in toolCalibrationModels)
                 {
+                    if (model == toolCalibrationModels[toolCalibrationModels.Count - 1])
+                        continue;
 
                     toolReading = model.ToolReading + toolReading;
                     measuredReading = model.ETA + measuredReading;
                 }
-                // The sums include every entry, but the divisor leaves out the placeholder. For
+                // The sums and the divisor both leave out the placeholder. For
                 // example, tool readings 20, 21 and 19 with a placeholder give Count 4 and an
                 // average of 60 / 3 = 20.
                 averageToolReading = toolReading / (toolCalibrationModels.Count - 1);
@@ -236,7 +238,7 @@ namespace MileLia.Droid.ViewController.Fragments
                 foreach (var model in toolCalibrationModels)
                 {
                     // Only rows with a non-zero tool reading contribute to the spread.
-                    if (model.ToolReading != 0)
+                    if (model.ToolReading != 0 && model != toolCalibrationModels[toolCalibrationModels.Count - 1])
                     {
                         NumeratorForTool = NumeratorForTool + ((model.ToolReading - averageToolReading) * (model.ToolReading - averageToolReading));
                         NumeratorForMeasured = NumeratorForMeasured + ((model.ETA - averageMeasuredReading) * (model.ETA - averageMeasuredReading));
@@ -293,6 +295,8 @@ namespace MileLia.Droid.ViewController.Fragments
 
                 foreach (var model in toolCalibrationModels)
                 {
+                    if (model == toolCalibrationModels[toolCalibrationModels.Count - 1])
+                        continue;
 
                     toolReading = model.ToolReading + toolReading;
                     measuredReading = model.ETA + measuredReading;
@@ -495,10 +499,11 @@ namespace MileLia.Droid.ViewController.Fragments
             else if (dialogEnum == AlertDialogIdentifiers.DELETEALLSTEPS)
             {
 
-                // Removing a row moves the next-row index i back by one, keeping OnResume writing
-                // into the right slot.
+                // Removing a row before the next-row index i moves i back by one, keeping OnResume
+                // writing into the right slot.
                 toolCalibrationModels.RemoveAt(itemPosition);
-                i = i - 1;
+                if (itemPosition < i)
+                    i = i - 1;
                 // A count of one means only the placeholder remains, so the reset icon is dimmed.
                 // An alpha of 150 marks a menu item as inactive and 250 marks it as active.
                 if (toolCalibrationModels.Count == 1)
