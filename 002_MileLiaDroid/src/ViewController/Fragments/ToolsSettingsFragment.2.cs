@@ -109,8 +109,8 @@ namespace MileLia.Droid.ViewController.Fragments
                         // its torque high limit and its shift-down point.
                         torqueStepTargetTorque = QxToolManager.GetInstance().ToolInfo.ToolMaxTorque;
                         // This is 100% of max torque converted to the display unit. It is used for
-                        // the label and is also stored as Torque_High_Limit in TempUpdateConfig,
-                        // so that field holds a display-unit value, unlike Target.
+                        // the label only; Torque_High_Limit in TempUpdateConfig keeps the NM value,
+                        // like Target.
                         torqueStepHighLimit = Util.UpdateTorqueParams(Util.GetPercentVal(torqueStepTargetTorque, 100f), Util.TorqueUnits.Nm,
                             toDisplayunit);
 
@@ -202,7 +202,7 @@ namespace MileLia.Droid.ViewController.Fragments
 
                             QxToolManager.GetInstance().TempUpdateConfig.Target = ToolTighteningStrategyDefaults.TARGET_TORQUE_NM;
                             QxToolManager.GetInstance().TempUpdateConfig.DisplayUnit = (int)Util.TorqueDispUnits(torqueunit);
-                            QxToolManager.GetInstance().TempUpdateConfig.Torque_High_Limit = torqueStepHighLimit;
+                            QxToolManager.GetInstance().TempUpdateConfig.Torque_High_Limit = Util.GetPercentVal(torqueStepTargetTorque, 100f);
                             QxToolManager.GetInstance().TempUpdateConfig.Torque_Low_Limit = ToolTighteningStrategyDefaults.TORQUE_LOW_LIMIT;
                             // Casting to int truncates the fraction, for example 1234.7 becomes
                             // 1234 RPM.
