@@ -72,7 +72,7 @@ namespace MileLia.Droid.ViewController.Fragments
                               Utility.UpdateSelectedTorqueUnitResourceString(mActivity, unit);
                 TxtAngleLowLimitSelected.Text = Math.Round(lowlimit, 2) + " " +
                               Utility.UpdateSelectedTorqueUnitResourceString(mActivity, unit);
-                TxtFreeSpeedVal.Text = QxToolManager.GetInstance().UpdateConfig.FreeSpeedInRPM + " " + Resources.GetString(Resource.String.rpm);
+                TxtFreeSpeedVal.Text = (QxToolManager.GetInstance().ToolInfo?.ToolMaxTorque >= 200 ? QxToolManager.GetInstance().UpdateConfig.FreeSpeedInFloat : QxToolManager.GetInstance().UpdateConfig.FreeSpeedInRPM) + " " + Resources.GetString(Resource.String.rpm);
                 TxtShiftDownSpeedVal.Text = Math.Round(highLimit, 2) + " " +
                                Utility.UpdateSelectedTorqueUnitResourceString(mActivity, unit);
                 TxtAcclerationVal.Text = QxToolManager.GetInstance().UpdateConfig.Acceleration + "";
@@ -164,9 +164,8 @@ namespace MileLia.Droid.ViewController.Fragments
                         QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInRPM = (int)Util.GetPercentVal(lowLimit, 100);
                         QxToolManager.GetInstance().TempUpdateConfig.ShiftDownSpeedInRPM = (int)Util.GetPercentVal(lowLimit, 100);
                     }
-                    // Acceleration uses the torque-step default constant even in the angle-step
-                    // path.
-                    QxToolManager.GetInstance().TempUpdateConfig.Acceleration = ToolTighteningStrategyDefaults.TORQUE_STEP_ACCELERATION;
+                    // Acceleration uses the angle-step default constant, matching the display.
+                    QxToolManager.GetInstance().TempUpdateConfig.Acceleration = ToolTighteningStrategyDefaults.ANGLE_STEP_ACCELERATION;
                 }
             }
            
@@ -313,15 +312,16 @@ namespace MileLia.Droid.ViewController.Fragments
                     FreeSpeedLimit = Util.ToolOutputSpeedInRPM(QxToolManager.GetInstance().ToolInfo.ToolMaxMotorSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 2), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
                 }
                 string unit = Utility.GetSelectedTorqueUnits();
-                // The target is shown as the raw Nm default next to the selected unit label with
-                // no conversion. The limits below are likewise not converted.
-                TxtTargetTorqueVal.Text = ToolTighteningStrategyDefaults.TARGET_TORQUE_NM + "";
+                Util.TorqueUnits unitReference = Util.TorqueDispUnits(unit);
+                // The target and the computed limits are converted from Nm to the selected unit
+                // for display only.
+                TxtTargetTorqueVal.Text = Math.Round(Util.UpdateTorqueParams(ToolTighteningStrategyDefaults.TARGET_TORQUE_NM, Util.TorqueUnits.Nm, unitReference), 2) + "";
                 TxtTargetTorqueValUnit.Text = Utility.UpdateSelectedTorqueUnitResourceString(mActivity, unit);
-                TxtTorqueHighLimitSelected.Text = ToolMaxTorque != 0 ? torqueHighLimit + " " +
+                TxtTorqueHighLimitSelected.Text = ToolMaxTorque != 0 ? Math.Round(Util.UpdateTorqueParams(torqueHighLimit, Util.TorqueUnits.Nm, unitReference), 2) + " " +
                                            Utility.UpdateSelectedTorqueUnitResourceString(mActivity, unit) :
                                            ToolTighteningStrategyDefaults.TORQUE_HIGH_LIMIT + " " +
                                            Utility.UpdateSelectedTorqueUnitResourceString(mActivity, unit);
-                TxtTorqueLowLimitSelected.Text = ToolMaxTorque != 0 ? torqueLowLimit + " " +
+                TxtTorqueLowLimitSelected.Text = ToolMaxTorque != 0 ? Math.Round(Util.UpdateTorqueParams(torqueLowLimit, Util.TorqueUnits.Nm, unitReference), 2) + " " +
                                           Utility.UpdateSelectedTorqueUnitResourceString(mActivity, unit) :
                                           ToolTighteningStrategyDefaults.TORQUE_LOW_LIMIT + " " +
                                           Utility.UpdateSelectedTorqueUnitResourceString(mActivity, unit);
