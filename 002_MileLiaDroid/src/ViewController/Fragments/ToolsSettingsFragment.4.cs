@@ -177,7 +177,7 @@ namespace MileLia.Droid.ViewController.Fragments
                         QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInRPM = (int)Util.GetPercentVal(freeSpeed, 100);
                         QxToolManager.GetInstance().TempUpdateConfig.ShiftDownSpeedInRPM = (int)Util.GetPercentVal(freeSpeed, 20);
                     }
-                    QxToolManager.GetInstance().TempUpdateConfig.Acceleration = ToolTighteningStrategyDefaults.TORQUE_STEP_ACCELERATION;
+                    QxToolManager.GetInstance().TempUpdateConfig.Acceleration = ToolTighteningStrategyDefaults.ANGLE_STEP_ACCELERATION;
                 }
             }
 
@@ -257,20 +257,21 @@ namespace MileLia.Droid.ViewController.Fragments
                     speed = Util.ToolOutputSpeedInRPM(QxToolManager.GetInstance().ToolInfo.ToolMaxMotorSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 2), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
                 }
                 var selectedUnit = Utility.GetSelectedTorqueUnits();
+                var displayUnits = Util.TorqueDispUnits(selectedUnit);
 
-                TxtTargetTorqueVal.Text = ToolTighteningStrategyDefaults.TARGET_TORQUE_NM + "";
+                TxtTargetTorqueVal.Text = Math.Round(Util.UpdateTorqueParams(ToolTighteningStrategyDefaults.TARGET_TORQUE_NM, Util.TorqueUnits.Nm, displayUnits), 2) + "";
                 TxtTargetTorqueValUnit.Text = Utility.UpdateSelectedTorqueUnitResourceString(mActivity, selectedUnit);
                 // The torque limits are chosen from maxTorque rather than the computed values. A
                 // tool reporting 0 max torque therefore shows the constants, even though
                 // percentages of the target were computed.
                 TxtTorqueHighLimitSelected.Text = maxTorque != 0f
-                    ? Math.Round(torqueHigh, 2) + " " + Utility.UpdateSelectedTorqueUnitResourceString(mActivity, selectedUnit)
+                    ? Math.Round(Util.UpdateTorqueParams(torqueHigh, Util.TorqueUnits.Nm, displayUnits), 2) + " " + Utility.UpdateSelectedTorqueUnitResourceString(mActivity, selectedUnit)
                     : ToolTighteningStrategyDefaults.TORQUE_HIGH_LIMIT + " " + Utility.UpdateSelectedTorqueUnitResourceString(mActivity, selectedUnit);
                 TxtTorqueLowLimitSelected.Text = maxTorque != 0f
-                    ? Math.Round(torqueLow, 2) + " " + Utility.UpdateSelectedTorqueUnitResourceString(mActivity, selectedUnit)
+                    ? Math.Round(Util.UpdateTorqueParams(torqueLow, Util.TorqueUnits.Nm, displayUnits), 2) + " " + Utility.UpdateSelectedTorqueUnitResourceString(mActivity, selectedUnit)
                     : ToolTighteningStrategyDefaults.TORQUE_LOW_LIMIT + " " + Utility.UpdateSelectedTorqueUnitResourceString(mActivity, selectedUnit);
                 TxtShiftDownPointVal.Text = maxTorque != 0f
-                    ? Math.Round(shiftDown, 2) + " " + Utility.UpdateSelectedTorqueUnitResourceString(mActivity, selectedUnit) : ToolTighteningStrategyDefaults.TORQUE_THRESHOLD__SHIFTDOWN + " " +
+                    ? Math.Round(Util.UpdateTorqueParams(shiftDown, Util.TorqueUnits.Nm, displayUnits), 2) + " " + Utility.UpdateSelectedTorqueUnitResourceString(mActivity, selectedUnit) : ToolTighteningStrategyDefaults.TORQUE_THRESHOLD__SHIFTDOWN + " " +
                       Utility.UpdateSelectedTorqueUnitResourceString(mActivity, selectedUnit);
                 // The threshold has no unit label, matching the stored branch above.
                 TxtTorqueThresholdVal.Text = maxTorque == 0 ? ToolTighteningStrategyDefaults.TORQUE_THRESHOLD_COUNTING_ANGLE + "" : threshold + "";
