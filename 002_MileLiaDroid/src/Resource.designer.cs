@@ -691,6 +691,7 @@ namespace MileLia.Droid
 			public const int TxtEORBuffering = 2131231754;
 			public const int TxtEORRetry = 2131231755;
 			public const int TxtEORTorqueLimit = 2131231756;
+			public const int TxtETSModeSelected = 2131232295;
 			public const int TxtETSModeSelectedTA = 2131231757;
 			public const int TxtFreeSpeedVal = 2131231758;
 			public const int TxtGangCount = 2131231759;

@@ -322,6 +322,7 @@ namespace MileLia.Droid.ViewController.Fragments
             BGImageView = view.FindViewById<ImageView>(Resource.Id.BgImageView);
             scrollView = view.FindViewById<ScrollView>(Resource.Id.SVMyToolTorqueAdvanceSettings);
 
+            RLTaETSMode = view.FindViewById<RelativeLayout>(Resource.Id.RlETSMode);
             RLTaETSModeTA = view.FindViewById<RelativeLayout>(Resource.Id.RlETSMode_TA);
 
             RlStrategy = view.FindViewById<RelativeLayout>(Resource.Id.RlStrategy);
@@ -365,6 +366,7 @@ namespace MileLia.Droid.ViewController.Fragments
             TxtTorqueThresholdVal = view.FindViewById<TextView>(Resource.Id.TxtTorqueThresholdVal);
             TxtStepTimeOutVal = view.FindViewById<TextView>(Resource.Id.TxtStepTimeOutVal);
             TxtAcclerationVal = view.FindViewById<TextView>(Resource.Id.TxtAcclerationVal);
+            TxtETSModeSelected = view.FindViewById<TextView>(Resource.Id.TxtETSModeSelected);
             TxtETSModeSelectedTA = view.FindViewById<TextView>(Resource.Id.TxtETSModeSelectedTA);
 
             TxtTarget = view.FindViewById<TextView>(Resource.Id.TxtTarget);
