@@ -295,6 +295,7 @@ namespace MileLia.Droid.ViewController.Fragments
                     // groupPosition is static and outlives this fragment instance. It must be
                     // below the new group count, or ExpandGroup/SetSelection fall outside the
                     // list.
+                    if (groupPosition >= count) groupPosition = count - 1;
                     expListView.ExpandGroup(groupPosition);
                     expListView.SetSelection(groupPosition);
                 }
@@ -1087,9 +1088,8 @@ namespace MileLia.Droid.ViewController.Fragments
             customConfigurationData.Acceleration = ToolTighteningStrategyDefaults.TORQUE_STEP_ACCELERATION;
             customConfigurationData.AngleLowLimit = (uint) ToolTighteningStrategyDefaults.ANGLE_LOW_LIMIT;
             customConfigurationData.Angle_High_Limit = (uint) ToolTighteningStrategyDefaults.ANGLE_HIGH_LIMIT;
-            // Here the float/RPM choice depends on the step's target torque, not on ToolMaxTorque
-            // as elsewhere.
-            if (targetTorque >= 200)
+            // Here the float/RPM choice depends on ToolMaxTorque, as elsewhere.
+            if (ModelNumberActivity.ToolMaxTorque >= 200)
             {
                 var freeSpeedTemp = Math.Round(Util.GetPercentVal(freeSpeed, 100), 2);
                 customConfigurationData.FreeSpeedInFloat = (float) freeSpeedTemp;
@@ -1131,8 +1131,8 @@ namespace MileLia.Droid.ViewController.Fragments
             if (AppSettingsFragment.VirtualModetempUpdateConfig != null)
             {
                 var tempConfig = AppSettingsFragment.VirtualModetempUpdateConfig;
-                // The branch is chosen from VirtualModeUpdateConfig.Cur_Step, but the index uses
-                // tempConfig.Cur_Step. Both must agree for the right entry to be written.
+                // The branch is chosen from VirtualModeUpdateConfig.Cur_Step and the index from
+                // tempConfig.Cur_Step; both are the same object in virtual mode.
                 if (AppSettingsFragment.VirtualModeUpdateConfig.Cur_Step > 1)
                 {
                     // Step 1 lives in the top-level config fields. Step n (n > 1) lives at
@@ -1151,7 +1151,7 @@ namespace MileLia.Droid.ViewController.Fragments
                     stepConfig.Threshold = torqueThreshold;
                     stepConfig.Direction = 1;
 
-                    if (targetTorque >= 200)
+                    if (ModelNumberActivity.ToolMaxTorque >= 200)
                     {
                         var freeSpeedInFloat = Math.Round(Util.GetPercentVal(freeSpeed, 100), 2);
                         stepConfig.FreeSpeedInFloat = (float) freeSpeedInFloat;
@@ -1186,7 +1186,7 @@ namespace MileLia.Droid.ViewController.Fragments
                     tempConfig.Threshold = torqueThreshold;
                     tempConfig.Direction = 1;
 
-                    if (targetTorque >= 200)
+                    if (ModelNumberActivity.ToolMaxTorque >= 200)
                     {
                         var freeSpeedInFloat = Math.Round(Util.GetPercentVal(freeSpeed, 100), 2);
                         tempConfig.FreeSpeedInFloat = (float) freeSpeedInFloat;
