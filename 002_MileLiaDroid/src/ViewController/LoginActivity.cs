@@ -147,7 +147,6 @@ namespace MileLia.Droid.ViewController
                     {
                         var json = await result.Content.ReadAsStringAsync();
                         rootObj = JsonConvert.DeserializeObject<RootObjectResponse>(json);
-                        if (rootObj.description != null)
                         {
                             CustomAlertDialog.DismissDialog();
                             string des = "Error";
