@@ -261,12 +261,11 @@ namespace MileLia.Droid.ViewController
                 }
                 else
                 {
-                    isSentToTool = true;
                     RunOnUiThread(() =>
                     {
                         CustomAlertDialog.DismissDialog();
                         CustomAlertDialog.ShowDialog(this, GetString(Resource.String.modifySteps), GetString(Resource.String.atleastOneStepAllowed), false, false, true,
-                                                               this, AlertDialogIdentifiers.WARNING_MESSAGE);
+                                                               this, AlertDialogIdentifiers.STEPS_DATA);
                     });
                 }
             }
@@ -290,7 +289,6 @@ namespace MileLia.Droid.ViewController
                 }
                 else if (tempList.Count == 8)
                 {
-                    isSentToTool = true;
                     RunOnUiThread(() =>
                     {
                         CustomAlertDialog.DismissDialog();
@@ -366,7 +364,6 @@ namespace MileLia.Droid.ViewController
                 i = 1;
                 if (tempList.Count == 8)
                 {
-                    isSentToTool = true;
                     // The maximum-steps dialog is posted after DIALOG_DELAY, presumably so it
                     // opens after any dialog that is still closing.
                     handler.PostDelayed(() =>
