@@ -217,15 +217,15 @@ namespace MileLia.Droid.ViewController
 
         /// <summary>
         /// Clicking a file selects it for restore; clicking a directory navigates into it.
-        /// isFileSelected is set for both, so after entering a directory selectedFile still refers
-        /// to the previous file or folder.
+        /// isFileSelected is set only for files, so after entering a directory a restore asks for
+        /// a file first.
         /// </summary>
         private void ListFiles_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
             filesListAdapter.UpdateSelectedFileView(e.Position);
             lstFiles.RefreshDrawableState();
-            isFileSelected = true;
             var file = filesListAdapter.GetItem(e.Position);
+            isFileSelected = Droid.Utilities.Utility.IsFile(file);
             if (Droid.Utilities.Utility.IsFile(file))
             {
                 selectedFile = new File(file.FullName);
