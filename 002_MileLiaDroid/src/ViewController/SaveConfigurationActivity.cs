@@ -213,7 +213,7 @@ namespace MileLia.Droid.ViewController
             {
                 if (grantResults.Length > 0 && grantResults[0] == Permission.Granted && grantResults[1] == Permission.Granted)
                 {
-                    controller.SaveConfiguration(EdtFileName.Text.ToString());
+                    SaveConfiguration();
                 }
             }
         }
