@@ -198,10 +198,9 @@ namespace MileLia.Droid.ViewController
                     // for two permissions with request code 0.
                     if (grantResults[0] == Permission.Granted && grantResults[1] == Permission.Granted)
                     {
-                        // Once both permissions are granted, the save starts straight from the
-                        // controller without the connection, name and in-progress checks in
-                        // SaveToolLogs.
-                        controller.SaveToolLogs(EdtFileName.Text.ToString());
+                        // Once both permissions are granted, the save goes through SaveToolLogs
+                        // with its connection, name and in-progress checks.
+                        SaveToolLogs();
                     }
                     else if (grantResults.Length > 0 && grantResults[0] == Permission.Denied)
                     {
