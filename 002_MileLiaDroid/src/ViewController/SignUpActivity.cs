@@ -236,6 +236,7 @@ namespace MileLia.Droid.ViewController
                                 Finish();
                                 CustomAlertDialog.DismissDialog();
                                 StartActivity(intent);
+                                return;
                             }
                             else
                             {
@@ -250,9 +251,9 @@ namespace MileLia.Droid.ViewController
                         
                     }
 
+                    CustomAlertDialog.DismissDialog();
                     if (responseObject.details != null)
                     {
-                        CustomAlertDialog.DismissDialog();
                         var p = "Error";
                         if (responseObject?.details?.email != null)
                         {
@@ -311,7 +312,7 @@ namespace MileLia.Droid.ViewController
         }
         public bool emailValidator(string email)
         {
-            const string PASSWORD_PATTERN = "^[_A-Za-z0-9-]+(\\.[_A-Za-z0-9-]+)*@[A-Za-z0-9]+(\\.[A-Za-z0-9]+)*(\\.[A-Za-z]{2,})$";
+            const string PASSWORD_PATTERN = "^[_A-Za-z0-9+-]+(\\.[_A-Za-z0-9+-]+)*@[A-Za-z0-9-]+(\\.[A-Za-z0-9-]+)*(\\.[A-Za-z]{2,})$";
             Java.Util.Regex.Pattern pattern = Java.Util.Regex.Pattern.Compile(PASSWORD_PATTERN);
             Java.Util.Regex.Matcher matcher = pattern.Matcher(email);
             return matcher.Matches();
