@@ -190,8 +190,8 @@ namespace MileLia.Droid.ViewController
                 // PulseCount arrives as raw bytes and is read as one hexadecimal number, e.g.
                 // bytes 0x01 0x2C become "012C", which is 300.
                 String pc = Util.ByteArrayToHexString(currentToolInformation.PulseCount);
-                // int.Parse throws OverflowException once the hex value exceeds int.MaxValue;
-                // RefreshUI parses the same bytes as long.
+                // PulseCount is two bytes, so int.Parse cannot overflow here; RefreshUI parses the
+                // same bytes as long.
                 PulseCount.Text = int.Parse(pc, System.Globalization.NumberStyles.HexNumber).ToString();
                 if (QxToolManager.GetInstance().ToolInfo.ETSQXEnabled)
                 {
@@ -679,9 +679,12 @@ namespace MileLia.Droid.ViewController
 
             RunOnUiThread(() =>
             {
-                // Assumes currentToolInformation is not null; it stays null when no tool info
-                // existed at creation and no connect callback has fired.
-                currentToolInformation.LifeTimeCycleCount = eorData.LifeTimeCycleCount;
+                // currentToolInformation stays null when no tool info existed at creation and
+                // no connect callback has fired.
+                if (currentToolInformation != null)
+                {
+                    currentToolInformation.LifeTimeCycleCount = eorData.LifeTimeCycleCount;
+                }
                 var cyclecount = eorData.CycleCount;
 
                 //fetch usage data to refresh pulse count and life time count
