@@ -615,7 +615,7 @@ namespace MileLia.Droid.ViewController
             EdtValue.InputType = InputTypes.Null;
             // The focusability call differs by API level. Newer levels use the ViewFocusability
             // overload, older ones the boolean property.
-            if (Build.VERSION.SdkInt > BuildVersionCodes.N)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 isTextPreexists = true;
                 EdtValue.SetFocusable(Android.Views.ViewFocusability.Focusable);
@@ -1230,9 +1230,9 @@ namespace MileLia.Droid.ViewController
             if (AppSettingsFragment.VirtualModeUpdateConfig.Cur_Step > 1)
             {
                 AppSettingsFragment.VirtualModetempUpdateConfig.ConfigsArray = new System.Collections.Generic.List<CustomConfigurationData>();
-                CustomConfigurationData stepData = new CustomConfigurationData();
                 for (ushort i = 1; i <= AppSettingsFragment.VirtualModeUpdateConfig.Cur_Step - 1; i++)
                 {
+                    CustomConfigurationData stepData = new CustomConfigurationData();
                     stepData.Acceleration = AppSettingsFragment.VirtualModetempUpdateConfig.Acceleration;
                     stepData.AngleLowLimit = AppSettingsFragment.VirtualModetempUpdateConfig.AngleLowLimit;
                     stepData.Angle_High_Limit = AppSettingsFragment.VirtualModetempUpdateConfig.Angle_High_Limit;
@@ -1579,7 +1579,7 @@ namespace MileLia.Droid.ViewController
         /// The entry is converted from the display unit to Nm and rounded to three decimals. It
         /// must be greater than 0 and at most the tool capacity. An accepted target also resets the
         /// dependent torque values: low limit 80%, high limit 120% and shift-down point 25% of the
-        /// rounded Nm value, and threshold 50% of the value as entered. For example, a target of 10
+        /// rounded Nm value, and threshold 50% of the same value. For example, a target of 10
         /// Nm gives low limit 8, high limit 12, shift-down point 2.5 and threshold 5.
         /// </summary>
         private bool ValidateAndUpdateTargetTorque(float value, ConfigurationDataUpdate Config, bool IsUpdate, bool isValid)
@@ -1611,9 +1611,9 @@ namespace MileLia.Droid.ViewController
                         // Nm values back in that unit.
                         Config.ConfigsArray[Config.Cur_Step - 2].DisplayUnit = (int)(Util.TorqueDispUnits(TorqueUnit));
 
-                        // Threshold is taken from the unconverted entry, unlike the other three
-                        // values, which use the rounded Nm value.
-                        Config.ConfigsArray[Config.Cur_Step - 2].Threshold = Util.GetPercentVal(value, 50);
+                        // Threshold is also taken from the rounded Nm value, like the other three
+                        // values.
+                        Config.ConfigsArray[Config.Cur_Step - 2].Threshold = Util.GetPercentVal(roundedValue, 50);
                         AppSettingsFragment.VirtualModeUpdateConfig = Config;
                         Finish();
                         isValid = true;
@@ -1642,7 +1642,7 @@ namespace MileLia.Droid.ViewController
                         Config.Torque_High_Limit = High_Limit;
                         Config.ShiftdownPoint = ShiftDownPoint;
                         Config.DisplayUnit = (int)(Util.TorqueDispUnits(TorqueUnit));
-                        Config.Threshold = Util.GetPercentVal(value, 50);
+                        Config.Threshold = Util.GetPercentVal(roundedValue, 50);
                         AppSettingsFragment.VirtualModeUpdateConfig = Config;
                         Finish();
                         isValid = true;
@@ -1780,9 +1780,8 @@ namespace MileLia.Droid.ViewController
                         {
                             if (Utilities.Constants.ToolTypeId.Equals(Utilities.Constants.PISTOL_TOOL))
                             {
-                                // Step checks compare against the top-level target, not the step
-                                // entry's target.
-                                if (roundedValue >= 0 && roundedValue <= Utilities.Constants.MAX_THRESHOLD_PISTOL && roundedValue < Config.Target)
+                                // Step checks compare against the step entry's own target.
+                                if (roundedValue >= 0 && roundedValue <= Utilities.Constants.MAX_THRESHOLD_PISTOL && roundedValue < Config.ConfigsArray[Config.Cur_Step - 2].Target)
                                 {
                                     Config.ConfigsArray[Config.Cur_Step - 2].ShiftdownPoint = roundedValue;
                                     Config.ConfigsArray[Config.Cur_Step - 2].DisplayUnit = (int)(Util.TorqueDispUnits(TorqueUnit));
@@ -1797,7 +1796,7 @@ namespace MileLia.Droid.ViewController
                             }
                             else if (Utilities.Constants.ToolTypeId.Equals(Utilities.Constants.ANGLE_TOOL))
                             {
-                                if (roundedValue >= 0 && roundedValue <= Utilities.Constants.MAX_THRESHOLD_ANGLE && roundedValue <= Config.Target)
+                                if (roundedValue >= 0 && roundedValue <= Utilities.Constants.MAX_THRESHOLD_ANGLE && roundedValue <= Config.ConfigsArray[Config.Cur_Step - 2].Target)
                                 {
                                     Config.ConfigsArray[Config.Cur_Step - 2].ShiftdownPoint = roundedValue;
                                     Config.ConfigsArray[Config.Cur_Step - 2].DisplayUnit = (int)(Util.TorqueDispUnits(TorqueUnit));
@@ -1813,7 +1812,7 @@ namespace MileLia.Droid.ViewController
                         }
                         else
                         {
-                            if (roundedValue >= 0 && roundedValue < Config.Target)
+                            if (roundedValue >= 0 && roundedValue < Config.ConfigsArray[Config.Cur_Step - 2].Target)
                             {
                                 Config.ConfigsArray[Config.Cur_Step - 2].ShiftdownPoint = roundedValue;
                                 Config.ConfigsArray[Config.Cur_Step - 2].DisplayUnit = (int)(Util.TorqueDispUnits(TorqueUnit));
@@ -1830,10 +1829,10 @@ namespace MileLia.Droid.ViewController
                     }
                     else if (Utility.GetSelectedStrategy().Equals(Utilities.Constants.KEY_ANGLE, StringComparison.OrdinalIgnoreCase))
                     {
-                        // The step path reads capacity from the connected tool's info, while the
-                        // step-1 path uses ModelNumberActivity.ToolMaxTorque. ToolInfo is read
-                        // here before the null check on the next line.
-                        var toolMaxTorque = QxToolManager.GetInstance().ToolInfo.ToolMaxTorque;
+                        // The step path reads capacity from the connected tool's info when it is
+                        // loaded, and otherwise from ModelNumberActivity.ToolMaxTorque as the
+                        // step-1 path does.
+                        var toolMaxTorque = QxToolManager.GetInstance().ToolInfo != null ? QxToolManager.GetInstance().ToolInfo.ToolMaxTorque : ModelNumberActivity.ToolMaxTorque;
 #pragma warning disable CS0252
                         if (QxToolManager.GetInstance().ToolInfo != null && QxToolManager.GetInstance().ToolInfo.ETSQXFeatures == 1 && QxToolManager.GetInstance().ToolInfo.ETSQXEnabled && QxToolManager.GetInstance().GenralConfigData.Cur_RattlerMode != 0)
                         {
@@ -1870,7 +1869,7 @@ namespace MileLia.Droid.ViewController
                         }
                         else
                         {
-                            if (roundedValue >= 0 && roundedValue <= Config.Torque_High_Limit && roundedValue < toolMaxTorque)
+                            if (roundedValue >= 0 && roundedValue <= Config.ConfigsArray[Config.Cur_Step - 2].Torque_High_Limit && roundedValue < toolMaxTorque)
                             {
                                 Config.ConfigsArray[Config.Cur_Step - 2].ShiftdownPoint = roundedValue;
                                 Config.ConfigsArray[Config.Cur_Step - 2].DisplayUnit = (int)(Util.TorqueDispUnits(TorqueUnit));
@@ -1952,14 +1951,10 @@ namespace MileLia.Droid.ViewController
                             {
                                 if (roundedValue >= 0 && roundedValue <= Utilities.Constants.MAX_THRESHOLD_PISTOL && roundedValue <= toolMaxTorque)
                                 {
-                                    // Only this branch depends on IsUpdate, and ValidateConfigData
-                                    // always passes false. Here the value counts as valid without
-                                    // being stored, and the screen stays open.
-                                    if (IsUpdate)
-                                    {
-                                        Config.ShiftdownPoint = roundedValue;
-                                        Config.DisplayUnit = (int)(Util.TorqueDispUnits(TorqueUnit));
-                                    }
+                                    Config.ShiftdownPoint = roundedValue;
+                                    Config.DisplayUnit = (int)(Util.TorqueDispUnits(TorqueUnit));
+                                    AppSettingsFragment.VirtualModeUpdateConfig = Config;
+                                    Finish();
                                     isValid = true;
                                 }
                                 else
@@ -2086,8 +2081,8 @@ namespace MileLia.Droid.ViewController
         /// <summary>
         /// Torque threshold for counting angle, converted from the display unit to Nm. Under the
         /// angle strategy it must lie between 0 and both the torque high limit and the tool
-        /// capacity. Under other strategies the entered value, compared as typed before conversion,
-        /// must be at most the target. The 50% clause cannot pass on its own when the target is
+        /// capacity. Under other strategies the converted value must be at most the target. The
+        /// 50% clause cannot pass on its own when the target is
         /// positive.
         /// </summary>
         private bool ValidateAndUpdateTorqueThreshldForCountingAngle(float finalValue, ConfigurationDataUpdate Config, bool IsUpdate, bool isValid)
@@ -2117,7 +2112,7 @@ namespace MileLia.Droid.ViewController
                     }
                     else
                     {
-                        if (finalValue <= Util.GetPercentVal(Target, 50) || finalValue <= Target)
+                        if (roundedValue <= Util.GetPercentVal(Target, 50) || roundedValue <= Target)
                         {
                             Config.ConfigsArray[Config.Cur_Step - 2].Threshold = roundedValue;
                             Config.ConfigsArray[Config.Cur_Step - 2].DisplayUnit = (int)(Util.TorqueDispUnits(TorqueUnit));
@@ -2154,7 +2149,7 @@ namespace MileLia.Droid.ViewController
                     }
                     else
                     {
-                        if (finalValue <= Util.GetPercentVal(Target, 50) || finalValue <= Target)
+                        if (roundedValue <= Util.GetPercentVal(Target, 50) || roundedValue <= Target)
                         {
                             Config.Threshold = roundedValue;
                             Config.DisplayUnit = (int)(Util.TorqueDispUnits(TorqueUnit));
@@ -2288,8 +2283,8 @@ namespace MileLia.Droid.ViewController
         }
 
         /// <summary>
-        /// Free speed under the torque-angle strategy. It acts only when ConfigsArray exists and
-        /// Cur_Step is exactly 1. Otherwise nothing is stored and no dialog appears. The entry must
+        /// Free speed under the torque-angle strategy. Step 1 writes the top-level fields and later
+        /// steps write their ConfigsArray entry. The entry must
         /// lie within 10% to 110% of the computed output speed, and the shift-down speed follows
         /// it, capped at 100%.
         /// </summary>
@@ -2297,15 +2292,13 @@ namespace MileLia.Droid.ViewController
         {
             try
             {
-                if (Config != null && Config.ConfigsArray != null && Config.Cur_Step == 1)
+                if (Config != null)
                 {
                     float muxSpeedVal = 0;
                     float toolMaxTorque = ModelNumberActivity.ToolMaxTorque;
                     muxSpeedVal = Util.ToolOutputSpeedInRPM(ModelNumberActivity.MotorSpeed, Math.Round(ModelNumberActivity.ASC, 4), (int)ModelNumberActivity.NumberOfPoles);
-                    // Reads the strategy name from the Intent. A missing
-                    // KEY_CURRENT_CONFIGURATION_STRATEGY extra gives null, the exception is
-                    // swallowed, and the entry is not saved.
-                    if (Intent.GetStringExtra(Utilities.Constants.KEY_CURRENT_CONFIGURATION_STRATEGY).Equals(Resources.GetString(Resource.String.strategyTightening_0_torqueAngle), StringComparison.OrdinalIgnoreCase))
+                    // Step 1, or a configuration without step entries, uses the top-level fields.
+                    if (Config.ConfigsArray == null || Config.Cur_Step <= 1)
                     {
                         var shiftDownSpeed = toolMaxTorque >= 200 ? Config.ShiftDownSpeedInFloat : Config.ShiftDownSpeedInRPM;
                         if (finalValue >= Util.GetPercentVal(muxSpeedVal, 10) && finalValue <= Util.GetPercentVal(muxSpeedVal, 110))
@@ -2339,8 +2332,7 @@ namespace MileLia.Droid.ViewController
                     }
                     else
                     {
-                        // With Cur_Step fixed at 1 above, this index is -1, so the list access
-                        // throws and the catch returns isValid unchanged.
+                        // Later steps edit their own entry at index Cur_Step - 2.
                         var shiftDownSpeed = toolMaxTorque >= 200 ? Config.ConfigsArray[Config.Cur_Step - 2].ShiftDownSpeedInFloat : Config.ConfigsArray[Config.Cur_Step - 2].ShiftDownSpeedInRPM;
                         if (finalValue >= Util.GetPercentVal(muxSpeedVal, 10) && finalValue <= Util.GetPercentVal(muxSpeedVal, 110))
                         {
@@ -2635,7 +2627,7 @@ namespace MileLia.Droid.ViewController
 
         /// <summary>
         /// Shift-down speed must be at least 10% of the computed output speed. It can be at most
-        /// the lower of the top-level integer free speed and 100% of the output speed. For example,
+        /// the lower of the free speed and 100% of the output speed. For example,
         /// with 1000 RPM output and a free speed of 800, the valid range is 100 to 800. Tools of
         /// 200 capacity or more store the float field, smaller tools the truncated RPM.
         /// </summary>
@@ -2647,9 +2639,9 @@ namespace MileLia.Droid.ViewController
                 {
                     float muxSpeedVal = Util.ToolOutputSpeedInRPM(ModelNumberActivity.MotorSpeed, Math.Round(ModelNumberActivity.ASC, 4), (int)ModelNumberActivity.NumberOfPoles);
                     float toolMaxTorque = ModelNumberActivity.ToolMaxTorque;
-                    // The top-level RPM free speed is used as the cap even for step entries and
-                    // for float-speed tools.
-                    var freeSpeed = Config.FreeSpeedInRPM;
+                    // The step entry's free speed, in the field matching the tool's capacity, is
+                    // used as the cap.
+                    var freeSpeed = toolMaxTorque >= 200 ? Config.ConfigsArray[Config.Cur_Step - 2].FreeSpeedInFloat : Config.ConfigsArray[Config.Cur_Step - 2].FreeSpeedInRPM;
                     if (finalValue >= Util.GetPercentVal(muxSpeedVal, 10) && finalValue <= freeSpeed && finalValue <= Util.GetPercentVal(muxSpeedVal, 100))
                     {
                         if (toolMaxTorque >= 200)
@@ -2673,7 +2665,7 @@ namespace MileLia.Droid.ViewController
                 {
                     float muxSpeedVal = Util.ToolOutputSpeedInRPM(ModelNumberActivity.MotorSpeed, Math.Round(ModelNumberActivity.ASC, 4), (int)ModelNumberActivity.NumberOfPoles);
                     float toolMaxTorque = ModelNumberActivity.ToolMaxTorque;
-                    var freeSpeed = Config.FreeSpeedInRPM;
+                    var freeSpeed = toolMaxTorque >= 200 ? Config.FreeSpeedInFloat : Config.FreeSpeedInRPM;
                     if (finalValue >= Util.GetPercentVal(muxSpeedVal, 10) && finalValue <= freeSpeed && finalValue <= Util.GetPercentVal(muxSpeedVal, 100))
                     {
                         if (toolMaxTorque >= 200)
