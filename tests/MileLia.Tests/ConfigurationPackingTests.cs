@@ -33,13 +33,14 @@ namespace MileLia.Tests
             Assert.Equal(curStep, header.Cur_Step);
         }
 
+        // An edited step timeout ("Step TimeOut") is given in seconds and packed in ms, as the whole step is.
         [Theory]
-        [InlineData("Torque", 1, 4, 32, 0, 0x27)]
-        [InlineData("Angle", 0, 16, 0, 1, 0x12)]
-        public void StepOneRoundTrips(string strategy, int direction, int alert, int gang, int strategyByte, int flags)
+        [InlineData("Torque", 1, 4, 32, 0, 0x27, "Step TimeOut")]
+        [InlineData("Angle", 0, 16, 0, 1, 0x12, "")]
+        public void StepOneRoundTrips(string strategy, int direction, int alert, int gang, int strategyByte, int flags, string parameter)
         {
             var cfg = Config(direction); cfg.AudibleAlert = alert; cfg.GangDecrement = gang;
-            var step = QxUtility.GetConfigData(TCM.PackToolConfigurationStepOne(new byte[64], KEY_ASSEMBLY, strategy, "", 0, cfg, Poles, Asc, MaxSpeed, MaxTorque));
+            var step = QxUtility.GetConfigData(TCM.PackToolConfigurationStepOne(new byte[64], KEY_ASSEMBLY, strategy, parameter, 0, cfg, Poles, Asc, MaxSpeed, MaxTorque));
             Assert.Equal(1, step.Step_Id);
             Assert.Equal(strategyByte, step.Strategy);
             Assert.Equal(flags, step.Control_Flags);

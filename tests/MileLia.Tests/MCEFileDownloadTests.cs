@@ -48,6 +48,15 @@ namespace MileLia.Tests
         }
 
         [Fact]
+        public void ASectionCutShortByTheFileEndLeavesItsFlashErased()
+        {
+            var mce = new MCEFileDownload();
+            var file = Coff((".text", 0x300010, 0x300010, Text, null));
+            mce.ParseMCEFile(file.Take(file.Length - 2).ToArray());
+            Assert.All(Enumerable.Range(32, 6), j => Assert.Equal(0xFF, mce.GetFirmwareImage()[0, j]));
+        }
+
+        [Fact]
         public void SectionWithRelocationEntriesStillParses()
         {
             var mce = new MCEFileDownload();

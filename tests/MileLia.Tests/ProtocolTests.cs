@@ -121,6 +121,8 @@ namespace MileLia.Tests
             BitConverter.GetBytes(1234).CopyTo(payload, 4);
             BitConverter.GetBytes(12.5f).CopyTo(payload, 23);
             payload[17] = 3;
+            // Bit 0x40 of status bytes 19..22: shunt calibration, current plausibility high, invalid configuration, wake-up.
+            for (int i = 19; i <= 22; i++) payload[i] = 0x40;
             byte[] frame = Hex("78563412 04" + Convert.ToHexString(payload) + "00");
             var cmd = ParseResponse(frame);
             Assert.Equal(Commands.EOR, cmd.CommandId);
@@ -129,9 +131,16 @@ namespace MileLia.Tests
             Assert.Equal(1234u, eor.LifeTimeCycleCount);
             Assert.Equal(12.5f, eor.EOR_Peak_Torque);
             Assert.Equal(3, eor.EOR_Config_ID);
+            Assert.All(new[] { eor.ShuntCalibrationFailure, eor.CurrentPlausibilityHigh, eor.InvalidConfiguration, eor.Wakeup }, f => Assert.NotEqual(0, f));
             Assert.Equal(Hex("78563412 08 D2040000 2A"), CommandGenerator.AcknowledgeEOR(cmd.ToolId, cmd.Payload.Skip(4).Take(4).ToArray()));
 
             Assert.Equal(new byte[64], ParseResponse(frame.Take(69).ToArray()).Payload);
+        }
+
+        [Fact]
+        public void AnEarlyTriggerReleaseFailsTheLoggedCycle()
+        {
+            Assert.Equal("Fail", QxUtility.GetCycleLogResults(1 << 18).CycleResult);
         }
 
         [Theory]

@@ -112,6 +112,8 @@ namespace MileLia.Tests.Jobs
             int from = app.Tool.Requests.Count;
             Restore(app);
             app.WaitFor("Restore completed successfully");
+            // The written wireless settings are committed.
+            Assert.Contains(app.Tool.Requests.Skip(from), r => r.Command == 0x87 && r.Op == 0x02 && r.Value == 1);
             var writes = Writes(app, from);
             Assert.Equal(new[] { 50, 60, 100, 101, 109, 110 }, writes.Take(6));
             Assert.Equal(179, writes.Last());

@@ -174,6 +174,7 @@ namespace MileLia.Tests.Jobs
             app.Quiet();
             app.Choose("RlAudibleAert", 2);
             app.Quiet();
+            Assert.Contains("TxtAudibleAlert TextView \"Gang complete\"", app.Screen());
             Edit(app, "RlCycleDelay", "2.5", "CommonSettingActivity");
 
             var header = app.Tool.Page(100);
@@ -229,7 +230,11 @@ namespace MileLia.Tests.Jobs
             app.WaitFor("Activity: ModifyStepsActivity ");
             app.Tap("imageViewDeleteStepConfig");
             app.WaitFor("dialog_dark_text_message TextView \"At least one step is required.\"");
-            app.Tap("dialog_gray_btn_cancel");
+            // Its OK only closes it: nothing is saved and no passcode is asked.
+            app.Tap("dialog_blue_btn_ok");
+            app.Quiet(1000);
+            Assert.DoesNotContain("Dialog:", app.Screen());
+            Assert.Equal(0, Writes(app));
             app.Tap("buttonAddStepConfig");
             app.Tap("imageViewCopyStepConfig", 1);
             for (int row = 2; row <= 6; row++) app.Tap("buttonAddStepConfig", row);
@@ -292,9 +297,16 @@ namespace MileLia.Tests.Jobs
             app.WaitFor("toolbar_title TextView \"Config 2\"");
             app.Quiet();
             Assert.Contains("txTargetTorqueVal TextView \"10\"", app.Screen());
+            // Made active from its own screen: the tool counts from one, the list from zero.
+            app.Menu("config_active");
+            Passcode(app);
+            app.WaitFor("toolbar_title TextView \"Active configuration 2\"");
+            app.Quiet(1000);
+            Assert.Equal(1, app.Tool.ActiveConfiguration);
 
             app.Menu("more_configurations");
             app.WaitFor("textViewTitle TextView \"8 . Target - 10 Nm\"");
+            app.Until(s => Regex.IsMatch(s, "\"2 . Target - 10 Nm\"\\n.*\\n.*img=radio_button_selected"));
             app.Tap("imgEditConfig", 5);
             app.Choose("alertMceTextViewBase_radioGroup", 0);
             app.Until(() => app.Tool.Page(150)[2] == 1, 15000);

@@ -143,6 +143,17 @@ namespace MileLia.Tests.Jobs
         }
 
         [Fact]
+        public void From31TheBootloaderIsNotFlashedAsADisplayImage()
+        {
+            using var app = Connected();
+            Package(app, "Downloads/Display/bootloader/bootloader.hex", Hex(0x0000, Image));
+            OpenFirmware(app, "display_frame");
+            PickAndConfirm(app, "Do you want to upload the new display firmware?");
+            app.WaitFor("The bootloader file is already installed on the tool.");
+            Assert.Empty(FirmwareRequests(app.Tool));
+        }
+
+        [Fact]
         public void Below3TheDisplayImageIsRefusedAndTheTempImageIsFlashedFirst()
         {
             using var app = Connected(display: "2.1.1.0", motor: "2.0.0.1");

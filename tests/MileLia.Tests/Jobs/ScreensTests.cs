@@ -68,6 +68,13 @@ namespace MileLia.Tests.Jobs
             app.Tap("dialog_blue_btn_ok");
             app.Type("CurrentAscTextView", "0.039\n");
             Assert.Contains("Incorrect input", app.WaitFor("Dialog:"));
+            app.Tap("dialog_blue_btn_ok");
+            // An empty TR is refused too; its OK resets nothing.
+            app.Type("CurrentEditText", "\b\b\b\b\n");
+            Assert.Contains("Incorrect input", app.WaitFor("Dialog:"));
+            app.Tap("dialog_blue_btn_ok");
+            app.Quiet(1000);
+            Assert.DoesNotContain(app.Tool.Requests, r => r.Command == 0x86 && r.Page == 40);
             Assert.Equal(page40, app.Tool.Page(40));
         }
 
