@@ -349,7 +349,7 @@ namespace MileLia.Droid.Communication
 		}
 
 
-#if false // duplicate of SetToolConfiguration(Dictionary, string, List<CustomConfigurationData>) in CommunicationManager.9.cs, which is built
+#if false // duplicate of SetToolConfiguration(Dictionary, string, List<CustomConfigurationData>) in CommunicationManager.WriteStepsList.cs, which is built
 		/// <summary>
 		/// Set tool settings of the selected configuration on the QDT tool
 		/// </summary>

@@ -416,7 +416,7 @@ namespace MileLia.Droid.Communication
 
         #region Send
 
-#if false // duplicate of SetToolConfiguration(Dictionary, string, ConfigurationDataUpdate) in CommunicationManager.8.cs, which is built
+#if false // duplicate of SetToolConfiguration(Dictionary, string, ConfigurationDataUpdate) in CommunicationManager.WriteConfiguration.cs, which is built
         /// <summary>
         /// Writes a default single-step configuration. The general fields are copied from the
         /// pending configuration, the step fields are set to defaults, then the current page and
