@@ -143,7 +143,7 @@ namespace MileLia.Tests.Jobs
         {
             using var app = Virtual();
             Edit(app, "rlTargetValue", "11");
-            Save(app, "job4");
+            Save(app, "line4");
             Edit(app, "rlTargetValue", "5");
             app.WaitFor("txtTargetTorqueVal TextView \"5\"");
             Load(app);

@@ -673,7 +673,7 @@ namespace MileLia.Droid.ViewController.Fragments
             listItems.Add(Resources.GetString(Resource.String.torque_unit_ft_lbs));
             listItems.Add(Resources.GetString(Resource.String.torque_unit_dnm));
 
-            // Added for DW-4002 for fixing failure of torque unit not updating after clicking cancel in confirmation dialog
+            // Fixes the torque unit not updating after cancel is clicked in the confirmation dialog
             CustomAlertDialogWithRadioGroup.ShowDialog(mActivity, Resources.GetString(Resource.String.torque_units), GetSelectedTorqueUnitPostion(), listItems, true, true, this, AlertDialogIdentifiers.TORQUE_UNITS_SELECTED);
 
         }
@@ -694,7 +694,7 @@ namespace MileLia.Droid.ViewController.Fragments
             listItems.Add(Resources.GetString(Resource.String.italian));
             listItems.Add(Resources.GetString(Resource.String.spanish));
 
-            // Added for DW-4001 for fixing failure of language not updating after clicking cancel in confirmation dialog
+            // Fixes the language not updating after cancel is clicked in the confirmation dialog
             CustomAlertDialogWithRadioGroup.ShowDialog(mActivity, Resources.GetString(Resource.String.language_selection), Utility.GetSelectedLanguagePostion(), listItems, true, true, this, AlertDialogIdentifiers.LANGUAGE_SELECTED);
         }
 
