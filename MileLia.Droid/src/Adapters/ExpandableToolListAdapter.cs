@@ -311,10 +311,10 @@ namespace MileLia.Droid.Adapters
                     holder.RLShiftDownSpeed.Click += (sender, e) =>
                     {
                         Init(convertView);
-                        Intent viewIntenttudent = null;
+                        Intent shiftDownSpeedIntent = null;
                         
-                                viewIntenttudent = _homeToolSettingsFragment.GetIntentForShiftDownSpeed(holder.TxtShiftDownSpeedVal.Text);
-                                _homeToolSettingsFragment.StartActivity(viewIntenttudent);
+                                shiftDownSpeedIntent = _homeToolSettingsFragment.GetIntentForShiftDownSpeed(holder.TxtShiftDownSpeedVal.Text);
+                                _homeToolSettingsFragment.StartActivity(shiftDownSpeedIntent);
                     };
                 }
                 if (!holder.RlStrategy.HasOnClickListeners)
@@ -452,9 +452,9 @@ namespace MileLia.Droid.Adapters
                     holder.RLTorqueThreshold.Click += (sender, e) =>
                     {
                         Init(convertView);
-                        Intent viewIntenttudent = null;
-                            viewIntenttudent = _homeToolSettingsFragment.GetIntentForTorqueThreshold(holder.TxtTorqueThresholdVal.Text);
-                            _homeToolSettingsFragment.StartActivity(viewIntenttudent);
+                        Intent shiftDownSpeedIntent = null;
+                            shiftDownSpeedIntent = _homeToolSettingsFragment.GetIntentForTorqueThreshold(holder.TxtTorqueThresholdVal.Text);
+                            _homeToolSettingsFragment.StartActivity(shiftDownSpeedIntent);
 
                     };
                 }

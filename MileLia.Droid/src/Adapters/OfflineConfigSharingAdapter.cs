@@ -24,11 +24,11 @@ namespace MileLia.Droid.Adapters
         IList<System.IO.FileSystemInfo> fileSystemInfos;
 
         /// <summary>
-        /// The fsi argument is never used; only visibleThings is shown.
+        /// The fsi argument is never used; only visibleFiles is shown.
         /// </summary>
-        public OfflineConfigSharingAdapter(Context context, EventListener listener, IList<System.IO.FileSystemInfo> visibleThings, IList<System.IO.FileSystemInfo> fsi)
+        public OfflineConfigSharingAdapter(Context context, EventListener listener, IList<System.IO.FileSystemInfo> visibleFiles, IList<System.IO.FileSystemInfo> fsi)
         {
-            this.fileSystemInfos = visibleThings;
+            this.fileSystemInfos = visibleFiles;
             this.sContext = context;
             this.listener = listener;
             checkBoxes = new List<int> { };

@@ -691,15 +691,15 @@ namespace MileLia.Droid.Communication
                         {
                             byte[] PageData = Util.SliceMyByteArray(firmwarebytes, (firmwarebytes.Length - 0x40) - (0x40 * last), 0x40);
 
-                            byte[][] TwoDchar = Util.BytesToByteArray(PageData, 8);
+                            byte[][] pageRows = Util.BytesToByteArray(PageData, 8);
 
                             IsZero = true;
 
-                            for (int i = 0; i < TwoDchar.Length; i++)
+                            for (int i = 0; i < pageRows.Length; i++)
                             {
-                                for (int j = 0; j < TwoDchar[i].Length; j++)
+                                for (int j = 0; j < pageRows[i].Length; j++)
                                 {
-                                    if (TwoDchar[i][j] != 0x00)
+                                    if (pageRows[i][j] != 0x00)
                                     {
                                         IsZero = false;
                                     }

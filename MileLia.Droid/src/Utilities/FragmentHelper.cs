@@ -16,7 +16,7 @@ namespace MileLia.Droid.Utilities
 		/// activity must be a MainActivity, and when shouldAdd is true, tag must already be a key
 		/// in mStacks.
 		/// </summary>
-		public static void PushFragmentsOT(BaseActivity activity, string tag, Android.Support.V4.App.Fragment fragment, bool shouldAdd)
+		public static void PushFragmentsOnTop(BaseActivity activity, string tag, Android.Support.V4.App.Fragment fragment, bool shouldAdd)
 		{
 			Dictionary<string, List<Android.Support.V4.App.Fragment>> mStacks = null;
 			var mStackFrag = ((MainActivity)activity).mStackFrag;

@@ -319,12 +319,12 @@ namespace MileLia.Droid.Utilities
 		/// <summary>
 		/// Rotates the bytes n places to the left: "RIGHTKEY" by 1 gives "IGHTKEYR".
 		/// </summary>
-		public static byte[] ShiftLeft(byte[] data, int n) => Rotate(data, n);
+		public static byte[] RotateLeft(byte[] data, int n) => Rotate(data, n);
 
 		/// <summary>
 		/// Rotates the bytes n places to the right: "LEFT_KEY" by 1 gives "YLEFT_KE".
 		/// </summary>
-		public static byte[] ShiftRight(byte[] data, int n) => Rotate(data, -n);
+		public static byte[] RotateRight(byte[] data, int n) => Rotate(data, -n);
 
 		static byte[] Rotate(byte[] data, int n)
 		{

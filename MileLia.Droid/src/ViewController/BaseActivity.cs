@@ -105,8 +105,8 @@ namespace MileLia.Droid.ViewController
          */
         private void SaveAesKeyDetails()
         {
-            Constants.AES_RIGHTKEY = Utility.GetString(Utility.ShiftLeft(Utility.GetBytes(Constants.RightKey), 1));            
-            string leftKey = Utility.GetString(Utility.ShiftRight(Utility.GetBytes(Constants.LeftKey), 1));
+            Constants.AES_RIGHTKEY = Utility.GetString(Utility.RotateLeft(Utility.GetBytes(Constants.RightKey), 1));            
+            string leftKey = Utility.GetString(Utility.RotateRight(Utility.GetBytes(Constants.LeftKey), 1));
             var editor = MileLiaApplication.GetPreferences(this).Edit();
             editor.PutString(Constants.PREFERENCEKEY_AES_LEFTKEY, leftKey);
             editor.Commit();

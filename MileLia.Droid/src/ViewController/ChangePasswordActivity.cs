@@ -77,7 +77,7 @@ namespace MileLia.Droid.ViewController
                     CustomAlertDialog.ShowDialog(this, GetString(Resource.String.Changepassword), GetString(Resource.String.signupmissmatch), false, false, true, this, AlertDialogIdentifiers.BACKUP_IN_PROGRESS);
                     return;
                 }
-                if (!serviceRequest.Check_for_InternetAsync())
+                if (!serviceRequest.IsInternetAvailable())
                 {
                     CustomAlertDialog.ShowDialog(this, GetString(Resource.String.Changepassword), GetString(Resource.String.internet_not_connected), false, false, true, this, AlertDialogIdentifiers.BACKUP_IN_PROGRESS);
                     return;

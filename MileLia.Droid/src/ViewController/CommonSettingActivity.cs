@@ -249,7 +249,7 @@ namespace MileLia.Droid.ViewController
                 try
                 {
                     TxtGangCountCommonSettings.Text = QxToolManager.GetInstance().UpdateConfig.Total_Gang_Count.ToString();
-                    TxtCycleDelay.Text = Util.GetMilliSeconds(QxToolManager.GetInstance().UpdateConfig.CycleDelay).ToString() + "sec";
+                    TxtCycleDelay.Text = Util.MillisecondsToSeconds(QxToolManager.GetInstance().UpdateConfig.CycleDelay).ToString() + "sec";
                     SetAudibleAlertText();
                     TxtResetConfig.Text = QxToolManager.GetInstance().UpdateConfig.ResetTo.ToString();
                     // ResetTo is a 1-based configuration number, and the preference stores a
@@ -615,7 +615,7 @@ namespace MileLia.Droid.ViewController
                 TxtGangCountCommonSettings.Text = QxToolManager.GetInstance().UpdateConfig.Total_Gang_Count.ToString();
                 // The cycle delay is kept in a field so the edit screen can open with the same
                 // value that is shown.
-                cycleDelay = Util.GetMilliSeconds(QxToolManager.GetInstance().UpdateConfig.CycleDelay).ToString();
+                cycleDelay = Util.MillisecondsToSeconds(QxToolManager.GetInstance().UpdateConfig.CycleDelay).ToString();
                 TxtCycleDelay.Text = cycleDelay + " sec";
                 if (QxToolManager.GetInstance().ToolInfo?.ToolMaxTorque >= 200)
                 {

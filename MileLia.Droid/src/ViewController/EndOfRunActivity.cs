@@ -473,7 +473,7 @@ namespace MileLia.Droid.ViewController
         public void ValidateWritePermissionsInBackup()
         {
         }
-        public void PassDataToFragment(string someValue)
+        public void PassDataToFragment(string responseCode)
         {
         }
 

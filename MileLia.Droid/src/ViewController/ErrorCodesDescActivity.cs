@@ -118,7 +118,7 @@ namespace MileLia.Droid.ViewController
             {
                 var serviceRequest = new ServiceRequest();
                 var httpService = new HttpServices();
-                if (serviceRequest.Check_for_InternetAsync())
+                if (serviceRequest.IsInternetAvailable())
                 {
                     // An empty user table means no account has been stored, so the user is
                     // prompted to log in. A stored user who is logged out gets no dialog at all.

@@ -185,7 +185,7 @@ namespace MileLia.Droid.ViewController
             List<ArticleAttachment> DisplayFirmwareDetails = new List<ArticleAttachment>();
             var serviceRequest = new ServiceRequest();
 
-            if (serviceRequest.Check_for_InternetAsync())
+            if (serviceRequest.IsInternetAvailable())
             {
                 try
                 {

@@ -103,7 +103,7 @@ namespace MileLia.Droid.ViewController
             {
                 rootObj = new RootObjectResponse();
                 serviceRequest = new ServiceRequest();
-                if (serviceRequest.Check_for_InternetAsync())
+                if (serviceRequest.IsInternetAvailable())
                 {
                     CustomAlertDialog.ShowDialog(this, Resources.GetString(Resource.String.Login), Resources.GetString(Resource.String.login_progress), false, false, false, this, AlertDialogIdentifiers.BACKUP_IN_PROGRESS);
                     var result = await serviceRequest.Login(edtmailId.Text, edtPassword.Text);

@@ -150,7 +150,7 @@ namespace MileLia.Droid.ViewController
                     this.ChangeLang(true);
                     SetDrawerLocked(true);
                     mCurrentFragment = Constants.KEY_APPSETTINS_FRAGMENT;
-                    FragmentHelper.PushFragmentsOT(this, mCurrentFragment, new AppSettingsFragment(), true);
+                    FragmentHelper.PushFragmentsOnTop(this, mCurrentFragment, new AppSettingsFragment(), true);
                     SetToolbarTitle(Resources.GetString(Resource.String.settings_option_title));
                     this.BtnNext.Visibility = ViewStates.Visible;
                 }
@@ -161,7 +161,7 @@ namespace MileLia.Droid.ViewController
                     if (!QxController.IsConnected && AppSettingsFragment.IsVirtualMode)
                     {
                         mCurrentFragment = Constants.KEY_VIRTUALMODE_FRAGMENT;
-                        FragmentHelper.PushFragmentsOT(this, mCurrentFragment, new VirtualModeFragment(), true);
+                        FragmentHelper.PushFragmentsOnTop(this, mCurrentFragment, new VirtualModeFragment(), true);
                         SetToolbarTitle(GetString(Resource.String.setup_toolmodelnumber) + " 1");
                         // The bottom bar shows the model number chosen for the offline session.
                         SetBottomBarNotifications(ModelNumberActivity.SelectedModelNumber);
@@ -170,7 +170,7 @@ namespace MileLia.Droid.ViewController
                     else
                     {
                         mCurrentFragment = Constants.KEY_TOOLSETTINGS_FRAGMENT;
-                        FragmentHelper.PushFragmentsOT(this, mCurrentFragment, new HomeToolSettingsFragment(), true);
+                        FragmentHelper.PushFragmentsOnTop(this, mCurrentFragment, new HomeToolSettingsFragment(), true);
                         // The home tool settings page starts on its first group.
                         HomeToolSettingsFragment.groupPosition = 0;
                         if (QxToolManager.GetInstance().ToolInfo != null)
@@ -853,7 +853,7 @@ namespace MileLia.Droid.ViewController
 
         // The controller is created on demand when it is missing. If no port is open, the request
         // is silently dropped.
-        public void UpdateToolConfiguration(string someValue, int pageNumber)
+        public void UpdateToolConfiguration(string responseCode, int pageNumber)
         {
             if (controller == null)
             {
@@ -864,19 +864,19 @@ namespace MileLia.Droid.ViewController
             {
                 // Requests are chosen by fixed command strings. Any string not listed falls
                 // through to the more-steps request for the given page.
-                if (someValue.Equals("FirstConnect"))
+                if (responseCode.Equals("FirstConnect"))
                 {
                     controller.ToolConfiguration();
                 }
-                else if (someValue.Equals("ConfigData"))
+                else if (responseCode.Equals("ConfigData"))
                 {
                     controller.ConfigurationCommonSettingsData();
                 }
-                else if (someValue.Equals("UpdateLatestConfigData"))
+                else if (responseCode.Equals("UpdateLatestConfigData"))
                 {
                     controller.CurrentConfigData(pageNumber);
                 }
-                else if (someValue.Equals("LastPageConfigData"))
+                else if (responseCode.Equals("LastPageConfigData"))
                 {
                     controller.GetPage9ConfigurationData(pageNumber);
                 }
@@ -890,7 +890,7 @@ namespace MileLia.Droid.ViewController
 
         // A reconnect is attempted on every call, so the controller listener and notifications are
         // re-registered before general settings are requested.
-        public void UpdateGeneralSettings(string someValue)
+        public void UpdateGeneralSettings(string responseCode)
         {
             ConnectToTool();
 
@@ -1050,7 +1050,7 @@ namespace MileLia.Droid.ViewController
         // reference.
         public interface IFragmentCommunicator
         {
-            void PassDataToFragment(string someValue);
+            void PassDataToFragment(string responseCode);
 
             void ToolInfo(List<ToolInformation> ToolInfo);
 

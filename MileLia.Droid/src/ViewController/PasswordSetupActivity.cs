@@ -423,8 +423,8 @@ namespace MileLia.Droid.ViewController
 
         public void OpenActivity()
         {
-            Intent todoIntent = new Intent(this, typeof(EndOfRunActivity));
-            StartActivity(todoIntent);
+            Intent endOfRunIntent = new Intent(this, typeof(EndOfRunActivity));
+            StartActivity(endOfRunIntent);
         }
 
         /// <summary>

@@ -181,7 +181,7 @@ namespace MileLia.Droid.ViewController
             {
                 var serviceRequest = new ServiceRequest();
                 // This call is not awaited, so the result is used as a plain bool.
-                bool internetConnect = serviceRequest.Check_for_InternetAsync();
+                bool internetConnect = serviceRequest.IsInternetAvailable();
                 ISharedPreferences pref = Application.Context.GetSharedPreferences("MyPref", FileCreationMode.Private);
                 ISharedPreferencesEditor editor = pref.Edit();
 

@@ -95,7 +95,7 @@ namespace MileLia.Droid.ViewController
                 // again.
                 if (edtOrg.Text.Length >= 3 && stringOrglst.Count == 0 && !orgNotAvailable)
                 {
-                    bool isInternetAvailable = serviceRequest.Check_for_InternetAsync();
+                    bool isInternetAvailable = serviceRequest.IsInternetAvailable();
 
                     List<RootObjectOrganisation> lstRootOrganisation = new List<RootObjectOrganisation>();
                     if (isInternetAvailable)
@@ -186,7 +186,7 @@ namespace MileLia.Droid.ViewController
                 // stringSitelst is empty and no zero-result flag is set.
                 if (edtSite.Text.Length >= 3 && stringSitelst.Count == 0 && !siteNotAvailable)
                 {
-                    bool isInternetAvailable = serviceRequest.Check_for_InternetAsync();
+                    bool isInternetAvailable = serviceRequest.IsInternetAvailable();
                     string selection = edtOrg.Text;
                     // Resolves OrgPos from the typed organisation, using a case-insensitive exact
                     // match.
@@ -349,7 +349,7 @@ namespace MileLia.Droid.ViewController
         async void GetAllOrg()
         {
             HttpServices httpServices = new HttpServices();
-            bool isInternetAvailable = serviceRequest.Check_for_InternetAsync();
+            bool isInternetAvailable = serviceRequest.IsInternetAvailable();
             List<RootObjectOrganisation> lstRootOrganisation = new List<RootObjectOrganisation>();
             if (isInternetAvailable)
             {
@@ -409,7 +409,7 @@ namespace MileLia.Droid.ViewController
         #region Get Site List
         async void GetAllSites()
         {
-            bool isInternetAvailable = serviceRequest.Check_for_InternetAsync();
+            bool isInternetAvailable = serviceRequest.IsInternetAvailable();
             if (isInternetAvailable)
             {
                 rootobjSite = await serviceRequest.GetSites();
@@ -508,7 +508,7 @@ namespace MileLia.Droid.ViewController
 
                 else if (!string.IsNullOrEmpty(edtOrg.Text) && !string.IsNullOrEmpty(edtSite.Text))
                 {
-                    bool isInternetAvailable = serviceRequest.Check_for_InternetAsync();
+                    bool isInternetAvailable = serviceRequest.IsInternetAvailable();
                     string selection = edtOrg.Text;
                     if (stringOrglst.Contains(selection, StringComparer.OrdinalIgnoreCase))
                     {
@@ -609,13 +609,13 @@ namespace MileLia.Droid.ViewController
 
                                 rootObjSite = new RootObjectAddSite();
                                 string site_name = edtOrg.Text;
-                                string MerchantID = edtSite.Text;
-                                string orgMerchant;
+                                string siteText = edtSite.Text;
+                                string siteExternalId;
                                 // external_id is limited to 32 characters. Shorter names are used
                                 // as they are.
                                 if (edtSite.Text.Length <= 32)
                                 {
-                                    orgMerchant = MerchantID;
+                                    siteExternalId = siteText;
                                 }
                                 else
                                 {                                     
@@ -623,12 +623,12 @@ namespace MileLia.Droid.ViewController
                                     // dash, and up to 13 characters of suffix, so at most 32. For
                                     // example, a 25-character organisation with a 20-character
                                     // suffix gives 18 + 1 + 13 = 32.
-                                    orgMerchant = firstSubString.Substring(0, Math.Min(18, firstSubString.Length)) + "-" + secondSubString.Substring(0, Math.Min(13, secondSubString.Length));
+                                    siteExternalId = firstSubString.Substring(0, Math.Min(18, firstSubString.Length)) + "-" + secondSubString.Substring(0, Math.Min(13, secondSubString.Length));
 
                                 }
                                 RootObjectSiteInput rootobject = new RootObjectSiteInput();
                                 rootobject.data = new MileLia.Model.SiteInput.Data();
-                                rootobject.data.external_id = orgMerchant;
+                                rootobject.data.external_id = siteExternalId;
                                 rootobject.data.attributes = new MileLia.Model.SiteInput.Attributes();
                                 rootobject.data.attributes.organization_id = (long)lstOrg.organization.id;
                                 // site_name keeps the full typed text; only external_id is
@@ -691,20 +691,20 @@ namespace MileLia.Droid.ViewController
 
                                 rootObjSite = new RootObjectAddSite();
                                 string site_name = edtOrg.Text;
-                                string MerchantID = edtSite.Text;
-                                string orgMerchant;
+                                string siteText = edtSite.Text;
+                                string siteExternalId;
                                 if (edtSite.Text.Length <= 32)
                                 {
-                                    orgMerchant = MerchantID;
+                                    siteExternalId = siteText;
                                 }
                                 else
                                 {
-                                    orgMerchant = firstSubString.Substring(0, Math.Min(18, firstSubString.Length)) + "-" + secondSubString.Substring(0, Math.Min(13, secondSubString.Length));
+                                    siteExternalId = firstSubString.Substring(0, Math.Min(18, firstSubString.Length)) + "-" + secondSubString.Substring(0, Math.Min(13, secondSubString.Length));
                                 }
 
                                 RootObjectSiteInput rootobject = new RootObjectSiteInput();
                                 rootobject.data = new MileLia.Model.SiteInput.Data();
-                                rootobject.data.external_id = orgMerchant;
+                                rootobject.data.external_id = siteExternalId;
                                 rootobject.data.attributes = new MileLia.Model.SiteInput.Attributes();
                                 // The organisation id comes from the autocomplete response at
                                 // OrgPos, not from a newly created organisation.
@@ -758,7 +758,7 @@ namespace MileLia.Droid.ViewController
                 }
                 else if (!string.IsNullOrEmpty(edtOrg.Text) && string.IsNullOrEmpty(edtSite.Text))
                 {
-                    bool isInternetAvailable = serviceRequest.Check_for_InternetAsync();
+                    bool isInternetAvailable = serviceRequest.IsInternetAvailable();
 
                     string selection = edtOrg.Text;
                     if (stringOrglst.Contains(selection, StringComparer.OrdinalIgnoreCase))

@@ -160,7 +160,7 @@ namespace MileLia.Droid.ViewController
                     // Every row below is filled inside one try. If a step throws, the later rows
                     // keep their layout defaults.
                     TxtGangCountCommonSettings.Text = AppSettingsFragment.VirtualModeUpdateConfig.Total_Gang_Count.ToString();
-                    TxtCycleDelay.Text = Util.GetMilliSeconds(AppSettingsFragment.VirtualModeUpdateConfig.CycleDelay) + "sec";
+                    TxtCycleDelay.Text = Util.MillisecondsToSeconds(AppSettingsFragment.VirtualModeUpdateConfig.CycleDelay) + "sec";
 
                     SetAudibleAlertText();
 
@@ -430,7 +430,7 @@ namespace MileLia.Droid.ViewController
                 TxtGangCountCommonSettings.Text = AppSettingsFragment.VirtualModeUpdateConfig.Total_Gang_Count.ToString();
                 // cycleDelay is kept in a field because the cycle delay edit screen is opened with
                 // this value, not with the label text.
-                cycleDelay = Util.GetMilliSeconds(AppSettingsFragment.VirtualModeUpdateConfig.CycleDelay).ToString();
+                cycleDelay = Util.MillisecondsToSeconds(AppSettingsFragment.VirtualModeUpdateConfig.CycleDelay).ToString();
                 TxtCycleDelay.Text = cycleDelay + " sec";
 
                 // The edit screen hands back reverse speed through a static field, and 0 means

@@ -1367,22 +1367,22 @@ namespace MileLia.Droid.ViewController
                     // Output speed comes from motor speed, the ASC factor and the pole count of
                     // the selected model. Here ASC is used unrounded. The shift-down and
                     // torque-angle validators round it to four places.
-                    float muxSpeedVal = Util.ToolOutputSpeedInRPM(ModelNumberActivity.MotorSpeed, ModelNumberActivity.ASC, (int)ModelNumberActivity.NumberOfPoles);
+                    float maxOutputSpeed = Util.ToolOutputSpeedInRPM(ModelNumberActivity.MotorSpeed, ModelNumberActivity.ASC, (int)ModelNumberActivity.NumberOfPoles);
                     float toolMaxTorque = ModelNumberActivity.ToolMaxTorque;
                     // Holds the float or the integer shift-down speed, depending on the 200
                     // capacity split. It is the value compared against and then replaced below.
                     var shiftDownSpeed = toolMaxTorque >= 200 ? Config.ShiftDownSpeedInFloat : Config.ShiftDownSpeedInRPM;
                     if (Utility.GetSelectedUserMode().Equals(Utilities.Constants.KEY_INDUSTRIAL))
                     {
-                        if (value >= Util.GetPercentVal(muxSpeedVal, 10) && value <= Util.GetPercentVal(muxSpeedVal, 110))
+                        if (value >= Util.GetPercentVal(maxOutputSpeed, 10) && value <= Util.GetPercentVal(maxOutputSpeed, 110))
                         {
-                            if (value <= Util.GetPercentVal(muxSpeedVal, 100))
+                            if (value <= Util.GetPercentVal(maxOutputSpeed, 100))
                             {
                                 shiftDownSpeed = value;
                             }
                             else
                             {
-                                shiftDownSpeed = Util.GetPercentVal(muxSpeedVal, 100);
+                                shiftDownSpeed = Util.GetPercentVal(maxOutputSpeed, 100);
                             }
                             // Step 9 means reverse speed. It is written to the last ConfigsArray
                             // entry, whatever the step count, and mirrored into the static
@@ -1431,7 +1431,7 @@ namespace MileLia.Droid.ViewController
                     {
                         // A zero entry is rejected explicitly, and the entry must be strictly
                         // greater than the current shift-down speed. Equal speeds fail.
-                        if (value != 0 && value >= Util.GetPercentVal(muxSpeedVal, 10) && value > shiftDownSpeed && value <= Util.GetPercentVal(muxSpeedVal, 110))
+                        if (value != 0 && value >= Util.GetPercentVal(maxOutputSpeed, 10) && value > shiftDownSpeed && value <= Util.GetPercentVal(maxOutputSpeed, 110))
                         {
                             if (Config.Cur_Step == 9)
                             {
@@ -1471,20 +1471,20 @@ namespace MileLia.Droid.ViewController
                 }
                 else
                 {
-                    float muxSpeedVal = Util.ToolOutputSpeedInRPM(ModelNumberActivity.MotorSpeed, ModelNumberActivity.ASC, (int)ModelNumberActivity.NumberOfPoles);
+                    float maxOutputSpeed = Util.ToolOutputSpeedInRPM(ModelNumberActivity.MotorSpeed, ModelNumberActivity.ASC, (int)ModelNumberActivity.NumberOfPoles);
                     float toolMaxTorque = ModelNumberActivity.ToolMaxTorque;
                     var shiftDownSpeed = toolMaxTorque >= 200 ? Config.ShiftDownSpeedInFloat : Config.ShiftDownSpeedInRPM;
                     if (Utility.GetSelectedUserMode().Equals(Utilities.Constants.KEY_INDUSTRIAL))
                     {
-                        if (value >= Util.GetPercentVal(muxSpeedVal, 10) && value <= Util.GetPercentVal(muxSpeedVal, 110))
+                        if (value >= Util.GetPercentVal(maxOutputSpeed, 10) && value <= Util.GetPercentVal(maxOutputSpeed, 110))
                         {
-                            if (value <= Util.GetPercentVal(muxSpeedVal, 100))
+                            if (value <= Util.GetPercentVal(maxOutputSpeed, 100))
                             {
                                 shiftDownSpeed = value;
                             }
                             else
                             {
-                                shiftDownSpeed = Util.GetPercentVal(muxSpeedVal, 100);
+                                shiftDownSpeed = Util.GetPercentVal(maxOutputSpeed, 100);
                             }
                             if (Config.Cur_Step == 9)
                             {
@@ -1520,7 +1520,7 @@ namespace MileLia.Droid.ViewController
                     }
                     else
                     {
-                        if (value != 0 && value >= Util.GetPercentVal(muxSpeedVal, 10) && value > shiftDownSpeed && value <= Util.GetPercentVal(muxSpeedVal, 110))
+                        if (value != 0 && value >= Util.GetPercentVal(maxOutputSpeed, 10) && value > shiftDownSpeed && value <= Util.GetPercentVal(maxOutputSpeed, 110))
                         {
                             if (Config.Cur_Step == 9)
                             {
@@ -2294,22 +2294,22 @@ namespace MileLia.Droid.ViewController
             {
                 if (Config != null)
                 {
-                    float muxSpeedVal = 0;
+                    float maxOutputSpeed = 0;
                     float toolMaxTorque = ModelNumberActivity.ToolMaxTorque;
-                    muxSpeedVal = Util.ToolOutputSpeedInRPM(ModelNumberActivity.MotorSpeed, Math.Round(ModelNumberActivity.ASC, 4), (int)ModelNumberActivity.NumberOfPoles);
+                    maxOutputSpeed = Util.ToolOutputSpeedInRPM(ModelNumberActivity.MotorSpeed, Math.Round(ModelNumberActivity.ASC, 4), (int)ModelNumberActivity.NumberOfPoles);
                     // Step 1, or a configuration without step entries, uses the top-level fields.
                     if (Config.ConfigsArray == null || Config.Cur_Step <= 1)
                     {
                         var shiftDownSpeed = toolMaxTorque >= 200 ? Config.ShiftDownSpeedInFloat : Config.ShiftDownSpeedInRPM;
-                        if (finalValue >= Util.GetPercentVal(muxSpeedVal, 10) && finalValue <= Util.GetPercentVal(muxSpeedVal, 110))
+                        if (finalValue >= Util.GetPercentVal(maxOutputSpeed, 10) && finalValue <= Util.GetPercentVal(maxOutputSpeed, 110))
                         {
-                            if (finalValue <= Util.GetPercentVal(muxSpeedVal, 100))
+                            if (finalValue <= Util.GetPercentVal(maxOutputSpeed, 100))
                             {
                                 shiftDownSpeed = (float)finalValue;
                             }
                             else
                             {
-                                shiftDownSpeed = Util.GetPercentVal(muxSpeedVal, 100);
+                                shiftDownSpeed = Util.GetPercentVal(maxOutputSpeed, 100);
                             }
                             if (toolMaxTorque >= 200)
                             {
@@ -2334,15 +2334,15 @@ namespace MileLia.Droid.ViewController
                     {
                         // Later steps edit their own entry at index Cur_Step - 2.
                         var shiftDownSpeed = toolMaxTorque >= 200 ? Config.ConfigsArray[Config.Cur_Step - 2].ShiftDownSpeedInFloat : Config.ConfigsArray[Config.Cur_Step - 2].ShiftDownSpeedInRPM;
-                        if (finalValue >= Util.GetPercentVal(muxSpeedVal, 10) && finalValue <= Util.GetPercentVal(muxSpeedVal, 110))
+                        if (finalValue >= Util.GetPercentVal(maxOutputSpeed, 10) && finalValue <= Util.GetPercentVal(maxOutputSpeed, 110))
                         {
-                            if (finalValue <= Util.GetPercentVal(muxSpeedVal, 100))
+                            if (finalValue <= Util.GetPercentVal(maxOutputSpeed, 100))
                             {
                                 shiftDownSpeed = (float)finalValue;
                             }
                             else
                             {
-                                shiftDownSpeed = Util.GetPercentVal(muxSpeedVal, 100);
+                                shiftDownSpeed = Util.GetPercentVal(maxOutputSpeed, 100);
                             }
                             if (toolMaxTorque >= 200)
                             {
@@ -2637,12 +2637,12 @@ namespace MileLia.Droid.ViewController
             {
                 if (Config != null && Config.ConfigsArray != null && Config.Cur_Step > 1)
                 {
-                    float muxSpeedVal = Util.ToolOutputSpeedInRPM(ModelNumberActivity.MotorSpeed, Math.Round(ModelNumberActivity.ASC, 4), (int)ModelNumberActivity.NumberOfPoles);
+                    float maxOutputSpeed = Util.ToolOutputSpeedInRPM(ModelNumberActivity.MotorSpeed, Math.Round(ModelNumberActivity.ASC, 4), (int)ModelNumberActivity.NumberOfPoles);
                     float toolMaxTorque = ModelNumberActivity.ToolMaxTorque;
                     // The step entry's free speed, in the field matching the tool's capacity, is
                     // used as the cap.
                     var freeSpeed = toolMaxTorque >= 200 ? Config.ConfigsArray[Config.Cur_Step - 2].FreeSpeedInFloat : Config.ConfigsArray[Config.Cur_Step - 2].FreeSpeedInRPM;
-                    if (finalValue >= Util.GetPercentVal(muxSpeedVal, 10) && finalValue <= freeSpeed && finalValue <= Util.GetPercentVal(muxSpeedVal, 100))
+                    if (finalValue >= Util.GetPercentVal(maxOutputSpeed, 10) && finalValue <= freeSpeed && finalValue <= Util.GetPercentVal(maxOutputSpeed, 100))
                     {
                         if (toolMaxTorque >= 200)
                         {
@@ -2663,10 +2663,10 @@ namespace MileLia.Droid.ViewController
                 }
                 else
                 {
-                    float muxSpeedVal = Util.ToolOutputSpeedInRPM(ModelNumberActivity.MotorSpeed, Math.Round(ModelNumberActivity.ASC, 4), (int)ModelNumberActivity.NumberOfPoles);
+                    float maxOutputSpeed = Util.ToolOutputSpeedInRPM(ModelNumberActivity.MotorSpeed, Math.Round(ModelNumberActivity.ASC, 4), (int)ModelNumberActivity.NumberOfPoles);
                     float toolMaxTorque = ModelNumberActivity.ToolMaxTorque;
                     var freeSpeed = toolMaxTorque >= 200 ? Config.FreeSpeedInFloat : Config.FreeSpeedInRPM;
-                    if (finalValue >= Util.GetPercentVal(muxSpeedVal, 10) && finalValue <= freeSpeed && finalValue <= Util.GetPercentVal(muxSpeedVal, 100))
+                    if (finalValue >= Util.GetPercentVal(maxOutputSpeed, 10) && finalValue <= freeSpeed && finalValue <= Util.GetPercentVal(maxOutputSpeed, 100))
                     {
                         if (toolMaxTorque >= 200)
                         {

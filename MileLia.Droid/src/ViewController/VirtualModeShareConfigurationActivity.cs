@@ -48,7 +48,7 @@ namespace MileLia.Droid.ViewController
         private bool IsFileSelected;
         private bool ETSCurrentStatus;
         private RecyclerView.LayoutManager mLayoutManager;
-        private IList<FileSystemInfo> visibleThings;
+        private IList<FileSystemInfo> visibleFiles;
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -71,7 +71,7 @@ namespace MileLia.Droid.ViewController
         private void UpdateView()
         {
             ListFiles(Constants.ConfigurationFilesDirectory);
-            if (visibleThings != null && visibleThings.ToList().Count > 0)
+            if (visibleFiles != null && visibleFiles.ToList().Count > 0)
             {
                 LstFiles.SetAdapter(offlineConfigSharingAdapter);
 
@@ -154,7 +154,7 @@ namespace MileLia.Droid.ViewController
                     for (int i = 0; i < checkboxes.Count; i++)
                     {
                         // get the file    
-                        FileSystemInfo item = visibleThings[checkboxes[i]];
+                        FileSystemInfo item = visibleFiles[checkboxes[i]];
                         // Directories are listed and can be ticked, but only plain files become
                         // attachments.
                         if (Utility.IsFile(item))
@@ -243,27 +243,27 @@ namespace MileLia.Droid.ViewController
                 // A new list and adapter are built on every listing. UpdateView attaches the
                 // adapter only when something was found, so an empty folder leaves the previous
                 // adapter in the view.
-                visibleThings = new List<FileSystemInfo>();
-                offlineConfigSharingAdapter = new OfflineConfigSharingAdapter(this, this, visibleThings, visibleThings);
+                visibleFiles = new List<FileSystemInfo>();
+                offlineConfigSharingAdapter = new OfflineConfigSharingAdapter(this, this, visibleFiles, visibleFiles);
                 DirectoryInfo dirInfo = new DirectoryInfo(directory.Path);
 
 
                 // only directories and configuration files selected to be visible
-                var bFis = dirInfo.GetFileSystemInfos().Where(item => Utility.IsFileVisible(item));
-                foreach (var item in bFis)
+                var visibleEntries = dirInfo.GetFileSystemInfos().Where(item => Utility.IsFileVisible(item));
+                foreach (var item in visibleEntries)
                 {
                     // FileSystemInfo.Extension includes the leading dot, so CONFIG_FILE_FORMAT is
                     // compared in that form, ignoring case.
                     if (Utility.IsDirectory(item) || item.Extension.Equals(Constants.CONFIG_FILE_FORMAT, StringComparison.CurrentCultureIgnoreCase))
                     {
-                        visibleThings.Add(item);
+                        visibleFiles.Add(item);
                     }
                 }
                 // Keeps the listed directory so later code can refer to the same folder.
                 Dir = dirInfo;
-                if (visibleThings != null && visibleThings.ToList().Count > 0)
+                if (visibleFiles != null && visibleFiles.ToList().Count > 0)
                 {
-                    offlineConfigSharingAdapter.AddDirectoryContents(visibleThings);
+                    offlineConfigSharingAdapter.AddDirectoryContents(visibleFiles);
                     LstFiles.RefreshDrawableState();
                 }
             }
@@ -396,7 +396,7 @@ namespace MileLia.Droid.ViewController
             {
                 if (value)
                 {
-                    // Stored values are row positions in visibleThings. ShareSelectedFiles looks
+                    // Stored values are row positions in visibleFiles. ShareSelectedFiles looks
                     // them up there, so they only match while the list they were ticked against is
                     // still in place.
                     checkboxes.Add(position);

@@ -20,7 +20,7 @@ namespace MileLia.BusinessLogic
         {
             // Starts as the step count passed in. With no steps programmed and a strategy that
             // matches none of the three keys, byte 2 stays 0.
-            int SelectedStrategy = StepsProgrammedInConfig;
+            int stepCount = StepsProgrammedInConfig;
 
             if (StepsProgrammedInConfig == 0)
             {
@@ -67,30 +67,30 @@ namespace MileLia.BusinessLogic
                 // steps, because the angle step follows the torque step.
                 if (UserSelectedStrategy.Equals(Constants.KEY_TORQUE) || UserSelectedStrategy.Equals(Constants.KEY_ANGLE))
                 {
-                    SelectedStrategy = 1;
+                    stepCount = 1;
                 }
                 else if (UserSelectedStrategy.Equals(Constants.KEY_TORQUEANGLE))
                 {
-                    SelectedStrategy = 2;
+                    stepCount = 2;
                 }
             }
             else if (StepsProgrammedInConfig > 0)
             {
-                // This branch assigns the value SelectedStrategy already holds, so for any count
+                // This branch assigns the value stepCount already holds, so for any count
                 // above 0 byte 2 is always the count passed in. A negative count is also passed
                 // through, and Convert.ToByte then throws OverflowException.
                 if (UserSelectedStrategy.Equals(Constants.KEY_TORQUE) || UserSelectedStrategy.Equals(Constants.KEY_ANGLE))
                 {
-                    SelectedStrategy = StepsProgrammedInConfig;
+                    stepCount = StepsProgrammedInConfig;
                 }
             }
 
             // Convert.ToByte throws OverflowException for values outside 0–255, so the step count
             // must fit in one byte.
-            Array.Copy(new byte[] { Convert.ToByte(SelectedStrategy) }, 0, payload, 2, 1);
+            Array.Copy(new byte[] { Convert.ToByte(stepCount) }, 0, payload, 2, 1);
 
-            int ScrewStrategy = (int)Util.TighteningMode(UserSelectedStrategy);
-            Array.Copy(new byte[] { Convert.ToByte(ScrewStrategy) }, 0, payload, 7, 1);
+            int tighteningMode = (int)Util.TighteningMode(UserSelectedStrategy);
+            Array.Copy(new byte[] { Convert.ToByte(tighteningMode) }, 0, payload, 7, 1);
             return payload;
         }
 

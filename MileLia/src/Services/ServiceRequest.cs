@@ -267,12 +267,12 @@ namespace MileLia.Services
             return response;
         }
 
-        public async Task<List<ExternalIdToolDatum>> Toolwithexternalid(string rootObjAddTool)
+        public async Task<List<ExternalIdToolDatum>> Toolwithexternalid(string externalId)
         {
             var response = new List<ExternalIdToolDatum>();
             // The external id is appended unescaped, so it must not contain characters such as '&'
             // or '#'.
-            string url = baseURLprod + "api/sunshine/objects/records?type=tools&external_id=" + rootObjAddTool;
+            string url = baseURLprod + "api/sunshine/objects/records?type=tools&external_id=" + externalId;
             response = await httpServices.Toolwithexternalid(url);
             return response;
         }
@@ -307,10 +307,10 @@ namespace MileLia.Services
             return await httpServices.GetToolsDashboardDetails(url);
         }
         /// <summary>
-        /// Despite its name this is synchronous. It reports false whenever the connectivity plugin
-        /// throws, so a plugin failure looks the same as being offline.
+        /// It reports false whenever the connectivity plugin throws, so a plugin failure looks the
+        /// same as being offline.
         /// </summary>
-        public bool Check_for_InternetAsync()
+        public bool IsInternetAvailable()
         {
             var netstatus = false;
             try

@@ -78,7 +78,7 @@ namespace MileLia.Utilities
             return newValue;
         }
 
-        public static byte[] ConvertBytesToUint(uint number)
+        public static byte[] ConvertUintToBytes(uint number)
         {
             // The most significant byte goes first (big-endian). This is the opposite of
             // BytesToUInt, which reads index 0 as least significant. A round trip through the two
@@ -90,16 +90,16 @@ namespace MileLia.Utilities
 
             return new byte[4] { byte1, byte2, byte3, byte4};
         }
-        public static double GetMilliSeconds(double value)
+        public static double MillisecondsToSeconds(double value)
         {
             return value * 0.001;
         }
 
-        public static int CombineConvertBytesToInt(byte pageHigh, byte pageLow)
+        public static int CombineConvertBytesToInt(byte lowByte, byte highByte)
         {
-            // The first argument goes in the low byte on little-endian machines, despite its name.
+            // The first argument goes in the low byte on little-endian machines.
             // Example: (0x34, 0x12) gives 0x1234.
-            return BitConverter.ToUInt16(new byte[] { pageHigh, pageLow }, 0);
+            return BitConverter.ToUInt16(new byte[] { lowByte, highByte }, 0);
         }
 
         public static byte[] ConvertIntToBytes(int number)
@@ -228,7 +228,7 @@ namespace MileLia.Utilities
         /// </summary>
         /// <returns></returns>
         /// <param name="data"></param>
-        public static string StringToByte(string data)
+        public static string BinaryStringToHex(string data)
         {
             // Throws on characters other than 0 and 1. Output has no leading zeros, so "00001111"
             // gives "F".

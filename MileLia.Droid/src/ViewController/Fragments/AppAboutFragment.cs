@@ -148,7 +148,7 @@ namespace MileLia.Droid.ViewController.Fragments
             AppVersionTxt.Text = Resources.GetString(Resource.String.txt_app_version) + " v" + this.mActivity.PackageManager.GetPackageInfo(appLibName, 0).VersionName;
         }
 
-        public void PassDataToFragment(string someValue)
+        public void PassDataToFragment(string responseCode)
         {
             
         }

@@ -841,23 +841,23 @@ namespace MileLia.Droid.ViewController.Fragments
         /// <summary>
         /// Receives a notification message from the activity and updates the view state.
         /// </summary>
-        /// <param name="someValue">Some value.</param>
-        public void PassDataToFragment(string someValue)
+        /// <param name="responseCode">Some value.</param>
+        public void PassDataToFragment(string responseCode)
         {
             try
             {
                 mActivity.RunOnUiThread(() =>
                 {
-                    mActivity.SetBottomBarNotifications(someValue);
+                    mActivity.SetBottomBarNotifications(responseCode);
                     // Messages are matched against localized resource strings, ignoring case. A
                     // message in another language does not match.
-                    if (someValue.Equals(Resources.GetString(Resource.String.tool_passcode_changed), StringComparison.OrdinalIgnoreCase))
+                    if (responseCode.Equals(Resources.GetString(Resource.String.tool_passcode_changed), StringComparison.OrdinalIgnoreCase))
                     {
                         CustomAlertDialog.DismissDialog();
                         // The pending unit is saved only after the tool confirms the change.
                         Utility.UpdateSelectedTorqueUnits((int)Util.TorqueDispUnits(TorqueUnitsSelected));
                     }
-                    else if (someValue.Equals(Resources.GetString(Resource.String.tool_torque_unit_failed_restore), StringComparison.OrdinalIgnoreCase))
+                    else if (responseCode.Equals(Resources.GetString(Resource.String.tool_torque_unit_failed_restore), StringComparison.OrdinalIgnoreCase))
                     {
                         CustomAlertDialog.DismissDialog();
                     }

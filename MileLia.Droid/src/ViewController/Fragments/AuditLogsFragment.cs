@@ -261,10 +261,10 @@ namespace MileLia.Droid.ViewController.Fragments
         /// May be called off the UI thread, so the text is posted to the UI thread before it is
         /// shown.
         /// </summary>
-        public void PassDataToFragment(string someValue)
+        public void PassDataToFragment(string responseCode)
         {
             mActivity.RunOnUiThread(() => {
-                mActivity.SetBottomBarNotifications(someValue);
+                mActivity.SetBottomBarNotifications(responseCode);
             });
         }
 

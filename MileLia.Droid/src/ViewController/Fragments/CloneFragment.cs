@@ -149,13 +149,13 @@ namespace MileLia.Droid.ViewController.Fragments
         #endregion
 
         #region Communication Methods
-        public void PassDataToFragment(string someValue)
+        public void PassDataToFragment(string responseCode)
         {
             // This updates the bottom bar notifications on the UI thread, since the caller may be
             // on another thread.
             mActivity.RunOnUiThread(() =>
             {
-                mActivity.SetBottomBarNotifications(someValue);
+                mActivity.SetBottomBarNotifications(responseCode);
             });
         }
 

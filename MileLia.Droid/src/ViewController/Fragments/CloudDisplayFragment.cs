@@ -103,7 +103,7 @@ namespace MileLia.Droid.ViewController.Fragments
             try
             {
                 ServiceRequest s = new ServiceRequest();
-                if (s.Check_for_InternetAsync())
+                if (s.IsInternetAvailable())
                 {
                     // The cloud list is fetched only on the first display click. Otherwise the
                     // static lists from an earlier fetch are shown again.
@@ -194,7 +194,7 @@ namespace MileLia.Droid.ViewController.Fragments
 
             {
                 ServiceRequest serviceRequest = new ServiceRequest();
-                if (serviceRequest.Check_for_InternetAsync())
+                if (serviceRequest.IsInternetAvailable())
                 {
                     CustomAlertDialog.ShowDialog(this.Context, this.GetString(Resource.String.title_please_wait), this.GetString(Resource.String.err_UpdateData), false, false, false, this, AlertDialogIdentifiers.BACKPRESSED);
                     List<ArticleAttachment> article = new List<ArticleAttachment>();
@@ -623,7 +623,7 @@ namespace MileLia.Droid.ViewController.Fragments
         {
 
         }
-        public void PassDataToFragment(string someValue)
+        public void PassDataToFragment(string responseCode)
         {
         }
 

@@ -63,7 +63,7 @@ namespace MileLia.Droid.ViewController.Fragments
         {
             ServiceRequest _serviceHelper = new ServiceRequest();
             bool NetworkConnectivity;
-            NetworkConnectivity = _serviceHelper.Check_for_InternetAsync();
+            NetworkConnectivity = _serviceHelper.IsInternetAvailable();
             try
             {
                 if (NetworkConnectivity)
@@ -115,7 +115,7 @@ namespace MileLia.Droid.ViewController.Fragments
             {
                 ServiceRequest _serviceHelper = new ServiceRequest();
                 bool NetworkConnectivity;
-                NetworkConnectivity = _serviceHelper.Check_for_InternetAsync();
+                NetworkConnectivity = _serviceHelper.IsInternetAvailable();
                 if (NetworkConnectivity)
                 {
                     CustomAlertDialog.ShowDialog(Context, GetString(Resource.String.Network_issue),
@@ -387,7 +387,7 @@ namespace MileLia.Droid.ViewController.Fragments
         public void OnOk(AlertDialogIdentifiers dialogEnum, string passcode)
         {
         }
-        public void PassDataToFragment(string someValue)
+        public void PassDataToFragment(string responseCode)
         {
         }
         public void ToolInfo(List<ToolInformation> ToolInfo) { }

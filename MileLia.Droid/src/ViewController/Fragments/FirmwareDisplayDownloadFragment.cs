@@ -540,7 +540,7 @@ namespace MileLia.Droid.ViewController.Fragments
         {
         }
 
-        public void PassDataToFragment(string someValue)
+        public void PassDataToFragment(string responseCode)
         {
         }
 

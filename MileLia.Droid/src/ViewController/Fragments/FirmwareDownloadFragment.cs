@@ -324,7 +324,7 @@ namespace MileLia.Droid.ViewController.Fragments
           
         }
 
-        public void PassDataToFragment(string someValue)
+        public void PassDataToFragment(string responseCode)
         {
            
         }

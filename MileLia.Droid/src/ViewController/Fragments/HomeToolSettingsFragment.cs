@@ -989,15 +989,15 @@ namespace MileLia.Droid.ViewController.Fragments
         /// Handles status strings sent from the activity. They are always shown in the bottom bar,
         /// and a few of them also trigger dialog changes.
         /// </summary>
-        public void PassDataToFragment(string someValue)
+        public void PassDataToFragment(string responseCode)
         {
             try
             {
-                someValue.Equals("Time Sync Success");
+                responseCode.Equals("Time Sync Success");
 
                 // Compared with the localized resource text, so the caller must send exactly that
                 // string for the disconnect path to run.
-                if (someValue.Equals(GetString(Resource.String.DeviceDisconnected)))
+                if (responseCode.Equals(GetString(Resource.String.DeviceDisconnected)))
                 {
                     Utility.UpdateSelectedStrategy((Int32)Strategies.Torque);
                     UpdateDisconnectUI();
@@ -1006,10 +1006,10 @@ namespace MileLia.Droid.ViewController.Fragments
                 mActivity.RunOnUiThread(new Action(() =>
                 {
 
-                    mActivity.SetBottomBarNotifications(someValue);
+                    mActivity.SetBottomBarNotifications(responseCode);
                     try
                     {
-                        if (someValue.Equals(GetString(Resource.String.successfullyJumpedToConfig), StringComparison.OrdinalIgnoreCase))
+                        if (responseCode.Equals(GetString(Resource.String.successfullyJumpedToConfig), StringComparison.OrdinalIgnoreCase))
                         {
                             CustomAlertDialog.DismissDialog();
                         }
@@ -1022,14 +1022,14 @@ namespace MileLia.Droid.ViewController.Fragments
 
                 // The warning is delayed by 3 seconds so that it follows whatever dialog the
                 // current command put up.
-                if (someValue.Equals(GetString(Resource.String.errorUpdateAPP)))
+                if (responseCode.Equals(GetString(Resource.String.errorUpdateAPP)))
                 {
 
                     handler.PostDelayed(() =>
                     {
                         mActivity.RunOnUiThread(() =>
                         {
-                            CustomAlertDialog.ShowDialog(mActivity, GetString(Resource.String.Warning), someValue,
+                            CustomAlertDialog.ShowDialog(mActivity, GetString(Resource.String.Warning), responseCode,
                                         false, false, true, this, AlertDialogIdentifiers.WARNING_MESSAGE);
 
                         });
@@ -1040,7 +1040,7 @@ namespace MileLia.Droid.ViewController.Fragments
                 }
 
 
-                if (someValue.Equals(CommandResultCode.CALCEOVOLT) || someValue.Equals(CommandResultCode.VOLTAGE_OUT_OF_RANGE))
+                if (responseCode.Equals(CommandResultCode.CALCEOVOLT) || responseCode.Equals(CommandResultCode.VOLTAGE_OUT_OF_RANGE))
                 {
                     handler.PostDelayed(() =>
                     {
@@ -2794,8 +2794,8 @@ namespace MileLia.Droid.ViewController.Fragments
                 else
                 {
                     intent.PutExtra("SelectedParameter", "Torque Low Limit");
-                    string[] ab = TxtAngleLowLimitSelected.Split(new char[] { ' ' });
-                    intent.PutExtra(Constants.KEY_LOW_LIMIT_VALUE, Convert.ToDouble(ab[0]));
+                    string[] valueAndUnit = TxtAngleLowLimitSelected.Split(new char[] { ' ' });
+                    intent.PutExtra(Constants.KEY_LOW_LIMIT_VALUE, Convert.ToDouble(valueAndUnit[0]));
                 }
 
                 intent.PutExtra(Constants.KEY_TARGET_VALUE_UNIT, Utility.GetSelectedTorqueUnits());
@@ -2815,8 +2815,8 @@ namespace MileLia.Droid.ViewController.Fragments
                 else
                 {
                     intent.PutExtra("SelectedParameter", "Torque Low Limit");
-                    string[] ab = TxtAngleLowLimitSelected.Split(new char[] { ' ' });
-                    intent.PutExtra(Constants.KEY_LOW_LIMIT_VALUE, Convert.ToDouble(ab[0]));
+                    string[] valueAndUnit = TxtAngleLowLimitSelected.Split(new char[] { ' ' });
+                    intent.PutExtra(Constants.KEY_LOW_LIMIT_VALUE, Convert.ToDouble(valueAndUnit[0]));
                 }
 
 
@@ -2849,8 +2849,8 @@ namespace MileLia.Droid.ViewController.Fragments
                 else
                 {
                     intent.PutExtra("SelectedParameter", "Torque Low Limit");
-                    string[] ab = TxtAngleLowLimitSelected.Split(new char[] { ' ' });
-                    intent.PutExtra(Constants.KEY_LOW_LIMIT_VALUE, Convert.ToDouble(ab[0]));
+                    string[] valueAndUnit = TxtAngleLowLimitSelected.Split(new char[] { ' ' });
+                    intent.PutExtra(Constants.KEY_LOW_LIMIT_VALUE, Convert.ToDouble(valueAndUnit[0]));
                 }
 
                 intent.PutExtra(Constants.KEY_TARGET_VALUE_UNIT, Utility.GetSelectedTorqueUnits());
@@ -2870,8 +2870,8 @@ namespace MileLia.Droid.ViewController.Fragments
                 else
                 {
                     intent.PutExtra("SelectedParameter", "Torque Low Limit");
-                    string[] ab = TxtAngleLowLimitSelected.Split(new char[] { ' ' });
-                    intent.PutExtra(Constants.KEY_LOW_LIMIT_VALUE, Convert.ToDouble(ab[0]));
+                    string[] valueAndUnit = TxtAngleLowLimitSelected.Split(new char[] { ' ' });
+                    intent.PutExtra(Constants.KEY_LOW_LIMIT_VALUE, Convert.ToDouble(valueAndUnit[0]));
                 }
 
 
@@ -2906,8 +2906,8 @@ namespace MileLia.Droid.ViewController.Fragments
                 else
                 {
                     intent.PutExtra("SelectedParameter", "Torque High Limit");
-                    string[] ab = TxtAngleHighLimitSelected.Split(new char[] { ' ' });
-                    intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(ab[0]));
+                    string[] valueAndUnit = TxtAngleHighLimitSelected.Split(new char[] { ' ' });
+                    intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(valueAndUnit[0]));
                 }
 
                 intent.PutExtra(Constants.KEY_TARGET_VALUE_UNIT, Utility.GetSelectedTorqueUnits());
@@ -2929,8 +2929,8 @@ namespace MileLia.Droid.ViewController.Fragments
                 else
                 {
                     intent.PutExtra("SelectedParameter", "Torque High Limit");
-                    string[] ab = TxtAngleHighLimitSelected.Split(new char[] { ' ' });
-                    intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(ab[0]));
+                    string[] valueAndUnit = TxtAngleHighLimitSelected.Split(new char[] { ' ' });
+                    intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(valueAndUnit[0]));
                 }
 
 
@@ -2964,8 +2964,8 @@ namespace MileLia.Droid.ViewController.Fragments
                 else
                 {
                     intent.PutExtra("SelectedParameter", "Torque High Limit");
-                    string[] ab = TxtAngleHighLimitSelected.Split(new char[] { ' ' });
-                    intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(ab[0]));
+                    string[] valueAndUnit = TxtAngleHighLimitSelected.Split(new char[] { ' ' });
+                    intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(valueAndUnit[0]));
                 }
 
                 intent.PutExtra(Constants.KEY_TARGET_VALUE_UNIT, Utility.GetSelectedTorqueUnits());
@@ -2987,8 +2987,8 @@ namespace MileLia.Droid.ViewController.Fragments
                 else
                 {
                     intent.PutExtra("SelectedParameter", "Torque High Limit");
-                    string[] ab = TxtAngleHighLimitSelected.Split(new char[] { ' ' });
-                    intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(ab[0]));
+                    string[] valueAndUnit = TxtAngleHighLimitSelected.Split(new char[] { ' ' });
+                    intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(valueAndUnit[0]));
                 }
 
                 intent.PutExtra(Constants.KEY_TARGET_VALUE_UNIT, Utility.GetSelectedTorqueUnits());
@@ -3012,8 +3012,8 @@ namespace MileLia.Droid.ViewController.Fragments
                         (Utility.GetSelectedStrategy().Equals(Constants.KEY_TORQUEANGLE) && groupPosition == 0))
                     {
                         intent.PutExtra("SelectedParameter", "Torque High Limit");
-                        string[] ab = torqueHighLimitSelected.Split(new char[] { ' ' });
-                        intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(ab[0]));
+                        string[] valueAndUnit = torqueHighLimitSelected.Split(new char[] { ' ' });
+                        intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(valueAndUnit[0]));
                     }
                     else
                     {
@@ -3034,8 +3034,8 @@ namespace MileLia.Droid.ViewController.Fragments
                         (Utility.GetSelectedStrategy().Equals(Constants.KEY_TORQUEANGLE) && groupPosition == 0))
                     {
                         intent.PutExtra("SelectedParameter", "Torque High Limit");
-                        string[] ab = torqueHighLimitSelected.Split(new char[] { ' ' });
-                        intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(ab[0]));
+                        string[] valueAndUnit = torqueHighLimitSelected.Split(new char[] { ' ' });
+                        intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(valueAndUnit[0]));
                     }
                     else
                     {
@@ -3072,8 +3072,8 @@ namespace MileLia.Droid.ViewController.Fragments
                         (Utility.GetSelectedStrategy().Equals(Constants.KEY_TORQUEANGLE) && position == 0))
                     {
                         intent.PutExtra("SelectedParameter", "Torque High Limit");
-                        string[] ab = torqueHighLimitSelected.Split(new char[] { ' ' });
-                        intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(ab[0]));
+                        string[] valueAndUnit = torqueHighLimitSelected.Split(new char[] { ' ' });
+                        intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(valueAndUnit[0]));
                     }
                     else
                     {
@@ -3094,8 +3094,8 @@ namespace MileLia.Droid.ViewController.Fragments
                         (Utility.GetSelectedStrategy().Equals(Constants.KEY_TORQUEANGLE) && position == 0))
                     {
                         intent.PutExtra("SelectedParameter", "Torque High Limit");
-                        string[] ab = torqueHighLimitSelected.Split(new char[] { ' ' });
-                        intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(ab[0]));
+                        string[] valueAndUnit = torqueHighLimitSelected.Split(new char[] { ' ' });
+                        intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(valueAndUnit[0]));
                     }
                     else
                     {
@@ -3233,8 +3233,8 @@ namespace MileLia.Droid.ViewController.Fragments
                 if (Utility.GetSelectedUserMode().Equals(Constants.KEY_INDUSTRIAL) && Utility.GetSelectedStrategy().Equals(Constants.KEY_ANGLE))
                 {
                     intent.PutExtra("SelectedParameter", "Torque High Limit");
-                    string[] ab = shiftdownSpeed.Split(new char[] { ' ' });
-                    intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(ab[0]));
+                    string[] valueAndUnit = shiftdownSpeed.Split(new char[] { ' ' });
+                    intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(valueAndUnit[0]));
                     intent.PutExtra(Constants.KEY_TARGET_VALUE_UNIT, Utility.GetSelectedTorqueUnits());
                 }
                 else
@@ -3250,8 +3250,8 @@ namespace MileLia.Droid.ViewController.Fragments
                 if (Utility.GetSelectedUserMode().Equals(Constants.KEY_INDUSTRIAL) && Utility.GetSelectedStrategy().Equals(Constants.KEY_ANGLE))
                 {
                     intent.PutExtra("SelectedParameter", "Torque High Limit");
-                    string[] ab = shiftdownSpeed.Split(new char[] { ' ' });
-                    intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(ab[0]));
+                    string[] valueAndUnit = shiftdownSpeed.Split(new char[] { ' ' });
+                    intent.PutExtra(Constants.KEY_HIGH_LIMIT_VALUE, Convert.ToDouble(valueAndUnit[0]));
                     intent.PutExtra(Constants.KEY_TARGET_VALUE_UNIT, Utility.GetSelectedTorqueUnits());
                 }
                 else
@@ -3284,8 +3284,8 @@ namespace MileLia.Droid.ViewController.Fragments
                     (Utility.GetSelectedStrategy().Equals(Constants.KEY_TORQUEANGLE) && groupPosition == 0))
                 {
                     intent.PutExtra("SelectedParameter", "Torque Low Limit");
-                    string[] ab = torqueLowLimitSelected.Split(new char[] { ' ' });
-                    intent.PutExtra(Constants.KEY_LOW_LIMIT_VALUE, Convert.ToDouble(ab[0]));
+                    string[] valueAndUnit = torqueLowLimitSelected.Split(new char[] { ' ' });
+                    intent.PutExtra(Constants.KEY_LOW_LIMIT_VALUE, Convert.ToDouble(valueAndUnit[0]));
                 }
                 else
                 {
@@ -3306,8 +3306,8 @@ namespace MileLia.Droid.ViewController.Fragments
                     (Utility.GetSelectedStrategy().Equals(Constants.KEY_TORQUEANGLE) && groupPosition == 0))
                 {
                     intent.PutExtra("SelectedParameter", "Torque Low Limit");
-                    string[] ab = torqueLowLimitSelected.Split(new char[] { ' ' });
-                    intent.PutExtra(Constants.KEY_LOW_LIMIT_VALUE, Convert.ToDouble(ab[0]));
+                    string[] valueAndUnit = torqueLowLimitSelected.Split(new char[] { ' ' });
+                    intent.PutExtra(Constants.KEY_LOW_LIMIT_VALUE, Convert.ToDouble(valueAndUnit[0]));
                 }
                 else
                 {
@@ -3335,12 +3335,12 @@ namespace MileLia.Droid.ViewController.Fragments
                 && QxToolManager.GetInstance().ValidateUserSelectedStrategy())
             {
                 intent.PutExtra("SelectedParameter", "Free Speed");
-                string[] ab = FreedSpeedValue.Split(new char[] { ' ' });
+                string[] valueAndUnit = FreedSpeedValue.Split(new char[] { ' ' });
 
                 float speed = QxToolManager.GetInstance().ToolInfo?.ToolMaxTorque >= 200 ?
                 QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInFloat : QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInRPM;
 
-                intent.PutExtra(Constants.KEY_FREE_SPEED_VALUE, Convert.ToDouble(ab[0]));
+                intent.PutExtra(Constants.KEY_FREE_SPEED_VALUE, Convert.ToDouble(valueAndUnit[0]));
 
                 if (Utility.GetSelectedUserMode().Equals(Constants.KEY_INDUSTRIAL, StringComparison.OrdinalIgnoreCase) &&
                     Utility.GetSelectedStrategy().Equals(Constants.KEY_TORQUEANGLE, StringComparison.OrdinalIgnoreCase))
@@ -3356,12 +3356,12 @@ namespace MileLia.Droid.ViewController.Fragments
             else if (QxToolManager.GetInstance().UpdateConfig != null)
             {
                 intent.PutExtra("SelectedParameter", "Free Speed");
-                string[] ab = FreedSpeedValue.Split(new char[] { ' ' });
+                string[] valueAndUnit = FreedSpeedValue.Split(new char[] { ' ' });
 
                 float speed = QxToolManager.GetInstance().ToolInfo?.ToolMaxTorque >= 200 ?
                 QxToolManager.GetInstance().UpdateConfig.FreeSpeedInFloat : QxToolManager.GetInstance().UpdateConfig.FreeSpeedInRPM;
 
-                intent.PutExtra(Constants.KEY_FREE_SPEED_VALUE, Convert.ToDouble(ab[0]));
+                intent.PutExtra(Constants.KEY_FREE_SPEED_VALUE, Convert.ToDouble(valueAndUnit[0]));
                 if (Utility.GetSelectedUserMode().Equals(Constants.KEY_INDUSTRIAL, StringComparison.OrdinalIgnoreCase) &&
                     Utility.GetSelectedStrategy().Equals(Constants.KEY_TORQUEANGLE, StringComparison.OrdinalIgnoreCase))
                 {

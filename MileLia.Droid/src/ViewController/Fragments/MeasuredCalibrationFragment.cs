@@ -661,7 +661,7 @@ namespace MileLia.Droid.ViewController.Fragments
 
         }
 
-        public void PassDataToFragment(string someValue) { }
+        public void PassDataToFragment(string responseCode) { }
 
         public void ToolConfigurationParams(GeneralConfiguration generalConfigParams, ConfigurationData configParams) { }
         public void ToolInfo(List<ToolInformation> ToolInfo){}

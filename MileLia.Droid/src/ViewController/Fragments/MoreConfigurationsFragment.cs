@@ -289,11 +289,11 @@ namespace MileLia.Droid.ViewController.Fragments
         /// Only reacts to the "please connect tool" message, which hides the list. Every other
         /// message is ignored. A null message throws inside the try block and is swallowed.
         /// </summary>
-        public void PassDataToFragment(string someValue)
+        public void PassDataToFragment(string responseCode)
         {
             try
             {
-                if (someValue.Equals(Resources.GetString(Resource.String.please_connect_tool)))
+                if (responseCode.Equals(Resources.GetString(Resource.String.please_connect_tool)))
                 {
                     listView.Visibility = ViewStates.Gone;
                     txtNoConfigLogs.Visibility = ViewStates.Visible;
@@ -1075,14 +1075,14 @@ namespace MileLia.Droid.ViewController.Fragments
                 // Example: a 40 Nm tool gives a 10 Nm default torque, which is 25 percent of its
                 // maximum.
                 Torque = Util.GetPercentVal(QxToolManager.GetInstance().ToolInfo.ToolMaxTorque, 25.0f);
-                uint MaxFreeSpeed = QxToolManager.GetInstance().ToolInfo.ToolMaxMotorSpeed;
+                uint maxMotorSpeed = QxToolManager.GetInstance().ToolInfo.ToolMaxMotorSpeed;
                 if (QxToolManager.GetInstance().ToolInfo?.ToolMaxTorque >= 200)
                 {
-                    DefAngleFreeSpeed = (float)Util.ToolOutputSpeedInRPM(MaxFreeSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
+                    DefAngleFreeSpeed = (float)Util.ToolOutputSpeedInRPM(maxMotorSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
                 }
                 else
                 {
-                    DefAngleFreeSpeed = (float)Math.Ceiling(Util.ToolOutputSpeedInRPM(MaxFreeSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles));
+                    DefAngleFreeSpeed = (float)Math.Ceiling(Util.ToolOutputSpeedInRPM(maxMotorSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles));
                 }
             }
 
@@ -1154,7 +1154,7 @@ namespace MileLia.Droid.ViewController.Fragments
             float HighLimit = 0.0f;
             float LowLimit = 0.0f;
             float ShiftDown = 0.0f;
-            float ThindTorque = 0.0f;
+            float thresholdTorque = 0.0f;
             float FreeSpeed = 0f;
 
             if (QxToolManager.GetInstance().ToolInfo != null)
@@ -1163,15 +1163,15 @@ namespace MileLia.Droid.ViewController.Fragments
                 HighLimit = Util.GetPercentVal(1f, Constants.TIGHTENINGSPEED_120_PERCENT);
                 LowLimit = Util.GetPercentVal(1f, Constants.TIGHTENINGSPEED_80_PERCENT);
                 ShiftDown = Util.GetPercentVal(ToolTighteningStrategyDefaults.TARGET_TORQUE_NM, 25f);
-                ThindTorque = Util.GetPercentVal(ToolTighteningStrategyDefaults.TARGET_TORQUE_NM, Constants.TIGHTENINGSPEED_50_PERCENT);
-                uint MaxFreeSpeed = QxToolManager.GetInstance().ToolInfo.ToolMaxMotorSpeed;
+                thresholdTorque = Util.GetPercentVal(ToolTighteningStrategyDefaults.TARGET_TORQUE_NM, Constants.TIGHTENINGSPEED_50_PERCENT);
+                uint maxMotorSpeed = QxToolManager.GetInstance().ToolInfo.ToolMaxMotorSpeed;
                 if(ToolMaxTorque >= 200f)
                 {
-                    FreeSpeed = (float)Util.ToolOutputSpeedInRPM(MaxFreeSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
+                    FreeSpeed = (float)Util.ToolOutputSpeedInRPM(maxMotorSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
                 }
                 else
                 {
-                    FreeSpeed = (float)Math.Ceiling(Util.ToolOutputSpeedInRPM(MaxFreeSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles));
+                    FreeSpeed = (float)Math.Ceiling(Util.ToolOutputSpeedInRPM(maxMotorSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles));
                 }
             }
             string selectedDisplay = AppSettingsFragment.selectedTorqueUnits;
@@ -1194,7 +1194,7 @@ namespace MileLia.Droid.ViewController.Fragments
             customConfigurationData.ShiftdownPoint = ToolMaxTorque != 0f ? ShiftDown : ToolTighteningStrategyDefaults.TORQUE_THRESHOLD__SHIFTDOWN;
             
             customConfigurationData.Step_Timeout = ToolTighteningStrategyDefaults.STEP_TIME_OUT_VALUE;
-            customConfigurationData.Threshold = ToolMaxTorque != 0f ? ThindTorque : ToolTighteningStrategyDefaults.ANGLE_STEP_TORQUE_THRESHOLD_COUNTING_ANGLE;
+            customConfigurationData.Threshold = ToolMaxTorque != 0f ? thresholdTorque : ToolTighteningStrategyDefaults.ANGLE_STEP_TORQUE_THRESHOLD_COUNTING_ANGLE;
             customConfigurationData.Strategy = (int)Utility.TorqueIndex;
             Utility.UpdateSelectedStrategy((int)Utility.TorqueIndex);
             customConfigurationData.Target = 1f;
@@ -1372,14 +1372,14 @@ namespace MileLia.Droid.ViewController.Fragments
                 {
                     HomeToolSettingsFragment.IsPrevailingStrategy = true;
                     
-                    var preading = new CustomConfigurationData();
+                    var finalAngleStep = new CustomConfigurationData();
                     PrevailingStepsData = new List<CustomConfigurationData>();     
                     Constants.StepsProgrammedInConfig1 = 3;
-                    DefaultAngleValues(preading);
+                    DefaultAngleValues(finalAngleStep);
                     var angle1 = new CustomConfigurationData();
                     // Both names refer to the same object. The extra object created on the line
                     // before is discarded.
-                    angle1 = preading;
+                    angle1 = finalAngleStep;
                     ConfigurationListAdapter.isPrivalingTorque = true;
 
                     var angle2 = new CustomConfigurationData();

@@ -76,7 +76,7 @@ namespace MileLia.Droid.ViewController.Fragments
             // old adapter, while deletes by position index into this empty list.
             this.Tools = new List<Datum>();
 
-            if (serviceRequest.Check_for_InternetAsync())
+            if (serviceRequest.IsInternetAvailable())
             {
                 CustomAlertDialog.ShowDialog(mActivity, "", Resources.GetString(Resource.String.loading), false, false, false, mActivity, AlertDialogIdentifiers.BACKUP_IN_PROGRESS);
 
@@ -261,7 +261,7 @@ namespace MileLia.Droid.ViewController.Fragments
                 if (QxController.IsConnected)
                 {
 
-                    bool isconnect = serviceRequest.Check_for_InternetAsync();
+                    bool isconnect = serviceRequest.IsInternetAvailable();
 
                     var pref = mActivity.GetSharedPreferences("MyPref", FileCreationMode.Private);
                     ISharedPreferencesEditor editor = pref.Edit();
@@ -437,7 +437,7 @@ namespace MileLia.Droid.ViewController.Fragments
         /// </summary>
         private async void deleteTool(int position) {
             ServiceRequest serviceRequest = new ServiceRequest();
-            if (serviceRequest.Check_for_InternetAsync())
+            if (serviceRequest.IsInternetAvailable())
             {
                 try
                 {
@@ -546,9 +546,9 @@ namespace MileLia.Droid.ViewController.Fragments
         {
 
         }
-        public void PassDataToFragment(string someValue)
+        public void PassDataToFragment(string responseCode)
         {
-            someValue.Equals(Resources.GetString(2131296478));
+            responseCode.Equals(Resources.GetString(2131296478));
         }
         public void ToolConfigurationParams(GeneralConfiguration generalConfigParams, ConfigurationData configParams)
         {

@@ -169,7 +169,7 @@ namespace MileLia.Droid.ViewController.Fragments
         /// <summary>
         /// These are interface callbacks that this screen does not need to handle.
         /// </summary>
-        public void PassDataToFragment(string someValue)
+        public void PassDataToFragment(string responseCode)
         {
         }
 

@@ -345,11 +345,11 @@ namespace MileLia.Droid.ViewController.Fragments
         /// <summary>
         /// This may be called from a non-UI thread, so the update is marshalled onto the UI thread.
         /// </summary>
-        public void PassDataToFragment(string someValue)
+        public void PassDataToFragment(string responseCode)
         {
             mActivity.RunOnUiThread(() =>
             {
-                mActivity.SetBottomBarNotifications(someValue);
+                mActivity.SetBottomBarNotifications(responseCode);
             });
         }
 

@@ -78,7 +78,7 @@ namespace MileLia.Droid.ViewController.Fragments
         // QX Parameter Views
         public interface IOnGeneralSettingsUpdateListener
         {
-            void UpdateGeneralSettings(string someValue);
+            void UpdateGeneralSettings(string responseCode);
         }
         MileLia.Model.EORModel eorData;
         TextView TxtEORTorqueLimit;
@@ -477,10 +477,10 @@ namespace MileLia.Droid.ViewController.Fragments
             TvBottomNotifications.Text = text;
             }
 
-        public void PassDataToFragment(string someValue)
+        public void PassDataToFragment(string responseCode)
             {
             // Only the detached message is acted on; every other value passed in is ignored.
-            if (someValue.Equals(Resources.GetString(Resource.String.DroidToolDetached)))
+            if (responseCode.Equals(Resources.GetString(Resource.String.DroidToolDetached)))
                 {
                 isETSEnabled = false;
                 etsQXFeatures = 0;

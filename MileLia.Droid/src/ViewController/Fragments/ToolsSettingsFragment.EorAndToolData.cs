@@ -26,7 +26,7 @@ namespace MileLia.Droid.ViewController.Fragments
             /// <summary>
             /// This passes a value along with the settings page it belongs to.
             /// </summary>
-            void UpdateToolConfiguration(string someValue, int pageNumber);
+            void UpdateToolConfiguration(string responseCode, int pageNumber);
         }
 
         #region EOR Message UI Logic
@@ -157,26 +157,26 @@ namespace MileLia.Droid.ViewController.Fragments
             });
         }
 
-        public void PassDataToFragment(string someValue)
+        public void PassDataToFragment(string responseCode)
         {
             try
             {
                 // Only the update_ui message clears the cached tool data. Every message is still
                 // passed to the bottom bar.
-                if (someValue.Equals(Resources.GetString(Resource.String.update_ui)))
+                if (responseCode.Equals(Resources.GetString(Resource.String.update_ui)))
                 {
                     updateDisconnectUI();
                 }
 
                 mActivity.RunOnUiThread(() =>
                 {
-                    mActivity.SetBottomBarNotifications(someValue);
+                    mActivity.SetBottomBarNotifications(responseCode);
 
                     try
                     {
                         // When the tool disconnects, any open dialog is closed, because it may be
                         // waiting on the tool.
-                        if (someValue.Equals(
+                        if (responseCode.Equals(
                             Resources.GetString(Resource.String.qxConnectionDisconnected),
                             System.StringComparison.OrdinalIgnoreCase))
                         {
@@ -188,7 +188,7 @@ namespace MileLia.Droid.ViewController.Fragments
                     }
                 });
 
-                if (someValue.Equals(Resources.GetString(Resource.String.ContentOverMaxLength)))
+                if (responseCode.Equals(Resources.GetString(Resource.String.ContentOverMaxLength)))
                 {
                     // The over-length warning appears after 3000 ms, once the bottom bar message
                     // has had time to show.
@@ -196,7 +196,7 @@ namespace MileLia.Droid.ViewController.Fragments
                     {
                         mActivity.RunOnUiThread(() =>
                         {
-                            CustomAlertDialog.ShowDialog(mActivity, Resources.GetString(Resource.String.alert), someValue, false, false, true, this, AlertDialogIdentifiers.WARNING_MESSAGE);
+                            CustomAlertDialog.ShowDialog(mActivity, Resources.GetString(Resource.String.alert), responseCode, false, false, true, this, AlertDialogIdentifiers.WARNING_MESSAGE);
                         });
                     }, 3000);
                 }

@@ -57,7 +57,7 @@ namespace MileLia.Droid.ViewController.Fragments
             ServiceRequest serviceRequest = new ServiceRequest();
             // The loading dialog is shown only when online; fetchdetails dismisses it when it
             // finishes or fails.
-            if (serviceRequest.Check_for_InternetAsync())
+            if (serviceRequest.IsInternetAvailable())
             {
                 CustomAlertDialog.ShowDialog(mActivity, Resources.GetString(Resource.String.Loading), Resources.GetString(Resource.String.loading_message_content), false, false, false, mActivity, AlertDialogIdentifiers.BACKUP_IN_PROGRESS);
                 fetchdetails(view);
@@ -76,7 +76,7 @@ namespace MileLia.Droid.ViewController.Fragments
             try
             {
                 ServiceRequest serviceRequest = new ServiceRequest();
-                if (serviceRequest.Check_for_InternetAsync())
+                if (serviceRequest.IsInternetAvailable())
                 {
                     txtOrganisation = view.FindViewById<TextView>(Resource.Id.OrganisationName);
                     userdata = MileLiaApplication.Instance.DbManager.ListUserData();
@@ -128,7 +128,7 @@ namespace MileLia.Droid.ViewController.Fragments
         private async Task<RootObjectAddOrganization> fetchdetails()
         {
             ServiceRequest serviceRequest = new ServiceRequest();
-            if (serviceRequest.Check_for_InternetAsync())
+            if (serviceRequest.IsInternetAvailable())
             {
                 userdata = MileLiaApplication.Instance.DbManager.ListUserData();
                 // This overload looks up the organisation by the user id, while the view overload

@@ -891,8 +891,8 @@ namespace MileLia.Droid.ViewController.Fragments
         /// <summary>
         ///     Pass the data fragment from main activity
         /// </summary>
-        /// <param name="someValue"></param>
-        public void PassDataToFragment(string someValue)
+        /// <param name="responseCode"></param>
+        public void PassDataToFragment(string responseCode)
         {
             try
             {
@@ -927,22 +927,22 @@ namespace MileLia.Droid.ViewController.Fragments
         {
             float torque = 0;
             float angleTarget = 0;
-            float angleAcceleration = ToolTighteningStrategyDefaults.ANGLE_STEP_FREE_SPEED;
+            float angleStepFreeSpeed = ToolTighteningStrategyDefaults.ANGLE_STEP_FREE_SPEED;
             float angleThreshold = 0;
             if (AppSettingsFragment.VirtualModeUpdateConfig != null)
             {
                 // Default angle target is 25% of the current target. Example: a target of 40 gives
                 // 10.
                 angleTarget = Util.GetPercentVal(AppSettingsFragment.VirtualModeUpdateConfig.Target, 25);
-                var free_speed = Convert.ToUInt32(ModelNumberActivity.MotorSpeed);
+                var maxMotorSpeed = Convert.ToUInt32(ModelNumberActivity.MotorSpeed);
                 // Output speed comes from the model's motor speed, ASC rounded to 4 places and
                 // pole count. Tools below 200 round it up to whole RPM.
                 if (ModelNumberActivity.ToolMaxTorque >= 200)
-                    angleAcceleration = (float) Util.ToolOutputSpeedInRPM(free_speed,
+                    angleStepFreeSpeed = (float) Util.ToolOutputSpeedInRPM(maxMotorSpeed,
                         Math.Round(ModelNumberActivity.ASC, 4), ModelNumberActivity.NumberOfPoles);
                 else
-                    angleAcceleration = (float) Math.Ceiling(Util.ToolOutputSpeedInRPM(
-                        free_speed, Math.Round(ModelNumberActivity.ASC, 4), ModelNumberActivity.NumberOfPoles));
+                    angleStepFreeSpeed = (float) Math.Ceiling(Util.ToolOutputSpeedInRPM(
+                        maxMotorSpeed, Math.Round(ModelNumberActivity.ASC, 4), ModelNumberActivity.NumberOfPoles));
             }
 
             var unit = Utility.GetSelectedTorqueUnits();
@@ -971,15 +971,15 @@ namespace MileLia.Droid.ViewController.Fragments
                 // Free speed is 100% of the computed output speed and shift-down speed is 20%,
                 // rounded up. Example: 600 RPM gives 600 and 120.
                 customConfigurationData.FreeSpeedInFloat =
-                    (float) Math.Round(Util.GetPercentVal(angleAcceleration, 100), 2);
+                    (float) Math.Round(Util.GetPercentVal(angleStepFreeSpeed, 100), 2);
                 customConfigurationData.ShiftDownSpeedInFloat =
-                    (float) Math.Round(Math.Ceiling(Util.GetPercentVal(angleAcceleration, 20)), 2);
+                    (float) Math.Round(Math.Ceiling(Util.GetPercentVal(angleStepFreeSpeed, 20)), 2);
             }
             else
             {
-                customConfigurationData.FreeSpeedInRPM = (int) Math.Round(Util.GetPercentVal(angleAcceleration, 100), 2);
+                customConfigurationData.FreeSpeedInRPM = (int) Math.Round(Util.GetPercentVal(angleStepFreeSpeed, 100), 2);
                 customConfigurationData.ShiftDownSpeedInRPM =
-                    (int) Math.Round(Math.Ceiling(Util.GetPercentVal(angleAcceleration, 20)), 2);
+                    (int) Math.Round(Math.Ceiling(Util.GetPercentVal(angleStepFreeSpeed, 20)), 2);
             }
 
             customConfigurationData.Acceleration = ToolTighteningStrategyDefaults.ANGLE_STEP_ACCELERATION;
@@ -1010,15 +1010,15 @@ namespace MileLia.Droid.ViewController.Fragments
                     if (ModelNumberActivity.ToolMaxTorque >= 200)
                     {
                         stepConfig.FreeSpeedInFloat =
-                            (float) Math.Round(Util.GetPercentVal(angleAcceleration, 100), 2);
+                            (float) Math.Round(Util.GetPercentVal(angleStepFreeSpeed, 100), 2);
                         stepConfig.ShiftDownSpeedInFloat =
-                            (float) Math.Round(Math.Ceiling(Util.GetPercentVal(angleAcceleration, 20)), 2);
+                            (float) Math.Round(Math.Ceiling(Util.GetPercentVal(angleStepFreeSpeed, 20)), 2);
                     }
                     else
                     {
-                        stepConfig.FreeSpeedInRPM = (int) Util.GetPercentVal(angleAcceleration, 100);
+                        stepConfig.FreeSpeedInRPM = (int) Util.GetPercentVal(angleStepFreeSpeed, 100);
                         stepConfig.ShiftDownSpeedInRPM =
-                            (int) Math.Round(Math.Ceiling(Util.GetPercentVal(angleAcceleration, 20)), 2);
+                            (int) Math.Round(Math.Ceiling(Util.GetPercentVal(angleStepFreeSpeed, 20)), 2);
                     }
 
                     stepConfig.Acceleration = ToolTighteningStrategyDefaults.TORQUE_STEP_ACCELERATION;
@@ -1039,15 +1039,15 @@ namespace MileLia.Droid.ViewController.Fragments
                     tempConfig.Threshold = ToolTighteningStrategyDefaults.ANGLE_STEP_TORQUE_THRESHOLD_COUNTING_ANGLE;
                     if (ModelNumberActivity.ToolMaxTorque >= 200)
                     {
-                        tempConfig.FreeSpeedInFloat = (float) Util.GetPercentVal(angleAcceleration, 100);
+                        tempConfig.FreeSpeedInFloat = (float) Util.GetPercentVal(angleStepFreeSpeed, 100);
                         tempConfig.ShiftDownSpeedInFloat =
-                            (float) Math.Round(Util.GetPercentVal(angleAcceleration, 20), 2);
+                            (float) Math.Round(Util.GetPercentVal(angleStepFreeSpeed, 20), 2);
                     }
                     else
                     {
-                        tempConfig.FreeSpeedInRPM = (int) Util.GetPercentVal(angleAcceleration, 100);
+                        tempConfig.FreeSpeedInRPM = (int) Util.GetPercentVal(angleStepFreeSpeed, 100);
                         tempConfig.ShiftDownSpeedInRPM =
-                            (int) Math.Round(Math.Ceiling(Util.GetPercentVal(angleAcceleration, 20)), 2);
+                            (int) Math.Round(Math.Ceiling(Util.GetPercentVal(angleStepFreeSpeed, 20)), 2);
                     }
 
                     tempConfig.Acceleration = ToolTighteningStrategyDefaults.TORQUE_STEP_ACCELERATION;
@@ -1074,13 +1074,13 @@ namespace MileLia.Droid.ViewController.Fragments
             torqueShiftdown = Util.GetPercentVal(1, 25);
             torqueThreshold = Util.GetPercentVal(1, 50);
 
-            var free_speed = Convert.ToUInt32(AppSettingsFragment.VirtualModeUpdateConfig.MotorSpeed);
+            var maxMotorSpeed = Convert.ToUInt32(AppSettingsFragment.VirtualModeUpdateConfig.MotorSpeed);
 
             if (ModelNumberActivity.ToolMaxTorque >= 200)
-                freeSpeed = (float) Util.ToolOutputSpeedInRPM(free_speed,
+                freeSpeed = (float) Util.ToolOutputSpeedInRPM(maxMotorSpeed,
                     Math.Round(ModelNumberActivity.ASC, 4), ModelNumberActivity.NumberOfPoles);
             else
-                freeSpeed = (float) Math.Ceiling(Util.ToolOutputSpeedInRPM(free_speed,
+                freeSpeed = (float) Math.Ceiling(Util.ToolOutputSpeedInRPM(maxMotorSpeed,
                     Math.Round(ModelNumberActivity.ASC, 4), ModelNumberActivity.NumberOfPoles));
 
             var unit = Utility.GetSelectedTorqueUnits();
@@ -1367,7 +1367,7 @@ namespace MileLia.Droid.ViewController.Fragments
             if (dialogEnum == AlertDialogIdentifiers.VIRTUALMODE)
             {
                 var tag = Constants.KEY_APPSETTINS_FRAGMENT;
-                FragmentHelper.PushFragmentsOT(mActivity, tag, new AppSettingsFragment(), true);
+                FragmentHelper.PushFragmentsOnTop(mActivity, tag, new AppSettingsFragment(), true);
                 mActivity.SetToolbarTitle(Resources.GetString(Resource.String.main_tools_menu_configuration));
             }
         }
