@@ -81,15 +81,15 @@ namespace MileLia.Droid.Communication
                         // computed 1234.2 RPM becomes 1235.
                         if (toolMaxTorque >= 200)
                         {
-                            freeSpeedInRPM = (float)Util.ToolOutputSpeedInRPM(r,
+                            freeSpeedInRPM = Util.ToolOutputSpeedInRPM(r,
                                 Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
-                            var _freeSpeedInRPM = Util.GetPercentVal((float)freeSpeedInRPM, 100);
+                            var _freeSpeedInRPM = Util.GetPercentVal(freeSpeedInRPM, 100);
                             HomeToolSettingsFragment.LastPagedata.FreeSpeedInFloat = _freeSpeedInRPM;
                         }
                         else
                         {
                             freeSpeedInRPM = (float)Math.Ceiling(Util.ToolOutputSpeedInRPM(r, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles));
-                            var _freeSpeedInRPM = Util.GetPercentVal((float)freeSpeedInRPM, 100);
+                            var _freeSpeedInRPM = Util.GetPercentVal(freeSpeedInRPM, 100);
                             HomeToolSettingsFragment.LastPagedata.FreeSpeedInRPM = (int)_freeSpeedInRPM;
                         }
 
@@ -122,19 +122,19 @@ namespace MileLia.Droid.Communication
                     };
                     if (toolMaxTorque >= 200)
                     {
-                        var _freeSpeedInRPM = Util.GetPercentVal((float)freeSpeedInRPM, 100);
+                        var _freeSpeedInRPM = Util.GetPercentVal(freeSpeedInRPM, 100);
                         h.FreeSpeedInFloat = (float)_freeSpeedInRPM;
                         // The shift-down speed uses the 20 percent value of the free speed. The
                         // same rule is repeated for configData below, so the step page and the
                         // last page agree.
-                        var _shiftDownInRPM = Util.GetPercentVal((float)freeSpeedInRPM, 20);
+                        var _shiftDownInRPM = Util.GetPercentVal(freeSpeedInRPM, 20);
                         h.ShiftDownSpeedInFloat = (float)_shiftDownInRPM;
                     }
                     else
                     {
-                        var _freeSpeedInRPM = Math.Ceiling(Util.GetPercentVal((float)freeSpeedInRPM, 100));
+                        var _freeSpeedInRPM = Math.Ceiling(Util.GetPercentVal(freeSpeedInRPM, 100));
                         h.FreeSpeedInRPM = (int)_freeSpeedInRPM;
-                        var _shiftDownInRPM = Math.Ceiling(Util.GetPercentVal((float)freeSpeedInRPM, 20));
+                        var _shiftDownInRPM = Math.Ceiling(Util.GetPercentVal(freeSpeedInRPM, 20));
                         h.ShiftDownSpeedInRPM = (int)_shiftDownInRPM;
                     }
                  
@@ -183,16 +183,16 @@ namespace MileLia.Droid.Communication
                     configData.ProgrammedSteps = StepsProgrammedInConfig1;
                     if (toolMaxTorque >= 200)
                     {
-                        var _freeSpeedInRPM = Util.GetPercentVal((float)freeSpeedInRPM, 100);
+                        var _freeSpeedInRPM = Util.GetPercentVal(freeSpeedInRPM, 100);
                         configData.FreeSpeedInFloat = (float)_freeSpeedInRPM;
-                        var _shiftDownInRPM = Util.GetPercentVal((float)freeSpeedInRPM, 20);
+                        var _shiftDownInRPM = Util.GetPercentVal(freeSpeedInRPM, 20);
                         configData.ShiftDownSpeedInFloat = (float)_shiftDownInRPM;
                     }
                     else
                     {
-                        var _freeSpeedInRPM = Math.Ceiling(Util.GetPercentVal((float)freeSpeedInRPM, 100));
+                        var _freeSpeedInRPM = Math.Ceiling(Util.GetPercentVal(freeSpeedInRPM, 100));
                         configData.FreeSpeedInRPM = (int)_freeSpeedInRPM;
-                        var _shiftDownInRPM = Math.Ceiling(Util.GetPercentVal((float)freeSpeedInRPM, 20));
+                        var _shiftDownInRPM = Math.Ceiling(Util.GetPercentVal(freeSpeedInRPM, 20));
                         configData.ShiftDownSpeedInRPM = (int)_shiftDownInRPM;
                     }
                     configData.Step_Timeout = (int)ToolTighteningStrategyDefaults.STEP_TIME_OUT_VALUE;

@@ -91,7 +91,7 @@ namespace MileLia.Droid.Communication
                         // together.
                         if (ToolMaxTorque >= 200)
                         {
-                            FreeSpeedInRPM = (float)Util.ToolOutputSpeedInRPM(toolmotorspeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
+                            FreeSpeedInRPM = Util.ToolOutputSpeedInRPM(toolmotorspeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
                         }
                         else
                         {
@@ -292,7 +292,7 @@ namespace MileLia.Droid.Communication
                         // though the null check just above was made on the manager's copy.
                         if (ToolInfo.ToolMaxTorque >= 200)
                         {
-                            FreeSpeedInRPM = (float)Util.ToolOutputSpeedInRPM(toolmotorspeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
+                            FreeSpeedInRPM = Util.ToolOutputSpeedInRPM(toolmotorspeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
                         }
                         else
                         {

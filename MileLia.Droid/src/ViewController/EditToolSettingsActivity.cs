@@ -895,8 +895,8 @@ namespace MileLia.Droid.ViewController
                                         ReverseSpeedFloat = (float)value;
                                         HomeToolSettingsFragment.LastPagedata.FreeSpeedInFloat = (float)value;
                                         Config.ConfigsArray[index - 1].FreeSpeedInFloat = (float)value;
-                                        HomeToolSettingsFragment.LastPagedata.ShiftDownSpeedInFloat = (float)shiftDownSpeed;
-                                        Config.ConfigsArray[index - 1].ShiftDownSpeedInFloat = (float)shiftDownSpeed;
+                                        HomeToolSettingsFragment.LastPagedata.ShiftDownSpeedInFloat = shiftDownSpeed;
+                                        Config.ConfigsArray[index - 1].ShiftDownSpeedInFloat = shiftDownSpeed;
                                     }
                                     else
                                     {
@@ -913,8 +913,8 @@ namespace MileLia.Droid.ViewController
                                     {
                                         HomeToolSettingsFragment.stepsData[Config.Cur_Step - 1].FreeSpeedInFloat = (float)value;
                                         Config.ConfigsArray[Config.Cur_Step - 2].FreeSpeedInFloat = (float)value;
-                                        HomeToolSettingsFragment.stepsData[Config.Cur_Step - 1].ShiftDownSpeedInFloat = (float)shiftDownSpeed;
-                                        Config.ConfigsArray[Config.Cur_Step - 2].ShiftDownSpeedInFloat = (float)shiftDownSpeed;
+                                        HomeToolSettingsFragment.stepsData[Config.Cur_Step - 1].ShiftDownSpeedInFloat = shiftDownSpeed;
+                                        Config.ConfigsArray[Config.Cur_Step - 2].ShiftDownSpeedInFloat = shiftDownSpeed;
                                     }
                                     else
                                     {
@@ -1014,7 +1014,7 @@ namespace MileLia.Droid.ViewController
                                     // 100% of the maximum.
                                     HomeToolSettingsFragment.stepsData[0].ShiftDownSpeedInFloat = (float)value;
                                     Config.FreeSpeedInFloat = (float)value;
-                                    Config.ShiftDownSpeedInFloat = (float)shiftDownSpeed;
+                                    Config.ShiftDownSpeedInFloat = shiftDownSpeed;
                                 }
                                 else
                                 {
@@ -2691,9 +2691,9 @@ namespace MileLia.Droid.ViewController
                                     if (QxToolManager.GetInstance().ToolInfo != null && QxToolManager.GetInstance().ToolInfo.ToolMaxTorque >= 200)
                                     {
                                         HomeToolSettingsFragment.stepsData[0].FreeSpeedInFloat = (float)finalValue;
-                                        HomeToolSettingsFragment.stepsData[0].ShiftDownSpeedInFloat = (float)shiftDownSpeed;
+                                        HomeToolSettingsFragment.stepsData[0].ShiftDownSpeedInFloat = shiftDownSpeed;
                                         Config.FreeSpeedInFloat = (float)finalValue;
-                                        Config.ShiftDownSpeedInFloat = (float)shiftDownSpeed;
+                                        Config.ShiftDownSpeedInFloat = shiftDownSpeed;
                                     }
                                     else
                                     {
@@ -2730,8 +2730,8 @@ namespace MileLia.Droid.ViewController
                                 {
                                     HomeToolSettingsFragment.stepsData[Config.Cur_Step - 1].FreeSpeedInFloat = (float)finalValue;
                                     Config.ConfigsArray[Config.Cur_Step - 2].FreeSpeedInFloat = (float)finalValue;
-                                    HomeToolSettingsFragment.stepsData[Config.Cur_Step - 1].ShiftDownSpeedInFloat = (float)shiftDownSpeed;
-                                    Config.ConfigsArray[Config.Cur_Step - 2].ShiftDownSpeedInFloat = (float)shiftDownSpeed;
+                                    HomeToolSettingsFragment.stepsData[Config.Cur_Step - 1].ShiftDownSpeedInFloat = shiftDownSpeed;
+                                    Config.ConfigsArray[Config.Cur_Step - 2].ShiftDownSpeedInFloat = shiftDownSpeed;
                                 }
                                 else
                                 {

@@ -442,7 +442,7 @@ namespace MileLia.Droid.ViewController
                             }
                             else
                             {
-                                var _freeSpeedConverted = (double)Math.Ceiling(_FreeSpeedRpm);
+                                var _freeSpeedConverted = Math.Ceiling(_FreeSpeedRpm);
                                 var _shiftdownSpeedConverted = Math.Ceiling(_ShiftdownSpeedRpm);
                                 AppSettingsFragment.VirtualModeUpdateConfig.FreeSpeedInRPM = (int)_freeSpeedConverted;
                                 AppSettingsFragment.VirtualModeUpdateConfig.ShiftDownSpeedInRPM = (int)_shiftdownSpeedConverted;

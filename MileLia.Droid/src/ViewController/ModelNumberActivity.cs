@@ -356,7 +356,7 @@ namespace MileLia.Droid.ViewController
             {
                 AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray[0].Torque_High_Limit = ToolMaxTorque.GetPercentVal(120);
 
-                var FreeSpeedInFloat = (float)Util.ToolOutputSpeedInRPM(MotorSpeed, Math.Round(ASC, 4), NumberOfPoles);
+                var FreeSpeedInFloat = Util.ToolOutputSpeedInRPM(MotorSpeed, Math.Round(ASC, 4), NumberOfPoles);
 
                 // The float field receives a value truncated to int.
                 AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray[0].FreeSpeedInFloat = (int)Math.Round(FreeSpeedInFloat.GetPercentVal(100), 2);
@@ -405,7 +405,7 @@ namespace MileLia.Droid.ViewController
             AppSettingsFragment.VirtualModeUpdateConfig.Direction = 1;
             if (ToolMaxTorque >= 200)
             {
-                var FreeSpeedInFloat = (float)Util.ToolOutputSpeedInRPM(MotorSpeed, Math.Round(ASC, 4), NumberOfPoles);
+                var FreeSpeedInFloat = Util.ToolOutputSpeedInRPM(MotorSpeed, Math.Round(ASC, 4), NumberOfPoles);
                 AppSettingsFragment.VirtualModeUpdateConfig.FreeSpeedInFloat = (float)Math.Round(FreeSpeedInFloat.GetPercentVal(100), 2);
                 // The shift-down speed is 20% of the free speed, rounded up.
                 AppSettingsFragment.VirtualModeUpdateConfig.ShiftDownSpeedInFloat = (float)Math.Round(Math.Ceiling(FreeSpeedInFloat.GetPercentVal(20)), 2);

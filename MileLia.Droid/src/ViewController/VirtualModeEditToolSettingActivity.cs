@@ -778,7 +778,7 @@ namespace MileLia.Droid.ViewController
                     {
                         if (Config != null)
                         {
-                            Config.ConfigsArray[Config.Cur_Step - 2].Acceleration = (int)val;
+                            Config.ConfigsArray[Config.Cur_Step - 2].Acceleration = val;
                             // The configuration that was edited becomes the published working
                             // configuration, even when it was the temp one.
                             AppSettingsFragment.VirtualModeUpdateConfig = Config;
@@ -798,7 +798,7 @@ namespace MileLia.Droid.ViewController
                     {
                         if (Config != null)
                         {
-                            Config.Acceleration = (int)val;
+                            Config.Acceleration = val;
                             AppSettingsFragment.VirtualModeUpdateConfig = Config;
                             Finish();
                             isValid = true;

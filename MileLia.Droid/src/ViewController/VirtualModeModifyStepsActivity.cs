@@ -326,7 +326,7 @@ namespace MileLia.Droid.ViewController
                 // number.
                 if (maxToque >= 200)
                 {
-                    RPM = (float)Util.ToolOutputSpeedInRPM(MotorSpeed, Math.Round(ModelNumberActivity.ASC, 4), ModelNumberActivity.NumberOfPoles);
+                    RPM = Util.ToolOutputSpeedInRPM(MotorSpeed, Math.Round(ModelNumberActivity.ASC, 4), ModelNumberActivity.NumberOfPoles);
 
                 }
                 else
@@ -447,7 +447,7 @@ namespace MileLia.Droid.ViewController
                 var MotorSpeed = ModelNumberActivity.MotorSpeed;
                 if (maxToque >= 200)
                 {
-                    RPM = (float)Util.ToolOutputSpeedInRPM(MotorSpeed, Math.Round(ModelNumberActivity.ASC, 4), ModelNumberActivity.NumberOfPoles);
+                    RPM = Util.ToolOutputSpeedInRPM(MotorSpeed, Math.Round(ModelNumberActivity.ASC, 4), ModelNumberActivity.NumberOfPoles);
 
                 }
                 else

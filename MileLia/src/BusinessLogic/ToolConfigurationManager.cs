@@ -460,7 +460,7 @@ namespace MileLia.BusinessLogic
 
                 // This writes the int 0 while later writes at offset 10 are floats. The zero bytes
                 // are the same either way.
-                Array.Copy(BitConverter.GetBytes((int)0), 0, payload, 10, 4); //set step 1 Shift Dn point =0
+                Array.Copy(BitConverter.GetBytes(0), 0, payload, 10, 4); //set step 1 Shift Dn point =0
 
                 int gangDecrement = 0x00;
                 Array.Copy(new byte[] { Convert.ToByte(gangDecrement) }, 0, payload, 13, 1);

@@ -899,7 +899,7 @@ namespace MileLia.Droid.ViewController.Fragments
                 // written.
                 if (ToolMaxToruqe >= 200)
                 {
-                    customData.FreeSpeedInFloat = (float)Util.GetPercentVal(freeSpeed, 100);
+                    customData.FreeSpeedInFloat = Util.GetPercentVal(freeSpeed, 100);
                     customData.ShiftDownSpeedInFloat = (float)Math.Round(Util.GetPercentVal(freeSpeed, ToolTighteningStrategyDefaults.STEP_SHIFTDOWN_SPEED), 2);
                 }
                 else
@@ -1687,7 +1687,7 @@ namespace MileLia.Droid.ViewController.Fragments
                 // Large tools keep the fractional output speed; smaller tools round it up to a
                 // whole RPM. The angle scale constant is rounded to 4 places first.
                 if (ToolMaxToruqe >= 200)//For FLOAT:
-                    freeSpeed = (float)Util.ToolOutputSpeedInRPM(ToolMaxMotorSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
+                    freeSpeed = Util.ToolOutputSpeedInRPM(ToolMaxMotorSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
                 //For INT:
                 else
                     freeSpeed = (float)Math.Ceiling(Util.ToolOutputSpeedInRPM(ToolMaxMotorSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4)
@@ -1742,9 +1742,9 @@ namespace MileLia.Droid.ViewController.Fragments
                 QxToolManager.GetInstance().TempUpdateConfig.Direction = 1;
                 if (ToolMaxToruqe >= 200)//For FLOAT:
                 {
-                    float idle1Freepeed = (float)Util.GetPercentVal(freeSpeed, 100);
+                    float idle1Freepeed = Util.GetPercentVal(freeSpeed, 100);
                     QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInFloat = (float)idle1Freepeed;
-                    float idle1Shiftdownpeed = (float)Util.GetPercentVal(freeSpeed, ToolTighteningStrategyDefaults.STEP_SHIFTDOWN_SPEED);
+                    float idle1Shiftdownpeed = Util.GetPercentVal(freeSpeed, ToolTighteningStrategyDefaults.STEP_SHIFTDOWN_SPEED);
                     QxToolManager.GetInstance().TempUpdateConfig.ShiftDownSpeedInFloat = (float)idle1Shiftdownpeed;
                 }
                 else//For INT:
@@ -1909,7 +1909,7 @@ namespace MileLia.Droid.ViewController.Fragments
                 uint ToolMaxMotorSpeed = QxToolManager.GetInstance().ToolInfo.ToolMaxMotorSpeed;
 
                 if (ToolMaxToruqe >= 200)//For FLOAT:
-                    freeSpeed = (float)Util.ToolOutputSpeedInRPM(ToolMaxMotorSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
+                    freeSpeed = Util.ToolOutputSpeedInRPM(ToolMaxMotorSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
                 //For INT:
                 else
                     freeSpeed = (float)Math.Ceiling(Util.ToolOutputSpeedInRPM(ToolMaxMotorSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4)

@@ -1078,7 +1078,7 @@ namespace MileLia.Droid.ViewController.Fragments
                 uint maxMotorSpeed = QxToolManager.GetInstance().ToolInfo.ToolMaxMotorSpeed;
                 if (QxToolManager.GetInstance().ToolInfo?.ToolMaxTorque >= 200)
                 {
-                    DefAngleFreeSpeed = (float)Util.ToolOutputSpeedInRPM(maxMotorSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
+                    DefAngleFreeSpeed = Util.ToolOutputSpeedInRPM(maxMotorSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
                 }
                 else
                 {
@@ -1167,7 +1167,7 @@ namespace MileLia.Droid.ViewController.Fragments
                 uint maxMotorSpeed = QxToolManager.GetInstance().ToolInfo.ToolMaxMotorSpeed;
                 if(ToolMaxTorque >= 200f)
                 {
-                    FreeSpeed = (float)Util.ToolOutputSpeedInRPM(maxMotorSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
+                    FreeSpeed = Util.ToolOutputSpeedInRPM(maxMotorSpeed, Math.Round(QxToolManager.GetInstance().ToolInfo.AngleScaleConstant, 4), QxToolManager.GetInstance().ToolInfo.NumberOfPoles);
                 }
                 else
                 {

@@ -169,8 +169,8 @@ namespace MileLia.Droid.ViewController.Fragments
                     QxToolManager.GetInstance().TempUpdateConfig.Threshold = ToolTighteningStrategyDefaults.ANGLE_STEP_TORQUE_THRESHOLD_COUNTING_ANGLE;
                     if (QxToolManager.GetInstance().ToolInfo?.ToolMaxTorque >= 200)
                     {
-                        QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInFloat = (float)Util.GetPercentVal(freeSpeed, 100);
-                        QxToolManager.GetInstance().TempUpdateConfig.ShiftDownSpeedInFloat = (float)Util.GetPercentVal(freeSpeed, 20);
+                        QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInFloat = Util.GetPercentVal(freeSpeed, 100);
+                        QxToolManager.GetInstance().TempUpdateConfig.ShiftDownSpeedInFloat = Util.GetPercentVal(freeSpeed, 20);
                     }
                     else
                     {
@@ -298,8 +298,8 @@ namespace MileLia.Droid.ViewController.Fragments
                     QxToolManager.GetInstance().TempUpdateConfig.Threshold = threshold;
                     if (QxToolManager.GetInstance().ToolInfo?.ToolMaxTorque >= 200)
                     {
-                        QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInFloat = (float)Util.GetPercentVal(speed, 100);
-                        QxToolManager.GetInstance().TempUpdateConfig.ShiftDownSpeedInFloat = (float)Util.GetPercentVal(speed, 20);
+                        QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInFloat = Util.GetPercentVal(speed, 100);
+                        QxToolManager.GetInstance().TempUpdateConfig.ShiftDownSpeedInFloat = Util.GetPercentVal(speed, 20);
                     }
                     else
                     {

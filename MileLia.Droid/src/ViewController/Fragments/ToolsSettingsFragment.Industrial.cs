@@ -156,8 +156,8 @@ namespace MileLia.Droid.ViewController.Fragments
                     // the same threshold.
                     if (QxToolManager.GetInstance().ToolInfo?.ToolMaxTorque >= 200)
                     {
-                        QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInFloat = (float)Util.GetPercentVal(lowLimit, 100);
-                        QxToolManager.GetInstance().TempUpdateConfig.ShiftDownSpeedInFloat = (float)Util.GetPercentVal(lowLimit, 100);
+                        QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInFloat = Util.GetPercentVal(lowLimit, 100);
+                        QxToolManager.GetInstance().TempUpdateConfig.ShiftDownSpeedInFloat = Util.GetPercentVal(lowLimit, 100);
                     }
                     else
                     {
@@ -345,8 +345,8 @@ namespace MileLia.Droid.ViewController.Fragments
 
                     if (QxToolManager.GetInstance().ToolInfo?.ToolMaxTorque >= 200)
                     {
-                        QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInFloat = (float)Util.GetPercentVal(FreeSpeedLimit, 100);
-                        QxToolManager.GetInstance().TempUpdateConfig.ShiftDownSpeedInFloat = (float)Util.GetPercentVal(FreeSpeedLimit, 100);
+                        QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInFloat = Util.GetPercentVal(FreeSpeedLimit, 100);
+                        QxToolManager.GetInstance().TempUpdateConfig.ShiftDownSpeedInFloat = Util.GetPercentVal(FreeSpeedLimit, 100);
                     }
                     else
                     {

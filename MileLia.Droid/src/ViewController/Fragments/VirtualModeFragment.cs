@@ -938,7 +938,7 @@ namespace MileLia.Droid.ViewController.Fragments
                 // Output speed comes from the model's motor speed, ASC rounded to 4 places and
                 // pole count. Tools below 200 round it up to whole RPM.
                 if (ModelNumberActivity.ToolMaxTorque >= 200)
-                    angleStepFreeSpeed = (float) Util.ToolOutputSpeedInRPM(maxMotorSpeed,
+                    angleStepFreeSpeed = Util.ToolOutputSpeedInRPM(maxMotorSpeed,
                         Math.Round(ModelNumberActivity.ASC, 4), ModelNumberActivity.NumberOfPoles);
                 else
                     angleStepFreeSpeed = (float) Math.Ceiling(Util.ToolOutputSpeedInRPM(
@@ -1039,7 +1039,7 @@ namespace MileLia.Droid.ViewController.Fragments
                     tempConfig.Threshold = ToolTighteningStrategyDefaults.ANGLE_STEP_TORQUE_THRESHOLD_COUNTING_ANGLE;
                     if (ModelNumberActivity.ToolMaxTorque >= 200)
                     {
-                        tempConfig.FreeSpeedInFloat = (float) Util.GetPercentVal(angleStepFreeSpeed, 100);
+                        tempConfig.FreeSpeedInFloat = Util.GetPercentVal(angleStepFreeSpeed, 100);
                         tempConfig.ShiftDownSpeedInFloat =
                             (float) Math.Round(Util.GetPercentVal(angleStepFreeSpeed, 20), 2);
                     }
@@ -1077,7 +1077,7 @@ namespace MileLia.Droid.ViewController.Fragments
             var maxMotorSpeed = Convert.ToUInt32(AppSettingsFragment.VirtualModeUpdateConfig.MotorSpeed);
 
             if (ModelNumberActivity.ToolMaxTorque >= 200)
-                freeSpeed = (float) Util.ToolOutputSpeedInRPM(maxMotorSpeed,
+                freeSpeed = Util.ToolOutputSpeedInRPM(maxMotorSpeed,
                     Math.Round(ModelNumberActivity.ASC, 4), ModelNumberActivity.NumberOfPoles);
             else
                 freeSpeed = (float) Math.Ceiling(Util.ToolOutputSpeedInRPM(maxMotorSpeed,
