@@ -57,11 +57,8 @@ namespace MileLia.Services
         /// </summary>
         public async Task<RootObjectResponse> SignUp(NewUser content)
         {
-            var response = new RootObjectResponse();
             string url = baseURLprod + "api/v2/users.json";
-            response = await httpServices.AuthenticatePost(url, content);
-
-            return response;
+            return await httpServices.AuthenticatePost(url, content);
         }
 
         /// <summary>
@@ -71,17 +68,15 @@ namespace MileLia.Services
         public async Task<System.Net.Http.HttpResponseMessage> SetPassword(long Id, UserPassword content)
         {
             string url = baseURLprod + string.Format("api/v2/users/{0}/password.json",Id);
-            var response = await httpServices.SetPassword(url, content);
-            return response;
+            return await httpServices.SetPassword(url, content);
         }
 
         /// <summary>
         /// Credentials are passed per call; the raw HttpResponseMessage is returned so the caller
-        /// decides success from the status code. The RootObjectResponse created here is never used.
+        /// decides success from the status code.
         /// </summary>
         public async Task<HttpResponseMessage> Login(string username, string pwd)
         {
-            var response = new RootObjectResponse();
             string url = baseURLprod + "api/v2/users/me.json";
             return await httpServices.AuthenticateGet(url,username,pwd);
         }
@@ -112,15 +107,13 @@ namespace MileLia.Services
             // Firmware articles are picked by label; the label text must match the label on the
             // help-center articles exactly, or the list comes back empty.
             string url = basefirmwareUrl + "api/v2/help_center/articles?label_names=TagStart_MCEFirmware_TagEnd";
-            var articles = await httpServices.FirmwareFiles(url);
-            return articles;
+            return await httpServices.FirmwareFiles(url);
         }
 
         public async Task<List<Article>> FirmwareDisplayData()
         {
             string url = basefirmwareUrl + "api/v2/help_center/articles?label_names=TagStart_DisplayFirmware_TagEnd";
-            var articles = await httpServices.FirmwareFiles(url);
-            return articles;
+            return await httpServices.FirmwareFiles(url);
         }
 
         /// <summary>
@@ -130,16 +123,13 @@ namespace MileLia.Services
         public async Task<List<ArticleAttachment>> ArticleData(object id)
         {
             string url = basefirmwareUrl+ string.Format("api/v2/help_center/en-us/articles/{0}/attachments.json",id);
-            var articles = await httpServices.ArticleFiles(url);
-            return articles;
+            return await httpServices.ArticleFiles(url);
         }
 
         public async Task<RootObjectOrganisation> GetOrganisations()
         {
             string url = baseURLprod + "api/v2/organizations.json";
-            var response = new RootObjectOrganisation();
-            response = await httpServices.GetOrganisations(url);
-            return response;
+            return await httpServices.GetOrganisations(url);
         }
 
         public async Task<RootObjectOrganisation> AutocompleteOrganisations(string name)
@@ -148,17 +138,13 @@ namespace MileLia.Services
             // an empty search term. This path starts with a slash, so the URL contains a double
             // slash after the base.
             string url = baseURLprod + "/api/v2/organizations/autocomplete.json?name=" + Uri.EscapeDataString(name ?? string.Empty);
-            var response = new RootObjectOrganisation();
-            response = await httpServices.AutocompleteOrganisations(url);
-            return response;
+            return await httpServices.AutocompleteOrganisations(url);
         }
 
         public async Task<RootObjectAddOrganization> FetchUserOrganization(long id)
         {
             string Url = baseURLprod + string.Format("api/v2/organizations/{0}.json",id);
-            var response = new RootObjectAddOrganization();
-            response = await httpServices.FetchUserOrganization(Url);
-            return response;
+            return await httpServices.FetchUserOrganization(Url);
         }
 
         public async Task<RootObjectSite> FetchUserSite(long id)
@@ -166,35 +152,27 @@ namespace MileLia.Services
             // Related-record lookup: lists sites linked to the user through the users_sites
             // relationship type.
             string url = baseURLprod + string.Format("api/sunshine/objects/records/zen:user:{0}/related/users_sites",id);
-            var response = new RootObjectSite();
-            response = await httpServices.FetchUserSite(url);
-            return response;
+            return await httpServices.FetchUserSite(url);
         }
 
         public async Task<RootObjectSite> FetchOrgSite(long orgId)
         {
             // Same lookup keyed by organization through the orgs_sites relationship type.
             string url = baseURLprod + string.Format("api/sunshine/objects/records/zen:organization:{0}/related/orgs_sites",orgId);
-            var response = new RootObjectSite();
-            response = await httpServices.FetchOrgSite(url);
-            return response;
+            return await httpServices.FetchOrgSite(url);
         }
 
 
         public async Task<RootObjectSite> GetSites()
         {
             string url = baseURLprod + "api/sunshine/objects/records?type=sites";
-            var response = new RootObjectSite();
-            response = await httpServices.GetSites(url);
-            return response;
+            return await httpServices.GetSites(url);
         }
 
         public async Task<RootObjectAddOrganization> CreateOrganisation(Organization orginput)
         {
             string url = baseURLprod + "api/v2/organizations.json";
-            var response = new RootObjectAddOrganization();
-            response = await httpServices.CreateOrganisation(url,orginput);
-            return response;
+            return await httpServices.CreateOrganisation(url,orginput);
         }
 
         public async Task<RootObjectAddSite> CreateSite(RootObjectSiteInput siteInput)
@@ -202,9 +180,7 @@ namespace MileLia.Services
             // Sites, tools and other custom objects are all created at this one endpoint; the
             // record type travels in the body.
             string url = baseURLprod + "api/sunshine/objects/records";
-            var response = new RootObjectAddSite();
-            response = await httpServices.CreateSite(url,siteInput);
-            return response;
+            return await httpServices.CreateSite(url,siteInput);
         }
 
         public async Task<RootObjectRelationshipResponse> OrgSiteRelationship(RootObjectRelationship rootObjrelationship)
@@ -212,33 +188,25 @@ namespace MileLia.Services
             // OrgSiteRelationship, SiteUserRelationship and UserSiteRelationship post to the same
             // endpoint; only the body and the HttpServices method differ.
             string url = baseURLprod + "api/sunshine/relationships/records";
-            var response = new RootObjectRelationshipResponse();
-            response = await httpServices.OrgSiteRelationship(url,rootObjrelationship);
-            return response;
+            return await httpServices.OrgSiteRelationship(url,rootObjrelationship);
         }
 
         public async Task<RootObjectOrgMembershipResponse> OrgUserRelationship(long id, RootObjectOrgMembershipinput input)
         {
             string url = baseURLprod + string.Format("api/v2/users/{0}/organization_memberships.json",id);
-            var response = new RootObjectOrgMembershipResponse();
-            response = await httpServices.OrgUserRelationship(url,input);
-            return response;
+            return await httpServices.OrgUserRelationship(url,input);
         }
 
         public async Task<RootObjectRelationshipResponse> SiteUserRelationship(RootObjectRelationship rootObjrelationship)
         {
             string url = baseURLprod + "api/sunshine/relationships/records";
-            var response = new RootObjectRelationshipResponse();
-            response = await httpServices.SiteUserRelationship(url, rootObjrelationship);
-            return response;
+            return await httpServices.SiteUserRelationship(url, rootObjrelationship);
         }
 
         public async Task<RootObjectRelationshipResponse> UserSiteRelationship(RootObjectRelationship rootObjrelationship)
         {
             string url = baseURLprod + "api/sunshine/relationships/records";
-            var response = new RootObjectRelationshipResponse();
-            response = await httpServices.UserSiteRelationship(url, rootObjrelationship);
-            return response;
+            return await httpServices.UserSiteRelationship(url, rootObjrelationship);
         }
          
         public async Task<List<UserToolDatum>> UserToolRelationship(long userid)
@@ -246,9 +214,7 @@ namespace MileLia.Services
             // Uses the "relationships" path, which returns relationship records, unlike
             // ToolsDashboard, which uses "related" and returns the tool records themselves.
             string url = baseURLprod + string.Format("api/sunshine/objects/records/zen:user:{0}/relationships/users_tools", userid);
-            var resposne = new List<UserToolDatum>();
-            resposne = await httpServices.UserToolRelationship(url);
-            return resposne;
+            return await httpServices.UserToolRelationship(url);
         }
 
         /// <summary>
@@ -262,33 +228,25 @@ namespace MileLia.Services
 
         public async Task<RootObjectAddTool> AddTool(RootObjectAddTool rootObjAddTool)
         {
-            var response = new RootObjectAddTool();
-            response = await httpServices.AddTools(baseURLprod + "api/sunshine/objects/records", rootObjAddTool);
-            return response;
+            return await httpServices.AddTools(baseURLprod + "api/sunshine/objects/records", rootObjAddTool);
         }
 
         public async Task<List<ExternalIdToolDatum>> Toolwithexternalid(string externalId)
         {
-            var response = new List<ExternalIdToolDatum>();
             // The external id is appended unescaped, so it must not contain characters such as '&'
             // or '#'.
             string url = baseURLprod + "api/sunshine/objects/records?type=tools&external_id=" + externalId;
-            response = await httpServices.Toolwithexternalid(url);
-            return response;
+            return await httpServices.Toolwithexternalid(url);
         }
 
         public async Task<RootObjectUserTool> AddTooltoUser(long userId, string toolId)
         {
-            var response = new RootObjectUserTool();
-            response = await httpServices.AddTooltoUser(baseURLprod + "api/sunshine/relationships/records", userId, toolId);
-            return response;
+            return await httpServices.AddTooltoUser(baseURLprod + "api/sunshine/relationships/records", userId, toolId);
         }
 
         public async Task<RootObjectUserTool> AddTooltoSite(string siteId, string toolId)
         {
-            var response = new RootObjectUserTool();
-            response = await httpServices.AddTooltoSite(baseURLprod + "api/sunshine/relationships/records", siteId, toolId);
-            return response;
+            return await httpServices.AddTooltoSite(baseURLprod + "api/sunshine/relationships/records", siteId, toolId);
         }
         /// <summary>
         /// toolId here is the id of the relationship record linking the tool, not the tool record
@@ -296,7 +254,6 @@ namespace MileLia.Services
         /// </summary>
         public async Task<System.Net.Http.HttpResponseMessage> DeleteTool(string toolId)
         {
-            var response = new RootObjectResponse();
             string url = baseURLprod + "api/sunshine/relationships/records/" + toolId;
             return await httpServices.DeleteTool(url);
         }
