@@ -607,8 +607,6 @@ namespace MileLia.Droid.ViewController
 
                                 orgusercreated = await serviceRequest.OrgUserRelationship(id, orguser);
 
-                                rootObjSite = new RootObjectAddSite();
-                                string site_name = edtOrg.Text;
                                 string siteText = edtSite.Text;
                                 string siteExternalId;
                                 // external_id is limited to 32 characters. Shorter names are used
@@ -689,8 +687,6 @@ namespace MileLia.Droid.ViewController
 
                                 RootObjectAddSite rootObjSite = new RootObjectAddSite();
 
-                                rootObjSite = new RootObjectAddSite();
-                                string site_name = edtOrg.Text;
                                 string siteText = edtSite.Text;
                                 string siteExternalId;
                                 if (edtSite.Text.Length <= 32)

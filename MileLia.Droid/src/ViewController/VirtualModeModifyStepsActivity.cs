@@ -314,10 +314,7 @@ namespace MileLia.Droid.ViewController
                 float RPM = 0;
                 maxToque = ModelNumberActivity.ToolMaxTorque;
 
-                // defaultTarget and lowlmt are computed but not used below. The shift point and
-                // threshold are GetPercentVal of 1 at 25% and 50%.
-                var defaultTarget = Util.GetPercentVal(1, 120);
-                var lowlmt = Util.GetPercentVal(1, 80);
+                // The shift point and threshold are GetPercentVal of 1 at 25% and 50%.
                 shiftpoint = Util.GetPercentVal(1, 25);
                 threshold = Util.GetPercentVal(1, 50);
 
@@ -439,8 +436,6 @@ namespace MileLia.Droid.ViewController
                 float RPM = 0; //for 210nm it is RPM or 350nm NM
                 maxToque = ModelNumberActivity.ToolMaxTorque;
 
-                var defaultTarget = Util.GetPercentVal(1, 120);
-                var lowlmt = Util.GetPercentVal(1, 80);
                 shiftpoint = Util.GetPercentVal(1, 25);
                 threshold = Util.GetPercentVal(1, 50);
 

@@ -188,8 +188,7 @@ namespace MileLia.BusinessLogic
                     // parse section data
                     for (int secCount = 0; secCount < sections; secCount++)
                     {
-                        MCEFileSection mCEFileSection = new MCEFileSection();
-                        mCEFileSection = vecFileSections.ElementAt(secCount);
+                        MCEFileSection mCEFileSection = vecFileSections.ElementAt(secCount);
 
                         //get section content
                         GetSectionData(fileContent, mCEFileSection);
@@ -199,8 +198,7 @@ namespace MileLia.BusinessLogic
                 // parse relocation section data
                 for (int secCount = 0; secCount < sections; secCount++)
                 {
-                    MCEFileSection mCEFileSection = new MCEFileSection();
-                    mCEFileSection = vecFileSections.ElementAt(secCount);
+                    MCEFileSection mCEFileSection = vecFileSections.ElementAt(secCount);
 
                     //get section relocation entiries
                     GetRelocationSectionData(fileContent, mCEFileSection);
@@ -208,8 +206,7 @@ namespace MileLia.BusinessLogic
 
                 for (int secCount = 0; secCount < sections; secCount++)
                 {
-                    MCEFileSection mCEFileSection = new MCEFileSection();
-                    mCEFileSection = vecFileSections.ElementAt(secCount);
+                    MCEFileSection mCEFileSection = vecFileSections.ElementAt(secCount);
 
                     MCEFileSectionHeader mCEFileSectionHeader = mCEFileSection.SectionHeaderOb;
 

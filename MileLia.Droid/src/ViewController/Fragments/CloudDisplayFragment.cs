@@ -197,8 +197,7 @@ namespace MileLia.Droid.ViewController.Fragments
                 if (serviceRequest.IsInternetAvailable())
                 {
                     CustomAlertDialog.ShowDialog(this.Context, this.GetString(Resource.String.title_please_wait), this.GetString(Resource.String.err_UpdateData), false, false, false, this, AlertDialogIdentifiers.BACKPRESSED);
-                    List<ArticleAttachment> article = new List<ArticleAttachment>();
-                    article = await serviceRequest.ArticleData(DisplayList[position].id);
+                    List<ArticleAttachment> article = await serviceRequest.ArticleData(DisplayList[position].id);
                     FirmwareUpdateModel firmwareUpdateModel = new FirmwareUpdateModel();
                     foreach (var Aticle in article)
                     {

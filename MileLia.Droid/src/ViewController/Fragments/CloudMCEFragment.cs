@@ -120,8 +120,7 @@ namespace MileLia.Droid.ViewController.Fragments
                 {
                     CustomAlertDialog.ShowDialog(Context, GetString(Resource.String.Network_issue),
                      GetString(Resource.String.license_loading), false, false, false, this, AlertDialogIdentifiers.BACKPRESSED);
-                    List<ArticleModel.ArticleAttachment> article = new List<ArticleModel.ArticleAttachment>();
-                    article = await _serviceHelper.ArticleData(MCEList[position].id);
+                    List<ArticleModel.ArticleAttachment> article = await _serviceHelper.ArticleData(MCEList[position].id);
                     FirmwareUpdateModel fw = new FirmwareUpdateModel();
                     string url = article.FirstOrDefault().content_url;
                     string path = CombineWithinFolder(new Java.IO.File(Constants.MCEFirmwareCloudPath).AbsolutePath, MCEList[position].name, article.FirstOrDefault().display_file_name);

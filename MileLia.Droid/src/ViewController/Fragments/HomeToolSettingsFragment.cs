@@ -1774,24 +1774,16 @@ namespace MileLia.Droid.ViewController.Fragments
 
 
             DefaultAngleValues(customConfigurationData);
-            CustomConfigurationData icd = new CustomConfigurationData();
-            // The new object is replaced straight away, so each entry added below is the instance
-            // filled by the default builder.
-            icd = customConfigurationData;
 
             CustomConfigurationData idleAngle = new CustomConfigurationData();
             DefaultAngleValues(idleAngle);
-            CustomConfigurationData id = new CustomConfigurationData();
-            id = idleAngle;
 
             CustomConfigurationData target = new CustomConfigurationData();
             DefaultTorqueValues(target);
-            CustomConfigurationData dtarget = new CustomConfigurationData();
-            dtarget = target;
 
-            PrevailingStepsData.Add(icd);
-            PrevailingStepsData.Add(id);
-            PrevailingStepsData.Add(dtarget);
+            PrevailingStepsData.Add(customConfigurationData);
+            PrevailingStepsData.Add(idleAngle);
+            PrevailingStepsData.Add(target);
 
             // Set after the two angle steps are built, so they got the normal 100 % speed defaults
             // and not the 80 % prevailing values. Only later DefaultAngleValues calls see the

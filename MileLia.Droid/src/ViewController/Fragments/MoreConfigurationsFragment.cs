@@ -1376,30 +1376,22 @@ namespace MileLia.Droid.ViewController.Fragments
                     PrevailingStepsData = new List<CustomConfigurationData>();     
                     Constants.StepsProgrammedInConfig1 = 3;
                     DefaultAngleValues(finalAngleStep);
-                    var angle1 = new CustomConfigurationData();
-                    // Both names refer to the same object. The extra object created on the line
-                    // before is discarded.
-                    angle1 = finalAngleStep;
                     ConfigurationListAdapter.isPrivalingTorque = true;
 
                     var angle2 = new CustomConfigurationData();
                     DefaultAngleValues(angle2);
-                    var angle2data = new CustomConfigurationData();
-                    angle2data = angle2;
 
                     var torque = new CustomConfigurationData();
                     DefaultTorqueValues(torque);
-                    var torquedata = new CustomConfigurationData();
-                    torquedata = torque;
 
                     var configPageStartIdx = QxToolManager.GetInstance().UpdateActiveConfigurationPage(stepId);
                     Constants.ToolConfigurationID = stepId;
                     
                     HomeToolSettingsFragment.groupPosition = 0;
                     controller.EditConfigurationsData(configPageStartIdx);
-                    PrevailingStepsData.Add(angle1);
-                    PrevailingStepsData.Add(angle2data);
-                    PrevailingStepsData.Add(torquedata);
+                    PrevailingStepsData.Add(finalAngleStep);
+                    PrevailingStepsData.Add(angle2);
+                    PrevailingStepsData.Add(torque);
 
                     if (HomeToolSettingsFragment.PrevailingStrategyList != null && HomeToolSettingsFragment.PrevailingStrategyList.Count > 0)
                     {
