@@ -454,12 +454,12 @@ namespace MileLia.Droid.Communication
                         {
                             // The general settings constant is also used as the delay in
                             // milliseconds before the next write.
-                            await Task.Delay(TOOL_CONFIGURATION_ONE_GENERAL_SETTINGS);
+                            await Task.Delay(100);
                             LoadConfigurationForSteps(pagenumber);
                         }
                         else
                         {
-                            await Task.Delay(TOOL_CONFIGURATION_ONE_GENERAL_SETTINGS);
+                            await Task.Delay(100);
                             LoadConfigurationForSteps(endPage);
                         }
 
@@ -533,7 +533,7 @@ namespace MileLia.Droid.Communication
                 // If bit 0 of the roll-over flag is set, the log has wrapped and all 1200 pages
                 // are read. Otherwise only the pages written so far, given by the log reference,
                 // are read.
-                int NumberOfPages =  (int)(((page0.CycleLogRollOver & 1) == 1) ? 1200 : page0.CycleLogRef);
+                int NumberOfPages =  (int)(((page0.CycleLogRollOver & 1) == 1) ? TOOL_MAX_CYCLE_LOGS : page0.CycleLogRef);
                 LogStr = LogStr + "NumberOfPages: " + NumberOfPages.ToString() + "\n";
 
                 if (cmd != null)
@@ -668,7 +668,7 @@ namespace MileLia.Droid.Communication
                 // toast, sends nothing and ends the operation.
                 if (opeState == OperationProgress.SAVE_TOOL_LOGS)
                 {
-                    int NumberOfPages = (int)(((page0.CycleLogRollOver & 1) == 1) ? 1200 : page0.CycleLogRef);
+                    int NumberOfPages = (int)(((page0.CycleLogRollOver & 1) == 1) ? TOOL_MAX_CYCLE_LOGS : page0.CycleLogRef);
                     pack = CommandGenerator.Pack(toolId, PageNumber, NumberOfPages);
                     if (NumberOfPages == 0)
                     {

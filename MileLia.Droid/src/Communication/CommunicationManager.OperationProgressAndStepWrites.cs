@@ -180,7 +180,7 @@ namespace MileLia.Droid.Communication
 					toolConfigList = modifiedData;
 					// The pause comes before the first page is written. Removing it would send the
 					// general settings page right after any earlier traffic.
-					await Task.Delay(TOOL_CONFIGURATION_ONE_GENERAL_SETTINGS);
+					await Task.Delay(100);
 					// Update configData.Cur_Num_Steps
 					configData.Cur_Num_Steps = toolConfigList.Count;
 					configData.ProgrammedSteps = toolConfigList.Count;
@@ -212,7 +212,7 @@ namespace MileLia.Droid.Communication
 					// Config_ID is 1-based, while UpdateActiveConfigurationPage takes a 0-based
 					// index. Config 1 therefore passes 0.
 					currentPage = QxToolManager.GetInstance().UpdateActiveConfigurationPage(QxToolManager.GetInstance().UpdateConfig.Config_ID - 1);
-					await Task.Delay(TOOL_CONFIGURATION_ONE_GENERAL_SETTINGS);
+					await Task.Delay(100);
 					RequestedPageNumber = currentPage;
 					// The general settings page goes first, and the last page follows it. Step
 					// pages are only written after both.
@@ -342,7 +342,7 @@ namespace MileLia.Droid.Communication
 				configData.ShiftDownSpeedInRPM = modifiedData.ShiftDownSpeedInRPM;
 			}
 			currentPage = 9 + QxToolManager.GetInstance().UpdateActiveConfigurationPage(QxToolManager.GetInstance().UpdateConfig.Config_ID - 1);
-			await Task.Delay(TOOL_CONFIGURATION_ONE_GENERAL_SETTINGS);
+			await Task.Delay(100);
 			RequestedPageNumber = currentPage;
 			SetToolConfigToQxTool(currentPage);
 
@@ -372,7 +372,7 @@ namespace MileLia.Droid.Communication
 					List<MileLia.Model.CustomConfigurationData> toolConfigList = new List<MileLia.Model.CustomConfigurationData>();
 					configData = new MileLia.Model.ConfigurationDataUpdate();
 					toolConfigList = modifiedData;
-					await Task.Delay(TOOL_CONFIGURATION_ONE_GENERAL_SETTINGS);
+					await Task.Delay(100);
 					// Update configData.Cur_Num_Steps
 					configData.Cur_Num_Steps = toolConfigList.Count;
 					configData.ProgrammedSteps = toolConfigList.Count;
@@ -396,7 +396,7 @@ namespace MileLia.Droid.Communication
 					int QxToolconfigurationStepNumber = 1;
 					int currentPage = 0;
 					currentPage = QxToolManager.GetInstance().UpdateActiveConfigurationPage(QxToolManager.GetInstance().UpdateConfig.Config_ID - 1);
-					await Task.Delay(TOOL_CONFIGURATION_ONE_GENERAL_SETTINGS);
+					await Task.Delay(100);
 					RequestedPageNumber = currentPage;
 					SetToolConfigToQxTool(currentPage);
 					await SetLastPage(this.ToolConfigDictionary, "", HomeToolSettingsFragment.LastPagedata);

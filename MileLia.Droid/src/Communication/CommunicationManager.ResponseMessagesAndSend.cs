@@ -70,7 +70,7 @@ namespace MileLia.Droid.Communication
             // The operation state is set before the write so the reply is handled as a
             // configuration data page response.
             opeState = OperationProgress.CURRENT_CONFIGURATIONDATA;
-            ProcessMessage(CommandGenerator.SetPack(toolId, 5, CurrentConfigurationDataPage));
+            ProcessMessage(CommandGenerator.SetPack(toolId, TOOL_CURRENTCONFIGURATION_PAGE, CurrentConfigurationDataPage));
             // The page is read back after the write so the cached copy matches what the tool
             // actually stored.
             GetCurrentConfigurationDataPage();

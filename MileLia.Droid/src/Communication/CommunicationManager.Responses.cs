@@ -307,7 +307,7 @@ namespace MileLia.Droid.Communication
                     if (command.CommandId == CommandParser.Commands.GET_PAGES)
                     {
                         NumberOfTrails = 0;
-                        await Task.Delay(TOOL_CONFIGURATION_ONE_GENERAL_SETTINGS);
+                        await Task.Delay(100);
                         GetallCommonSettingsPage(command);
                     }
                 }
@@ -318,7 +318,7 @@ namespace MileLia.Droid.Communication
                     if (command.CommandId == CommandParser.Commands.GET_PAGES)
                     {
                         NumberOfTrails = 0;
-                        await Task.Delay(TOOL_CONFIGURATION_ONE_GENERAL_SETTINGS);
+                        await Task.Delay(100);
                         GetCommonSettingsPages(command);
                     }
                 }
@@ -481,7 +481,7 @@ namespace MileLia.Droid.Communication
                         switch (command.PageNumber)
                         {
 
-                            case 0:
+                            case TOOL_CURRENTSTATUS_PAGE:
                                 // The tool id is taken from the page-0 reply, and every later
                                 // command is addressed with it.
                                 toolId = command.ToolId;
@@ -527,11 +527,11 @@ namespace MileLia.Droid.Communication
 
                                     _listener.ConnectedToolStatus(ToolInfo);
                                     NumberOfTrails = 0;
-                                    GetAllPages(3);
+                                    GetAllPages(TOOL_TRANSIENT_PAGE);
                                 }
                                 break;
 
-                            case 3:
+                            case TOOL_TRANSIENT_PAGE:
                                 page3 = QxUtility.GetToolTransientData(command.Payload);
                                 MacId = page3.ToolLocalMacAddress;
                                 ConnectedToolMetaData.ToolMacID = page3.ToolLocalMacAddress;
@@ -546,7 +546,7 @@ namespace MileLia.Droid.Communication
                                 NumberOfTrails = 0;
                                 GetAllPages(TOOL_MEMORYMAP_PAGE);
                                 break;
-                            case 10:
+                            case TOOL_MEMORYMAP_PAGE:
                                 memorymap = QxUtility.GetMemoryMap(command.Payload);
                                 LogStr += "Cycle Log Start Page: " + memorymap.CycleLogDataStartPage + "\n";
                                 NumberOfTrails = 0;
@@ -555,7 +555,7 @@ namespace MileLia.Droid.Communication
                                 // wireless/general settings cases that use memorymap.
                                 GetAllPages(memorymap.FactorySettingsStartPage);
                                 break;
-                            case 20:
+                            case TOOL_FACTORYSETTINGS_PAGE:
                                 page20 = QxUtility.GetFactorySettingsA(command.Payload);
                                 ToolInfo.ToolModelNumber = page20.FactorySetModelNumber;
                                 // The model number is NUL-padded. Each NUL becomes a space and the
@@ -575,7 +575,7 @@ namespace MileLia.Droid.Communication
                                 NumberOfTrails = 0;
                                 GetAllPages(TOOL_FACTORY_SETTINGSB_PAGE);
                                 break;
-                            case 21:
+                            case TOOL_FACTORY_SETTINGSB_PAGE:
                                 LogStr += "Factory Settings B: " + Util.ByteArrayToHexString(command.Payload) + "\n";
                                 page21 = QxUtility.GetFactorySettingB(command.Payload);
                                 ToolInfo.NumberOfPoles = page21.NumberOfPoles;
@@ -601,14 +601,14 @@ namespace MileLia.Droid.Communication
                                 NumberOfTrails = 0;
                                 GetAllPages(TOOL_FACTORY_CALIBRATION_SETTINGS_PAGE);
                                 break;
-                            case 30:
+                            case TOOL_FACTORY_CALIBRATION_SETTINGS_PAGE:
                                 FactoryCalibrationSettings page30 = QxUtility.GetFactoryCalibSettings(command.Payload);
                                 ToolInfo.AngleScaleConstant = page30.AngleScaleConstant;
                                 ToolInfo.FactoryTrValue = page30.TRValue;
                                 LogStr += "Angle Scale Constant: " + page30.AngleScaleConstant + "\n";
                                 GetAllPages(TOOL_USER_CALIBRATION_SETTINGS_PAGE);
                                 break;
-                            case 40:
+                            case TOOL_USER_CALIBRATION_SETTINGS_PAGE:
                                 UserCalibrationSettings page40 = QxUtility.GetUserCalibrationSettings(command.Payload);
                                 FactorySettingPage = command.Payload;
                                 LogStr += "Time Stamp: " + Util.ByteArrayToHexString(command.Payload) + "\n";
@@ -627,7 +627,7 @@ namespace MileLia.Droid.Communication
                                 GetAllPages(memorymap.WirlessSettingsStartPage);
 
                                 break;
-                            case 50:
+                            case TOOL_WIRELESS_PAGE:
                                 if (command.Payload != null)
                                 {
                                     TransientDataPage = command.Payload;
@@ -635,7 +635,7 @@ namespace MileLia.Droid.Communication
 
                                 GetAllPages((int)memorymap.GeneralSettingsDataStartPage);
                                 break;
-                            case 60:
+                            case TOOL_GENERAL_SETTINGS_PAGE:
                                 // The passcode is the first two payload bytes in reverse order,
                                 // shown as hex.
                                 var PageData = new byte[]

@@ -110,7 +110,7 @@ namespace MileLia.Droid.Communication
 					// The single-step branch uses fixed 120 ms pauses instead.
 					if (NumberSteps > 1)
 					{
-						await Task.Delay(TOOL_GENERAL_SETTINGS_PAGE);
+						await Task.Delay(60);
 						// RequestedPageNumber is set just before each write, so every write is
 						// tied to the page it targets.
 						RequestedPageNumber = _requestedPage;
@@ -161,7 +161,7 @@ namespace MileLia.Droid.Communication
 								Utility.UpdateSelectedStrategy(configData.Strategy);
 
 								_requestedPage = 1 + QxToolManager.GetInstance().UpdateActiveConfigurationPage(configData.Config_ID - 1);
-								await Task.Delay(TOOL_CONFIGURATION_ONE_GENERAL_SETTINGS);
+								await Task.Delay(100);
 								RequestedPageNumber = _requestedPage;
 								SetToolConfigToQxTool(_requestedPage);
 								// Zeroing the page here ends the first-step match, so step 2
@@ -201,7 +201,7 @@ namespace MileLia.Droid.Communication
 								// Step j goes to page base + j, so for example a base of 10 sends
 								// step 4 to page 14.
 								_requestedPage = j + QxToolManager.GetInstance().UpdateActiveConfigurationPage(configData.Config_ID - 1);
-								await Task.Delay(TOOL_CONFIGURATION_ONE_GENERAL_SETTINGS);
+								await Task.Delay(100);
 								RequestedPageNumber = _requestedPage;
 								SetToolConfigToQxTool(_requestedPage);
 							}

@@ -237,9 +237,8 @@ namespace MileLia.Droid.Communication
                 // The tool id is four bytes and starts zeroed. Every command packet built below
                 // embeds toolId, so it has to exist before the first request.
                 toolId = new byte[4];
-                // Waits TOOL_WIRELESS_PAGE milliseconds (50) so the port can settle before the
-                // first page request.
-                var p = Task.Delay(TOOL_WIRELESS_PAGE);
+                // Waits 50 ms so the port can settle before the first page request.
+                var p = Task.Delay(50);
                 await p;
                 GetToolId();
             }
@@ -430,7 +429,7 @@ namespace MileLia.Droid.Communication
         /// </summary>
         public async void GeneralSettings()
         {
-            await Task.Delay(TOOL_CONFIGURATION_ONE_GENERAL_SETTINGS);
+            await Task.Delay(100);
             GetAllPages(TOOL_GENERAL_SETTINGS_PAGE);
         }
 
@@ -460,7 +459,7 @@ namespace MileLia.Droid.Communication
         {
             opeState = OperationProgress.TOOL_CURRENTSTATUS;
             // Page 0 holds the current status and usage counters.
-            GetAllPages(0);
+            GetAllPages(TOOL_CURRENTSTATUS_PAGE);
         }
         public void GetTool0Data()
         {
