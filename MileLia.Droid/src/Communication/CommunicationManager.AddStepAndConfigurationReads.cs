@@ -71,10 +71,10 @@ namespace MileLia.Droid.Communication
                     if (QxToolManager.GetInstance()?.ToolInfo != null)
                     {
                         toolMaxTorque =  QxToolManager.GetInstance().ToolInfo.ToolMaxTorque;
-                        HighLimit = Util.GetPercentVal(1, 120);
-                        LowLimit = Util.GetPercentVal(1, 80);
-                        shiftDown = Util.GetPercentVal(1, 25); 
-                        threshold = Util.GetPercentVal(1, 50);
+                        HighLimit = Util.GetPercentVal(1, QxConstants.MAXIMUM_TORQUE_LIMIT);
+                        LowLimit = Util.GetPercentVal(1, QxConstants.MINIMUM_TORQUE_LIMIT);
+                        shiftDown = Util.GetPercentVal(1, QxConstants.SHIFTDOWN_POINT_DEFAULT_VALUE); 
+                        threshold = Util.GetPercentVal(1, QxConstants.THRESHOLD_VALUE);
                         r = QxToolManager.GetInstance().ToolInfo.ToolMaxMotorSpeed;
                         // Tools of 200 or more max torque keep fractional speeds in the *InFloat
                         // fields. Smaller tools store whole RPM rounded up. For example, a

@@ -1,8 +1,7 @@
 namespace MileLia.Droid.Utilities
 {
 	/// <summary>
-	/// Defaults of a step added on the modify-steps screen, as percentages for Util.GetPercentVal
-	/// (the same values VirtualModeModifyStepsActivity writes in place), and the delay before its
+	/// Defaults of an added step, as percentages for Util.GetPercentVal, and the delay before the
 	/// maximum-steps dialog.
 	/// </summary>
 	public static class QxConstants

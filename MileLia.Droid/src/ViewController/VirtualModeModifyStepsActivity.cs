@@ -314,9 +314,8 @@ namespace MileLia.Droid.ViewController
                 float RPM = 0;
                 maxToque = ModelNumberActivity.ToolMaxTorque;
 
-                // The shift point and threshold are GetPercentVal of 1 at 25% and 50%.
-                shiftpoint = Util.GetPercentVal(1, 25);
-                threshold = Util.GetPercentVal(1, 50);
+                shiftpoint = Util.GetPercentVal(1, QxConstants.SHIFTDOWN_POINT_DEFAULT_VALUE);
+                threshold = Util.GetPercentVal(1, QxConstants.THRESHOLD_VALUE);
 
                 var MotorSpeed = ModelNumberActivity.MotorSpeed;
                 // Large tools keep the exact output RPM, smaller tools round it up to a whole
@@ -436,8 +435,8 @@ namespace MileLia.Droid.ViewController
                 float RPM = 0; //for 210nm it is RPM or 350nm NM
                 maxToque = ModelNumberActivity.ToolMaxTorque;
 
-                shiftpoint = Util.GetPercentVal(1, 25);
-                threshold = Util.GetPercentVal(1, 50);
+                shiftpoint = Util.GetPercentVal(1, QxConstants.SHIFTDOWN_POINT_DEFAULT_VALUE);
+                threshold = Util.GetPercentVal(1, QxConstants.THRESHOLD_VALUE);
 
                 var MotorSpeed = ModelNumberActivity.MotorSpeed;
                 if (maxToque >= 200)

@@ -1679,10 +1679,10 @@ namespace MileLia.Droid.ViewController.Fragments
             if (QxToolManager.GetInstance().ToolInfo != null)
             {
                 ToolMaxToruqe = QxToolManager.GetInstance().ToolInfo.ToolMaxTorque;
-                ToruqueHighLimit = Util.GetPercentVal(1, 120);
-                TorqueLowLimit = Util.GetPercentVal(1, 80);
-                ShiftDownPoint = Util.GetPercentVal(1, 25);
-                Threshold = Util.GetPercentVal(1, 50);
+                ToruqueHighLimit = Util.GetPercentVal(1, QxConstants.MAXIMUM_TORQUE_LIMIT);
+                TorqueLowLimit = Util.GetPercentVal(1, QxConstants.MINIMUM_TORQUE_LIMIT);
+                ShiftDownPoint = Util.GetPercentVal(1, QxConstants.SHIFTDOWN_POINT_DEFAULT_VALUE);
+                Threshold = Util.GetPercentVal(1, QxConstants.THRESHOLD_VALUE);
                 uint ToolMaxMotorSpeed = QxToolManager.GetInstance().ToolInfo.ToolMaxMotorSpeed;
                 // Large tools keep the fractional output speed; smaller tools round it up to a
                 // whole RPM. The angle scale constant is rounded to 4 places first.

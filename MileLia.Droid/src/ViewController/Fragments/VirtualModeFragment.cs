@@ -1069,10 +1069,10 @@ namespace MileLia.Droid.ViewController.Fragments
             targetTorque = AppSettingsFragment.VirtualModeUpdateConfig.Target;
             // The percentages are taken of 1, so they give fixed fractions: 1.2, 0.8, 0.25 and 0.5
             // of a unit. This is why Target is also set to 1 below.
-            torqueHighLimit = Util.GetPercentVal(1, 120);
-            torqueLowLimit = Util.GetPercentVal(1, 80);
-            torqueShiftdown = Util.GetPercentVal(1, 25);
-            torqueThreshold = Util.GetPercentVal(1, 50);
+            torqueHighLimit = Util.GetPercentVal(1, QxConstants.MAXIMUM_TORQUE_LIMIT);
+            torqueLowLimit = Util.GetPercentVal(1, QxConstants.MINIMUM_TORQUE_LIMIT);
+            torqueShiftdown = Util.GetPercentVal(1, QxConstants.SHIFTDOWN_POINT_DEFAULT_VALUE);
+            torqueThreshold = Util.GetPercentVal(1, QxConstants.THRESHOLD_VALUE);
 
             var maxMotorSpeed = Convert.ToUInt32(AppSettingsFragment.VirtualModeUpdateConfig.MotorSpeed);
 
