@@ -195,12 +195,9 @@ namespace MileLia.Droid.ViewController
                 }
                 else
                 {
-                    // Trying to delete the only step counts as nothing pending, so Back will not
-                    // ask about saving.
-                    isSentToTool = true;
                     RunOnUiThread(() => {
                         CustomAlertDialog.DismissDialog();
-                        CustomAlertDialog.ShowDialog(this, Resources.GetString(Resource.String.alert_title), Resources.GetString(Resource.String.cannotdelete_lastStep), false, false, true, this, AlertDialogIdentifiers.WARNING_MESSAGE);
+                        CustomAlertDialog.ShowDialog(this, Resources.GetString(Resource.String.alert_title), Resources.GetString(Resource.String.cannotdelete_lastStep), false, false, true, this, AlertDialogIdentifiers.STEPS_DATA);
                     });
                 }
             }
@@ -332,11 +329,9 @@ namespace MileLia.Droid.ViewController
 
                 var torqueUnit = Utility.GetSelectedTorqueUnits();
                 i = 1;
-                // At the limit it marks nothing pending and shows the warning after a 3000 ms
-                // delay.
+                // At the limit it shows the warning after a 3000 ms delay.
                 if (tempList.Count == 8)
                 {
-                    isSentToTool = true;
                     handler.PostDelayed(() =>
                     {
                         RunOnUiThread(() =>

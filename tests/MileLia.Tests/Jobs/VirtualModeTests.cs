@@ -230,9 +230,9 @@ namespace MileLia.Tests.Jobs
             app.Menu("action_optimize_tool_Settings");
             app.Tap("deleteConfigStep");
             Assert.Contains("The last step cannot be deleted.", app.WaitFor("Dialog:"));
+            // Its OK only closes it: nothing is saved and the steps stay open.
             app.Tap("dialog_blue_btn_ok");
-            app.WaitFor("VirtualModeFragment");
-            app.Menu("action_optimize_tool_Settings");
+            Assert.Contains("Activity: VirtualModeModifyStepsActivity ", app.WaitGone("Dialog:"));
             for (int i = 0; i < 7; i++) app.Tap("copyConfigStep");
             app.Tap("copyConfigStep");
             Assert.Contains("The maximum number of steps is reached.", app.WaitFor("Dialog:"));
