@@ -329,7 +329,7 @@ namespace MileLia.Droid.ViewController
 
                 var torqueUnit = Utility.GetSelectedTorqueUnits();
                 i = 1;
-                // At the limit it shows the warning after a 3000 ms delay.
+                // At the limit it shows the warning after DIALOG_DELAY.
                 if (tempList.Count == 8)
                 {
                     handler.PostDelayed(() =>
@@ -340,7 +340,7 @@ namespace MileLia.Droid.ViewController
                             CustomAlertDialog.ShowDialog(this, Resources.GetString(Resource.String.alert_title), Resources.GetString(Resource.String.tool_steps_count), false, false, true, this, AlertDialogIdentifiers.STEPS_DATA);
 
                         });
-                    }, 3000);
+                    }, QxConstants.DIALOG_DELAY);
 
                 }
                 else
