@@ -147,15 +147,13 @@ namespace MileLia.Droid.ViewController
                     {
                         var json = await result.Content.ReadAsStringAsync();
                         rootObj = JsonConvert.DeserializeObject<RootObjectResponse>(json);
+                        CustomAlertDialog.DismissDialog();
+                        string des = "Error";
+                        if (rootObj?.description != null)
                         {
-                            CustomAlertDialog.DismissDialog();
-                            string des = "Error";
-                            if (rootObj?.description != null)
-                            {
-                                des = rootObj?.description;
-                            }
-                            CustomAlertDialog.ShowDialog(this, Resources.GetString(Resource.String.network_error), des, false, false, true, this, AlertDialogIdentifiers.BACKUP_IN_PROGRESS);
+                            des = rootObj?.description;
                         }
+                        CustomAlertDialog.ShowDialog(this, Resources.GetString(Resource.String.network_error), des, false, false, true, this, AlertDialogIdentifiers.BACKUP_IN_PROGRESS);
                     }
 
                     if (userdata != null)
