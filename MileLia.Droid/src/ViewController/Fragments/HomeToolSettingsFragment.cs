@@ -1701,14 +1701,12 @@ namespace MileLia.Droid.ViewController.Fragments
             customConfigurationData.Angle_High_Limit = (UInt32)ToolTighteningStrategyDefaults.ANGLE_HIGH_LIMIT;
             if (ToolMaxToruqe >= 200)//For FLOAT:
             {
-                float Calculation = Util.GetPercentVal(freeSpeed, 100);
-                customConfigurationData.FreeSpeedInFloat = (float)Calculation;
+                customConfigurationData.FreeSpeedInFloat = Util.GetPercentVal(freeSpeed, 100);
                 customConfigurationData.ShiftDownSpeedInFloat = (float)Math.Round(Util.GetPercentVal(freeSpeed, ToolTighteningStrategyDefaults.STEP_SHIFTDOWN_SPEED), 2);
             }
             else //For INT:
             {
-                double a = Math.Ceiling(Util.GetPercentVal(freeSpeed, 100));
-                customConfigurationData.FreeSpeedInRPM = (int)a;
+                customConfigurationData.FreeSpeedInRPM = (int)Math.Ceiling(Util.GetPercentVal(freeSpeed, 100));
                 customConfigurationData.ShiftDownSpeedInRPM = (int)Math.Round(Math.Ceiling(Util.GetPercentVal(freeSpeed,
                 ToolTighteningStrategyDefaults.STEP_SHIFTDOWN_SPEED)), 2);
             }
@@ -1979,34 +1977,26 @@ namespace MileLia.Droid.ViewController.Fragments
                 {
                     if (ToolMaxToruqe >= 200)//For FLOAT:
                     {
-                        float Calculation = Util.GetPercentVal(freeSpeed, 80);
-                        QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInFloat = (float)Calculation;
-                        float Calc = Util.GetPercentVal(freeSpeed, 80);
-                        QxToolManager.GetInstance().TempUpdateConfig.ShiftDownSpeedInFloat = (float)Calc;
+                        QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInFloat = Util.GetPercentVal(freeSpeed, 80);
+                        QxToolManager.GetInstance().TempUpdateConfig.ShiftDownSpeedInFloat = Util.GetPercentVal(freeSpeed, 80);
                     }
                     else//For INT:
                     {
-                        float CalcTA = Util.GetPercentVal(freeSpeed, 80);
-                        QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInRPM = (int)CalcTA;
-                        float TA_ShiftDown = Util.GetPercentVal(freeSpeed, 80);
-                        QxToolManager.GetInstance().TempUpdateConfig.ShiftDownSpeedInRPM = (int)TA_ShiftDown;
+                        QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInRPM = (int)Util.GetPercentVal(freeSpeed, 80);
+                        QxToolManager.GetInstance().TempUpdateConfig.ShiftDownSpeedInRPM = (int)Util.GetPercentVal(freeSpeed, 80);
                     }
                 }
                 else
                 {
                     if (ToolMaxToruqe >= 200)//For FLOAT:
                     {
-                        float Calculation = Util.GetPercentVal(freeSpeed, 100);
-                        QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInFloat = (float)Calculation;
-                        float Calc = Util.GetPercentVal(freeSpeed, ToolTighteningStrategyDefaults.STEP_SHIFTDOWN_SPEED);
-                        QxToolManager.GetInstance().TempUpdateConfig.ShiftDownSpeedInFloat = (float)Calc;
+                        QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInFloat = Util.GetPercentVal(freeSpeed, 100);
+                        QxToolManager.GetInstance().TempUpdateConfig.ShiftDownSpeedInFloat = Util.GetPercentVal(freeSpeed, ToolTighteningStrategyDefaults.STEP_SHIFTDOWN_SPEED);
                     }
                     else//For INT:
                     {
-                        float CalcTA = Util.GetPercentVal(freeSpeed, 100);
-                        QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInRPM = (int)CalcTA;
-                        float TA_ShiftDown = Util.GetPercentVal(freeSpeed, ToolTighteningStrategyDefaults.STEP_SHIFTDOWN_SPEED);
-                        QxToolManager.GetInstance().TempUpdateConfig.ShiftDownSpeedInRPM = (int)TA_ShiftDown;
+                        QxToolManager.GetInstance().TempUpdateConfig.FreeSpeedInRPM = (int)Util.GetPercentVal(freeSpeed, 100);
+                        QxToolManager.GetInstance().TempUpdateConfig.ShiftDownSpeedInRPM = (int)Util.GetPercentVal(freeSpeed, ToolTighteningStrategyDefaults.STEP_SHIFTDOWN_SPEED);
                     }
                 }
                 QxToolManager.GetInstance().TempUpdateConfig.Acceleration = ToolTighteningStrategyDefaults.TORQUE_STEP_ACCELERATION;
