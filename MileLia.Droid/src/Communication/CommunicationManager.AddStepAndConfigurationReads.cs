@@ -99,6 +99,7 @@ namespace MileLia.Droid.Communication
                     // is sent.
                     pageno = QxToolManager.GetInstance().UpdateActiveConfigurationPage(stepId);
                     await Task.Delay(TOOL_COMMUNICATION_DELAY);
+                    RequestedPageNumber = pageno;
                     SetToolConfigToQxTool(pageno);
                     // Defaults for the configuration's last page. Its torque high limit is the
                     // tool's max torque times 1.20. If ToolInfo is null this is a null cast to
@@ -202,6 +203,7 @@ namespace MileLia.Droid.Communication
                     // One page past the general settings page is step one. The call that follows
                     // is given the general settings page number again.
                     pageno = currentConfigPage + QxToolManager.GetInstance().UpdateActiveConfigurationPage(stepId);
+                    RequestedPageNumber = pageno;
                     SetToolConfigToQxTool(pageno);
                     await Task.Delay(TOOL_COMMUNICATION_DELAY);
                     ToolConfigurationforMoreSteps(pageno - 1);
@@ -347,6 +349,7 @@ namespace MileLia.Droid.Communication
                 if (NumberSteps >= 0)
                 {
                     LogStr = LogStr + "SetToolConfigResponse: Inside NumberSteps >=0: " + page + "\n";
+                    RequestedPageNumber = page;
                     SetToolConfigToQxTool(page);
                 }
             }

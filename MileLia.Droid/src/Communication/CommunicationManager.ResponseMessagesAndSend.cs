@@ -728,6 +728,7 @@ namespace MileLia.Droid.Communication
                         UpdateActiveConfigurationPage(modifiedData[i].Config_ID - 1);
 
                         /* Stores Current configuration in tool. */
+                        RequestedPageNumber = pagenumber;
                         SetToolConfigToQxTool(pagenumber);
 
                         var ToolMaxTorque = 0f;
@@ -809,6 +810,7 @@ namespace MileLia.Droid.Communication
                         Utility.UpdateSelectedStrategy(0);/* Update Strategy to parameter. */
 
                         /* Sets the CurrentToolConfig to the tool. */
+                        RequestedPageNumber = pagenumber;
                         SetToolConfigToQxTool(pagenumber);
 
                         await System.Threading.Tasks.Task.Delay(TOOL_COMMUNICATION_DELAY);
@@ -902,6 +904,7 @@ namespace MileLia.Droid.Communication
                         Utility.UpdateSelectedStrategy(0);/* Update Strategy to parameter. */
 
                         /* Sets the CurrentToolConfig to the tool. */
+                        RequestedPageNumber = pagenumber;
                         SetToolConfigToQxTool(pagenumber);
 
                         await System.Threading.Tasks.Task.Delay(TOOL_COMMUNICATION_DELAY);
@@ -1130,6 +1133,7 @@ namespace MileLia.Droid.Communication
                     configData.FreeSpeedInRPM = modifiedData.FreeSpeedInRPM;
                     configData.FreeSpeedInFloat = modifiedData.FreeSpeedInFloat;
                     configData.Torque_High_Limit = modifiedData.Torque_High_Limit;
+                    RequestedPageNumber = pagenumber;
                     SetToolConfigToQxTool(pagenumber);
                 }
             }
@@ -1212,6 +1216,7 @@ namespace MileLia.Droid.Communication
                     configData.SocketSelection = QxToolManager.GetInstance().UpdateConfig.SocketSelection;
 
                     pagenumber = QxToolManager.GetInstance().UpdateActiveConfigurationPage(QxToolManager.GetInstance().UpdateConfig.Config_ID - 1);
+                    RequestedPageNumber = pagenumber;
                     SetToolConfigToQxTool(pagenumber);
 
                     var ToolMaxTorque = 0f;
@@ -1285,6 +1290,7 @@ namespace MileLia.Droid.Communication
                         QxToolManager.GetInstance().UpdateActiveConfigurationPage(QxToolManager.
                         GetInstance().UpdateConfig.Config_ID - 1 /* Send New Config ID - 1  */);
 
+                        RequestedPageNumber = pagenumber;
                         SetToolConfigToQxTool(pagenumber);
                     }
                     else if (QxToolManager.GetInstance().ToolInfo != null)
@@ -1294,6 +1300,7 @@ namespace MileLia.Droid.Communication
                         QxToolManager.GetInstance().UpdateActiveConfigurationPage(QxToolManager.
                         GetInstance().ToolInfo.ActiveToolConfiguration);
 
+                        RequestedPageNumber = pagenumber;
                         SetToolConfigToQxTool(pagenumber);
                     }
                     // This pause spaces the single-step write from the writes for the remaining

@@ -68,6 +68,7 @@ namespace MileLia.Droid.Communication
                     // the header page, and the step pages follow it at +1 and +2.
                     pagenumber = QxToolManager.GetInstance().UpdateActiveConfigurationPage(QxToolManager.GetInstance().UpdateConfig.Config_ID - 1);
 
+                    RequestedPageNumber = pagenumber;
                     SetToolConfigToQxTool(pagenumber);
 
                     // These stay 0 when ToolInfo is null. The limits and speeds below are then
@@ -145,11 +146,13 @@ namespace MileLia.Droid.Communication
                         // tool's active configuration index is used. If both are null, this step
                         // is not written.
                         pagenumber = QxToolManager.GetInstance().UpdateActiveConfigurationPage(QxToolManager.GetInstance().UpdateConfig.Config_ID - 1) + 1;
+                        RequestedPageNumber = pagenumber;
                         SetToolConfigToQxTool(pagenumber);
                     }
                     else if (QxToolManager.GetInstance().ToolInfo != null)
                     {
                         pagenumber = QxToolManager.GetInstance().UpdateActiveConfigurationPage(QxToolManager.GetInstance().ToolInfo.ActiveToolConfiguration) + 1;
+                        RequestedPageNumber = pagenumber;
                         SetToolConfigToQxTool(pagenumber);
                     }
                     // The delay gives the tool time to take the page before the next one is sent.
@@ -196,11 +199,13 @@ namespace MileLia.Droid.Communication
                     {
                         // +2 puts the angle step on the page after the torque step.
                         pagenumber = QxToolManager.GetInstance().UpdateActiveConfigurationPage(QxToolManager.GetInstance().UpdateConfig.Config_ID - 1) + 2;
+                        RequestedPageNumber = pagenumber;
                         SetToolConfigToQxTool(pagenumber);
                     }
                     else if (QxToolManager.GetInstance().ToolInfo != null)
                     {
                         pagenumber = QxToolManager.GetInstance().UpdateActiveConfigurationPage(QxToolManager.GetInstance().ToolInfo.ActiveToolConfiguration) + 2;
+                        RequestedPageNumber = pagenumber;
                         SetToolConfigToQxTool(pagenumber);
                     }
 
@@ -269,6 +274,7 @@ namespace MileLia.Droid.Communication
                     configData.SocketSelection = QxToolManager.GetInstance().UpdateConfig.SocketSelection;
                     pagenumber = QxToolManager.GetInstance().UpdateActiveConfigurationPage(QxToolManager.GetInstance().UpdateConfig.Config_ID - 1);
 
+                    RequestedPageNumber = pagenumber;
                     SetToolConfigToQxTool(pagenumber);
 
                     float ToolMaxTorque = 0;
@@ -364,11 +370,13 @@ namespace MileLia.Droid.Communication
                     if (QxToolManager.GetInstance().UpdateConfig != null)
                     {
                         pagenumber = QxToolManager.GetInstance().UpdateActiveConfigurationPage(QxToolManager.GetInstance().UpdateConfig.Config_ID - 1) + 1;
+                        RequestedPageNumber = pagenumber;
                         SetToolConfigToQxTool(pagenumber);
                     }
                     else if (QxToolManager.GetInstance().ToolInfo != null)
                     {
                         pagenumber = QxToolManager.GetInstance().UpdateActiveConfigurationPage(QxToolManager.GetInstance().ToolInfo.ActiveToolConfiguration) + 1;
+                        RequestedPageNumber = pagenumber;
                         SetToolConfigToQxTool(pagenumber);
                     }
                     await Task.Delay(TOOL_COMMUNICATION_DELAY);
