@@ -301,6 +301,8 @@ namespace MileLia.Tests.Jobs
             app.Menu("config_active");
             Passcode(app);
             app.WaitFor("toolbar_title TextView \"Active configuration 2\"");
+            // The usage read it posts 3 s later ends before the list is opened.
+            app.Wait(3000);
             app.Quiet(1000);
             Assert.Equal(1, app.Tool.ActiveConfiguration);
 
