@@ -181,8 +181,8 @@ namespace MileLia.BusinessLogic
 			int commandArrLength = 64;
 			byte[] commandArr = new byte[commandArrLength];
 
-			byte[]  imageID = ImageId;
-			// Reverses the caller's array in place, so ImageId comes back reversed.
+			// A reversed copy, so the caller's ImageId is left as it was.
+			byte[]  imageID = (byte[])ImageId.Clone();
 			Array.Reverse (imageID);
 
 			// Left all zero, so 16 zero bytes are sent in this slot.
