@@ -143,6 +143,20 @@ namespace MileLia.Tests
             Assert.Equal("Fail", QxUtility.GetCycleLogResults(1 << 18).CycleResult);
         }
 
+        [Fact]
+        public void BothTorqueLimitsBrokenFailTheTorqueResult()
+        {
+            Assert.Equal("Fail", QxUtility.GetCycleLogResults((1 << 12) | (1 << 15)).TorqueResult);
+        }
+
+        [Fact]
+        public void ARepeatedUploadRequestKeepsTheImageIdOrder()
+        {
+            byte[] imageId = { 0x35, 0x32, 0x33, 0x04 };
+            byte[] first = CommandGenerator.UploadSoftware(Id, new byte[] { 0x34, 0x12 }, 1504, imageId);
+            Assert.Equal(first, CommandGenerator.UploadSoftware(Id, new byte[] { 0x34, 0x12 }, 1504, imageId));
+        }
+
         [Theory]
         [InlineData("78563412 99 0000")]
         [InlineData("78563412")]

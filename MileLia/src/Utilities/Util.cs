@@ -601,8 +601,7 @@ namespace MileLia.Utilities
             }
             else if (High > 0 && Low > 0)
             {
-                // High and low both set is reported as Pass.
-                Status = "Pass";
+                Status = "Fail";
             }
 
             return Status;
