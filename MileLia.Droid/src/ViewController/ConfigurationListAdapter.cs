@@ -186,14 +186,14 @@ namespace MileLia.Droid.ViewController
                     }
 
 
-                    // Step counts above 8 are lowered by one in the stored configuration itself,
-                    // not just in the displayed text. Each bind of a row whose count is still
-                    // above 8 lowers it again.
-                    if (configurationList[Constants.KEY_ConfigIndex1].Cur_Num_Steps > 8)
+                    // Step counts above 8 are shown lowered by one; the stored configuration keeps
+                    // its count.
+                    int stepCount = configurationList[Constants.KEY_ConfigIndex1].Cur_Num_Steps;
+                    if (stepCount > 8)
                     {
-                        configurationList[Constants.KEY_ConfigIndex1].Cur_Num_Steps = configurationList[Constants.KEY_ConfigIndex1].Cur_Num_Steps - 1;
+                        stepCount = stepCount - 1;
                     }
-                    viewHolder.StepCountText.Text = (configurationList[Constants.KEY_ConfigIndex1].Cur_Num_Steps) + " Steps";
+                    viewHolder.StepCountText.Text = stepCount + " Steps";
                     // This runs after the title and step text are written. For prevailing torque
                     // it overwrites the title with just the strategy name and blanks the step
                     // count.
@@ -260,12 +260,13 @@ namespace MileLia.Droid.ViewController
                         degreesymbol = " " + CurrentUnit.ToString();
 
                     }                              
-                    if (configurationList[(position * 10+ Constants.KEY_ConfigIndex1+ 2000)].Cur_Num_Steps > 8)
+                    int stepCount = configurationList[(position * 10+ Constants.KEY_ConfigIndex1+ 2000)].Cur_Num_Steps;
+                    if (stepCount > 8)
                     {
-                        configurationList[(position * 10 +  Constants.KEY_ConfigIndex1+2000)].Cur_Num_Steps = configurationList[(position * 10 + Constants.KEY_ConfigIndex1+ 2000)].Cur_Num_Steps - 1;
+                        stepCount = stepCount - 1;
                     }
 
-                    viewHolder.StepCountText.Text = (configurationList[(position * 10 + Constants.KEY_ConfigIndex1+2000)].Cur_Num_Steps) + " Steps";
+                    viewHolder.StepCountText.Text = stepCount + " Steps";
                     if (configurationList[(position * 10 + Constants.KEY_ConfigIndex1+ 2000)].Strategy == 0)
                     {
                         float Target = Util.UpdateTorqueParams(configurationList[(position * 10 + Constants.KEY_ConfigIndex1+ 2000)].Target, TorqueUnits.Nm, CurrentUnit);
@@ -347,11 +348,12 @@ namespace MileLia.Droid.ViewController
                     }
 
 
-                    if (configurationList[(position * 10 + Constants.KEY_ConfigIndex1)].Cur_Num_Steps > 8)
+                    int stepCount = configurationList[(position * 10 + Constants.KEY_ConfigIndex1)].Cur_Num_Steps;
+                    if (stepCount > 8)
                     {
-                        configurationList[(position * 10 + Constants.KEY_ConfigIndex1)].Cur_Num_Steps = configurationList[(position * 10 + Constants.KEY_ConfigIndex1)].Cur_Num_Steps - 1;
+                        stepCount = stepCount - 1;
                     }
-                    viewHolder.StepCountText.Text = (configurationList[(position * 10 + Constants.KEY_ConfigIndex1)].Cur_Num_Steps) + " Steps";
+                    viewHolder.StepCountText.Text = stepCount + " Steps";
                     if (Utility.GetSelectedUserMode().Equals(Constants.KEY_ASSEMBLY, StringComparison.InvariantCultureIgnoreCase) && HomeToolSettingsFragment.PrevailingStrategyList.Count > 0 && HomeToolSettingsFragment.PrevailingStrategyList[position] == 2)
                     {
 						viewHolder.TitleText.Text = (position + 1).ToString() + " . " + targetStrategy;

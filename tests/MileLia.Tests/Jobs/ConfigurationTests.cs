@@ -319,6 +319,21 @@ namespace MileLia.Tests.Jobs
             app.WaitFor("textViewTitle TextView \"6 . Target - 1 Nm\"");
         }
 
+        [Fact]
+        public void AStepCountAbove8IsShownOneLowerAndKeptAsTheToolHoldsIt()
+        {
+            using var app = Connected(prepare: a => { var header = a.Tool.Page(150); header[2] = 10; a.Tool.SetPage(150, header); });
+            app.Menu("more_configurations");
+            app.WaitFor("textViewTitle TextView \"8 . Target - 10 Nm\"");
+            Assert.Contains("textViewStepCount TextView \"9 Steps\"", app.Screen());
+            // Making another one active refreshes the list.
+            app.Item("customListView", 2);
+            Passcode(app);
+            app.Tap("dialog_blue_btn_ok");
+            app.Until(s => Regex.IsMatch(s, "\"3 . Target - 10 Nm\"\\n.*\\n.*img=radio_button_selected"));
+            Assert.Contains("textViewStepCount TextView \"9 Steps\"", app.Screen());
+        }
+
         [Theory]
         [InlineData(false, new byte[] { 0, 1 }, "txStrategySelected TextView \"Step torque + Step angle\"")]
         [InlineData(true, new byte[] { 1, 1, 0 }, "txtListHeader1 TextView \"Doubled down\"")]
