@@ -45,7 +45,8 @@ namespace MileLia.Droid.ViewController
             SetToolbar();
             ShowBackButton();
             SetToolbarTitle(GetString(Resource.String.txt_mce_firmware_firmware_update));
-            // The controller is created only when the port field is non-null.
+            port = Utilities.Constants.SerialPort;
+            // The controller is created only when a tool port is open.
             if (port != null)
             {
                 controller = QxController.GetInstance(this, port);
