@@ -260,6 +260,7 @@ namespace MileLia.Tests.Jobs
         public FirmwareCloudTests()
         {
             FirmwareTests.Put(Path.Combine(Dir, "TagStart_DisplayFirmware_TagEnd/display 3.2.0.0/qx_irdisplay.hex"), FirmwareTests.Hex(0x1000, FirmwareTests.Image));
+            FirmwareTests.Put(Path.Combine(Dir, "TagStart_DisplayFirmware_TagEnd/display 3.2.0.0/readme.txt"), "notes"u8.ToArray());
             FirmwareTests.Put(Path.Combine(Dir, "TagStart_MCEFirmware_TagEnd/mce 1.3.0.0/qx_mce.out"), FirmwareTests.Coff((0x300020, FirmwareTests.Image)));
             Start(Dir, null);
         }
@@ -303,10 +304,19 @@ namespace MileLia.Tests.Jobs
         }
 
         [Fact]
+        public async Task UnpluggingTheToolClosesTheMceScreenAfterSigningIn()
+        {
+            using var app = await Downloaded("mce_frame", "tabs", "Please log in to download files from the cloud.", "mce 1.3.0.0");
+            app.Detach();
+            app.WaitGone("Activity: FirmwareMCEActivity");
+        }
+
+        [Fact]
         public async Task DisplayCloudTabAsksToSignInThenListsDownloadsAndStartsTheInstall()
         {
             using var app = await Downloaded("display_frame", "tabs_v2", "Please log in to download display files from the cloud.", "display 3.2.0.0");
             Assert.Equal(FirmwareTests.Hex(0x1000, FirmwareTests.Image), File.ReadAllBytes(app.Sdcard("MileLia/Firmware/Cloud/Display/display 3.2.0.0/qx_irdisplay.hex")));
+            Assert.Equal("notes", File.ReadAllText(app.Sdcard("MileLia/Firmware/Cloud/Display/display 3.2.0.0/readme.txt")));
             app.Tap("radio_button");
             app.Tap("btnUpdate");
             app.WaitFor("Firmware updates are recommended. Do you want to continue?");

@@ -63,8 +63,9 @@ namespace MileLia.Droid.ViewController.Fragments
             {
                 // The controller is static and shared across instances. It is created only when a
                 // serial port already exists, so without a port it keeps its previous value or
-                // stays null.
-                controller = QxController.GetInstance(mActivity, port);
+                // stays null. mActivity is assigned only in OnCreateView, so the fragment's
+                // Activity is passed.
+                controller = QxController.GetInstance(Activity, port);
                 controller.SetListener(Activity);
             }
         }
@@ -201,7 +202,7 @@ namespace MileLia.Droid.ViewController.Fragments
                     FirmwareUpdateModel firmwareUpdateModel = new FirmwareUpdateModel();
                     foreach (var Aticle in article)
                     {
-                        String url = article.FirstOrDefault().content_url;
+                        String url = Aticle.content_url;
                         var path = System.IO.Path.Combine(new Java.IO.File(Constants.DisplayFirmwareCloudPath).AbsolutePath, DisplayList[position].name);
                         path = System.IO.Path.Combine(path + "/", Aticle.display_file_name);
                         // This check runs after the attachment name is joined to the path. A name

@@ -61,9 +61,9 @@ namespace MileLia.Droid.ViewController.Fragments
 
             if (port != null)
             {
-                // mActivity is assigned only in OnCreateView, after OnCreate, so the listener is
-                // the fragment's Activity.
-                controller = QxController.GetInstance(mActivity, port);
+                // mActivity is assigned only in OnCreateView, after OnCreate, so the controller and
+                // the listener get the fragment's Activity.
+                controller = QxController.GetInstance(Activity, port);
                 controller.SetListener(Activity);
             }
 
