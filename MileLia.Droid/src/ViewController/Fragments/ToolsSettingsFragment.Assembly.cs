@@ -110,10 +110,9 @@ namespace MileLia.Droid.ViewController.Fragments
                 if (QxToolManager.GetInstance().ToolInfo != null)
                 {
                     torqueHigh = QxToolManager.GetInstance().ToolInfo.ToolMaxTorque;
-                    // The low torque limit is taken at 100 of the high value, and the shift-down
-                    // point at 25. For example, a 40 Nm tool gives 40 Nm and 10 Nm, if
-                    // GetPercentVal returns that percentage.
-                    torqueLow = Util.GetPercentVal(torqueHigh, 100);
+                    // The low torque limit is the angle-step default, and the shift-down point is
+                    // 25% of the high value. For example, a 40 Nm tool gives 10 Nm.
+                    torqueLow = ToolTighteningStrategyDefaults.ANGLE_STEP_TORQUE_LOW_LIMIT;
                     threshold = 0;
                     shiftDown = Util.GetPercentVal(torqueHigh, 25);
                     // The output speed is derived from motor speed, the angle scale constant

@@ -415,6 +415,7 @@ namespace MileLia.Droid.ViewController.Fragments
             BtnAdvSettingsCancel = view.FindViewById<Button>(Resource.Id.BtnAdvSettingsCancel);
             BtnAdvSettingsClone = view.FindViewById<Button>(Resource.Id.BtnAdvSettingsClone);
             BtnAdvSettingsReset = view.FindViewById<Button>(Resource.Id.BtnAdvSettingsReset);
+            CollapseStep1 = view.FindViewById<ImageView>(Resource.Id.imgStep1Hide);
             CollapseStep1.Click += HideStep1;
 
             // These calls run before the end-of-run panel views below are looked up, so they must
