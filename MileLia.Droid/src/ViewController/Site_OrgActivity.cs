@@ -814,7 +814,8 @@ namespace MileLia.Droid.ViewController
             }
             catch (Exception ex)
             {
-                ;
+                CustomAlertDialog.DismissDialog();
+                CustomAlertDialog.ShowDialog(this, GetString(Resource.String.no_internet_connection), GetString(Resource.String.please_try_later), false, false, true, this, AlertDialogIdentifiers.BACKUP_IN_PROGRESS);
             }
         }
         #endregion

@@ -99,6 +99,28 @@ namespace MileLia.Tests.Jobs
         }
 
         [Fact]
+        public async Task RegisterThatFailsClosesTheWaitAndSaysSo()
+        {
+            await service.CreateOrganisation(new OrganisationInput.Organization { name = "HP" });
+            using var app = App.Home();
+            OpenAccount(app);
+            app.Tap("btnregister");
+            app.Type("editTextName", "Bob");
+            app.Type("editTextEmail", "bob@x.test");
+            app.Type("editTextPassword", Password);
+            app.Type("editTextConfirmPassword", Password);
+            app.Tap("editTextPassword");
+            app.Tap("buttonSignup");
+            app.WaitFor("Activity: Site_OrgActivity");
+            // Two letters are too few for a lookup, so the existing organisation is created again and refused.
+            app.Type("edtOrg", "HP");
+            app.Type("edtSite", "HP-North");
+            app.Tap("btnRegister");
+            app.WaitFor("Please try again later.");
+            Assert.Contains("Activity: Site_OrgActivity", app.Screen());
+        }
+
+        [Fact]
         public async Task ProfileShowsNameEmailOrganisationAndSiteAndSignOutDeletesTheStoredUser()
         {
             long id = await Account("Cy", "cy@x.test");
