@@ -59,13 +59,12 @@ namespace MileLia.Droid.ViewController
             SetToolbarTitle(title);
             ShowBackButton();
 
-            // If the fragment holds steps, tempList becomes that same list, not a copy, so every
-            // add, copy and delete also changes VirtualModeFragment.VirtualModeStepsData before
-            // any save.
+            // If the fragment holds steps, tempList becomes a copy of that list, so add, copy and
+            // delete leave VirtualModeFragment.VirtualModeStepsData unchanged until a save.
             tempList = new List<CustomConfigurationData>(); ;
 
             if (VirtualModeFragment.VirtualModeStepsData != null && VirtualModeFragment.VirtualModeStepsData.Count > 0)
-                tempList = VirtualModeFragment.VirtualModeStepsData;
+                tempList = new List<CustomConfigurationData>(VirtualModeFragment.VirtualModeStepsData);
 
             // Called before Init and SetListViewData, so the menu is built again once the list is
             // in place.
@@ -215,7 +214,7 @@ namespace MileLia.Droid.ViewController
                 {
                     RunOnUiThread(() => {
                         CustomAlertDialog.DismissDialog();
-                        CustomAlertDialog.ShowDialog(this, Resources.GetString(Resource.String.caution_dialog_title), Resources.GetString(Resource.String.not_sent_message), false, false, true, this, AlertDialogIdentifiers.WARNING_MESSAGE);
+                        CustomAlertDialog.ShowDialog(this, Resources.GetString(Resource.String.caution_dialog_title), Resources.GetString(Resource.String.not_sent_message), false, false, true, this, AlertDialogIdentifiers.STEPS_DATA);
                     });
                 }
                 else
@@ -624,8 +623,8 @@ namespace MileLia.Droid.ViewController
         {
             switch (dialogEnum)
             {
-                // Cancelling the Back prompt closes without saving. tempList edits may still
-                // remain on the fragment's shared list.
+                // Cancelling the Back prompt closes without saving, so the edits in tempList are
+                // dropped.
                 case AlertDialogIdentifiers.BACK_BUTTON_PRESSED:
                     ModifyStepsDialog.DismissDialog();
                     Finish();

@@ -244,6 +244,23 @@ namespace MileLia.Tests.Jobs
         }
 
         [Fact]
+        public void ModifyStepsEditsOnlyItsOwnListAndTheNotSentNoticeSavesNothing()
+        {
+            using var app = Virtual();
+            app.Menu("action_optimize_tool_Settings");
+            app.Tap("copyConfigStep");
+            var shared = (System.Collections.IList)app.AppType("MileLia.Droid.ViewController.Fragments.VirtualModeFragment").GetField("VirtualModeStepsData").GetValue(null);
+            Assert.Equal(1, shared.Count);
+            app.Tap("edit");
+            app.WaitFor("The changes are not sent to the tool.");
+            app.Tap("dialog_blue_btn_ok");
+            app.Wait(500);
+            var screen = app.Screen();
+            Assert.Contains("Activity: VirtualModeModifyStepsActivity ", screen);
+            Assert.Contains("tv_target_startegy TextView \"2.ETS\"", screen);
+        }
+
+        [Fact]
         public void SaveRefusesABlankOrExistingName()
         {
             using var app = Virtual();
