@@ -51,6 +51,7 @@ namespace MileLia.Droid.ViewController
         private Java.IO.File SelectedFile;
         private UsbSerialPort port;
         bool IsSuccessMsgVisible = false;
+        bool IsLoadFailed = false;
         /// <summary>
         /// Static, so every instance of this screen shares the one controller taken from
         /// QxController.GetInstance with the current port.
@@ -119,8 +120,8 @@ namespace MileLia.Droid.ViewController
             // run before this line.
             FilesListAdapter = new FilesListAdapter(this, new FileSystemInfo[] { });
             LstFiles.Adapter = FilesListAdapter;
-            // SelectedFile falls back to external storage only when no folder is configured, but
-            // the listing below still uses the configured path as it stands.
+            // SelectedFile falls back to external storage when no folder is configured, and the
+            // listing below uses the same folder.
             if (!string.IsNullOrWhiteSpace(Constants.ConfigurationFilesDirectory))
             {
                 SelectedFile = new Java.IO.File(Constants.ConfigurationFilesDirectory);
@@ -129,7 +130,7 @@ namespace MileLia.Droid.ViewController
             {
                 SelectedFile = Android.OS.Environment.ExternalStorageDirectory;
             }
-            ListFiles(Constants.ConfigurationFilesDirectory);
+            ListFiles(SelectedFile);
         }
 
         private void InitComp()
@@ -176,8 +177,8 @@ namespace MileLia.Droid.ViewController
 
         void ListFiles_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            // Marking an item and setting IsFileSelected happens for directories too. Tapping a
-            // directory opens it and leaves SelectedFile unchanged.
+            // Tapping a file selects it for the load. Tapping a directory opens it and clears
+            // IsFileSelected, so restore asks for a file instead of loading an earlier choice.
             FilesListAdapter.UpdateSelectedFileView(e.Position);
             LstFiles.RefreshDrawableState();
             IsFileSelected = true;
@@ -188,6 +189,7 @@ namespace MileLia.Droid.ViewController
             }
             else
             {
+                IsFileSelected = false;
                 ListFiles(item.FullName);
             }
         }
@@ -311,16 +313,18 @@ namespace MileLia.Droid.ViewController
                     {
                         if (controller != null)
                         {
+                            IsLoadFailed = false;
                             ShowProgressDialog();
                             await controller.LoadToolConfiguration(SelectedFile);
                             // Fallback success message after 6000 ms. It is shown only if
                             // OnLoadConfiguration has not already set IsSuccessMsgVisible, so the
-                            // user never sees two success dialogs.
+                            // user never sees two success dialogs, and only if NotifyUI has not
+                            // seen the load fail (IsLoadFailed).
                             handler.PostDelayed(() =>
                             {
                                 RunOnUiThread(() =>
                                 {
-                                    if (!IsSuccessMsgVisible)
+                                    if (!IsSuccessMsgVisible && !IsLoadFailed)
                                     {
                                         SetBottomBarNotifications(Resources.GetString(Resource.String.str_load_configuration_success));
                                         QxToolManager.GetInstance().ReadConfigurationRequest = true;
@@ -373,23 +377,39 @@ namespace MileLia.Droid.ViewController
             RunOnUiThread(() =>
             {
                 this.SetBottomBarNotifications(notifyMsg);
-                // Connection, write, read and wrong-config messages all close the progress dialog.
-                // The first three are matched ignoring case; the wrong-config one is matched by
-                // substring.
+                // Connection, write, read, invalid-file, wrong-config and load-exception messages
+                // all close the progress dialog and mark the load failed, so the fallback in
+                // LoadConfigurationToTool does not report success. The first four are matched
+                // ignoring case; the wrong-config one by substring and the exception one (from
+                // QxController.LoadToolConfiguration) by its start.
                 if (notifyMsg.Equals(Resources.GetString(Resource.String.str_TOOL_CONNECTION_FAILED), StringComparison.CurrentCultureIgnoreCase))
                 {
+                    IsLoadFailed = true;
                     CustomAlertDialog.DismissDialog();
                 }
                 else if (notifyMsg.Equals(Resources.GetString(Resource.String.str_WriteFailed), StringComparison.CurrentCultureIgnoreCase))
                 {
+                    IsLoadFailed = true;
                     CustomAlertDialog.DismissDialog();
                 }
                 else if (notifyMsg.Equals(Resources.GetString(Resource.String.str_Read_Failed), StringComparison.CurrentCultureIgnoreCase))
                 {
+                    IsLoadFailed = true;
+                    CustomAlertDialog.DismissDialog();
+                }
+                else if (notifyMsg.Equals(Resources.GetString(Resource.String.invalid_saved_file), StringComparison.CurrentCultureIgnoreCase))
+                {
+                    IsLoadFailed = true;
                     CustomAlertDialog.DismissDialog();
                 }
                 else if (notifyMsg.Contains(Constants.WRONG_CONFIG_LOADING))
                 {
+                    IsLoadFailed = true;
+                    CustomAlertDialog.DismissDialog();
+                }
+                else if (notifyMsg.StartsWith("Exception in load tool configuration"))
+                {
+                    IsLoadFailed = true;
                     CustomAlertDialog.DismissDialog();
                 }
             });

@@ -448,5 +448,35 @@ namespace MileLia.Tests.Jobs
             app.Quiet();
             Assert.Contains("txTargetTorqueVal TextView \"10\"", app.Screen());
         }
+
+        [Fact]
+        public void AnOpenedFolderIsNoFileToLoadAndABadFileIsNotReportedAsLoaded()
+        {
+            using var app = Connected();
+            Directory.CreateDirectory(app.Sdcard("MileLia/Configurations/old"));
+            app.Menu("action_load");
+            app.Item("listResult", 0);
+            app.Tap("btnRestore");
+            app.Wait(1000);
+            Assert.DoesNotContain("Dialog:", app.Screen());
+            app.Back();
+
+            Directory.Delete(app.Sdcard("MileLia/Configurations/old"));
+            File.WriteAllText(app.Sdcard("MileLia/Configurations/bad.cfg"), "not a configuration");
+            app.Menu("action_load");
+            app.Item("listResult", 0);
+            app.Tap("btnRestore");
+            Passcode(app);
+            app.WaitFor("toolbar_message TextView \"Invalid saved file\"");
+            app.WaitGone("Dialog:");
+            app.Back();
+            // Once more with the passcode already given: the load's 6 s fallback must not report it loaded.
+            app.Menu("action_load");
+            app.Item("listResult", 0);
+            app.Tap("btnRestore");
+            app.WaitFor("toolbar_message TextView \"Invalid saved file\"");
+            app.Wait(7000);
+            Assert.DoesNotContain("Dialog:", app.Screen());
+        }
     }
 }
