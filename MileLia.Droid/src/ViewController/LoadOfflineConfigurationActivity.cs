@@ -63,15 +63,15 @@ namespace MileLia.Droid.ViewController
         {
             FilesListAdapter.UpdateSelectedFileView(e.Position);
             LstFiles.RefreshDrawableState();
-            // This flag is set for folder taps as well, so the restore button then uses whatever
-            // SelectedFile already holds.
             IsFileSelected = true;
 
             var fileSystemInfo = FilesListAdapter.GetItem(e.Position);
-            // Tapping a folder lists its contents. Tapping a file only records it as the restore
-            // target.
+            // Tapping a folder lists its contents and clears IsFileSelected, so restore asks for a
+            // file instead of using an earlier choice. Tapping a file only records it as the
+            // restore target.
             if (!Utility.IsFile(fileSystemInfo))
             {
+                IsFileSelected = false;
                 ListFiles(fileSystemInfo.FullName);
             }
             else
@@ -152,12 +152,12 @@ namespace MileLia.Droid.ViewController
             }
             else
             {
-                // This fallback changes only SelectedFile. The listing below still uses the
-                // configured directory path.
+                // With no configured directory, SelectedFile and the listing below both use
+                // external storage.
                 SelectedFile = Android.OS.Environment.ExternalStorageDirectory; ;
             }
             // A missing directory is created by ListFiles before it is listed.
-            ListFiles(Constants.ConfigurationFilesDirectory);
+            ListFiles(SelectedFile);
         }
 
         private void InitComp()
@@ -245,16 +245,20 @@ namespace MileLia.Droid.ViewController
                                 SetBottomBarNotifications(Resources.GetString(Resource.String.Alert_Str43));
                                 return;
                             }
-                            // A null result ends the load quietly, with no notification.
+                            // A null result ends the load with the invalid-file message.
                             var tempToolConfig = Utility.JsonToDictionaryConv(backupObject.ActualData);
 
                             if (tempToolConfig == null)
+                            {
+                                CustomAlertDialog.DismissDialog();
+                                SetBottomBarNotifications(Resources.GetString(Resource.String.Alert_Str43));
                                 return;
+                            }
 
                             var ToolConfigOffline = Utility.DecryptBackupDictionary(this, tempToolConfig);
 
                             // If the metadata has no model number or no QX feature, nothing is
-                            // loaded and no message is set here.
+                            // loaded and the invalid-file message is shown.
                             if (!string.IsNullOrEmpty(toolModelNumber) && !string.IsNullOrEmpty(toolQxFeature))
                             {
                                 if (ValidateToolModelNumber(toolModelNumber, ModelNumberActivity.SelectedModelNumber))
@@ -277,6 +281,11 @@ namespace MileLia.Droid.ViewController
                                     SetBottomBarNotifications(Constants.KEY_UNABLE_TO_LOAD_CONFIG);
                                 }
                             }
+                            else
+                            {
+                                CustomAlertDialog.DismissDialog();
+                                SetBottomBarNotifications(Resources.GetString(Resource.String.Alert_Str43));
+                            }
                         }
                         else
                         {
@@ -293,9 +302,12 @@ namespace MileLia.Droid.ViewController
             }
             catch (System.Exception e)
             {
-                // Every failure in this method, including a too-short model number, is only
-                // logged. The progress dialog is not dismissed here.
+                // Any failure in this method, including a too-short model number or a backup page
+                // that cannot be decoded, closes the progress dialog and shows that the
+                // configuration could not be loaded.
                 Android.Util.Log.Error("Exception", e.Message);
+                CustomAlertDialog.DismissDialog();
+                SetBottomBarNotifications(Constants.KEY_UNABLE_TO_LOAD_CONFIG);
             }
         }
 
@@ -491,6 +503,9 @@ namespace MileLia.Droid.ViewController
             }
             catch (Exception)
             {
+                // A page that cannot be decoded fails the load, so LoadToolConfiguration reports
+                // it instead of the success dialog.
+                throw;
             }
         }
 

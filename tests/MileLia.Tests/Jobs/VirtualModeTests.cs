@@ -1,4 +1,5 @@
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 
 namespace MileLia.Tests.Jobs
@@ -45,6 +46,14 @@ namespace MileLia.Tests.Jobs
         }
 
         static string Cfg(App app, string name) => app.Sdcard("MileLia/Configurations/" + name + ".cfg");
+
+        // Rewrites one part (MetaData or ActualData, each a JSON text) of a saved .cfg.
+        static void EditCfg(App app, string name, string part, Func<string, string> edit)
+        {
+            var file = JsonNode.Parse(File.ReadAllText(Cfg(app, name)));
+            file[part] = edit(file[part].GetValue<string>());
+            File.WriteAllText(Cfg(app, name), file.ToJsonString());
+        }
 
         // The page names of a saved .cfg (JSON BackupSaved: MetaData and ActualData, each a JSON text).
         static string[] Pages(string path)
@@ -293,6 +302,42 @@ namespace MileLia.Tests.Jobs
             File.WriteAllText(Cfg(app, "demo"), "{\"MetaData\":\"{\\\"ToolModelNumber\\\":\\\"QXX2PT18H001\\\"}\",\"ActualData\":\"{}\"}");
             app.Tap("btnrestore");
             app.WaitFor("Invalid configuration file");
+        }
+
+        [Fact]
+        public void LoadOfAFileItCannotReadOrDecodeSaysSoAndNotThatItLoaded()
+        {
+            using var app = Virtual();
+            Save(app, "demo");
+            var good = File.ReadAllText(Cfg(app, "demo"));
+            void Refused(string part, Func<string, string> edit, string message)
+            {
+                File.WriteAllText(Cfg(app, "demo"), good);
+                EditCfg(app, "demo", part, edit);
+                Load(app);
+                var screen = app.WaitFor(message);
+                Assert.DoesNotContain("Dialog:", app.WaitGone("Dialog:"));
+                Assert.DoesNotContain("Configuration loaded successfully", screen);
+                app.Back();
+            }
+            Refused("ActualData", d => "no pages", "Invalid configuration file");
+            Refused("MetaData", m => m.Replace("\"ETSQxFeatures\"", "\"Other\""), "Invalid configuration file");
+            Refused("ActualData", d => Regex.Replace(d, "\"Page 101\":\"[^\"]+\"", "\"Page 101\":\"x\""), "Unable to load configuration");
+            Refused("ActualData", d => d.Replace("\"Page 100\"", "\"Page\""), "Unable to load configuration");
+        }
+
+        [Fact]
+        public void SaveThatCannotWriteTheFileSaysSoAndASaveAfterItWorks()
+        {
+            using var app = Virtual();
+            app.Menu("action_save_offline_config");
+            app.Type("modelNumberTxt", new string('a', 300));
+            app.Tap("save_configuration_btn");
+            app.Wait(3000);
+            Assert.DoesNotContain("Configuration saved", app.WaitGone("Dialog:"));
+            app.Type("modelNumberTxt", "ok");
+            app.Tap("save_configuration_btn");
+            app.WaitFor("Configuration saved to", 5000);
         }
     }
 }
