@@ -519,10 +519,10 @@ namespace MileLia.Droid.ViewController
         }
         /// <summary>
         /// The metadata and the page dictionary are each encrypted, then wrapped together in a
-        /// BackupSaved JSON that is written under the cleaned file name. Because the method is
-        /// async void, the caller cannot await it or catch its exceptions.
+        /// BackupSaved JSON that is written under the cleaned file name. The caller awaits it, so
+        /// a failed write reaches the caller's catch.
         /// </summary>
-        public async void SaveConfigurationData(ToolMetaData metadata, Dictionary<string, string> ToolConfiguration)
+        public async System.Threading.Tasks.Task SaveConfigurationData(ToolMetaData metadata, Dictionary<string, string> ToolConfiguration)
         {
             var metaDataToEncrypt = Utility.EncryptMetaData(MileLiaApplication.Instance, metadata);
 
@@ -533,7 +533,7 @@ namespace MileLia.Droid.ViewController
             string resultbackupjson = JsonConvert.SerializeObject(savetocloud);
             await FileMgr.SaveFile(FileManager.CONFIGURATION, ConfigurationFileName + Constants.CONFIG_FILE_FORMAT, resultbackupjson);
         }
-        public void SaveOfflineConfigurationFile(string filename, Dictionary<string, string> ConfigurationDictionary)
+        public async void SaveOfflineConfigurationFile(string filename, Dictionary<string, string> ConfigurationDictionary)
         {
 
             try
@@ -564,9 +564,9 @@ namespace MileLia.Droid.ViewController
                     baseData.DisplaySoftwareVersion = "" ;
                     
 
-                    SaveConfigurationData(baseData, AppSettingsFragment.TempToolConfigOfflineDictionary);
-                    // The success dialog is posted on a fixed 2-second delay, not when the file
-                    // write completes.
+                    await SaveConfigurationData(baseData, AppSettingsFragment.TempToolConfigOfflineDictionary);
+                    // The success dialog is posted 2 seconds after the file write completes. A
+                    // failed write goes to the catch instead.
                     handler.PostDelayed(new Java.Lang.Runnable(() =>
                     {
                         String completedFilePath = "sdcard/MileLia/Configuration/" + EdtFileName.Text.ToString();
@@ -589,8 +589,12 @@ namespace MileLia.Droid.ViewController
             }
             catch (Exception ex)
             {
+                // A failed save closes the progress dialog, shows the error and lets the user
+                // try again.
                 MileLia.Droid.CustomDialogs.CustomAlertDialog.DismissDialog();
                 string message = ex.Message;
+                OperationStarted = false;
+                SetBottomBarNotifications(message);
             }
         }
         /// <summary>
