@@ -289,8 +289,8 @@ namespace MileLia.Droid.Communication
 			}
 			catch (Exception ex)
 			{
-				// On failure, the steps sent before the exception stay on the tool, and nothing
-				// rethrows. The error reaches the caller only through the saved log.
+				// On failure, the steps sent before the exception stay on the tool. The error is
+				// logged and rethrown, so the caller's task fails.
 				LogStr += "Exception during setting tool configuration: \n";
 				LogStr += ex.Message + "\n";
 				LogStr += String.Format
@@ -299,6 +299,7 @@ namespace MileLia.Droid.Communication
 					DateTime.Now, string.IsNullOrEmpty(ex.StackTrace) ? ex.ToString() : ex.StackTrace
 				);
 				SaveToFile(LogStr);
+				throw;
 			}
 		}
 
@@ -460,6 +461,7 @@ namespace MileLia.Droid.Communication
 					DateTime.Now, string.IsNullOrEmpty(ex.StackTrace) ? ex.ToString() : ex.StackTrace
 				);
 				SaveToFile(LogStr);
+				throw;
 			}
 		}
 #endif
