@@ -676,7 +676,8 @@ namespace MileLia.Droid.Communication
                             parameterVal = Utility.GetSelectedStrategyPostion();
                             modifiedData[i].Strategy = parameterVal;
                         }
-                        else
+                        // Case 1 has converted the target already.
+                        else if (parameter != 1)
                         {
                             modifiedData[i].Target = Util.ConvertNm_To_DisplayUnit(modifiedData[i].Target, modifiedData[i].DisplayUnit);
                         }
@@ -1047,7 +1048,8 @@ namespace MileLia.Droid.Communication
                             parameterVal = Utility.GetSelectedStrategyPostion();
                             modifiedData[i].Strategy = parameterVal;
                         }
-                        else
+                        // The prevailing-torque case has converted the target already.
+                        else if (parameter != nameof(Constants.ConfigParam.PREVAILINGTORQUE))
                         {
                             modifiedData[i].Target = Util.ConvertNm_To_DisplayUnit(modifiedData[i].Target, modifiedData[i].DisplayUnit);
                         }
