@@ -352,5 +352,15 @@ namespace MileLia.Tests.Jobs
             string lf = Encoding.ASCII.GetString(FirmwareTests.Hex(0x1000, FirmwareTests.Image)).Replace("\r\n", "\n");
             Assert.Equal(FirmwareTests.Image, Row(new DisplayFirmwareManager(lf, FirmwareTypes.Display), 0));
         }
+
+        [Fact]
+        public void ARecordRunningPastTheBufferEndKeepsItsBytesInsideAndTheImageIsStillPagedAndSummed()
+        {
+            byte[] data = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
+            var image = new DisplayFirmwareManager(Encoding.ASCII.GetString(FirmwareTests.Hex(0x0FF8, data)), FirmwareTypes.BootLoader);
+            Assert.Equal(64, image.FlashNoOfPages);
+            Assert.Equal(data.Take(8), Row(image, 63).Skip(56));
+            Assert.NotNull(image.DisplayFirmwareCheckSum);
+        }
     }
 }

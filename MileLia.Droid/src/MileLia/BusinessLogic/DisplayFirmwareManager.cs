@@ -100,13 +100,13 @@ namespace MileLia.BusinessLogic
                         case RecordType.Data:
                             nCurrentAddress = (uint)record.Address + nCurrentBaseAddress;
                             // Only data whose absolute address falls inside the buffer is copied.
-                            // A record that starts inside but runs past the end throws, and the
-                            // outer catch ends parsing with no error raised.
+                            // A record that starts inside but runs past the end has only its bytes
+                            // inside the buffer copied.
                             if (nCurrentAddress < m_nBufferSize && nCurrentAddress >= 0)
                             {
                                 if (m_ptrFlashPage != null)
                                 {
-                                    for (int idx = 0; idx < record.ByteCount; idx++)
+                                    for (int idx = 0; idx < record.ByteCount && nCurrentAddress + idx < m_nBufferSize; idx++)
                                     {
                                         m_ptrFlashPage[nCurrentAddress + idx] = record.Bytes[idx];
                                     }
