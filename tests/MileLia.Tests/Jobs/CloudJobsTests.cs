@@ -65,10 +65,10 @@ namespace MileLia.Tests.Jobs
                 Assert.NotNull((await service.SignUp(new UserRegistration.NewUser { name = "Bob", email = email, verified = true })).user);
         }
 
-        [Fact]
-        public async Task RegisterCreatesTheUserThenANewOrganisationAndSiteRelatedASiteWithoutDashIsRefused()
+        /// <summary>Registers Bob from the account screen up to the organisation and site screen.</summary>
+        static App SignUpBob()
         {
-            using var app = App.Home();
+            var app = App.Home();
             OpenAccount(app);
             app.Tap("btnregister");
             app.Type("editTextName", "Bob");
@@ -78,6 +78,13 @@ namespace MileLia.Tests.Jobs
             app.Tap("editTextPassword");
             app.Tap("buttonSignup");
             app.WaitFor("Activity: Site_OrgActivity");
+            return app;
+        }
+
+        [Fact]
+        public async Task RegisterCreatesTheUserThenANewOrganisationAndSiteRelatedASiteWithoutDashIsRefused()
+        {
+            using var app = SignUpBob();
             app.Type("edtOrg", "Zeta");
             app.WaitGone("Dialog:");
             app.Type("edtSite", "ZetaNorth");
@@ -102,16 +109,7 @@ namespace MileLia.Tests.Jobs
         public async Task RegisterThatFailsClosesTheWaitAndSaysSo()
         {
             await service.CreateOrganisation(new OrganisationInput.Organization { name = "HP" });
-            using var app = App.Home();
-            OpenAccount(app);
-            app.Tap("btnregister");
-            app.Type("editTextName", "Bob");
-            app.Type("editTextEmail", "bob@x.test");
-            app.Type("editTextPassword", Password);
-            app.Type("editTextConfirmPassword", Password);
-            app.Tap("editTextPassword");
-            app.Tap("buttonSignup");
-            app.WaitFor("Activity: Site_OrgActivity");
+            using var app = SignUpBob();
             // Two letters are too few for a lookup, so the existing organisation is created again and refused.
             app.Type("edtOrg", "HP");
             app.Type("edtSite", "HP-North");
