@@ -532,14 +532,16 @@ namespace MileLia.Droid.ViewController
                     }
                     else
                     {
-                        // Only the first two dash-separated parts are checked. For "Acme-North-2",
-                        // first is "Acme" and second is "North", but the full text is still sent
-                        // as site_name.
+                        // The first part takes as many dash-separated parts as the organisation
+                        // name has, and the second part the one after them. For "Acme-North-2",
+                        // first is "Acme" and second is "North"; for "Acme-Co-North" under
+                        // "Acme-Co", first is "Acme-Co". The full text is still sent as site_name.
                         var firstandsecondsubstring = edtSite.Text.Split('-');
-                        string firstSubString = firstandsecondsubstring[0];
-                        string secondSubString = firstandsecondsubstring[1];
+                        int orgParts = edtOrg.Text.Split('-').Length;
+                        string firstSubString = string.Join("-", firstandsecondsubstring.Take(orgParts));
+                        string secondSubString = firstandsecondsubstring.ElementAtOrDefault(orgParts);
 
-                        // The part before the first dash must equal the organisation name,
+                        // The first part must equal the organisation name,
                         // case-insensitively, and both parts must be non-empty. For example,
                         // "acme-North" passes for "Acme"; "Acme-" fails.
                         if (!firstSubString.Equals(edtOrg.Text, StringComparison.OrdinalIgnoreCase) || string.IsNullOrEmpty(firstSubString) || string.IsNullOrEmpty(secondSubString))

@@ -106,6 +106,35 @@ namespace MileLia.Tests.Jobs
         }
 
         [Fact]
+        public async Task RegisterLooksUpTheSitesOfAnOrganisationChosenAfterAnEmptyLookupAndKeepsADashInItsName()
+        {
+            await service.CreateOrganisation(new OrganisationInput.Organization { name = "Acme" });
+            long org = (await service.CreateOrganisation(new OrganisationInput.Organization { name = "Be-ta" })).organization.id;
+            var site = new SiteInput.RootObjectSiteInput { data = new SiteInput.Data { external_id = "Be-ta-South", attributes = new SiteInput.Attributes { site_name = "Be-ta-South", organization_id = org } } };
+            string siteId = (await service.CreateSite(site)).data.id;
+            await service.OrgSiteRelationship(new RelationshipModel.RootObjectRelationship { data = new RelationshipModel.Data { relationship_type = "orgs_sites", source = $"zen:organization:{org}", target = siteId } });
+            using var app = SignUpBob();
+            app.Type("edtOrg", "Acme");
+            app.WaitGone("Dialog:");
+            app.Type("edtSite", "Acme-North");
+            // Acme has no sites; every lookup started while typing has ended.
+            app.Wait(500);
+            // The organisation changes while the site text stays; tapping the site offers the new one's sites.
+            app.Type("edtOrg", "Be-ta");
+            app.WaitGone("Dialog:");
+            app.Tap("edtSite");
+            app.WaitGone("Dialog:");
+            app.Item("edtSite", 0);
+            app.Tap("btnRegister");
+            app.WaitFor("Activity: LoginActivity  [MainActivity > LoginActivity]");
+
+            var me = JsonConvert.DeserializeObject<ResponseModel.RootObjectResponse>(await (await service.Login("bob@x.test", Password)).Content.ReadAsStringAsync()).user;
+            Assert.Equal(org, me.organization_id);
+            Assert.Equal(siteId, (await service.FetchOrgSite(org)).data.Single().id);
+            Assert.Equal(siteId, (await service.FetchUserSite(me.id)).data.Single().id);
+        }
+
+        [Fact]
         public async Task RegisterThatFailsClosesTheWaitAndSaysSo()
         {
             await service.CreateOrganisation(new OrganisationInput.Organization { name = "HP" });
