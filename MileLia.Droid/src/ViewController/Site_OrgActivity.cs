@@ -59,7 +59,7 @@ namespace MileLia.Droid.ViewController
         bool isorgavailable;
         /// <summary>
         /// Set when a lookup returned zero matches. It stops repeat lookups until the text drops
-        /// below three characters.
+        /// below three characters; an organisation edit also clears siteNotAvailable.
         /// </summary>
         bool orgNotAvailable, siteNotAvailable;
         ScrollView scrollView;
@@ -87,6 +87,7 @@ namespace MileLia.Droid.ViewController
                 {
                     stringSitelst.Clear();
                 }
+                siteNotAvailable = false;
                 isorgavailable = false;
                 HttpServices httpServices = new HttpServices();
 
