@@ -570,8 +570,9 @@ namespace MileLia.Droid.ViewController
         }
 
         /// <summary>
-        /// The WARNING_MESSAGE OK path sets Cur_Num_Steps to the step count and then saves.
-        /// ShowProgressDialog is queued both here and in SaveStepsData.
+        /// The WARNING_MESSAGE and Back-prompt OK paths set Cur_Num_Steps to the step count and
+        /// then save. On WARNING_MESSAGE, ShowProgressDialog is queued both here and in
+        /// SaveStepsData.
         /// </summary>
         public void OnOk(AlertDialogIdentifiers dialogEnum)
         {
@@ -597,9 +598,8 @@ namespace MileLia.Droid.ViewController
                     param = DELETE_ALL_STEPS;
                     DeleteAllSteps();
                     break;
-                // Saving from the Back prompt does not update Cur_Num_Steps, unlike the
-                // WARNING_MESSAGE path.
                 case AlertDialogIdentifiers.BACK_BUTTON_PRESSED:
+                    AppSettingsFragment.VirtualModeUpdateConfig.Cur_Num_Steps = tempList.Count;
                     param = SAVE_MODIFY_STEPS;
                     SaveStepsData();
                     break;

@@ -253,7 +253,7 @@ namespace MileLia.Tests.Jobs
         }
 
         [Fact]
-        public void ModifyStepsEditsOnlyItsOwnListAndTheNotSentNoticeSavesNothing()
+        public void ModifyStepsEditsOnlyItsOwnListAndTheNotSentNoticeSavesNothingButTheBackPromptDoes()
         {
             using var app = Virtual();
             app.Menu("action_optimize_tool_Settings");
@@ -267,6 +267,12 @@ namespace MileLia.Tests.Jobs
             var screen = app.Screen();
             Assert.Contains("Activity: VirtualModeModifyStepsActivity ", screen);
             Assert.Contains("tv_target_startegy TextView \"2.ETS\"", screen);
+            // Saving from the Back prompt stores the new step count with the steps.
+            app.Menu("home");
+            app.Tap("btnYes");
+            app.WaitFor("Fragments: VirtualModeFragment");
+            var config = app.AppType("MileLia.Droid.ViewController.Fragments.AppSettingsFragment").GetField("VirtualModeUpdateConfig").GetValue(null);
+            Assert.Equal(2, config.GetType().GetProperty("Cur_Num_Steps").GetValue(config));
         }
 
         [Fact]
