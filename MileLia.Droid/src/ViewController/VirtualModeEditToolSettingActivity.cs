@@ -1356,7 +1356,9 @@ namespace MileLia.Droid.ViewController
         /// The valid window is 10% to 110% of the tool's computed output speed. For example, with
         /// 1000 RPM the window is 100 to 1100. In industrial mode the shift-down speed is moved to
         /// the entry, capped at 100%, so entering 1050 sets it to 1000. In other modes the entry
-        /// must also be above the current shift-down speed, which is left unchanged.
+        /// must also be above the current shift-down speed, which is left unchanged. Reverse speed
+        /// (Cur_Step 9) on a configuration without step entries sets only the static reverse-speed
+        /// fields and leaves the forward speeds as they are.
         /// </summary>
         private bool ValidateAndUpdateFreeSpeed(float value, ConfigurationDataUpdate Config, bool IsUpdate, bool isValid)
         {
@@ -1497,7 +1499,7 @@ namespace MileLia.Droid.ViewController
                                     ReverseSpeed = (int)value;
                                 }
                             }
-                            if (toolMaxTorque >= 200)
+                            else if (toolMaxTorque >= 200)
                             {
                                 Config.FreeSpeedInFloat = value;
                                 // The cast to int drops any fraction from the shift-down speed
@@ -1533,7 +1535,7 @@ namespace MileLia.Droid.ViewController
                                     ReverseSpeed = (int)value;
                                 }
                             }
-                            if (toolMaxTorque >= 200)
+                            else if (toolMaxTorque >= 200)
                             {
                                 Config.FreeSpeedInFloat = value;
                             }
