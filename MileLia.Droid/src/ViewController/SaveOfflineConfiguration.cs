@@ -82,8 +82,9 @@ namespace MileLia.Droid.ViewController
         /// <summary>
         /// Builds every page of the offline configuration into TempToolConfigOfflineDictionary.
         /// Page 100 holds the general settings, pages 101 to 108 hold steps 1 to 8, and page 109 is
-        /// written last by LastPageData. One configData instance is reused for every page, so any
-        /// field a page does not set keeps the value left by the page before it.
+        /// written last by LastPageData when ConfigsArray holds an entry. One configData instance
+        /// is reused for every page, so any field a page does not set keeps the value left by the
+        /// page before it.
         /// </summary>
         private void ToolConfigPages()
         {
@@ -232,9 +233,10 @@ namespace MileLia.Droid.ViewController
                     }
                 }
             }
-            // This reads ConfigsArray[count - 1], so ConfigsArray must hold at least one entry
-            // when this runs, or the index throws.
-            LastPageData(AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray[StepsProgrammedInConfig1 - 1]);
+            // Page 109 comes from the last ConfigsArray entry, so a configuration without
+            // entries is saved without it.
+            if (StepsProgrammedInConfig1 > 0)
+                LastPageData(AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray[StepsProgrammedInConfig1 - 1]);
         }
         /// <summary>
         /// Only the success dialog closes the screen. Every other dialog leaves it open.

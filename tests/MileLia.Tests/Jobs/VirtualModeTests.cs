@@ -333,6 +333,19 @@ namespace MileLia.Tests.Jobs
         }
 
         [Fact]
+        public void AFileWithoutTheReversePageLoadsAndSavesAgain()
+        {
+            using var app = Virtual();
+            Save(app, "demo");
+            EditCfg(app, "demo", "ActualData", d => Regex.Replace(d, ",?\"Page 109\":\"[^\"]+\"", ""));
+            Load(app);
+            app.WaitFor("Configuration loaded successfully");
+            app.Tap("dialog_blue_btn_ok");
+            Save(app, "again");
+            Assert.Equal(new[] { "Page 100", "Page 101" }, Pages(Cfg(app, "again")));
+        }
+
+        [Fact]
         public void SaveThatCannotWriteTheFileSaysSoAndASaveAfterItWorks()
         {
             using var app = Virtual();
