@@ -408,16 +408,15 @@ namespace MileLia.Droid.ViewController
                 AppSettingsFragment.VirtualModeUpdateConfig.Cur_Num_Steps = 1;
                 CustomConfigurationData targetConfig = new CustomConfigurationData();
                 int count = AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray.Count;
-                // Expects ConfigsArray to be non-empty. A trailing entry whose Step_Id is 9 is
-                // kept apart from the steps. If no such entry exists, an empty new entry takes its
-                // place.
-                if (AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray[count - 1].Step_Id == 9)
+                // A trailing entry whose Step_Id is 9 is kept apart from the steps. If no such
+                // entry exists, an empty new entry takes its place.
+                if (count > 0 && AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray[count - 1].Step_Id == 9)
                 {
                     targetConfig = AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray[count - 1];
                 }
                 // After this, ConfigsArray holds only the step-9 entry, or a blank one. Only its
                 // speed field is written below.
-                if (AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray.Count > 1)
+                if (AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray.Count != 1)
                 {
                     AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray = new List<CustomConfigurationData>();
                     AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray.Add(targetConfig);
@@ -523,7 +522,7 @@ namespace MileLia.Droid.ViewController
             CustomConfigurationData targetConfig = new CustomConfigurationData();
             int count = AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray.Count;
             // Keeps the step-9 entry aside so it can be added back last, after the rebuilt steps.
-            if (AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray[count - 1].Step_Id == 9)
+            if (count > 0 && AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray[count - 1].Step_Id == 9)
             {
                 targetConfig = AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray[count - 1];
                 AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray.RemoveAt(count - 1);

@@ -333,16 +333,31 @@ namespace MileLia.Tests.Jobs
         }
 
         [Fact]
-        public void AFileWithoutTheReversePageLoadsAndSavesAgain()
+        public void AFileWithoutTheReversePageLoadsSavesAndItsStepsAreSavedOrReset()
         {
             using var app = Virtual();
             Save(app, "demo");
             EditCfg(app, "demo", "ActualData", d => Regex.Replace(d, ",?\"Page 109\":\"[^\"]+\"", ""));
-            Load(app);
-            app.WaitFor("Configuration loaded successfully");
-            app.Tap("dialog_blue_btn_ok");
+            void Loaded()
+            {
+                Load(app);
+                app.WaitFor("Configuration loaded successfully");
+                app.Tap("dialog_blue_btn_ok");
+            }
+            Loaded();
             Save(app, "again");
             Assert.Equal(new[] { "Page 100", "Page 101" }, Pages(Cfg(app, "again")));
+
+            // Saving its steps, or deleting them all, takes the screen back to the configuration.
+            app.Menu("action_optimize_tool_Settings");
+            app.Menu("add_modifysteps");
+            app.Tap("dialog_blue_btn_ok");
+            app.WaitFor("Fragments: VirtualModeFragment");
+            Loaded();
+            app.Menu("action_optimize_tool_Settings");
+            app.Menu("action_settings");
+            app.Tap("dialog_blue_btn_ok");
+            Assert.Contains("txtTargetTorqueVal TextView \"1\"", app.WaitFor("Fragments: VirtualModeFragment"));
         }
 
         [Fact]
