@@ -209,9 +209,7 @@ namespace MileLia.Droid.ViewController
                         configData.Torque_Low_Limit = AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray[(step - 2)].Torque_Low_Limit;
                         configData.ShiftdownPoint = AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray[(step - 2)].ShiftdownPoint;
                         configData.Step_Timeout = (int)AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray[(step - 2)].Step_Timeout;
-                        // This branch reads the max torque from QxToolManager. Step 1 and
-                        // LastPageData read it from ModelNumberActivity instead.
-                        if (QxToolManager.GetInstance().ToolInfo?.ToolMaxTorque >= 200)
+                        if (ModelNumberActivity.ToolMaxTorque >= 200)
                         {
                             configData.FreeSpeedInFloat = AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray[(step - 2)].FreeSpeedInFloat;
                             configData.ShiftDownSpeedInFloat = AppSettingsFragment.VirtualModeUpdateConfig.ConfigsArray[(step - 2)].ShiftDownSpeedInFloat;

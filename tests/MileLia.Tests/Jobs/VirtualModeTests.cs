@@ -361,6 +361,29 @@ namespace MileLia.Tests.Jobs
         }
 
         [Fact]
+        public void SaveKeepsEachStepsOwnFreeSpeedOnAModelOf200NmOrMore()
+        {
+            using var app = Virtual();
+            PickModel(app, "PT1200");
+            app.WaitFor("Modelnumber TextView \"QXXPT1200H01\"");
+            app.Menu("action_optimize_tool_Settings");
+            app.Tap("addConfigStep");
+            app.Menu("add_modifysteps");
+            app.Tap("dialog_blue_btn_ok");
+            app.WaitFor("Fragments: VirtualModeFragment");
+            // The pages last saved, as the app built them before writing the file.
+            var pages = app.AppType("MileLia.Droid.ViewController.Fragments.AppSettingsFragment").GetField("TempToolConfigOfflineDictionary");
+            string Step2() => ((Dictionary<string, string>)pages.GetValue(null))["Page 102"];
+            Save(app, "a");
+            var step2 = Step2();
+            app.Tap("rlTorqueAdvanced");
+            Edit(app, "rlFreeSpeed", "30"); // step 1 only
+            app.WaitFor("txtFreeSpeedVal TextView \"30 RPM\"");
+            Save(app, "b");
+            Assert.Equal(step2, Step2());
+        }
+
+        [Fact]
         public void SaveThatCannotWriteTheFileSaysSoAndASaveAfterItWorks()
         {
             using var app = Virtual();
