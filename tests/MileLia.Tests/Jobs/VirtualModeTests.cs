@@ -381,6 +381,12 @@ namespace MileLia.Tests.Jobs
             app.WaitFor("txtFreeSpeedVal TextView \"30 RPM\"");
             Save(app, "b");
             Assert.Equal(step2, Step2());
+            // A step loaded from a file is saved again as it was.
+            Load(app);
+            app.WaitFor("Configuration loaded successfully");
+            app.Tap("dialog_blue_btn_ok");
+            Save(app, "c");
+            Assert.Equal(step2, Step2());
         }
 
         [Fact]

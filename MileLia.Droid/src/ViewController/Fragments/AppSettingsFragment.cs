@@ -254,9 +254,9 @@ namespace MileLia.Droid.ViewController.Fragments
                     ModelNumberActivity.ETSQXFeatureEnabled = "1"; 
                     ModelNumberActivity.ASC = 0.751f;
 
-                    // When ToolInfo is null, the comparison with a null value is false, so the
-                    // whole-RPM branch runs.
-                    if (QxToolManager.GetInstance().ToolInfo?.ToolMaxTorque >= 200)
+                    // The speed fields are chosen by the model's torque set above, as the
+                    // virtual-mode screens and the save choose them.
+                    if (ModelNumberActivity.ToolMaxTorque >= 200)
                     {
                         // The shift-down speed here always uses 0.751 rather than the ASC field.
                         // The field holds the same value at this point.
@@ -355,9 +355,9 @@ namespace MileLia.Droid.ViewController.Fragments
             generalConfigParams.Control_Flags = Util.ConvertBytesToInt(ControlFlags);
             int freespeed = Util.ConvertBytesToInt(Shiftdown);
             int shiftDownSpeeds = Util.ConvertBytesToInt(ShiftDowns);
-            // ModelNumberActivity.ASC and NumberOfPoles must already be set, because both branches
-            // convert with them.
-            if (QxToolManager.GetInstance().ToolInfo?.ToolMaxTorque >= 200)
+            // ModelNumberActivity.ASC, NumberOfPoles and ToolMaxTorque must already be set, because
+            // both branches convert with them and the torque picks the branch.
+            if (ModelNumberActivity.ToolMaxTorque >= 200)
             {
                 float freeSpeed = Util.ToolOutputSpeedInRPM((uint)freespeed, Math.Round(ModelNumberActivity.ASC, 4), ModelNumberActivity.NumberOfPoles);
                 float shiftDownSpeed = Util.ToolOutputSpeedInRPM((uint)shiftDownSpeeds, Math.Round(ModelNumberActivity.ASC, 4), ModelNumberActivity.NumberOfPoles);
