@@ -751,7 +751,10 @@ namespace MileLia.Droid.Communication
                     }
                     catch (System.Exception)
                     {
-
+                        // A failure while sending stops the upload; the listener gets the same
+                        // failure message as a checksum mismatch, and the progress screen shows it.
+                        _listener.OnResponse(Constants.FAILED_MESSAGE);
+                        _progressListener.UpdateToolResponseMsg(Resources.GetString(Resource.String.str_WriteFailed));
                     }
                 }
                 else

@@ -363,4 +363,27 @@ namespace MileLia.Tests.Jobs
             Assert.NotNull(image.DisplayFirmwareCheckSum);
         }
     }
+
+    /// <summary>An MCE upload that fails while its pages go out.</summary>
+    public class FailingMceFirmwareTests
+    {
+        [Fact]
+        public void AnMceUploadThatFailsWhileSendingItsPagesIsReportedAndGoesNoFurther()
+        {
+            using var app = FirmwareTests.Connected();
+            // The image's last 64-byte block is all zero; sending such trailing blocks fails.
+            FirmwareTests.Put(app.Sdcard("MileLia/Firmware/Downloads/MCE/MCE 1.3.0.0/qx_mce.out"), FirmwareTests.Coff((0x300020, FirmwareTests.Image), (0x307FE0, new byte[64])));
+            FirmwareTests.OpenFirmware(app, "mce_frame");
+            app.Tap("radio_button");
+            app.Tap("btnUpdateFirmware");
+            app.WaitFor("Do you want to upload the firmware?");
+            app.Tap("dialog_blue_btn_ok");
+            app.WaitFor("Activity: ProgressBarActivity");
+            app.WaitFor("Write failed", 150000);
+            var sent = app.Tool.Requests.SkipWhile(r => r.Page != 3062).ToList();
+            Assert.Equal(new (int, int)[] { (0x8A, 0) }, sent.Where(r => r.Command == 0x87).Select(r => (r.Op, r.Value)));
+            app.Tap("dialog_blue_btn_ok");
+            app.WaitGone("Activity: ProgressBarActivity");
+        }
+    }
 }
