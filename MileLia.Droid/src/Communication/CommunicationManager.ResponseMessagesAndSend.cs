@@ -1093,28 +1093,31 @@ namespace MileLia.Droid.Communication
                     int parameterVal = 0;
 
                     int TargetDisplayUnit = (int)Util.TorqueDispUnits(SelectedUnit);
+                    float target;
 
                     // The unit handling matches the per-entry handling in ModifyToolConfiguration,
-                    // so both paths send targets prepared the same way.
+                    // so both paths send targets prepared the same way. The converted target is
+                    // kept for this write only; the entry's own target is left as it was, so a
+                    // caller that converts the entry afterwards converts it once.
                     if (modifiedData.DisplayUnit != TargetDisplayUnit)
                     {
-                        modifiedData.Target = Util.ConvertDisplayUnit_To_Nm(modifiedData.Target, modifiedData.DisplayUnit);
+                        target = Util.ConvertDisplayUnit_To_Nm(modifiedData.Target, modifiedData.DisplayUnit);
 
-                        modifiedData.Torque_High_Limit = Util.GetPercentVal(modifiedData.Target, 120f);
-                        modifiedData.Torque_Low_Limit = Util.GetPercentVal(modifiedData.Target, 80f);
+                        modifiedData.Torque_High_Limit = Util.GetPercentVal(target, 120f);
+                        modifiedData.Torque_Low_Limit = Util.GetPercentVal(target, 80f);
 
                         if (modifiedData.Torque_High_Limit > QxToolManager.GetInstance().ToolInfo.ToolMaxTorque)
                             modifiedData.Torque_High_Limit = QxToolManager.GetInstance().ToolInfo.ToolMaxTorque;
 
                         /* Round off to 3 decimals */
-                        Util.ConvertNm_To_DisplayUnit(modifiedData.Target, TargetDisplayUnit);
+                        Util.ConvertNm_To_DisplayUnit(target, TargetDisplayUnit);
 
                         parameterVal = Utility.GetSelectedStrategyPostion();
                         modifiedData.Strategy = parameterVal;
                     }
                     else
                     {
-                        modifiedData.Target = Util.ConvertNm_To_DisplayUnit(modifiedData.Target, modifiedData.DisplayUnit);
+                        target = Util.ConvertNm_To_DisplayUnit(modifiedData.Target, modifiedData.DisplayUnit);
                     }
 
                     /* The last page is the reverse step, page 9 of the configuration whose header was just written. */
@@ -1122,7 +1125,7 @@ namespace MileLia.Droid.Communication
                     // The helper is loaded with the step, trigger and direction before the payload
                     // is built, so the write goes out with them.
                     toolHelper.SetStepByStepDetail(modifiedData.Config_ID, modifiedData.ProgrammedSteps, Constants.X,
-                        modifiedData.Target, Constants.X);
+                        target, Constants.X);
 
                     toolHelper.Trigger = (byte)modifiedData.TriggerMode;
                     toolHelper.SetGeneralCycleDetail(modifiedData.Config_ID, modifiedData.Trigger);
