@@ -488,21 +488,31 @@ namespace MileLia.Droid.ViewController
 
         private async void ValidateToolPasscode(string passcode)
         {
-            if (QxToolManager.GetInstance().ValidateToolPasscode(passcode))
+            try
             {
-                if (controller != null)
+                if (QxToolManager.GetInstance().ValidateToolPasscode(passcode))
                 {
-                    ShowProgressDialog();
-                    await controller.LoadToolConfiguration(SelectedFile);
+                    if (controller != null)
+                    {
+                        ShowProgressDialog();
+                        await controller.LoadToolConfiguration(SelectedFile);
+                    }
+                    else
+                    {
+                        SetBottomBarNotifications(Resources.GetString(Resource.String.str_TOOL_NOT_CONNECTED));
+                    }
                 }
                 else
                 {
-                    SetBottomBarNotifications(Resources.GetString(Resource.String.str_TOOL_NOT_CONNECTED));
+                    SetBottomBarNotifications(Resources.GetString(Resource.String.str_ErrPasscode));
                 }
             }
-            else
+            catch (Exception e)
             {
-                SetBottomBarNotifications(Resources.GetString(Resource.String.str_ErrPasscode));
+                // As in LoadConfigurationToTool, any exception during the load closes the progress
+                // dialog, so the screen is not left blocked.
+                CustomAlertDialog.DismissDialog();
+                SetBottomBarNotifications(e.Message);
             }
         }
 
