@@ -45,6 +45,13 @@ namespace MileLia.Tests.Jobs
             app.Tap("btnrestore");
         }
 
+        static void Loaded(App app)
+        {
+            Load(app);
+            app.WaitFor("Configuration loaded successfully");
+            app.Tap("dialog_blue_btn_ok");
+        }
+
         static string Cfg(App app, string name) => app.Sdcard("MileLia/Configurations/" + name + ".cfg");
 
         // Rewrites one part (MetaData or ActualData, each a JSON text) of a saved .cfg.
@@ -155,9 +162,7 @@ namespace MileLia.Tests.Jobs
             Save(app, "line4");
             Edit(app, "rlTargetValue", "5");
             app.WaitFor("txtTargetTorqueVal TextView \"5\"");
-            Load(app);
-            app.WaitFor("Configuration loaded successfully");
-            app.Tap("dialog_blue_btn_ok");
+            Loaded(app);
             var screen = app.WaitFor("txtTargetTorqueVal TextView \"11\"");
             Assert.Contains("txtTorqueHighLimitSelected TextView \"13.2 Nm\"", screen);
         }
@@ -338,13 +343,7 @@ namespace MileLia.Tests.Jobs
             using var app = Virtual();
             Save(app, "demo");
             EditCfg(app, "demo", "ActualData", d => Regex.Replace(d, ",?\"Page 109\":\"[^\"]+\"", ""));
-            void Loaded()
-            {
-                Load(app);
-                app.WaitFor("Configuration loaded successfully");
-                app.Tap("dialog_blue_btn_ok");
-            }
-            Loaded();
+            Loaded(app);
             Save(app, "again");
             Assert.Equal(new[] { "Page 100", "Page 101" }, Pages(Cfg(app, "again")));
 
@@ -353,7 +352,7 @@ namespace MileLia.Tests.Jobs
             app.Menu("add_modifysteps");
             app.Tap("dialog_blue_btn_ok");
             app.WaitFor("Fragments: VirtualModeFragment");
-            Loaded();
+            Loaded(app);
             app.Menu("action_optimize_tool_Settings");
             app.Menu("action_settings");
             app.Tap("dialog_blue_btn_ok");
@@ -382,9 +381,7 @@ namespace MileLia.Tests.Jobs
             Save(app, "b");
             Assert.Equal(step2, Step2());
             // A step loaded from a file is saved again as it was.
-            Load(app);
-            app.WaitFor("Configuration loaded successfully");
-            app.Tap("dialog_blue_btn_ok");
+            Loaded(app);
             Save(app, "c");
             Assert.Equal(step2, Step2());
         }
